@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace SiegeCastles
+{
+    [System.Serializable]
+    public class InteriorUsageData
+    {
+        public RoomInterior RoomInterior;
+        public int InteriorUsage;
+    }
+}

@@ -1,0 +1,53 @@
+namespace SiegeCastles
+{
+    using System.Collections;
+    using UnityEngine;
+    using UnityUtilities;
+
+    public class ChestButton : MonoBehaviour
+    {
+        [SerializeField]
+        private RectTransform rectTransform = null;
+
+        private Vector2 _originalLocalScale = Vector2.one;
+        private IEnumerator _pulseAnimation = null;
+
+        private void Awake()
+        {
+            _originalLocalScale = rectTransform.localScale;
+        }
+
+        private void OnEnable()
+        {
+            GenericManager<VisualEffects>.Instance.IconPulsing = false;
+            rectTransform.localScale = _originalLocalScale;
+        }
+
+        private void Update()
+        {
+            //Check if player has enough resources to open the cheapest chest
+            bool pulse = false;
+            ChestLootTable[] chestLootTable = GenericManager<StateManager>.Instance.ConfigurationPreset.ChestLootTables;
+
+            for (int i = 0; i < chestLootTable.Length; i++)
+            {
+                if (GenericManager<SaveLoadManager>.Instance.CurrentPlayerResources.ChestPoints >= chestLootTable[i].TreasureCosts)
+                {
+                    pulse = true;
+                    break;
+                }
+            }
+
+            if ((_pulseAnimation == null || !_pulseAnimation.MoveNext()) && pulse)
+            {
+                _pulseAnimation = GenericManager<VisualEffects>.Instance.IconPulsingAnimation(rectTransform);
+                StartCoroutine(_pulseAnimation);
+            }
+
+            if (_pulseAnimation != null && _pulseAnimation.MoveNext() && !pulse)
+            {
+                StopCoroutine(_pulseAnimation);
+            }
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityUtilities;
+
+namespace SiegeCastles
+{
+    public class AudioPool :  GenericComponentPool<RandomAudioClip>
+    {
+    }
+}

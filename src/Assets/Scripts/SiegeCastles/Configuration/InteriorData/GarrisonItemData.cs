@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace SiegeCastles
+{
+    [CreateAssetMenu]
+    public class GarrisonItemData : InteriorItemData
+    {
+        [Tooltip("Garrison quantity")]
+        public int MaxTroopQuantity;
+    }
+}

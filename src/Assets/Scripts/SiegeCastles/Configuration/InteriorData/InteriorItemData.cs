@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace SiegeCastles
+{
+    [CreateAssetMenu]
+    public class InteriorItemData : BaseItemData
+    {
+        public InteriorInventoryItem MergeProduct;
+    }
+}

@@ -1,0 +1,8 @@
+namespace SiegeCastles
+{
+    using UnityUtilities;
+
+    public class ParticlePool : GenericComponentPool<PoolableParticleSystem>
+    {
+    }
+}

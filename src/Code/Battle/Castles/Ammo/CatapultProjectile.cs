@@ -1,0 +1,10 @@
+namespace SiegeCastles
+{
+    public class CatapultProjectile : Projectile
+    {
+        protected override void Start()
+        {
+            base.Start();
+        }
+    }
+}

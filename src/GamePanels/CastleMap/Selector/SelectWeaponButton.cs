@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace SiegeCastles
+{
+    public class SelectWeaponButton : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+namespace SiegeCastles
+{
+    public class ExitConfirmationPopup : MonoBehaviour
+    {
+        public void ShowPopup()
+        {
+            gameObject.SetActive(true);
+        }
+
+        public void ExitPressed()
+        {
+            Application.Quit();
+        }
+    }
+}

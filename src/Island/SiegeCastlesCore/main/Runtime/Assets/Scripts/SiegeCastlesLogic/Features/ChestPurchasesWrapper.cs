@@ -1,0 +1,14 @@
+namespace SiegeCastles {
+    public class ChestPurchasesWrapper{
+
+        public ChestPurchase[] Purchases;
+
+    }
+
+    public class ChestPurchase{
+
+        public ChestProduct Product;
+        public int Cost;
+
+    }
+}

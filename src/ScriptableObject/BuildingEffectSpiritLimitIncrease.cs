@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace SiegeCastles
+{
+    [CreateAssetMenu]
+    public class BuildingEffectSpiritLimitIncrease : BuildingEffectBase
+    {
+        public int SpiritIncrease(int tier, int subtier)
+        {
+            return 0;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace SiegeCastles
+{
+    public abstract class BuildingEffectBase : ScriptableObject
+    {
+        public BuildingEffectType EffectType;
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace SiegeCastles
+{
+    [CreateAssetMenu]
+    public class OrdersInLayer : ScriptableObject
+    {
+        public int CastleRoomOIL = 10;
+    }
+}

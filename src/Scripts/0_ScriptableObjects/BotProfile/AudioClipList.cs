@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace SiegeCastles
+{
+    [CreateAssetMenu]
+    public class AudioClipList : RandomObjectList<AudioClip>
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace SiegeCastles
+{
+    public class ArcaneBubbleShield : MonoBehaviour
+ {
+  public ArcaneBubble ArcaneBubble;
+ }
+}

@@ -1,0 +1,10 @@
+namespace SiegeCastles
+{
+	public class BallistaProjectile : Projectile
+    {
+        protected override void Start()
+        {
+            base.Start();
+        }
+    }
+}

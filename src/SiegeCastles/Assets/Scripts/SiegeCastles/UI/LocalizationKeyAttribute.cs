@@ -1,0 +1,10 @@
+using System;
+using UnityEngine;
+
+namespace SiegeCastles
+{
+	[AttributeUsage(AttributeTargets.Field, AllowMultiple = false)]
+	public class LocalizationKeyAttribute : PropertyAttribute
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace SiegeCastles
+{
+    public enum LeaderboaradTabs
+    {
+        BestWinstreak = 0,
+        MostAFKWins,
+        TopChallenges
+    }
+}

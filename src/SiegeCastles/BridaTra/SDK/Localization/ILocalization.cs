@@ -1,0 +1,8 @@
+namespace SiegeCastles
+{
+    public interface ILocalization
+    {
+        string Localize(string baseString);
+        string Key { get; }
+    }
+}

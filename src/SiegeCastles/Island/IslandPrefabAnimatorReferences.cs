@@ -1,0 +1,11 @@
+namespace SiegeCastles
+{
+    using UnityEngine;
+
+    public class IslandPrefabAnimatorReferences : MonoBehaviour
+    {
+        public Animator IslandThemeAnimator;
+        public Animator IslandBackgroundNearAnimator;
+        public Animator IslandForegroundSurfaceAnimator;
+    }
+}

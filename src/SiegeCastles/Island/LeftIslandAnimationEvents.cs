@@ -1,0 +1,8 @@
+namespace SiegeCastles
+{
+    using UnityEngine;
+
+    public class LeftIslandAnimationEvents : MonoBehaviour
+    {
+    }
+}

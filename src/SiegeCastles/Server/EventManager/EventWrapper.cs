@@ -1,0 +1,7 @@
+namespace SiegeCastles
+{
+    public class EventWrapper 
+    {
+        public GameEvent[] Events;
+    }
+}

@@ -1,0 +1,11 @@
+using Newtonsoft.Json;
+
+namespace SiegeCastles
+{
+    public class StoreEventCategoryRules
+    {
+        public string StoreEventCategoryID;
+        public bool Active;
+        public string[] HideIfOwnedAnyItemIDs, ShowIfOwnedAnyItemIDs;
+    }
+}

@@ -1,0 +1,11 @@
+namespace SiegeCastles
+{
+    public enum ButtonAudioType
+    {
+        ButtonPressClickPool = 0,
+        ButtonPressErrorPool = 100,
+        BattleFanfarePool = 200,
+
+        MergeSystemActivated = 501,
+    }
+}

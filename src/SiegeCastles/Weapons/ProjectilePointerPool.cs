@@ -1,0 +1,8 @@
+using UnityUtilities;
+
+namespace SiegeCastles
+{
+    public class ProjectilePointerPool : GenericComponentPool<ProjectilePointer>
+    {
+    }
+}
