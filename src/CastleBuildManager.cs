@@ -375,7 +375,7 @@ namespace SiegeCastles {
                 break;
               case RoomBlockType.TowerTop:
 
-                if (grid.ArmStatus != ArmStatus.None)
+                if (grid.ArmStatus != TowerTopArmStatus.None)
                 {
                   GenericManager<InventoryManager>.Instance.IncrementUsedCount(InventoryItemType.WeaponItem, grid.GetInventoryItemIdentifier(InventoryItemType.WeaponItem));
                 }
@@ -420,7 +420,7 @@ namespace SiegeCastles {
 
     bool GridCellsShouldBeVisible()
     {
-      return (ItemVessel.ItemVesselRef.Function != VesselFunction.None || InventoryController.InvController.CurrentlySelectedItem != null);
+      return (ItemVessel.ItemVesselRef.Function != UserFunction.None || InventoryController.InvController.CurrentlySelectedItem != null);
     }
 
     public bool CursorInBuildingArea()

@@ -53,7 +53,7 @@ namespace SiegeCastles
         public bool InteriorTouched()
         {
             var distance = Vector2.Distance(InputManager.TouchPositionInWorld(), new Vector2(transform.position.x, transform.position.y));
-            return (distance < 2.5f && InputManager.IsMouseButtonDown(Button.Left));
+            return (distance < 2.5f && InputManager.IsMouseButtonDown(0));
         }
 
         protected void SetAnimationStateToCooldown(float animationState)

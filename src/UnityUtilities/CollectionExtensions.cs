@@ -22,6 +22,12 @@ namespace UnityUtilities
             return items.LastOrDefault();
         }
 
+        // Adds a key/value pair (as built by a serializer) to a dictionary.
+        public static void Add<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, KeyValuePair<TKey, TValue> pair)
+        {
+            dictionary.Add(pair.Key, pair.Value);
+        }
+
         // Fisher-Yates shuffle in place.
         public static void Shuffle<T>(this IList<T> list)
         {

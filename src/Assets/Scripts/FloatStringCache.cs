@@ -8,7 +8,7 @@ namespace SiegeCastles
         private static Dictionary<int, Dictionary<int, string>> _cache;
         private static Dictionary<string, Dictionary<string, Dictionary<string, string>>> _prefixSuffixCache;
 
-        public static string Get(float value, int decimals, char decimalPoint = '.')
+        public static string Get(float value, int decimals = 0, char decimalPoint = '.')
         {
             if (_cache == null)
             {
@@ -37,7 +37,7 @@ namespace SiegeCastles
             return result;
         }
 
-        public static string GetWithPrefixSuffix(float value, int decimals, string prefix, string suffix, char decimalPoint = '.')
+        public static string GetWithPrefixSuffix(float value, int decimals, string prefix, string suffix = "", char decimalPoint = '.')
         {
             string floatStr = Get(value, decimals, decimalPoint);
 

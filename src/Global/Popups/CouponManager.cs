@@ -192,7 +192,7 @@ namespace SiegeCastles
                     Sprite icon = null;
                     string name = null;
 
-                    if (item.Weapon != WeaponType.None)
+                    if (item.Weapon != TowerTopArmStatus.None)
                     {
                         type = GenericRewardType.Weapon;
                         int tier = item.WeaponTier;
@@ -201,7 +201,7 @@ namespace SiegeCastles
                         icon = ItemDataStore.Reference.WeaponSprite(item.Weapon, item.WeaponTier);
                         GenericManager<InventoryManager>.Instance.AddWeapon(amount, tier, item.Weapon);
                     }
-                    else if (item.Interior != HouseInteriorType.None)
+                    else if (item.Interior != RoomInterior.None)
                     {
                         type = GenericRewardType.Interior;
                         int tier = item.InteriorTier;
@@ -210,7 +210,7 @@ namespace SiegeCastles
                         icon = ItemDataStore.Reference.InteriorSprite(item.Interior, item.InteriorTier);
                         GenericManager<InventoryManager>.Instance.AddInterior(amount, tier, item.Interior);
                     }
-                    else if (item.Decoration != HouseDecorationType.None)
+                    else if (item.Decoration != Decoration.None)
                     {
                         type = GenericRewardType.Decoration;
                         var decorationData = ItemDataStore.Reference.DecorationData(item.Decoration, 1);

@@ -133,7 +133,7 @@ namespace SiegeCastles
 
 		public void GoToCredits()
 		{
-			GenericManager<TransitionManager>.Instance.OrderTransition(0.5f);
+			GenericManager<TransitionManager>.Instance.OrderTransition(0.5f, 1f);
 			GenericManager<StateManager>.Instance.ChangeNextState(NextGameState.ToCredits);
 		}
 	}

@@ -6,7 +6,6 @@ namespace SiegeCastles
     using UnityEngine;
     using UnityEngine.Serialization;
     using UnityUtilities;
-    using Utility;
 
     [CreateAssetMenu(fileName = "PurchaseHandler", menuName = "IAP/PurchaseHandler")]
     public class PurchaseHandler : ScriptableObject

@@ -55,7 +55,7 @@ namespace SiegeCastles
             CreateCastles();
             InitializeEnvironment(playerIslandTheme, OpponentsIslandTheme);
 
-            if (_questStage.BattleStartDialogue != CutSceneDialogue.None)
+            if (_questStage.BattleStartDialogue != DialogueType.Undefined)
                 GenericManager<DialogueManager>.Instance.StartDialogue(_questStage.BattleStartDialogue, OnBattleStartDialogueProgressing);
             else
             {
@@ -92,8 +92,8 @@ namespace SiegeCastles
 
         IEnumerator PvECountdownOverTimer(float time)
         {
-            _leftIslandController.EnterToScene(IslandEntryType.Sailing, time, playAnimation: true, time);
-            _rightIslandController.EnterToScene(IslandEntryType.Sailing, time, playAnimation: true, time);
+            _leftIslandController.EnterToScene(IslandEntryType.Sailing, time, collideInstantly: true, time);
+            _rightIslandController.EnterToScene(IslandEntryType.Sailing, time, collideInstantly: true, time);
             
             _leftIslandController.CrashAfterTime(time);
             _rightIslandController.CrashAfterTime(time);
@@ -211,7 +211,7 @@ namespace SiegeCastles
             if (BattleResultState == BattleResultState.Wait)
                 BattleResultState = resultState;
             
-            if (BattleResultState == BattleResultState.Victory && _questStage.BattleEndDialogue != CutSceneDialogue.None)
+            if (BattleResultState == BattleResultState.Victory && _questStage.BattleEndDialogue != DialogueType.Undefined)
                 GenericManager<DialogueManager>.Instance.StartDialogue(_questStage.BattleEndDialogue, OnBattleEndDialogueProgressing);
             else
             {

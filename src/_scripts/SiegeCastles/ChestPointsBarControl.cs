@@ -4,7 +4,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityUtilities;
-using Utility = SiegeCastles.Utility.Utility;
 
 namespace SiegeCastles
 {

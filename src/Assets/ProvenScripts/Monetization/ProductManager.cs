@@ -128,12 +128,12 @@ namespace SiegeCastles
         {
             switch (storeIslandTheme.IslandTheme)
             {
-                case IslandTheme.Default:
+                case IslandTheme.Grass:
                 case IslandTheme.None:
                     Debug.LogError($"Somehow ended up purchasing {storeIslandTheme.IslandTheme}");
                     return;
-                case IslandTheme.Desert:
-                case IslandTheme.Snow:
+                case IslandTheme.Autumn:
+                case IslandTheme.Winter:
                     GenericManager<PlayerManager>.Instance.AddThemeAndApply(storeIslandTheme.IslandTheme);
                     return;
                 default:
@@ -980,7 +980,7 @@ namespace SiegeCastles
                     StoreProduct product = StoreData.GetStoreProduct(bundle.BundleId);
 
                     GenericManager<PopupManager>.Instance.BundleOfferPopup.SetProductID(product.GetId());
-                    GenericManager<PopupManager>.Instance.BundleOfferPopup.Show();
+                    GenericManager<PopupManager>.Instance.BundleOfferPopup.Show(true);
 
                     bundle.HasOffered = true;
                 }

@@ -40,7 +40,7 @@ namespace SiegeCastles
 
             if ((_pulseAnimation == null || !_pulseAnimation.MoveNext()) && pulse)
             {
-                _pulseAnimation = GenericManager<VisualEffects>.Instance.IconPulsingAnimation(rectTransform);
+                _pulseAnimation = GenericManager<VisualEffects>.Instance.IconPulsing_1(rectTransform);
                 StartCoroutine(_pulseAnimation);
             }
 

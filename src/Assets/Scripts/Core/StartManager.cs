@@ -1,4 +1,3 @@
-using SiegeCastles.Utility;
 using System.Collections;
 using System.Collections.Generic;
 using TMPro;

@@ -208,7 +208,7 @@ namespace SiegeCastles
                     throw new Exception($"No handling implemented for hard currency product with {HCPurchasableProduct}");
             }
 
-            if (_productInfo.UniquePurchase && _productInfo.UniqueIAPProduct != IAPPurchasableProduct.None)
+            if (_productInfo.UniquePurchase && _productInfo.UniqueIAPProduct != IAPProduct.None)
             {
                 string id = ProductManager.Instance.PurchaseHandler.GetIAPProductId(_productInfo.UniqueIAPProduct);
                 PlayFabManager.Instance.AddToInventory(id);

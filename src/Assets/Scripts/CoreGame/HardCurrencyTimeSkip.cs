@@ -81,7 +81,7 @@ namespace SiegeCastles
             _currentJob = _buildingController.ActiveJob;
             if (_currentJob == null) return;
             _updateUi = !_updateUi;
-            int cost = ResourceManager.Instance.HardCurrencySubstitutionForTime(_currentJob.GetRemainingSeconds(),alpha: .47f);
+            int cost = ResourceManager.Instance.HardCurrencySubstitutionForTime(_currentJob.GetRemainingSeconds(),power: .47f);
 
             PaymentConfirmationPopup paymentConfirmationPopup = PopupManager.Instance.PaymentConfirmationPopup;
             _currentJob.ToString();

@@ -103,8 +103,8 @@ namespace SiegeCastles
 			_namePlate.SetActive(!GenericManager<PlayerManager>.Instance.PlayerData.QuestPanelToggle);
 
 			LocalizationKey titleKey = _questRows.Count == 0
-				? LocalizationKey.QuestSummaryPanelTitleNoActiveQuests
-				: LocalizationKey.QuestSummaryPanelTitle;
+				? LocalizationKey.QuestTrackerTitleNoActiveQuests
+				: LocalizationKey.QuestTrackerTitleActiveQuests;
 			GenericManager<TranslationService>.Instance.Set(_panelTitle, titleKey);
 
 			if (GenericManager<PlayerManager>.Instance.ShowQuestRewardsOnReturn)

@@ -840,5 +840,12 @@ namespace SiegeCastles
         TitleFarm = 9106,
         TitleTown = 9107,
         TitleTavern = 9108,
+
+        QuestDetailCurrentTaskSubmitFragments = 9200,
+        QuestDetailFragmentsOwnedPrefix = 9201,
+        BTN_NextBattle = 9210,
+        BTN_RetryCurrentBattle = 9211,
+        BTN_ToMap = 9212,
+        UI_Continue = 9213,
     }
 }

@@ -27,8 +27,8 @@ namespace SiegeCastles
             UnityUtilities.GenericManager<InventoryManager>.Instance.AddDecoration(quantity: 1, 
                 Tier, 
                 DecorationType, 
-                saveAfter: true, 
-                toastShouldBeShown: true);
+                updateExistingCells: true, 
+                save: true);
         }
     }
 }

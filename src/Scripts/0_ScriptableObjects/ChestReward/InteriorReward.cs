@@ -27,8 +27,8 @@ namespace SiegeCastles
             UnityUtilities.GenericManager<InventoryManager>.Instance.AddInterior(quantity: 1, 
                 Tier, 
                 InteriorType, 
-                saveAfter: true, 
-                toastShouldBeShown: true);
+                updateExistingCells: true, 
+                save: true);
         }
     }
 }

@@ -263,7 +263,7 @@ namespace SiegeCastles
 
         bool IsOrderableItem(CastleRoomBase room)
         {
-            return room.RoomData.IsGarrison || room.RoomData.ArmStatus != RoomArmStatus.None;
+            return room.RoomData.IsGarrison || room.RoomData.ArmStatus != TowerTopArmStatus.None;
         }
         void UpdateOrderableItems()
         {
@@ -393,7 +393,7 @@ namespace SiegeCastles
                     switch (ItemVessel.ItemVesselRef.Item.ItemType)
                     {
                         case InventoryItemType.InteriorItem:
-                            if (roomData.RoomBlockType == RoomType.None)
+                            if (roomData.RoomBlockType == RoomBlockType.Empty)
                             {
                                 ItemVessel.ItemVesselRef.Item.GridCell.SetIndicator(true);
                                 _settingsView.gameObject.SetActive(true);
@@ -402,7 +402,7 @@ namespace SiegeCastles
                             }
                             break;
                         case InventoryItemType.WeaponItem:
-                            if (roomData.ArmStatus != RoomArmStatus.None)
+                            if (roomData.ArmStatus != TowerTopArmStatus.None)
                             {
                                 ItemVessel.ItemVesselRef.Item.GridCell.SetIndicator(true);
                                 _settingsView.gameObject.SetActive(true);

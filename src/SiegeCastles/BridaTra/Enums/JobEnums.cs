@@ -3,6 +3,8 @@ namespace SiegeCastles
     public enum JobIdentifier
     {
         NotInUse = 0,
+        None = NotInUse,
+        Undefined = NotInUse,
 
         // farm
         FarmJobFast1 = 1,    

@@ -198,7 +198,7 @@ namespace SiegeCastles
                     foreach (var cell in InventoryController.InvController.UICells)
                     {
                         if (cell.ItemData.ItemType == InventoryItemType.RoomBlockItem 
-                            && ((RoomBlockInventoryItem)cell.ItemData).Material == BlockMaterial.WoodT0)
+                            && ((RoomBlockInventoryItem)cell.ItemData).Material == BlockMaterial.WoodT1)
                         {
                             _tutorialFinger.localScale = new Vector2(_tutorialFinger.localScale.x * -1, _tutorialFinger.localScale.y);
                             ActivateTutorialFinger(cell.GetComponent<RectTransform>(),

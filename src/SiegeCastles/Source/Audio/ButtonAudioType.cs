@@ -7,5 +7,7 @@ namespace SiegeCastles
         BattleFanfarePool = 200,
 
         MergeSystemActivated = 501,
+
+        Default = ButtonPressClickPool,
     }
 }

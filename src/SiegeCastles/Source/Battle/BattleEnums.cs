@@ -10,6 +10,9 @@ namespace SiegeCastles
     {
         LeftToRight,
         RightToLeft,
+
+        Right = LeftToRight,
+        Left = RightToLeft,
     }
 
     public enum CastleID

@@ -27,11 +27,16 @@ namespace SiegeCastles
         Defeat,
         Draw,
         Wait,
+
+        Lose = Defeat,
+        Win = Victory,
     }
 
     public enum BattleOpponentType
     {
         Bot,
-        PvP
+        PvP,
+
+        AI = Bot,
     }
 }

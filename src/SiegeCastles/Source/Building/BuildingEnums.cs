@@ -68,6 +68,8 @@ namespace SiegeCastles
         None,
         Building,
         Upgrade,
+        Idle,
+        AlwaysEnabled,
     }
 
     public enum BuildingTierUpgradeResult
@@ -113,6 +115,7 @@ namespace SiegeCastles
     public enum Decoration
     {
         Empty = 0,
+        None = Empty,
 
         Banner1 = 11,
         Banner2 = 12,

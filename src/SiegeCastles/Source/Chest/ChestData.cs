@@ -4,7 +4,9 @@ namespace SiegeCastles
     {
         Normal = 0,
         HardCurrency = 1,
-        Rewarded = 2
+        Rewarded = 2,
+
+        Videoad = Rewarded,
     }
 
     public enum ChestProduct
@@ -28,7 +30,11 @@ namespace SiegeCastles
         Free,
         Ad,
         HardCurrency,
-        Tutorial
+        Tutorial,
+
+        GoldReward = Free,
+        AdReward = Ad,
+        HardCurrencyReward = HardCurrency,
     }
 
     public enum ChestRewardType
@@ -61,6 +67,9 @@ namespace SiegeCastles
         FireElemental = 50,
         ElectricElemental = 51,
         ArcaneElemental = 52,
+        FireElement = FireElemental,
+        ElectricElement = ElectricElemental,
+        ArcaneElement = ArcaneElemental,
 
         #region Decorations
 

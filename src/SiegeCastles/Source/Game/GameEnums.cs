@@ -45,6 +45,8 @@ namespace SiegeCastles
         TutorialBattle,
         Gauntlet,
         PvE,
+
+        UserBasedMatchMaking = Skirmish,
     }
 
     public enum GameState
@@ -81,6 +83,8 @@ namespace SiegeCastles
 
         Manage,
         Leaderboard,
+
+        None,
     }
 
     public enum GenericRewardType

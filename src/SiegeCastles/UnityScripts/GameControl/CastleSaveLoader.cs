@@ -270,7 +270,7 @@ namespace SiegeCastles
                         powerScore += interiorData.PowerScoreCost;
                     }
                 }
-                else if(roomData.RoomBlockType == RoomBlockType.TowerTop && roomData.ArmStatus != ArmStatus.Empty)
+                else if(roomData.RoomBlockType == RoomBlockType.TowerTop && roomData.ArmStatus != TowerTopArmStatus.NotArmed)
                 {
                     // Weapon
                     WeaponItemData weaponData = store.WeaponData(roomData.ArmStatus, roomData.WeaponTier);

@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using UnityUtilities;
-using SiegeCastles.Utility;
-using Utility = SiegeCastles.Utility.Utility;
 
 using System.Collections.Generic;
 

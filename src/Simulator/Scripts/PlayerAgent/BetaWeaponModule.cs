@@ -82,23 +82,23 @@ namespace SiegeCastles
                     // Order list based on weaponTarget. 
                     if(weapon.WeaponType == TowerTopArmStatus.Ballista) {
                         // Ballista has no interception 
-                        if(soldier != null && soldier.WeaponTargetPriority > WeaponPriority.Ignore)
+                        if(soldier != null && soldier.WeaponTargetPriority > WeaponTargetPriority.Ignore)
                             _weaponPriorities.Add(((int)soldier.WeaponTargetPriority, FindTroopTarget));   // loss order
 
-                        if(weaponPriority != null && weaponPriority.WeaponTargetPriority > WeaponPriority.Ignore)
+                        if(weaponPriority != null && weaponPriority.WeaponTargetPriority > WeaponTargetPriority.Ignore)
                             _weaponPriorities.Add(((int)weaponPriority.WeaponTargetPriority, FindWeaponTarget));   // same start order
                     } else {
-                        if(weaponPriority != null && weaponPriority.WeaponTargetPriority > WeaponPriority.Ignore)
+                        if(weaponPriority != null && weaponPriority.WeaponTargetPriority > WeaponTargetPriority.Ignore)
                             _weaponPriorities.Add(((int)weaponPriority.WeaponTargetPriority, FindWeaponTarget));   // same start order
 
-                        if(soldier != null && soldier.WeaponTargetPriority > WeaponPriority.Ignore)
+                        if(soldier != null && soldier.WeaponTargetPriority > WeaponTargetPriority.Ignore)
                             _weaponPriorities.Add(((int)soldier.WeaponTargetPriority, FindTroopTarget));   // loss order
                     }
 
-                    if(throne != null && throne.WeaponTargetPriority > WeaponPriority.Ignore)
+                    if(throne != null && throne.WeaponTargetPriority > WeaponTargetPriority.Ignore)
                         _weaponPriorities.Add(((int)throne.WeaponTargetPriority, FindThroneTarget));   // last order
 
-                    if(interception != null && interception.WeaponTargetPriority > WeaponPriority.Ignore && _agent.AgentProfile.BlockingShots)
+                    if(interception != null && interception.WeaponTargetPriority > WeaponTargetPriority.Ignore && _agent.AgentProfile.BlockingShots)
                         _weaponPriorities.Add(((int)interception.WeaponTargetPriority, FindInterceptTarget));   // self destruct order
 
                     // Highest value first

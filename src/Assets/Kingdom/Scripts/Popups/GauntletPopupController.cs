@@ -101,7 +101,7 @@ namespace SiegeCastles
             _timer.gameObject.SetActive(!canPlay);
             _rewardSummary.SetActive(canPlay);
 
-            LocalizationKey buttonTextKey = canPlay ? LocalizationKey.GauntletModePlay : LocalizationKey.GauntletModeTryPractice;
+            LocalizationKey buttonTextKey = canPlay ? LocalizationKey.GameModePlay : LocalizationKey.GameModePractice;
             _buttonText.text = GenericManager<TranslationService>.Instance.Get(buttonTextKey.ToString());
         }
 

@@ -140,7 +140,7 @@ namespace SiegeCastles
 
         public int GetTierUpgradeJobGoldCost()
         {
-            return GenericManager<ResourceManager>.Instance.BuildingUpgradeCostGold(BuildingType, _buildingSettings.Tiers[BuildingData.Tier].UpgradeGoldCost, BuildingData.Tier + 1);
+            return GenericManager<ResourceManager>.Instance.BuildingUpgradeCostGold(BuildingType, _buildingSettings.Tiers[BuildingData.Tier].UpgradeGoldCost, BuildingData.Tier + 1, 1);
         }
 
         public int GetSubTierUpgradeJobGoldCost()
@@ -179,7 +179,7 @@ namespace SiegeCastles
                 BuildingData.ActiveJobGUID = job.GUID;
 
                 string activityInformationString = ActiveJob.JobIdentifier == JobIdentifier.NotInUse ? $"{BuildingData.BuildingType}-Upgrade-{BuildingData.UpgradeLevel}-Tier-{BuildingData.Tier}" : ActiveJob.JobIdentifier.ToString();
-                GenericManager<ResourceManager>.Instance.TakeResource(ResourceType.Gold, GetTierUpgradeJobGoldCost(), transactionPurpose: "Purchase", activityInformation: activityInformationString, useBoostedResource: false);
+                GenericManager<ResourceManager>.Instance.TakeResource(ResourceType.Gold, GetTierUpgradeJobGoldCost(), sourceType: "Purchase", sourceId: activityInformationString, canUnderflow: false);
                 GenericManager<KingdomManager>.Instance.SaveKingdomData();
 
                 UpdateBuildingView();
@@ -199,7 +199,7 @@ namespace SiegeCastles
 
                 int cost = GetSubTierUpgradeJobGoldCost();
 
-                GenericManager<ResourceManager>.Instance.TakeResource(ResourceType.Gold, cost, transactionPurpose: "Purchase", activityInformation: ActiveJob.JobIdentifier.ToString(), useBoostedResource: false);
+                GenericManager<ResourceManager>.Instance.TakeResource(ResourceType.Gold, cost, sourceType: "Purchase", sourceId: ActiveJob.JobIdentifier.ToString(), canUnderflow: false);
                 GenericManager<KingdomManager>.Instance.SaveKingdomData();
 
                 UpdateBuildingView();
@@ -275,25 +275,25 @@ namespace SiegeCastles
             switch (reward.JobRewardType)
             {
                 case JobRewardType.GoldReward:
-                    GenericManager<ResourceManager>.Instance.GiveResource(ResourceType.Gold, reward.GetRewardValue(), transactionPurpose: "Reward", activityInformation: ActiveJob?.JobIdentifier.ToString());
+                    GenericManager<ResourceManager>.Instance.GiveResource(ResourceType.Gold, reward.GetRewardValue(), sourceType: "Reward", sourceId: ActiveJob?.JobIdentifier.ToString());
                     GenericManager<PopupManager>.Instance.ResourceAnimator.Play(reward.GetRewardValue(), ResourceType.Gold, KingdomCanvasController.Instance.GetAnimatorMap(ResourceType.Gold));
                     break;
                 case JobRewardType.GemsReward:
-                    GenericManager<ResourceManager>.Instance.AddHardCurrency(reward.GetRewardValue(), transactionPurpose: "Reward", activityInformation: ActiveJob?.JobIdentifier.ToString());
+                    GenericManager<ResourceManager>.Instance.AddHardCurrency(reward.GetRewardValue(), sourceType: "Reward", sourceId: ActiveJob?.JobIdentifier.ToString());
                     GenericManager<PopupManager>.Instance.ResourceAnimator.Play(reward.GetRewardValue(), ResourceType.Gems, KingdomCanvasController.Instance.GetAnimatorMap(ResourceType.Gems));
                     break;
                 case JobRewardType.ChestPointsReward:
-                    GenericManager<ResourceManager>.Instance.GiveResource(ResourceType.ChestPoints, reward.GetRewardValue(), transactionPurpose: "Reward", activityInformation: ActiveJob?.JobIdentifier.ToString(), useBoostedResource: true);
+                    GenericManager<ResourceManager>.Instance.GiveResource(ResourceType.ChestPoints, reward.GetRewardValue(), sourceType: "Reward", sourceId: ActiveJob?.JobIdentifier.ToString(), canOverflow: true);
                     break;
                 case JobRewardType.SpiritPointsReward:
-                    GenericManager<ResourceManager>.Instance.GiveResource(ResourceType.SpiritPoints, reward.GetRewardValue(), transactionPurpose: "Reward", activityInformation: ActiveJob?.JobIdentifier.ToString());
+                    GenericManager<ResourceManager>.Instance.GiveResource(ResourceType.SpiritPoints, reward.GetRewardValue(), sourceType: "Reward", sourceId: ActiveJob?.JobIdentifier.ToString());
                     GenericManager<PopupManager>.Instance.ResourceAnimator.Play(reward.GetRewardValue(), ResourceType.SpiritPoints, KingdomCanvasController.Instance.GetAnimatorMap(ResourceType.SpiritPoints));
                     break;
                 case JobRewardType.ExperienceReward:
-                    GenericManager<ResourceManager>.Instance.GiveResource(ResourceType.Experience, reward.GetRewardValue(), transactionPurpose: "Reward", activityInformation: ActiveJob?.JobIdentifier.ToString());
+                    GenericManager<ResourceManager>.Instance.GiveResource(ResourceType.Experience, reward.GetRewardValue(), sourceType: "Reward", sourceId: ActiveJob?.JobIdentifier.ToString());
                     break;
                 case JobRewardType.ScrapReward:
-                    GenericManager<ResourceManager>.Instance.GiveResource(ResourceType.Scrap, reward.GetRewardValue(), transactionPurpose: "Reward", activityInformation: ActiveJob?.JobIdentifier.ToString());
+                    GenericManager<ResourceManager>.Instance.GiveResource(ResourceType.Scrap, reward.GetRewardValue(), sourceType: "Reward", sourceId: ActiveJob?.JobIdentifier.ToString());
                     break;
                 case JobRewardType.JobRewardItems:
                     foreach (var item in reward.JobRewardItems)

@@ -193,7 +193,7 @@ namespace SiegeCastles
                 int resourceAmount = resource.GetQuantity(storeType);
                 Sprite resourceSprite = KingdomDataStore.GetResourceIcon(resource.CurrencyType);
                 BundleProductUIController bundleProduct = this.CreateBundleProduct();
-                bundleProduct.Initialize(resourceAmount, resourceSprite);
+                bundleProduct.Initialize(resourceAmount, resourceSprite, null);
             }
 
             // Show Avatars

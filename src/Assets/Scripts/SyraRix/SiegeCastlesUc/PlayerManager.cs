@@ -71,7 +71,7 @@ namespace SiegeCastles
         {
             foreach (IslandThemeData theme in AllIslandThemes)
             {
-                if (theme.IAPProduct == HardCurrencyPack.None)
+                if (theme.IAPProduct == IAPProduct.None)
                 {
                     continue;
                 }
@@ -84,7 +84,7 @@ namespace SiegeCastles
 
             foreach (AvatarData avatar in KingdomDataStore.Reference.AvatarDatas)
             {
-                if (avatar.IAPProduct == HardCurrencyPack.None)
+                if (avatar.IAPProduct == IAPProduct.None)
                 {
                     continue;
                 }
@@ -228,7 +228,7 @@ namespace SiegeCastles
         {
             foreach (DecorationItemData itemData in ItemDataStore.Reference.DecorationItemData)
             {
-                InventoryManager.Instance.AddDecoration(count: 25, itemData.Tier, itemData.Decoration, save: true, canUpdate: true);
+                InventoryManager.Instance.AddDecoration(quantity: 25, itemData.Tier, itemData.Decoration, updateExistingCells: true, save: true);
             }
         }
 

@@ -1,7 +1,6 @@
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using SiegeCastles.Utility;
 using UnityUtilities;
 
 namespace SiegeCastles

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 using PlayFab.ClientModels;
 using System.Linq;
-using SiegeCastles.Utility;
 using UnityEngine.Purchasing;
 using UnityEngine;
 using UnityUtilities;
@@ -131,7 +130,7 @@ namespace SiegeCastles
 
                         bool hasPurchased = false;
                         string priceString = "";
-                        if (productInfo.UniqueIAPProduct != UniqueIAPProduct.None)
+                        if (productInfo.UniqueIAPProduct != IAPProduct.None)
                         {
                             priceString = GenericManager<ProductManager>.Instance.PurchaseHandler.GetIAPProductId(productInfo.UniqueIAPProduct);
                             hasPurchased = GenericManager<ProductManager>.Instance.HasPurchasedItem(priceString);
@@ -318,14 +317,14 @@ namespace SiegeCastles
                     localizedName);
                 
                 PopupManager.Instance.PaymentConfirmationPopup.Show(
-                    hcdif: 0,
-                    scdif: -product.SoftCurrencyCost, // negative numbers decrement the amount
-                    gems: 0,
-                    onConfirm: OnOnSoftCurrencyProductPurchaseSuccess,
-                    onCancel: null,
-                    title: "Purchase",
-                    message: message,
-                    source: SoftCurrencyOfferSource);
+                    hcCost: 0,
+                    scCost: -product.SoftCurrencyCost, // negative numbers decrement the amount
+                    srCost: 0,
+                    onPurchaseSuccess: OnOnSoftCurrencyProductPurchaseSuccess,
+                    onPurchaseFailure: null,
+                    productType: SoftCurrencyOfferSource,
+                    confirmText: message,
+                    inventoryItemId: "");
             }
             else
             {

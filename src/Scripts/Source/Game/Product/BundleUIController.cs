@@ -245,12 +245,12 @@ namespace SiegeCastles
 
                 BundleProductUIController bundleProduct = CreateBundleProduct();
                 bundleProduct.Initialize(0, itemSprite, itemTierFrame, _onPurchased);
-                if(prod.LabelLocalizationKey != LocalizationKey.Empty)
+                if(prod.LabelLocalizationKey != LocalizationKey.None)
                 {
                     bundleProduct.SetLabel(GenericManager<TranslationService>.Instance.Get(prod.LabelLocalizationKey));
                 }
 
-                if (prod.NameLocalizationKey != LocalizationKey.Empty)
+                if (prod.NameLocalizationKey != LocalizationKey.None)
                 {
                     bundleProduct.SetName(GenericManager<TranslationService>.Instance.Get(prod.NameLocalizationKey));
                 }
@@ -269,12 +269,12 @@ namespace SiegeCastles
 
                 BundleProductUIController bundleProduct = CreateBundleProduct();
                 bundleProduct.Initialize(0, itemSprite, itemTierFrame, _onPurchased);
-                if (prod.LabelLocalizationKey != LocalizationKey.Empty)
+                if (prod.LabelLocalizationKey != LocalizationKey.None)
                 {
                     bundleProduct.SetLabel(GenericManager<TranslationService>.Instance.Get(prod.LabelLocalizationKey));
                 }
 
-                if (prod.NameLocalizationKey != LocalizationKey.Empty)
+                if (prod.NameLocalizationKey != LocalizationKey.None)
                 {
                     bundleProduct.SetName(GenericManager<TranslationService>.Instance.Get(prod.NameLocalizationKey));
                 }

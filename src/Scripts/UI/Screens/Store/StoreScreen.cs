@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SiegeCastles.Utility;
 using UnityEngine;
 using UnityEngine.Purchasing;
 

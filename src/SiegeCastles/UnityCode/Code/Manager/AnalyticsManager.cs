@@ -179,7 +179,7 @@ namespace SiegeCastles
       
       BehaviourData.SentProgressionEvents.Add(progression);
       var name = progression.ToString();
-      PlayFabManager.Instance.SendUniqueAnalyticsEvent(name);
+      PlayFabManager.Instance.SendUniqueAnalyticsEvent(name, null);
       GameAnalytics.NewProgressionEvent(GAProgressionStatus.Complete, "FTUE", "Tutorial", progression);
       FacebookManager.LogAppEvent("FTUE", GAProgressionStatus.Complete.ToString(), "Tutorial", progression);
       var appsFlyerName = AFInAppEvents.TUTORIAL_COMPLETION;
@@ -312,7 +312,7 @@ namespace SiegeCastles
     private void SendJobEvent(Job job, GAProgressionStatus status)
     {
       if(!ShouldSendAnalytics) {return;}
-      if (job.JobIdentifier == JobId.None)
+      if (job.JobIdentifier == JobIdentifier.None)
       {
         return;
       }
@@ -642,7 +642,7 @@ namespace SiegeCastles
       };
 
       SendPlayFabAnalytics(name, parameters);
-      GameAnalyticsEvent gaEvent = adReward ? GameAnalyticsEvent.Chest_Reroll_Claim_2 : GameAnalyticsEvent.Chest_Claim_1;
+      GameAnalyticsEvent gaEvent = adReward ? GameAnalyticsEvent.Chest_AdClaim_0 : GameAnalyticsEvent.Chest_Claim_0;
       string chestJobEventName = GetGameAnalyticsEventKey(gaEvent);
       chestJobEventName = FormatEventKey(chestJobEventName, item.GetNameKey().ToString());
       GameAnalytics.NewDesignEvent(chestJobEventName);

@@ -117,7 +117,7 @@ namespace SiegeCastles
 
         public override void UpdateStatusDisplay()
         {
-            if (BattleManagerBase.Instance.BattleResultState != BattleResultStates.Unresolved)
+            if (BattleManagerBase.Instance.BattleResultState != BattleResultState.NotDefined)
                 return;
             
             if (CoolDown > 0f)

@@ -92,7 +92,7 @@ namespace SiegeCastles
         public override void UseAbility()
         {
             //Cant use when over
-            if (BattleManagerBase.Instance.BattleResultState != BattleResultStates.Unresolved)
+            if (BattleManagerBase.Instance.BattleResultState != BattleResultState.NotDefined)
                 return;
             
             if (CoolDown > 0f)
@@ -143,7 +143,7 @@ namespace SiegeCastles
 
         public override void UpdateStatusDisplay()
         {
-            if (BattleManagerBase.Instance.BattleResultState != BattleResultStates.Unresolved)
+            if (BattleManagerBase.Instance.BattleResultState != BattleResultState.NotDefined)
                 return;
             
             if (CoolDown > 0f)

@@ -1,6 +1,5 @@
 using TMPro;
 using UnityEngine;
-using SiegeCastles.Utility;
 using UnityUtilities;
 
 namespace SiegeCastles
@@ -24,7 +23,7 @@ namespace SiegeCastles
 			{
 				maxSpiritPoints = GenericManager<ResourceManager>.Instance.GetMaxSpiritPoints();
 				_breadRefillText.text = $"+{maxSpiritPoints}<sprite=36>";
-				GenericManager<ResourceManager>.Instance.GiveResource(ResourceType.SpiritPoints, maxSpiritPoints, source: "LevelUp");
+				GenericManager<ResourceManager>.Instance.GiveResource(ResourceType.SpiritPoints, maxSpiritPoints, "Reward", "LevelUp");
 			}
 
 			gameObject.SetActive(true);
@@ -53,7 +52,7 @@ namespace SiegeCastles
 							if (gemAmount > 0)
 							{
 								card.SetValue(gemAmount);
-								GenericManager<ResourceManager>.Instance.AddHardCurrency(gemAmount, source: "LevelUp");
+								GenericManager<ResourceManager>.Instance.AddHardCurrency(gemAmount, "Reward", "LevelUp");
 								card.gameObject.SetActive(true);
 							}
 							break;
@@ -61,7 +60,7 @@ namespace SiegeCastles
 							if (rewards.Gold > 0)
 							{
 								card.SetValue(rewards.Gold);
-								GenericManager<ResourceManager>.Instance.GiveResource(ResourceType.Gold, rewards.Gold, source: "LevelUp");
+								GenericManager<ResourceManager>.Instance.GiveResource(ResourceType.Gold, rewards.Gold, "Reward", "LevelUp");
 								card.gameObject.SetActive(true);
 							}
 							break;

@@ -86,12 +86,12 @@ namespace SiegeCastles
 				{
 					SpawnElementalActivationParticles(origin, roomContainer.transform);
 
-					ElementResistanceData resistanceData = roomContainer.RoomData.BlockMaterial;
+					BlockMaterial resistanceData = roomContainer.RoomData.BlockMaterial;
 					float resistance = roomContainer.ItemData.GetElementalResistance(Type);
 					roomContainer.RoomHP -= ConductionDamage * resistance * origin.AmmoMass;
 					
 					if (roomContainer.RoomData.RoomBlockType == RoomBlockType.TowerTop
-					    && roomContainer.RoomData.ArmStatus != ArmStatus.Uncovered)
+					    && roomContainer.RoomData.ArmStatus != TowerTopArmStatus.NotArmed)
 					{
 						TowerTop tower = (TowerTop) roomContainer;
 						tower.CurrentWeapon?.DealDamage(ConductionDamage * resistance);
@@ -99,7 +99,7 @@ namespace SiegeCastles
 					}
 
 					if (roomContainer.RoomData.RoomBlockType == RoomBlockType.Interior
-					    && roomContainer.RoomData.RoomInterior != InteriorType.EMPTY)
+					    && roomContainer.RoomData.RoomInterior != RoomInterior.Empty)
 					{
 						roomContainer.Interior?.Stun(CooldownStunAdditionInterior);
 					}

@@ -36,7 +36,7 @@ namespace SiegeCastles
 
             _elementEffectArrow.color = ItemData.InteriorArrowColor;
             RoomData upperRoomData = Castle.GetRoomData(CastleRoom.RoomData.Y + 1, CastleRoom.RoomData.X);
-            if (upperRoomData == null || upperRoomData.ArmStatus == ArmStatus.Uncovered)
+            if (upperRoomData == null || upperRoomData.ArmStatus == TowerTopArmStatus.NotArmed)
             {
                 _elementArrowAnimation.Rewind(true);
                 _elementEffectArrow.color = new Color(1, 1, 1, 0.25f);

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using SiegeCastles.Utility;
 using UnityEngine;
 using UnityUtilities;
 
@@ -162,12 +161,12 @@ namespace SiegeCastles
 			List<CastleRoomBase> targets = AoEDamagerSelector(origin);
 			foreach (CastleRoomBase target in targets)
 			{
-				ElementResistanceData elementResistanceData = target.RoomData.BlockMaterial;
+				BlockMaterial elementResistanceData = target.RoomData.BlockMaterial;
 				float resistance = target.ItemData.GetElementalResistance(Type);
 				float damage = CalculateAoEDamage(origin.transform.position, target.transform.position);
 				target.RoomHP -= damage * resistance * origin.AmmoMass;
 				if (target.RoomData.RoomBlockType == RoomBlockType.TowerTop
-					&& target.RoomData.ArmStatus != ArmStatus.Uncovered)
+					&& target.RoomData.ArmStatus != TowerTopArmStatus.NotArmed)
 				{
 					TowerTop tower = (TowerTop) target;
 					tower.CurrentWeapon?.DealDamage(damage * resistance);

@@ -35,7 +35,7 @@ namespace SiegeCastles
             //debugging
             if (Utility.GetDebugKeyDown(KeyCode.F))
             {
-                _weaponModule.FireWeapon(Castle, Castle.CurrentWeapon, InputManager.GetPointerPositionInWorld(), wasPlayerInput: true);
+                _weaponModule.FireWeapon(Castle, Castle.CurrentWeapon, InputManager.GetPointerPositionInWorld(), addError: false);
             }
 
             if (Utility.GetDebugKeyDown(KeyCode.S))

@@ -107,7 +107,7 @@ namespace SiegeCastles
         }
         protected virtual bool IsThereWeaponAtPosition(int Y, int X)
         {
-            return IsThereTowerTopAtPosition(Y,X) && Castle.Y_XRoomGrid[Y, X].ArmStatus != ArmStatus.Empty;
+            return IsThereTowerTopAtPosition(Y,X) && Castle.Y_XRoomGrid[Y, X].ArmStatus != TowerTopArmStatus.NotArmed;
         }
         protected virtual bool IsThereRoomAtPosition(int Y, int X)
         {
@@ -160,7 +160,7 @@ namespace SiegeCastles
                     roomAboveCastleRoomBase._verticalJoint.enabled = false;
                 }
 
-                if (roomAbove.ArmStatus != ArmStatus.Empty)
+                if (roomAbove.ArmStatus != TowerTopArmStatus.NotArmed)
                 {
                     if (RoomData.IsElement)
                     {

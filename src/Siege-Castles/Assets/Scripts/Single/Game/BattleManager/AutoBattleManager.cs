@@ -199,7 +199,7 @@ namespace SiegeCastles
             _castleAScript = _castleA.GetComponent<Castle>();
             Castles[0] = _castleAScript;
             Castles[0].ID = CastleID.CastleA;
-            GenericManager<CastleSaveLoader>.Instance.LoadCastleFromPlayerManager(GenericManager<PlayerManager>.Instance.PlayerData.CurrentCastleBlueprint, Castles[0], assignIds: true);
+            GenericManager<CastleSaveLoader>.Instance.LoadCastleFromPlayerManager(GenericManager<PlayerManager>.Instance.PlayerData.CurrentCastleBlueprint, Castles[0], clone: true);
 
             _castleA.transform.parent = _leftCastleSpawnPoint.transform;
 
@@ -227,7 +227,7 @@ namespace SiegeCastles
             _castleB.transform.parent = _rightCastleSpawnPoint.transform;
 
             Castles[1].SetRemainingWeapons();
-            Castles[1].ShowInterior(firstArea: false);
+            Castles[1].ShowInterior(false);
 
             var opponentPowerScore = _castleBScript.GetPowerScore();
             var opponentProfile = GenericManager<StateManager>.Instance.ConfigurationPreset.BotProfileAssets.GetRandomSpecificTierAI(opponentPowerScore, GenericManager<PlayerManager>.Instance.PlayerData.WinStreak);
@@ -277,7 +277,7 @@ namespace SiegeCastles
                 }
             }, _opponent.PlayerId, serializedCastle, _opponent.RawCastleData);
 
-            if (_opponent.OpponentType == OpponentType.ArtificialIntelligence && _botIndicator != null)
+            if (_opponent.OpponentType == BattleOpponentType.Bot && _botIndicator != null)
             {
                 _botIndicator.SetActive(true);
             }
@@ -389,7 +389,7 @@ namespace SiegeCastles
         {
             var description = GenericManager<TranslationService>.Instance.Get(LocalizationKey.RewindConfirmationDescription);
 
-            GenericManager<PopupManager>.Instance.PaymentConfirmationPopup.Show(-_rematchCost, 0, 0, SetUpReMatch, title: "Rematch", description: description, forceShow: true);
+            GenericManager<PopupManager>.Instance.PaymentConfirmationPopup.Show(-_rematchCost, 0, 0, SetUpReMatch, null, productType: "Rematch", confirmText: description, inventoryItemId: "", payableByAd: true);
         }
 
         public void RepeatBattle()

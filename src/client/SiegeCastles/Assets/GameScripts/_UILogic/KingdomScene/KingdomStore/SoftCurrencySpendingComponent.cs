@@ -85,7 +85,7 @@ namespace SiegeCastles
 			if( GenericManager<ResourceManager>.Instance.HasEnoughResource( ResourceType.Gold, Cost ) )
 			{
 				var msg = string.Format( GenericManager<TranslationService>.Instance.Get( LocalizationKey.ConfirmPurchaseDescription ), _purchaseDescription );
-				_confirmPopup.Show( 0, -Cost, 0, OnPurchaseSuccess, OnPurchaseFail, _productType, msg );
+				_confirmPopup.Show( 0, -Cost, 0, OnPurchaseSuccess, OnPurchaseFail, _productType, msg, "" );
 				return;
 			}
 

@@ -243,7 +243,7 @@ namespace SiegeCastles
 
 		private void UpdateCardRemainingUpgradeTimes()
 		{
-            if( BuildingPanelMasterController.Instance.Status == BuildingMasterPanelStatus.Opened)
+            if( BuildingPanelMasterController.Instance.Status == BuildingMasterPanelStatus.Closed)
             {
 				var jobSettingsGroup = _targetBuildingSettings.Tiers[_targetBuildingData.Tier].JobSettingsGroup;
 				if( jobSettingsGroup.JobMode == JobMode.Weighted )

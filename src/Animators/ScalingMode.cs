@@ -1,0 +1,10 @@
+namespace SiegeCastles
+{
+    public enum ScalingMode
+    {
+        None,
+        MaxMin,
+        MinMax,
+        PingPong,
+    }
+}

@@ -1,0 +1,10 @@
+namespace SiegeCastles
+{
+    // Stored as int in PlayerPrefs (default 1).
+    public enum SortOrder
+    {
+        None = 0,
+        Ascend = 1,
+        Descend = 2,
+    }
+}

@@ -1,0 +1,7 @@
+namespace SiegeCastles
+{
+    public enum StoreType
+    {
+        Google = 0,
+    }
+}

@@ -1,0 +1,9 @@
+namespace SiegeCastles
+{
+    public enum Position
+    {
+        Left,
+        Middle,
+        Right,
+    }
+}

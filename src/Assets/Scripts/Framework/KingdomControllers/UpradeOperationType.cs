@@ -1,0 +1,9 @@
+namespace SiegeCastles
+{
+    public enum UpradeOperationType
+    {
+        None,
+        SubTierUpgrade,
+        TierUpgrade,
+    }
+}

@@ -1,0 +1,10 @@
+namespace SiegeCastles
+{
+    public enum AlwaysOnlineLocation
+    {
+        Kingdom,
+        Store,
+        CastleBuilding,
+        Battle,
+    }
+}

@@ -1,0 +1,9 @@
+namespace SiegeCastles
+{
+    public enum PlayFabEnv
+    {
+        Development = 0,
+        Staging = 1,
+        Production = 2,
+    }
+}

@@ -1,0 +1,9 @@
+namespace SiegeCastles
+{
+    public enum SocialLoginConfirmationOption
+    {
+        UseLocal,
+        UseExistingAccount,
+        Decline,
+    }
+}

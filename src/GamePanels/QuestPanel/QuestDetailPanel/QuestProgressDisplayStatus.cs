@@ -1,0 +1,9 @@
+namespace SiegeCastles
+{
+    public enum QuestProgressDisplayStatus
+    {
+        Active,
+        Completed,
+        Upcoming,
+    }
+}

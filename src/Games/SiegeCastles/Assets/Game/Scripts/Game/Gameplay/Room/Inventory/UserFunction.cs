@@ -1,0 +1,9 @@
+namespace SiegeCastles
+{
+    public enum UserFunction
+    {
+        None = 0,
+        DragFromInventory,
+        DragFromCastle,
+    }
+}

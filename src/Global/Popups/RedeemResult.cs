@@ -1,0 +1,10 @@
+namespace SiegeCastles
+{
+    public enum RedeemResult
+    {
+        None,
+        Success,
+        Invalid,
+        Duplicate,
+    }
+}

@@ -1,0 +1,11 @@
+namespace SiegeCastles
+{
+    public enum ResultType
+    {
+        Speed,
+        Mass,
+        Damage,
+        Cooldown,
+        HP,
+    }
+}

@@ -1,0 +1,9 @@
+namespace SiegeCastles
+{
+    public enum AsteroidRainDirection
+    {
+        Front,
+        Above,
+        Behind,
+    }
+}

@@ -1,0 +1,8 @@
+namespace SiegeCastles
+{
+    public enum QuestMode
+    {
+        Undefined = 0,
+        MultistageBattle = 1,
+    }
+}

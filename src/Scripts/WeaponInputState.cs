@@ -1,0 +1,10 @@
+namespace SiegeCastles
+{
+    public enum WeaponInputState
+    {
+        Idle,
+        Ready,
+        Charging,
+        Launch,
+    }
+}

@@ -1,0 +1,8 @@
+namespace SiegeCastles
+{
+    public enum AdvertisementType
+    {
+        Interstitial = 0,
+        Rewarded = 1
+    }
+}

@@ -1,0 +1,9 @@
+namespace SiegeCastles
+{
+    // The names are used as Animator bool parameter names (ToString).
+    public enum AnimationParameters
+    {
+        ActivateTap,
+        ActivateDrag,
+    }
+}

@@ -1,0 +1,8 @@
+namespace SiegeCastles
+{
+    public enum ProjectileType
+    {
+        ArrowLike,
+        BoulderLike,
+    }
+}

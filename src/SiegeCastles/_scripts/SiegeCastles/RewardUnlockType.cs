@@ -1,0 +1,9 @@
+namespace SiegeCastles
+{
+    public enum RewardUnlockType
+    {
+        Ad,
+        HC,
+        HC_OR_VIDEO,
+    }
+}

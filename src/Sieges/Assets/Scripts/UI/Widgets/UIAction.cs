@@ -1,0 +1,9 @@
+namespace SiegeCastles
+{
+    public enum UIAction
+    {
+        Toggle,
+        Open,
+        Close,
+    }
+}

@@ -1,0 +1,10 @@
+namespace SiegeCastles
+{
+    public enum WeaponTarget
+    {
+        Interception,
+        King,
+        Troops,
+        Weapons,
+    }
+}

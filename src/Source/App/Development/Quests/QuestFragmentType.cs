@@ -1,0 +1,8 @@
+namespace SiegeCastles
+{
+    public enum QuestFragmentType
+    {
+        Undefined = 0,
+        StarCallerUnlock = 1,
+    }
+}

@@ -1,0 +1,8 @@
+namespace SiegeCastles
+{
+    public enum QuestType
+    {
+        Undefined = 0,
+        Repeatable = 1,
+    }
+}

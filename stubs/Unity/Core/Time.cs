@@ -1,0 +1,35 @@
+// Stand-in for UnityEngine.Time: the engine's fixed-step clock (deterministic, faster than real time).
+using UnityEngine.StandIn;
+
+namespace UnityEngine
+{
+    public static class Time
+    {
+        public static float deltaTime => Engine.s_InFixedStep ? fixedDeltaTime * Engine.s_TimeScale : Engine.FrameTime * Engine.s_TimeScale;
+        public static float unscaledDeltaTime => Engine.FrameTime;
+        public static float smoothDeltaTime => deltaTime;
+        public static float fixedDeltaTime { get => Engine.FrameTime; set { } }
+        public static float fixedUnscaledDeltaTime => Engine.FrameTime;
+        public static float maximumDeltaTime { get; set; } = 0.3333333f;
+        public static float time => (float)Engine.s_Time;
+        public static double timeAsDouble => Engine.s_Time;
+        public static float fixedTime => (float)Engine.s_Time;
+        public static float unscaledTime => (float)Engine.s_UnscaledTime;
+        public static double unscaledTimeAsDouble => Engine.s_UnscaledTime;
+        public static float realtimeSinceStartup => (float)Engine.s_UnscaledTime;
+        public static double realtimeSinceStartupAsDouble => Engine.s_UnscaledTime;
+        public static float timeSinceLevelLoad => (float)Engine.s_Time;
+        public static int frameCount => Engine.s_FrameCount;
+        public static bool inFixedTimeStep => Engine.s_InFixedStep;
+
+        public static float timeScale
+        {
+            get => Engine.s_TimeScale;
+            set
+            {
+                if (value < 0f || float.IsNaN(value)) { Debug.LogError("Time.timeScale is out of range. Needs to be between 0 and 100."); return; }
+                Engine.s_TimeScale = value;
+            }
+        }
+    }
+}

@@ -1,0 +1,126 @@
+// Stands in for UnityEngine.EventSystems: the event system (selection, UI raycasts), pointer event data and EventTrigger.
+using System;
+using System.Collections.Generic;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+namespace UnityEngine.EventSystems
+{
+    public abstract class UIBehaviour : MonoBehaviour
+    {
+    }
+
+    public class BaseEventData
+    {
+        readonly EventSystem m_EventSystem;
+
+        public BaseEventData(EventSystem eventSystem)
+        {
+            m_EventSystem = eventSystem;
+        }
+
+        public GameObject selectedObject
+        {
+            get => m_EventSystem != null ? m_EventSystem.currentSelectedGameObject : null;
+            set { if (m_EventSystem != null) m_EventSystem.SetSelectedGameObject(value); }
+        }
+    }
+
+    public class PointerEventData : BaseEventData
+    {
+        public enum InputButton { Left = 0, Right = 1, Middle = 2 }
+
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+
+        public Vector2 position;
+        public InputButton button;
+    }
+
+    public struct RaycastResult
+    {
+        public GameObject gameObject;
+        public int sortingOrder;
+        public int depth;
+    }
+
+    public class EventSystem : UIBehaviour
+    {
+        public static EventSystem current { get; set; }
+
+        GameObject m_CurrentSelected;
+
+        public GameObject currentSelectedGameObject => m_CurrentSelected;
+
+        public void SetSelectedGameObject(GameObject selected)
+        {
+            m_CurrentSelected = selected;
+        }
+
+        void OnEnable()
+        {
+            if (current == null) current = this;
+        }
+
+        void OnDisable()
+        {
+            if (current == this) current = null;
+        }
+
+        // Every graphic under the screen point, on canvases whose GraphicRaycaster is enabled, topmost first.
+        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
+        {
+            raycastResults.Clear();
+            foreach (GraphicRaycaster raycaster in FindObjectsOfType<GraphicRaycaster>())
+            {
+                if (!raycaster.isActiveAndEnabled) continue;
+                raycaster.Raycast(eventData, raycastResults);
+            }
+            raycastResults.Sort((a, b) => a.sortingOrder != b.sortingOrder
+                ? b.sortingOrder.CompareTo(a.sortingOrder)
+                : b.depth.CompareTo(a.depth));
+        }
+    }
+
+    public enum EventTriggerType
+    {
+        PointerEnter = 0, PointerExit = 1, PointerDown = 2, PointerUp = 3, PointerClick = 4,
+        Drag = 5, Drop = 6, Scroll = 7, UpdateSelected = 8, Select = 9, Deselect = 10, Move = 11,
+        InitializePotentialDrag = 12, BeginDrag = 13, EndDrag = 14, Submit = 15, Cancel = 16
+    }
+
+    // Calls the callbacks registered for an event type when that event reaches the object.
+    public class EventTrigger : MonoBehaviour
+    {
+        [Serializable]
+        public class TriggerEvent : UnityEvent<BaseEventData> { }
+
+        [Serializable]
+        public class Entry
+        {
+            public EventTriggerType eventID = EventTriggerType.PointerClick;
+            public TriggerEvent callback = new TriggerEvent();
+        }
+
+        List<Entry> m_Delegates;
+
+        public List<Entry> triggers
+        {
+            get { if (m_Delegates == null) m_Delegates = new List<Entry>(); return m_Delegates; }
+            set => m_Delegates = value;
+        }
+
+        void Execute(EventTriggerType id, BaseEventData eventData)
+        {
+            if (!isActiveAndEnabled) return;
+            foreach (Entry entry in triggers.ToArray())
+            {
+                if (entry.eventID == id && entry.callback != null)
+                    entry.callback.Invoke(eventData);
+            }
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData) => Execute(EventTriggerType.PointerClick, eventData);
+        public virtual void OnPointerDown(PointerEventData eventData) => Execute(EventTriggerType.PointerDown, eventData);
+        public virtual void OnPointerUp(PointerEventData eventData) => Execute(EventTriggerType.PointerUp, eventData);
+    }
+}

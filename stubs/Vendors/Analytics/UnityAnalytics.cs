@@ -1,0 +1,76 @@
+// Stand-in for Unity Analytics (UnityEngine.Analytics): records each event in Analytics.Events and logs it.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine.Analytics
+{
+    public enum AnalyticsResult
+    {
+        Ok,
+        NotInitialized,
+        AnalyticsDisabled,
+        TooManyItems,
+        SizeLimitReached,
+        TooManyRequests,
+        InvalidData,
+        UnsupportedPlatform
+    }
+
+    public static class Analytics
+    {
+        /// <summary>Every event sent, as "name(key=value, ...)".</summary>
+        public static readonly List<string> Events = new List<string>();
+
+        public static bool initializeOnStartup { get; set; } = true;
+
+        public static bool Initialized { get; private set; }
+
+        public static AnalyticsResult ResumeInitialization()
+        {
+            Initialized = true;
+            Debug.Log("[UnityAnalytics] initialization resumed");
+            return AnalyticsResult.Ok;
+        }
+
+        internal static AnalyticsResult Record(string name, IDictionary<string, object> eventData)
+        {
+            string values = eventData == null ? "" : string.Join(", ", eventData.Select(p => p.Key + "=" + p.Value));
+            string unityEvent = name + "(" + values + ")";
+            Events.Add(unityEvent);
+            Debug.Log("[UnityAnalytics] " + unityEvent);
+            return AnalyticsResult.Ok;
+        }
+    }
+
+    public static class AnalyticsEvent
+    {
+        public static AnalyticsResult LevelStart(string levelName, int levelIndex, IDictionary<string, object> eventData = null)
+        {
+            return Analytics.Record("level_start", WithLevel(levelName, levelIndex, eventData));
+        }
+
+        public static AnalyticsResult LevelComplete(string levelName, int levelIndex, IDictionary<string, object> eventData = null)
+        {
+            return Analytics.Record("level_complete", WithLevel(levelName, levelIndex, eventData));
+        }
+
+        public static AnalyticsResult LevelQuit(string levelName, int levelIndex, IDictionary<string, object> eventData = null)
+        {
+            return Analytics.Record("level_quit", WithLevel(levelName, levelIndex, eventData));
+        }
+
+        static IDictionary<string, object> WithLevel(string levelName, int levelIndex, IDictionary<string, object> eventData)
+        {
+            var data = new Dictionary<string, object> { { "level_name", levelName }, { "level_index", levelIndex } };
+            if (eventData != null)
+            {
+                foreach (KeyValuePair<string, object> pair in eventData)
+                {
+                    data[pair.Key] = pair.Value;
+                }
+            }
+
+            return data;
+        }
+    }
+}
