@@ -1,3 +1,4 @@
+using System.IO;
 using Xunit;
 
 namespace SiegeCastles.Tests
@@ -7,7 +8,8 @@ namespace SiegeCastles.Tests
         [Fact]
         public void HostStarts()
         {
-            Assert.Equal(0, SiegeCastles.Host.Program.Main(new string[0]));
+            string data = Path.Combine(Path.GetTempPath(), "sc-test-" + Path.GetRandomFileName());
+            Assert.Equal(0, SiegeCastles.Host.Program.Main(new[] { "--data", data, "--frames", "1" }));
         }
     }
 }

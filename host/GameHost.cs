@@ -1,0 +1,208 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using PlayFab;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using UnityUtilities;
+using Object = UnityEngine.Object;
+
+namespace SiegeCastles.Host
+{
+    /// <summary>
+    /// Plays Unity's part for the game: the data folder, the shipped data, the prefabs and the scene
+    /// builders, which create each scene's objects with the game's real components and set the
+    /// references a Unity scene would hold. Unassigned serialized UI and art references are filled
+    /// with blank placeholders (see <see cref="Fill"/>).
+    /// </summary>
+    public static class GameHost
+    {
+        public const string FirstScene = "Intro";
+
+        public static AssetLoader Assets { get; private set; }
+
+        private static readonly Dictionary<string, GameObject> s_prefabs = new Dictionary<string, GameObject>();
+
+        public static GameState CurrentState =>
+            GenericManager<StateManager>.Instance != null ? GenericManager<StateManager>.Instance.CurrentState : GameState.None;
+
+        /// <summary>Starts the game with its data in dataFolder: the first scene is built on the first frame.</summary>
+        public static void Boot(string dataFolder)
+        {
+            Engine.Reset();
+            Engine.DataFolder = Path.GetFullPath(dataFolder);
+            PlayFabStandInServer.Reset();
+            s_prefabs.Clear();
+            Assets = new AssetLoader(name => s_prefabs.TryGetValue(name, out GameObject prefab) ? prefab : null);
+            Assets.Load(Path.Combine(AppContext.BaseDirectory, "Data"));
+            Prefabs.Register();
+            Scenes.Register();
+            SceneManager.LoadScene(FirstScene);
+        }
+
+        public static void AddPrefab(GameObject prefab) => s_prefabs[prefab.name] = prefab;
+
+        public static GameObject Prefab(string name) => s_prefabs[name];
+
+        /// <summary>Presses the active, interactable button of that name; false if there is none now.</summary>
+        public static bool Tap(string buttonName)
+        {
+            Button button = Object.FindObjectsOfType<Button>()
+                .FirstOrDefault(b => b.name == buttonName && b.interactable && b.isActiveAndEnabled);
+            if (button == null)
+            {
+                return false;
+            }
+            Debug.Log($"[host] tap {buttonName}");
+            button.onClick.Invoke();
+            return true;
+        }
+
+        // ---- building helpers ----
+
+        public static GameObject Make(string name, Transform parent = null, bool ui = false)
+        {
+            var go = ui ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
+            if (parent != null)
+            {
+                go.transform.SetParent(parent, false);
+            }
+            return go;
+        }
+
+        /// <summary>A component on a new object, its unassigned serialized references filled.</summary>
+        public static T Add<T>(string name, Transform parent = null, Action<T> setup = null) where T : Component
+        {
+            T component = Make(name, parent).AddComponent<T>();
+            setup?.Invoke(component);
+            Fill(component);
+            return component;
+        }
+
+        public static Button MakeButton(string name, Transform parent, UnityEngine.Events.UnityAction onClick)
+        {
+            GameObject go = Make(name, parent, ui: true);
+            go.AddComponent<Image>();
+            Button button = go.AddComponent<Button>();
+            button.onClick.AddListener(onClick);
+            return button;
+        }
+
+        public static void Set(object target, string field, object value) => FindField(target.GetType(), field).SetValue(target, value);
+
+        public static object Get(object target, string field) => FindField(target.GetType(), field).GetValue(target);
+
+        private static FieldInfo FindField(Type type, string field)
+        {
+            for (Type t = type; t != null; t = t.BaseType)
+            {
+                FieldInfo info = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                if (info != null)
+                {
+                    return info;
+                }
+            }
+            throw new MissingFieldException(type.Name, field);
+        }
+
+        /// <summary>
+        /// Fills the unassigned serialized fields of a game component as a Unity scene would hold them:
+        /// a live singleton or scene component of the field's type; a shipped asset of that type; else a blank
+        /// placeholder (an object with that component under this one, blank art, empty lists).
+        /// </summary>
+        public static void Fill(Component component, int depth = 0)
+        {
+            if (component.GetType().Assembly != typeof(StartManager).Assembly)
+            {
+                return;
+            }
+            for (Type t = component.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+            {
+                foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if ((!field.IsPublic && !field.IsDefined(typeof(SerializeField))) || field.IsDefined(typeof(NonSerializedAttribute)) || field.IsInitOnly)
+                    {
+                        continue;
+                    }
+                    object value = field.GetValue(component);
+                    if (value is Object obj ? obj != null : value != null)
+                    {
+                        continue;
+                    }
+                    object filled = Placeholder(field.FieldType, TrimName(field.Name), component.transform, depth);
+                    if (filled != null)
+                    {
+                        field.SetValue(component, filled);
+                    }
+                }
+            }
+        }
+
+        private static string TrimName(string field) => field.TrimStart('_');
+
+        private static object Placeholder(Type type, string name, Transform parent, int depth)
+        {
+            if (type.IsArray)
+            {
+                return Array.CreateInstance(type.GetElementType(), 0);
+            }
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                return Activator.CreateInstance(type);
+            }
+            if (!typeof(Object).IsAssignableFrom(type) || type.IsAbstract && type != typeof(TMP_Text))
+            {
+                return null;
+            }
+            if (type == typeof(GameObject))
+            {
+                return Make(name, parent, ui: parent is RectTransform);
+            }
+            if (type == typeof(Transform) || type == typeof(RectTransform))
+            {
+                return Make(name, parent, ui: type == typeof(RectTransform)).transform;
+            }
+            if (typeof(ScriptableObject).IsAssignableFrom(type))
+            {
+                return Assets.FirstOfType(type);
+            }
+            if (typeof(Component).IsAssignableFrom(type))
+            {
+                bool gameType = type.Assembly == typeof(StartManager).Assembly;
+                if (gameType)
+                {
+                    Object live = Object.FindObjectsOfType(type, true).FirstOrDefault();
+                    if (live != null)
+                    {
+                        return live;
+                    }
+                    if (depth >= 2)
+                    {
+                        return null;
+                    }
+                }
+                Type concrete = type == typeof(TMP_Text) ? typeof(TextMeshProUGUI) : type;
+                Component component = Make(name, parent, ui: parent is RectTransform || typeof(Graphic).IsAssignableFrom(concrete) || typeof(TMP_Text).IsAssignableFrom(concrete)).AddComponent(concrete);
+                if (gameType)
+                {
+                    Fill(component, depth + 1);
+                }
+                return component;
+            }
+            if (type == typeof(TextAsset))
+            {
+                return null;
+            }
+            // Art, sound, materials: a blank placeholder.
+            var art = (Object)Activator.CreateInstance(type, true);
+            art.name = name;
+            return art;
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using UnityEngine;
+using UnityEngine.StandIn;
+
+namespace SiegeCastles.Host
+{
+    /// <summary>The prefabs the boot instantiates: the ManagerLoader with the AudioManager and ParticleManager prefabs.</summary>
+    public static class Prefabs
+    {
+        public static void Register()
+        {
+            GameObject audio = Engine.CreatePrefab("AudioManager");
+            GameHost.Fill(audio.AddComponent<AudioManager>());
+            GameObject particles = Engine.CreatePrefab("ParticleManager");
+            GameHost.Fill(particles.AddComponent<ParticleManager>());
+
+            GameObject loader = Engine.CreatePrefab("ManagerLoader");
+            ManagerLoader managerLoader = loader.AddComponent<ManagerLoader>();
+            GameHost.Set(managerLoader, "_defaultStateInSceneStart", GameState.Starting);
+            GameHost.Set(managerLoader, "_audioManagerPrefab", audio);
+            GameHost.Set(managerLoader, "_particleManagerPrefab", particles);
+
+            GameHost.AddPrefab(audio);
+            GameHost.AddPrefab(particles);
+            GameHost.AddPrefab(loader);
+            GameHost.AddPrefab(Engine.CreatePrefab("AppsFlyerObject"));
+        }
+    }
+}

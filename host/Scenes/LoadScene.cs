@@ -1,0 +1,84 @@
+using System;
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Video;
+
+namespace SiegeCastles.Host
+{
+    public static partial class Scenes
+    {
+        /// <summary>The first scene: the intro video, which loads "LoadScene" when it ends.</summary>
+        private static void BuildIntro()
+        {
+            BuildTransitionManager();
+            GameObject intro = GameHost.Make("IntroVideo");
+            VideoPlayer player = intro.AddComponent<VideoPlayer>();
+            player.clip = new VideoClip("Intro", 2f);
+            player.playOnAwake = true;
+            intro.AddComponent<IntroVideoController>();
+        }
+
+        /// <summary>The boot scene: the transition, StartManager with its canvases, and every manager the boot reaches.</summary>
+        private static void BuildLoadScene()
+        {
+            BuildTransitionManager();
+
+            StartManager start = GameHost.Make("StartManager").AddComponent<StartManager>();
+            GameObject splash = GameHost.Make("SplashCanvas", start.transform, ui: true);
+            splash.AddComponent<Canvas>();
+            splash.AddComponent<Animator>();
+            GameObject privacy = GameHost.Make("PrivacyPolicyCanvas", start.transform, ui: true);
+            privacy.AddComponent<Canvas>();
+            privacy.SetActive(false);
+            Button accept = GameHost.MakeButton("AcceptPrivacyPolicy", privacy.transform, start.AcceptPrivacyPolicy);
+            start.AcceptPrivacyPolicyButton = accept.GetComponent<Image>();
+            GameHost.Set(start, "_splashCanvas", splash);
+            GameHost.Set(start, "_privacyPolicyCanvas", privacy);
+            GameHost.Set(start, "_managerLoaderPrefab", GameHost.Prefab("ManagerLoader"));
+            GameHost.Set(start, "_appsflyerObjectPrefab", GameHost.Prefab("AppsFlyerObject"));
+
+            MigrationHandler migrations = GameHost.Make("MigrationHandler").AddComponent<MigrationHandler>();
+            GameHost.Set(start, "_migrationHandler", migrations);
+            GameHost.Set(migrations, "_startManager", start);
+
+            StateManager state = GameHost.Make("StateManager").AddComponent<StateManager>();
+            state.ConfigurationPreset = GameHost.Assets.Get<ConfigurationPreset>("ConfigurationPreset");
+
+            Type[] managers =
+            {
+                typeof(SaveLoadManager), typeof(PlayFabManager), typeof(SocialManager), typeof(FacebookManager),
+                typeof(TimeManager), typeof(AnalyticsManager), typeof(JobManager), typeof(KingdomManager),
+                typeof(InventoryManager), typeof(ResourceManager), typeof(QuestManager), typeof(EventManager),
+                typeof(FeatureManager), typeof(MatchmakingManager), typeof(TutorialManager), typeof(CastleSaveLoader),
+                typeof(AdManager), typeof(ProductManager), typeof(TranslationService), typeof(PlayerManager),
+                typeof(PopupManager), typeof(UnlockManager), typeof(DeepLinkManager), typeof(CouponManager),
+                typeof(InputManager), typeof(VisualEffects), typeof(DialogueManager), typeof(AvatarController),
+            };
+            Component[] created = managers.Select(type => GameHost.Make(type.Name).AddComponent(type)).ToArray();
+
+            foreach (Component component in new Component[] { start, migrations, state }.Concat(created))
+            {
+                GameHost.Fill(component);
+            }
+        }
+
+        /// <summary>The transition canvas with its black screen, and the main camera with PinchZoom.</summary>
+        private static void BuildTransitionManager()
+        {
+            TransitionManager transition = GameHost.Make("TransitionManager").AddComponent<TransitionManager>();
+            GameObject cameraObject = GameHost.Make("Main Camera", transition.transform);
+            cameraObject.tag = "MainCamera";
+            transition.MainCamera = cameraObject.AddComponent<Camera>();
+            transition.MainCamera.orthographic = true;
+            transition.MainCamera.orthographicSize = 5f;
+            transition.PinchZoom = cameraObject.AddComponent<PinchZoom>();
+            GameHost.Set(transition.PinchZoom, "_elasticCurve", AnimationCurve.EaseInOut(0f, 0f, 1f, 1f));
+            GameHost.Set(transition.PinchZoom, "_revertCurve", AnimationCurve.EaseInOut(0f, 0f, 1f, 1f));
+            transition.TransitionCanvas = GameHost.Make("TransitionCanvas", transition.transform, ui: true).AddComponent<Canvas>();
+            transition.TransitionScreen = GameHost.Make("TransitionScreen", transition.TransitionCanvas.transform, ui: true).AddComponent<RawImage>();
+            GameHost.Fill(transition.PinchZoom);
+        }
+    }
+}

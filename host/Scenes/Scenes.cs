@@ -1,0 +1,16 @@
+using UnityEngine.StandIn;
+
+namespace SiegeCastles.Host
+{
+    /// <summary>The scene builders, by the names the game loads them with.</summary>
+    public static partial class Scenes
+    {
+        public static void Register()
+        {
+            Engine.RegisterScene(GameHost.FirstScene, BuildIntro);
+            Engine.RegisterScene("LoadScene", BuildLoadScene);
+            Engine.RegisterScene("Tutorial", BuildTutorial);
+            Engine.RegisterScene("Kingdom", BuildKingdom);
+        }
+    }
+}
