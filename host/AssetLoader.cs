@@ -20,6 +20,7 @@ namespace SiegeCastles.Host
     public class AssetLoader
     {
         private readonly Dictionary<string, Object> _assets = new Dictionary<string, Object>();
+        private readonly Dictionary<string, Object> _placeholders = new Dictionary<string, Object>();
         private readonly Func<string, GameObject> _prefabs;
         private readonly JsonSerializer _serializer;
 
@@ -71,9 +72,12 @@ namespace SiegeCastles.Host
 
         public T Get<T>(string name) where T : Object => (T)Resolve(name, typeof(T));
 
+        /// <summary>Every loaded asset of that type, by name order.</summary>
+        public IEnumerable<Object> AllOfType(Type type) =>
+            _assets.OrderBy(a => a.Key, StringComparer.Ordinal).Select(a => a.Value).Where(type.IsInstanceOfType);
+
         /// <summary>The first loaded asset of that type (by name order), or null.</summary>
-        public Object FirstOfType(Type type) =>
-            _assets.OrderBy(a => a.Key, StringComparer.Ordinal).Select(a => a.Value).FirstOrDefault(type.IsInstanceOfType);
+        public Object FirstOfType(Type type) => AllOfType(type).FirstOrDefault();
 
         private object Resolve(string name, Type type)
         {
@@ -96,18 +100,28 @@ namespace SiegeCastles.Host
             else if (!typeof(ScriptableObject).IsAssignableFrom(type) && type != typeof(TextAsset))
             {
                 // Art and sound: a blank placeholder with the asset's name.
-                var placeholder = (Object)Activator.CreateInstance(type, true);
-                placeholder.name = name;
-                _assets[name] = placeholder;
+                string key = type.Name + "/" + name;
+                if (!_placeholders.TryGetValue(key, out Object placeholder))
+                {
+                    placeholder = BlankArt(type, name);
+                    _placeholders[key] = placeholder;
+                }
                 return placeholder;
             }
             Debug.LogWarning($"Asset '{name}' of type {type.Name} is not shipped");
             return null;
         }
 
+        /// <summary>A blank placeholder for art, sound or a material.</summary>
+        public static Object BlankArt(Type type, string name)
+        {
+            Object art = type == typeof(Material) ? new Material((Shader)null) : (Object)Activator.CreateInstance(type, true);
+            art.name = name;
+            return art;
+        }
+
         private static Type FindType(string name) =>
-            AppDomain.CurrentDomain.GetAssemblies()
-                .Where(a => a.GetName().Name == "SiegeCastles" || a.GetName().Name == "UnityEngine")
+            new[] { typeof(StartManager).Assembly, typeof(Object).Assembly, typeof(Apprien.ApprienConnection).Assembly }
                 .SelectMany(a => a.GetTypes())
                 .FirstOrDefault(t => t.FullName == name || t.Name == name);
 

@@ -131,7 +131,8 @@ namespace SiegeCastles.Host
                         continue;
                     }
                     object value = field.GetValue(component);
-                    if (value is Object obj ? obj != null : value != null)
+                    bool assetList = value is IList list && list.Count == 0 && typeof(ScriptableObject).IsAssignableFrom(ElementType(field.FieldType));
+                    if (value is Object obj ? obj != null : value != null && !assetList)
                     {
                         continue;
                     }
@@ -146,15 +147,26 @@ namespace SiegeCastles.Host
 
         private static string TrimName(string field) => field.TrimStart('_');
 
+        private static Type ElementType(Type type) =>
+            type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
+
         private static object Placeholder(Type type, string name, Transform parent, int depth)
         {
-            if (type.IsArray)
+            Type element = ElementType(type);
+            if (element != null)
             {
-                return Array.CreateInstance(type.GetElementType(), 0);
+                // A list of assets holds every shipped asset of that type; other lists start empty.
+                Object[] assets = typeof(ScriptableObject).IsAssignableFrom(element) ? Assets.AllOfType(element).ToArray() : new Object[0];
+                IList list = type.IsArray ? Array.CreateInstance(element, assets.Length) : (IList)Activator.CreateInstance(type);
+                for (int i = 0; i < assets.Length; i++)
+                {
+                    if (type.IsArray) list[i] = assets[i]; else list.Add(assets[i]);
+                }
+                return list;
             }
-            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+            if (type == typeof(AnimationCurve))
             {
-                return Activator.CreateInstance(type);
+                return AnimationCurve.Linear(0f, 0f, 1f, 1f);
             }
             if (!typeof(Object).IsAssignableFrom(type) || type.IsAbstract && type != typeof(TMP_Text))
             {
@@ -188,7 +200,10 @@ namespace SiegeCastles.Host
                     }
                 }
                 Type concrete = type == typeof(TMP_Text) ? typeof(TextMeshProUGUI) : type;
-                Component component = Make(name, parent, ui: parent is RectTransform || typeof(Graphic).IsAssignableFrom(concrete) || typeof(TMP_Text).IsAssignableFrom(concrete)).AddComponent(concrete);
+                GameObject holder = Make(name, parent, ui: parent is RectTransform || typeof(Graphic).IsAssignableFrom(concrete) || typeof(TMP_Text).IsAssignableFrom(concrete));
+                // A popup waits closed (inactive) until it is shown; the always-online one manages its own visuals.
+                holder.SetActive(!(gameType && type.Name.EndsWith("Popup") && type != typeof(AlwaysOnlinePopup)));
+                Component component = holder.AddComponent(concrete);
                 if (gameType)
                 {
                     Fill(component, depth + 1);
@@ -199,10 +214,7 @@ namespace SiegeCastles.Host
             {
                 return null;
             }
-            // Art, sound, materials: a blank placeholder.
-            var art = (Object)Activator.CreateInstance(type, true);
-            art.name = name;
-            return art;
+            return AssetLoader.BlankArt(type, name);
         }
     }
 }

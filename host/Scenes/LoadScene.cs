@@ -50,13 +50,17 @@ namespace SiegeCastles.Host
             {
                 typeof(SaveLoadManager), typeof(PlayFabManager), typeof(SocialManager), typeof(FacebookManager),
                 typeof(TimeManager), typeof(AnalyticsManager), typeof(JobManager), typeof(KingdomManager),
-                typeof(InventoryManager), typeof(ResourceManager), typeof(QuestManager), typeof(EventManager),
+                typeof(InventoryManager), typeof(ResourceManager), typeof(QuestManager), typeof(DeepLinkManager), typeof(EventManager),
                 typeof(FeatureManager), typeof(MatchmakingManager), typeof(TutorialManager), typeof(CastleSaveLoader),
                 typeof(AdManager), typeof(ProductManager), typeof(TranslationService), typeof(PlayerManager),
-                typeof(PopupManager), typeof(UnlockManager), typeof(DeepLinkManager), typeof(CouponManager),
+                typeof(PopupManager), typeof(UnlockManager), typeof(CouponManager),
                 typeof(InputManager), typeof(VisualEffects), typeof(DialogueManager), typeof(AvatarController),
             };
             Component[] created = managers.Select(type => GameHost.Make(type.Name).AddComponent(type)).ToArray();
+            GameHost.Set(created.OfType<TranslationService>().Single(), "_translationMappings", new[]
+            {
+                new TranslationAssetMapping { LanguageType = SystemLanguage.English, Asset = GameHost.Assets.Get<TextAsset>("English") },
+            });
 
             foreach (Component component in new Component[] { start, migrations, state }.Concat(created))
             {
@@ -74,8 +78,6 @@ namespace SiegeCastles.Host
             transition.MainCamera.orthographic = true;
             transition.MainCamera.orthographicSize = 5f;
             transition.PinchZoom = cameraObject.AddComponent<PinchZoom>();
-            GameHost.Set(transition.PinchZoom, "_elasticCurve", AnimationCurve.EaseInOut(0f, 0f, 1f, 1f));
-            GameHost.Set(transition.PinchZoom, "_revertCurve", AnimationCurve.EaseInOut(0f, 0f, 1f, 1f));
             transition.TransitionCanvas = GameHost.Make("TransitionCanvas", transition.transform, ui: true).AddComponent<Canvas>();
             transition.TransitionScreen = GameHost.Make("TransitionScreen", transition.TransitionCanvas.transform, ui: true).AddComponent<RawImage>();
             GameHost.Fill(transition.PinchZoom);

@@ -98,7 +98,7 @@ namespace SiegeCastles
 	            }
             }
 
-            return 0;
+            return _lastSuccessfulLocalToCloudVersion;
 		}
 
 		public bool IsLoggedIn => PlayFabSettings.staticPlayer.IsClientLoggedIn();

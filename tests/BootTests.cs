@@ -1,0 +1,44 @@
+using System.IO;
+using SiegeCastles.Host;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using UnityUtilities;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace SiegeCastles.Tests
+{
+    /// <summary>The start, through the host: a new player reaches the Tutorial, a returning one the Kingdom.</summary>
+    public class BootTests
+    {
+        private static string NewDataFolder() => Path.Combine(Path.GetTempPath(), "sc-test-" + Path.GetRandomFileName());
+
+        private static bool InScene(string scene, GameState state) =>
+            SceneManager.GetActiveScene().name == scene && GameHost.CurrentState == state;
+
+        /// <summary>Boots a new player in the folder, accepts the privacy policy and runs to the Tutorial.</summary>
+        internal static void BootNewPlayerToTutorial(string data)
+        {
+            GameHost.Boot(data);
+            bool accepted = false;
+            Assert.True(Engine.RunUntil(() => accepted = accepted || GameHost.Tap("AcceptPrivacyPolicy"), 1000), "privacy policy shown");
+            Assert.True(Engine.RunUntil(() => InScene("Tutorial", GameState.Tutorial), 3000), "reached the Tutorial");
+        }
+
+        [Fact]
+        public void NewPlayerLogsInStartsANewGameAndReachesTheTutorial()
+        {
+            BootNewPlayerToTutorial(NewDataFolder());
+
+            Assert.False(string.IsNullOrEmpty(GenericManager<PlayFabManager>.Instance.PlayFabId));
+            var saves = GenericManager<SaveLoadManager>.Instance;
+            Assert.Equal("1.7.0", saves.LastStoredMigrationVersion);
+            Assert.Contains(saves.CurrentPlayerCastles.PlayerCastlesData[0].SavedCastleRooms, room => room != null && room.RoomBlockType != RoomBlockType.Empty);
+            StartingValues start = GameHost.Assets.Get<StartingValues>("StartingValues");
+            Assert.True(GenericManager<ResourceManager>.Instance.GetResource(ResourceType.Gold, out int gold));
+            Assert.Equal(start.Gold, gold);
+            Assert.Equal(1, GenericManager<PlayerManager>.Instance.PlayerData.ActivateFirstTutorial);
+        }
+    }
+}
