@@ -35,6 +35,9 @@ namespace SiegeCastles.Host
             });
         }
 
+        /// <summary>True once <see cref="Load"/> has run.</summary>
+        public bool Loaded { get; private set; }
+
         public void Load(string folder)
         {
             string textFolder = Path.Combine(folder, "TextAssets");
@@ -68,6 +71,7 @@ namespace SiegeCastles.Host
                     _serializer.Populate(reader, asset);
                 }
             }
+            Loaded = true;
         }
 
         public T Get<T>(string name) where T : Object => (T)Resolve(name, typeof(T));

@@ -28,6 +28,7 @@ namespace SiegeCastles.Host
         public static AssetLoader Assets { get; private set; }
 
         private static readonly Dictionary<string, GameObject> s_prefabs = new Dictionary<string, GameObject>();
+        private static readonly List<Component> s_pendingFill = new List<Component>();
 
         public static GameState CurrentState =>
             GenericManager<StateManager>.Instance != null ? GenericManager<StateManager>.Instance.CurrentState : GameState.None;
@@ -39,9 +40,12 @@ namespace SiegeCastles.Host
             Engine.DataFolder = Path.GetFullPath(dataFolder);
             PlayFabStandInServer.Reset();
             s_prefabs.Clear();
+            s_pendingFill.Clear();
             Assets = new AssetLoader(name => s_prefabs.TryGetValue(name, out GameObject prefab) ? prefab : null);
-            Assets.Load(Path.Combine(AppContext.BaseDirectory, "Data"));
             Prefabs.Register();
+            Assets.Load(Path.Combine(AppContext.BaseDirectory, "Data"));
+            s_pendingFill.ForEach(component => Fill(component));
+            s_pendingFill.Clear();
             Scenes.Register();
             SceneManager.LoadScene(FirstScene);
         }
@@ -50,9 +54,17 @@ namespace SiegeCastles.Host
 
         public static GameObject Prefab(string name) => s_prefabs[name];
 
-        /// <summary>Presses the active, interactable button of that name; false if there is none now.</summary>
+        /// <summary>
+        /// Presses the active, interactable button of that name; false if there is none now, or while the
+        /// black transition screen covers the scene (it catches the touches, as in the game).
+        /// </summary>
         public static bool Tap(string buttonName)
         {
+            TransitionManager transition = GenericManager<TransitionManager>.Instance;
+            if (transition != null && transition.TransitionCanvas.gameObject.activeInHierarchy)
+            {
+                return false;
+            }
             Button button = Object.FindObjectsOfType<Button>()
                 .FirstOrDefault(b => b.name == buttonName && b.interactable && b.isActiveAndEnabled);
             if (button == null)
@@ -120,6 +132,12 @@ namespace SiegeCastles.Host
         {
             if (component.GetType().Assembly != typeof(StartManager).Assembly)
             {
+                return;
+            }
+            if (!Assets.Loaded)
+            {
+                // A prefab made before the data is loaded is filled once it is.
+                s_pendingFill.Add(component);
                 return;
             }
             for (Type t = component.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
@@ -204,6 +222,10 @@ namespace SiegeCastles.Host
                 // A popup waits closed (inactive) until it is shown; the always-online one manages its own visuals.
                 holder.SetActive(!(gameType && type.Name.EndsWith("Popup") && type != typeof(AlwaysOnlinePopup)));
                 Component component = holder.AddComponent(concrete);
+                if (component is AudioSource source)
+                {
+                    source.clip = (AudioClip)AssetLoader.BlankArt(typeof(AudioClip), name);
+                }
                 if (gameType)
                 {
                     Fill(component, depth + 1);

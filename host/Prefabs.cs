@@ -3,7 +3,10 @@ using UnityEngine.StandIn;
 
 namespace SiegeCastles.Host
 {
-    /// <summary>The prefabs the boot instantiates: the ManagerLoader with the AudioManager and ParticleManager prefabs.</summary>
+    /// <summary>
+    /// The prefabs: the ManagerLoader with the AudioManager and ParticleManager prefabs that the boot instantiates,
+    /// and the scenes' prefabs. They are registered before the data is loaded, since the data names them.
+    /// </summary>
     public static class Prefabs
     {
         public static void Register()
@@ -23,6 +26,7 @@ namespace SiegeCastles.Host
             GameHost.AddPrefab(particles);
             GameHost.AddPrefab(loader);
             GameHost.AddPrefab(Engine.CreatePrefab("AppsFlyerObject"));
+            Scenes.RegisterKingdomPrefabs();
         }
     }
 }

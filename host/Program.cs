@@ -53,6 +53,8 @@ namespace SiegeCastles.Host
                 }
                 Engine.Step();
             }
+            // The player leaves the app, as a phone tells a Unity game: it loses focus (the game saves).
+            Engine.SetApplicationFocus(false);
             Console.WriteLine($"Stopped after {UnityEngine.Time.frameCount} frames in state {GameHost.CurrentState}, scene {UnityEngine.SceneManagement.SceneManager.GetActiveScene().name}");
             return 0;
         }

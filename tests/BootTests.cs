@@ -1,5 +1,7 @@
 using System.IO;
 using SiegeCastles.Host;
+using TMPro;
+using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityUtilities;
@@ -39,6 +41,21 @@ namespace SiegeCastles.Tests
             Assert.True(GenericManager<ResourceManager>.Instance.GetResource(ResourceType.Gold, out int gold));
             Assert.Equal(start.Gold, gold);
             Assert.Equal(1, GenericManager<PlayerManager>.Instance.PlayerData.ActivateFirstTutorial);
+        }
+
+        [Fact]
+        public void ReturningPlayerLoadsTheSaveAndReachesTheKingdom()
+        {
+            string data = NewDataFolder();
+            BootNewPlayerToTutorial(data);
+            GenericManager<TutorialManager>.Instance.EndFirstTimeExperience();
+            Engine.SetApplicationFocus(false); // the player leaves the app, which saves
+            GenericManager<ResourceManager>.Instance.GetResource(ResourceType.Gold, out int gold);
+
+            GameHost.Boot(data);
+
+            Assert.True(Engine.RunUntil(() => InScene("Kingdom", GameState.Kingdom), 3000), "reached the Kingdom");
+            Assert.Equal(gold.ToString(), GameObject.Find("Resource_Gold").GetComponentInChildren<TextMeshProUGUI>().text);
         }
     }
 }

@@ -54,9 +54,12 @@ namespace SiegeCastles.Host
                 typeof(FeatureManager), typeof(MatchmakingManager), typeof(TutorialManager), typeof(CastleSaveLoader),
                 typeof(AdManager), typeof(ProductManager), typeof(TranslationService), typeof(PlayerManager),
                 typeof(PopupManager), typeof(UnlockManager), typeof(CouponManager),
-                typeof(InputManager), typeof(VisualEffects), typeof(DialogueManager), typeof(AvatarController),
+                typeof(InputManager), typeof(VisualEffects),
             };
             Component[] created = managers.Select(type => GameHost.Make(type.Name).AddComponent(type)).ToArray();
+            // DialogueManager finds its AvatarController on its own object.
+            GameObject dialogue = GameHost.Make("DialogueManager");
+            created = created.Concat(new Component[] { dialogue.AddComponent<AvatarController>(), dialogue.AddComponent<DialogueManager>() }).ToArray();
             GameHost.Set(created.OfType<TranslationService>().Single(), "_translationMappings", new[]
             {
                 new TranslationAssetMapping { LanguageType = SystemLanguage.English, Asset = GameHost.Assets.Get<TextAsset>("English") },

@@ -28,26 +28,18 @@ namespace SiegeCastles.Host
 
         /// <summary>
         /// Registers the kingdom prefabs. The shipped data names them (IslandThemeData.ThemedKingdomPrefab,
-        /// RawPrefabList.GameObjects), so this has to run before the data is loaded. Idempotent.
+        /// RawPrefabList.GameObjects), so this runs before the data is loaded.
         /// </summary>
         public static void RegisterKingdomPrefabs()
         {
             foreach (BuildingType type in s_buildingTypes)
             {
-                if (PrefabOrNull(KingdomBuildingPrefix + type) != null)
-                {
-                    continue;
-                }
                 GameObject view = Engine.CreatePrefab(KingdomBuildingPrefix + type, typeof(SpriteRenderer));
                 GameHost.AddPrefab(view);
             }
 
             foreach (IslandTheme theme in new[] { IslandTheme.Grass, IslandTheme.Winter, IslandTheme.Autumn })
             {
-                if (PrefabOrNull(KingdomIslandPrefix + theme) != null)
-                {
-                    continue;
-                }
                 GameObject island = Engine.CreatePrefab(KingdomIslandPrefix + theme, typeof(SpriteRenderer));
                 for (int i = 0; i < s_buildingTypes.Length; i++)
                 {
@@ -65,18 +57,6 @@ namespace SiegeCastles.Host
                     GameHost.Set(controller, "_jobReadyFlag", flag);
                 }
                 GameHost.AddPrefab(island);
-            }
-        }
-
-        private static GameObject PrefabOrNull(string name)
-        {
-            try
-            {
-                return GameHost.Prefab(name);
-            }
-            catch (KeyNotFoundException)
-            {
-                return null;
             }
         }
 
@@ -131,7 +111,6 @@ namespace SiegeCastles.Host
         /// </summary>
         private static void BuildKingdom()
         {
-            RegisterKingdomPrefabs();
 
             // Masters that others reach in Awake/OnEnable.
             UIMasterController uiMaster = GameHost.Add<UIMasterController>("UIMasterController");

@@ -238,6 +238,7 @@ namespace PlayFab
             var lastLogin = account.LastLogin;
             account.LastLogin = DateTime.UtcNow;
             Save();
+            UnityEngine.Debug.Log($"PlayFab stand-in: {(newlyCreated ? "new" : "existing")} account {account.PlayFabId} logged in by {kind} id");
 
             return new LoginResult
             {
@@ -566,6 +567,7 @@ namespace PlayFab
             }
             caller.DataVersion++;
             Save();
+            UnityEngine.Debug.Log($"PlayFab stand-in: stored user data {string.Join(", ", request.Data?.Keys.ToArray() ?? new string[0])} (version {caller.DataVersion})");
             return new UpdateUserDataResult { DataVersion = caller.DataVersion };
         }
 
@@ -595,6 +597,7 @@ namespace PlayFab
             var change = subtract ? -amount : amount;
             caller.VirtualCurrency[code] = balance + change;
             Save();
+            UnityEngine.Debug.Log($"PlayFab stand-in: {code} {change:+#;-#;0} = {balance + change}");
             return new ModifyUserVirtualCurrencyResult
             {
                 PlayFabId = caller.PlayFabId,
@@ -870,6 +873,7 @@ namespace PlayFab
                     throw new StandInServerException(PlayFabErrorCode.CloudScriptNotFound,
                         $"No function named {request.FunctionName} was found to execute", 404);
             }
+            UnityEngine.Debug.Log($"PlayFab stand-in: CloudScript {request.FunctionName} answered {functionResult}");
             return new ExecuteCloudScriptResult
             {
                 FunctionName = request.FunctionName,
