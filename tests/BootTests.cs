@@ -41,6 +41,10 @@ namespace SiegeCastles.Tests
             Assert.True(GenericManager<ResourceManager>.Instance.GetResource(ResourceType.Gold, out int gold));
             Assert.Equal(start.Gold, gold);
             Assert.Equal(1, GenericManager<PlayerManager>.Instance.PlayerData.ActivateFirstTutorial);
+
+            // The save reaches the cloud, and the cloud's version is then known to be current.
+            Engine.Run(400);
+            Assert.Equal(saves.SaveVersion, GenericManager<PlayFabManager>.Instance.GetCurrentCloudSaveVersion());
         }
 
         [Fact]
