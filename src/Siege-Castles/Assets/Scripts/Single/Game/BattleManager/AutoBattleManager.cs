@@ -389,7 +389,7 @@ namespace SiegeCastles
         {
             var description = GenericManager<TranslationService>.Instance.Get(LocalizationKey.RewindConfirmationDescription);
 
-            GenericManager<PopupManager>.Instance.PaymentConfirmationPopup.Show(-_rematchCost, 0, 0, SetUpReMatch, null, productType: "Rematch", confirmText: description, inventoryItemId: "", payableByAd: true);
+            GenericManager<PopupManager>.Instance.PaymentConfirmationPopup.Show(-_rematchCost, 0, 0, SetUpReMatch, null, productType: "Rematch", confirmText: description, inventoryItemId: "");
         }
 
         public void RepeatBattle()
