@@ -39,6 +39,9 @@ namespace SiegeCastles.Host
             Engine.Reset();
             Engine.DataFolder = Path.GetFullPath(dataFolder);
             PlayFabStandInServer.Reset();
+            // PlayFab's receipt validation knows the receipts the store issued, as the real stores' receipts are signed.
+            UnityEngine.Purchasing.BillingStandIn.ReceiptIssued -= PlayFabStandInServer.RegisterIssuedReceipt;
+            UnityEngine.Purchasing.BillingStandIn.ReceiptIssued += PlayFabStandInServer.RegisterIssuedReceipt;
             s_prefabs.Clear();
             s_pendingFill.Clear();
             Assets = new AssetLoader(name => s_prefabs.TryGetValue(name, out GameObject prefab) ? prefab : null);
