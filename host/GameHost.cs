@@ -28,7 +28,7 @@ namespace SiegeCastles.Host
         public static AssetLoader Assets { get; private set; }
 
         private static readonly Dictionary<string, GameObject> s_prefabs = new Dictionary<string, GameObject>();
-        private static readonly List<Component> s_pendingFill = new List<Component>();
+        private static readonly List<Action> s_afterLoad = new List<Action>();
 
         public static GameState CurrentState =>
             GenericManager<StateManager>.Instance != null ? GenericManager<StateManager>.Instance.CurrentState : GameState.None;
@@ -43,14 +43,27 @@ namespace SiegeCastles.Host
             UnityEngine.Purchasing.BillingStandIn.ReceiptIssued -= PlayFabStandInServer.RegisterIssuedReceipt;
             UnityEngine.Purchasing.BillingStandIn.ReceiptIssued += PlayFabStandInServer.RegisterIssuedReceipt;
             s_prefabs.Clear();
-            s_pendingFill.Clear();
+            s_afterLoad.Clear();
             Assets = new AssetLoader(name => s_prefabs.TryGetValue(name, out GameObject prefab) ? prefab : null);
             Prefabs.Register();
             Assets.Load(Path.Combine(AppContext.BaseDirectory, "Data"));
-            s_pendingFill.ForEach(component => Fill(component));
-            s_pendingFill.Clear();
+            s_afterLoad.ForEach(action => action());
+            s_afterLoad.Clear();
             Scenes.Register();
             SceneManager.LoadScene(FirstScene);
+        }
+
+        /// <summary>Runs action once the shipped data is loaded (at once if it is).</summary>
+        public static void AfterLoad(Action action)
+        {
+            if (Assets.Loaded)
+            {
+                action();
+            }
+            else
+            {
+                s_afterLoad.Add(action);
+            }
         }
 
         public static void AddPrefab(GameObject prefab) => s_prefabs[prefab.name] = prefab;
@@ -140,7 +153,7 @@ namespace SiegeCastles.Host
             if (!Assets.Loaded)
             {
                 // A prefab made before the data is loaded is filled once it is.
-                s_pendingFill.Add(component);
+                AfterLoad(() => Fill(component, depth));
                 return;
             }
             for (Type t = component.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)

@@ -60,6 +60,8 @@ namespace SiegeCastles.Tests
 
             Assert.True(Engine.RunUntil(() => InScene("Kingdom", GameState.Kingdom), 3000), "reached the Kingdom");
             Assert.Equal(gold.ToString(), GameObject.Find("Resource_Gold").GetComponentInChildren<TextMeshProUGUI>().text);
+            Assert.Equal(6, KingdomStateManager.Instance.Castle.Rooms.Count); // the saved first castle
+
         }
     }
 }
