@@ -71,17 +71,6 @@ namespace PlayFab
             _seed = null;
         }
 
-        /// <summary>Gives a player a tag (as the PlayFab admin console does), e.g. "Developer".</summary>
-        public static void AddPlayerTag(string playFabId, string tag)
-        {
-            var account = FindAccount(playFabId) ?? throw new ArgumentException("No account " + playFabId);
-            if (!account.Tags.Contains(tag))
-            {
-                account.Tags.Add(tag);
-                Save();
-            }
-        }
-
         // ------------------------------------------------------------------ state
 
         internal static StandInState State
