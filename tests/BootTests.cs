@@ -47,14 +47,21 @@ namespace SiegeCastles.Tests
             Assert.Equal(saves.SaveVersion, GenericManager<PlayFabManager>.Instance.GetCurrentCloudSaveVersion());
         }
 
+        /// <summary>A new player ends the first-time experience and leaves the app (which saves); returns the gold.</summary>
+        private static int PlayThroughFirstTimeExperience(string data)
+        {
+            BootNewPlayerToTutorial(data);
+            GenericManager<TutorialManager>.Instance.EndFirstTimeExperience();
+            Engine.SetApplicationFocus(false);
+            GenericManager<ResourceManager>.Instance.GetResource(ResourceType.Gold, out int gold);
+            return gold;
+        }
+
         [Fact]
         public void ReturningPlayerLoadsTheSaveAndReachesTheKingdom()
         {
             string data = NewDataFolder();
-            BootNewPlayerToTutorial(data);
-            GenericManager<TutorialManager>.Instance.EndFirstTimeExperience();
-            Engine.SetApplicationFocus(false); // the player leaves the app, which saves
-            GenericManager<ResourceManager>.Instance.GetResource(ResourceType.Gold, out int gold);
+            int gold = PlayThroughFirstTimeExperience(data);
 
             GameHost.Boot(data);
 
@@ -62,6 +69,25 @@ namespace SiegeCastles.Tests
             Assert.Equal(gold.ToString(), GameObject.Find("Resource_Gold").GetComponentInChildren<TextMeshProUGUI>().text);
             Assert.Equal(6, KingdomStateManager.Instance.Castle.Rooms.Count); // the saved first castle
 
+        }
+
+        [Fact]
+        public void PlayerWhoseLocalSaveIsLostGetsItBackFromTheCloud()
+        {
+            string data = NewDataFolder();
+            int gold = PlayThroughFirstTimeExperience(data);
+            Engine.SetApplicationFocus(true); // the player comes back: the save reaches the cloud within 10 s
+            Engine.Run(400);
+            File.Delete(Path.Combine(data, "SaveData"));
+            File.Delete(Path.Combine(data, "SaveData-backup"));
+
+            GameHost.Boot(data);
+
+            bool accepted = false;
+            Assert.True(Engine.RunUntil(() => accepted = accepted || GameHost.Tap("AcceptPrivacyPolicy"), 1000), "privacy policy shown");
+            Assert.True(Engine.RunUntil(() => InScene("Kingdom", GameState.Kingdom), 3000), "reached the Kingdom");
+            Assert.True(GenericManager<ResourceManager>.Instance.GetResource(ResourceType.Gold, out int restored));
+            Assert.Equal(gold, restored);
         }
     }
 }
