@@ -12,6 +12,7 @@ using UnityEngine.StandIn;
 using UnityEngine.UI;
 using UnityUtilities;
 using Object = UnityEngine.Object;
+using Pointer = UnityEngine.StandIn.Pointer;
 
 namespace SiegeCastles.Host
 {
@@ -76,8 +77,7 @@ namespace SiegeCastles.Host
         /// </summary>
         public static bool Tap(string buttonName)
         {
-            TransitionManager transition = GenericManager<TransitionManager>.Instance;
-            if (transition != null && transition.TransitionCanvas.gameObject.activeInHierarchy)
+            if (Covered())
             {
                 return false;
             }
@@ -90,6 +90,132 @@ namespace SiegeCastles.Host
             Debug.Log($"[host] tap {buttonName}");
             button.onClick.Invoke();
             return true;
+        }
+
+        /// <summary>
+        /// Presses the pointer over the active scene object of that name (down for one frame, up the next); false if
+        /// there is none now, while the transition screen covers the scene, or while an earlier press still runs.
+        /// </summary>
+        public static bool Press(string objectName)
+        {
+            GameObject target = Ready() ? GameObject.Find(objectName) : null;
+            if (target == null)
+            {
+                return false;
+            }
+            Debug.Log($"[host] press {objectName}");
+            Pointer.Press(ScreenPoint(target), IsUi(target) ? target : null);
+            return true;
+        }
+
+        /// <summary>A bare press in the middle of the screen.</summary>
+        public static bool Press()
+        {
+            if (!Ready())
+            {
+                return false;
+            }
+            Debug.Log("[host] press");
+            Pointer.Press(new Vector2(Screen.width / 2f, Screen.height / 2f), null);
+            return true;
+        }
+
+        /// <summary>Drags the pointer from one active scene object to another over a few frames.</summary>
+        public static bool Drag(string fromName, string toName)
+        {
+            GameObject from = Ready() ? GameObject.Find(fromName) : null;
+            GameObject to = from != null ? GameObject.Find(toName) : null;
+            if (to == null)
+            {
+                return false;
+            }
+            Debug.Log($"[host] drag {fromName} {toName}");
+            Pointer.Drag(ScreenPoint(from), ScreenPoint(to), IsUi(from) ? from : null);
+            return true;
+        }
+
+        /// <summary>Types text into the active TMP_InputField of that name: its text is set and its editing ends.</summary>
+        public static bool Type(string fieldName, string text)
+        {
+            TMP_InputField field = Covered() ? null : Object.FindObjectsOfType<TMP_InputField>()
+                .FirstOrDefault(f => f.name == fieldName && f.interactable && f.isActiveAndEnabled);
+            if (field == null)
+            {
+                return false;
+            }
+            Debug.Log($"[host] type {fieldName} {text}");
+            field.text = text;
+            field.onEndEdit.Invoke(text);
+            return true;
+        }
+
+        /// <summary>Presses a key (a KeyCode name, e.g. Escape) for one frame.</summary>
+        public static bool Key(string keyName)
+        {
+            if (!Ready())
+            {
+                return false;
+            }
+            Debug.Log($"[host] key {keyName}");
+            Pointer.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), keyName, true));
+            return true;
+        }
+
+        /// <summary>Runs one host line: `press [NAME]`, `drag FROM TO`, `type FIELD TEXT`, `key NAME`, `show NAME`, else a tap on the button of that name.</summary>
+        public static bool Do(string line)
+        {
+            string[] words = line.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+            switch (words[0])
+            {
+                case "press": return words.Length == 1 ? Press() : Press(line.Substring(6).Trim());
+                case "drag" when words.Length == 3: return Drag(words[1], words[2]);
+                case "type" when words.Length == 3: return Type(words[1], words[2]);
+                case "key" when words.Length == 2: return Key(words[1]);
+                case "show" when words.Length > 1: return Show(line.Substring(5).Trim());
+                default: return Tap(line);
+            }
+        }
+
+        /// <summary>Logs whether the scene object of that name is shown, and the texts shown on it.</summary>
+        public static bool Show(string objectName)
+        {
+            if (!Ready())
+            {
+                return false;
+            }
+            GameObject target = GameObject.Find(objectName);
+            string texts = target == null ? "" : string.Join(" | ", target.GetComponentsInChildren<TMP_Text>()
+                .Where(text => !string.IsNullOrEmpty(text.text)).Select(text => text.text));
+            Debug.Log($"[host] show {objectName}: " + (target == null ? "not shown" : "shown " + texts));
+            return true;
+        }
+
+        private static bool Covered()
+        {
+            TransitionManager transition = GenericManager<TransitionManager>.Instance;
+            return transition != null && transition.TransitionCanvas.gameObject.activeInHierarchy;
+        }
+
+        private static bool Ready() => !Covered() && !Pointer.Busy;
+
+        private static bool IsUi(GameObject target) => target.transform is RectTransform;
+
+        /// <summary>
+        /// Where the object is on the screen: a UI object at its position on the canvas (through the canvas camera if it
+        /// has one); a scene object at the middle of its collider, else its position, through the main camera.
+        /// </summary>
+        private static Vector2 ScreenPoint(GameObject target)
+        {
+            if (IsUi(target))
+            {
+                Canvas canvas = target.GetComponentInParent<Canvas>();
+                Camera canvasCamera = canvas != null ? canvas.worldCamera : null;
+                return canvasCamera != null ? canvasCamera.WorldToScreenPoint(target.transform.position) : target.transform.position;
+            }
+            Collider2D collider = target.GetComponentInChildren<Collider2D>();
+            Vector3 world = collider != null ? collider.bounds.center : target.transform.position;
+            Camera camera = Camera.main != null ? Camera.main : GenericManager<TransitionManager>.Instance.MainCamera;
+            return camera.WorldToScreenPoint(world);
         }
 
         // ---- building helpers ----
@@ -177,6 +303,7 @@ namespace SiegeCastles.Host
                     }
                 }
             }
+            Popups.AddButtons(component);
         }
 
         private static string TrimName(string field) => field.TrimStart('_');

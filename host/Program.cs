@@ -9,7 +9,7 @@ namespace SiegeCastles.Host
     /// <summary>
     /// The program's start: `dotnet run --project host -- [--data DIR] [--frames N]`.
     /// Sets the data folder, boots the game on the Unity stand-in and runs frames until
-    /// Application.Quit or N frames. Each line on standard input is a tap on the button of that name.
+    /// Application.Quit or N frames. Each line on standard input is a host line (GameHost.Do): a press, drag, typed text, key, or a tap on the button of that name.
     /// </summary>
     public static class Program
     {
@@ -47,7 +47,7 @@ namespace SiegeCastles.Host
             GameHost.Boot(dataFolder);
             for (int frame = 0; frame < frames && !Engine.QuitRequested; frame++)
             {
-                if (taps.TryPeek(out string button) && GameHost.Tap(button))
+                if (taps.TryPeek(out string button) && GameHost.Do(button))
                 {
                     taps.TryDequeue(out _);
                 }

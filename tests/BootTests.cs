@@ -14,9 +14,9 @@ namespace SiegeCastles.Tests
     /// <summary>The start, through the host: a new player reaches the Tutorial, a returning one the Kingdom.</summary>
     public class BootTests
     {
-        private static string NewDataFolder() => Path.Combine(Path.GetTempPath(), "sc-test-" + Path.GetRandomFileName());
+        internal static string NewDataFolder() => Path.Combine(Path.GetTempPath(), "sc-test-" + Path.GetRandomFileName());
 
-        private static bool InScene(string scene, GameState state) =>
+        internal static bool InScene(string scene, GameState state) =>
             SceneManager.GetActiveScene().name == scene && GameHost.CurrentState == state;
 
         /// <summary>Boots a new player in the folder, accepts the privacy policy and runs to the Tutorial.</summary>
@@ -48,7 +48,7 @@ namespace SiegeCastles.Tests
         }
 
         /// <summary>A new player ends the first-time experience and leaves the app (which saves); returns the gold.</summary>
-        private static int PlayThroughFirstTimeExperience(string data)
+        internal static int PlayThroughFirstTimeExperience(string data)
         {
             BootNewPlayerToTutorial(data);
             GenericManager<TutorialManager>.Instance.EndFirstTimeExperience();

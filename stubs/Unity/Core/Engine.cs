@@ -108,6 +108,7 @@ namespace UnityEngine.StandIn
             s_FrameCount = 0;
             s_TimeScale = 1f;
             QuitRequested = false;
+            Pointer.Reset();
             Scenes.Reset();
             PlayerPrefs.Unload();
         }
@@ -136,6 +137,7 @@ namespace UnityEngine.StandIn
                 }
             }
 
+            Pointer.NextFrame();
             RunStarts();
 
             // fixed step
