@@ -55,6 +55,7 @@ namespace SiegeCastles.Host
         private static readonly Dictionary<Type, (string field, string name)> s_inputFields = new Dictionary<Type, (string, string)>
         {
             [typeof(RedeemCodePopup)] = ("_inputField", "RedeemCodeInput"),
+            [typeof(ChallengePopup)] = ("_inputField", "ChallengeNameInput"),
         };
 
         /// <summary>Adds the buttons (and names the input field) of a popup of one of the game's popup types; others are left as they are.</summary>

@@ -60,6 +60,7 @@ namespace SiegeCastles.Host
             // DialogueManager finds its AvatarController on its own object.
             GameObject dialogue = GameHost.Make("DialogueManager");
             created = created.Concat(new Component[] { dialogue.AddComponent<AvatarController>(), dialogue.AddComponent<DialogueManager>() }).ToArray();
+            BuildStoryCanvas(dialogue);
             GameHost.Set(created.OfType<TranslationService>().Single(), "_translationMappings", new[]
             {
                 new TranslationAssetMapping { LanguageType = SystemLanguage.English, Asset = GameHost.Assets.Get<TextAsset>("English") },

@@ -62,6 +62,13 @@ namespace PlayFab
             }
         }
 
+        /// <summary>Sets a title data value of the title in the data folder, as the title's admin does (PlayFab's admin SetTitleData).</summary>
+        public static void SetTitleData(string key, string value)
+        {
+            State.TitleData[key] = value;
+            Save();
+        }
+
         /// <summary>Forgets the client session and the loaded state; the next call reads the state file again.</summary>
         public static void Reset()
         {
@@ -493,6 +500,8 @@ namespace PlayFab
         internal static Dictionary<string, string> GetTitleData(List<string> keys)
         {
             return Seed.TitleData
+                .Where(pair => !State.TitleData.ContainsKey(pair.Key))
+                .Concat(State.TitleData)
                 .Where(pair => keys == null || keys.Count == 0 || keys.Contains(pair.Key))
                 .ToDictionary(pair => pair.Key, pair => pair.Value);
         }

@@ -1,6 +1,6 @@
 // Stands in for the data a PlayFab title keeps on its servers: player accounts (logins, user data,
 // virtual currency, inventory, display name, tags, events), redeemed coupons, receipts, and the
-// matchmaking server's records. Kept as one JSON file in the engine's data folder; plus the seed
+// matchmaking server's records, and title data values set by the title's admin (over the seed's). Kept as one JSON file in the engine's data folder; plus the seed
 // data (title data, catalog, coupons, virtual currencies) read from the PlayFabData folder beside the program.
 using System;
 using System.Collections.Generic;
@@ -18,6 +18,7 @@ namespace PlayFab
         public List<string> IssuedReceipts = new List<string>();
         public Dictionary<string, string> UsedReceipts = new Dictionary<string, string>(); // transaction id -> PlayFabId
         public MatchmakingState Matchmaking = new MatchmakingState();
+        public Dictionary<string, string> TitleData = new Dictionary<string, string>(); // set by the title's admin, over the seed's
     }
 
     internal class StandInAccount

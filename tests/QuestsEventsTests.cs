@@ -1,0 +1,153 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using SiegeCastles.Host;
+using TMPro;
+using UnityEngine;
+using UnityEngine.StandIn;
+using UnityUtilities;
+using Xunit;
+
+namespace SiegeCastles.Tests
+{
+    /// <summary>Dialogues, quests, events, the gauntlet popup, the leaderboard and challenges, through the host.</summary>
+    public class QuestsEventsTests
+    {
+        /// <summary>A returning player (first-time experience ended, player data edited before the save) in the Kingdom.</summary>
+        private static string ReturningPlayerInKingdom(Action<PlayerData> edit = null)
+        {
+            string data = BootTests.NewDataFolder();
+            BootTests.BootNewPlayerToTutorial(data);
+            GenericManager<TutorialManager>.Instance.EndFirstTimeExperience();
+            edit?.Invoke(GenericManager<PlayerManager>.Instance.PlayerData);
+            Engine.SetApplicationFocus(false);
+            GameHost.Boot(data);
+            Assert.True(Engine.RunUntil(() => BootTests.InScene("Kingdom", GameState.Kingdom), 3000), "reached the Kingdom");
+            return data;
+        }
+
+        private static void Do(string line, int frames = 200)
+        {
+            bool done = false;
+            Assert.True(Engine.RunUntil(() => done = done || GameHost.Do(line), frames), line);
+            Engine.Run(3);
+        }
+
+        private static string Text(Component owner, string field) => ((TMP_Text)GameHost.Get(owner, field)).text;
+
+        // ------------------------------------------------------------------ dialogues
+
+        [Fact]
+        public void ADialogueShowsEachLineWithItsAvatarAndAPressAdvancesToTheEnd()
+        {
+            ReturningPlayerInKingdom();
+            DialogueManager dialogues = GenericManager<DialogueManager>.Instance;
+            var lines = new List<DialogueConfiguration.DialogueLine>();
+            dialogues.StartDialogue(DialogueType.QuestDialogueStarCaller1, line => lines.Add(line));
+            DialogueBox left = (DialogueBox)GameHost.Get(dialogues, "_leftDialogue");
+            DialogueAvatar leftAvatar = (DialogueAvatar)GameHost.Get(GenericManager<AvatarController>.Instance, "_leftAvatar");
+            Engine.Run(2);
+
+            var shown = new List<string> { left.Text.text };
+            Assert.True(leftAvatar.gameObject.activeSelf);
+            for (int i = 0; i < 4; i++)
+            {
+                Do("press");
+                shown.Add(left.Text.text);
+            }
+
+            Assert.Equal(new[] { "Quest Dialogue Star Caller Battle 1 Line 1", "Quest Dialogue Star Caller Battle 1 Line 2", "Quest Dialogue Star Caller Battle 1 Line 3", "Quest Dialogue Star Caller Battle 1 Line 4", "" }, shown);
+            Assert.Equal(5, lines.Count);
+            Assert.Null(lines[4]);
+            Assert.False(dialogues.DialogueRunning);
+            Assert.False(leftAvatar.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void EveryDialogueTheCodeStartsIsShippedWithEnglishLinesAndKnownAvatars()
+        {
+            ReturningPlayerInKingdom();
+            DialogueManager dialogues = GenericManager<DialogueManager>.Instance;
+            AvatarController avatars = GenericManager<AvatarController>.Instance;
+            foreach (DialogueType type in Enum.GetValues(typeof(DialogueType)).Cast<DialogueType>().Where(t => t != DialogueType.Undefined))
+            {
+                DialogueConfiguration dialogue = Assert.Single(dialogues.Dialogues, d => d.DialogueType == type);
+                Assert.NotEmpty(dialogue.DialogueLines);
+                foreach (DialogueConfiguration.DialogueLine line in dialogue.DialogueLines)
+                {
+                    Assert.NotEqual("Missing localization", TranslationService.Instance.Get(line.LineKey));
+                    Assert.True(line.CharacterAvatar == Avatar.PlayerAvatar || avatars.GetDialogueAvatarDataOrDefault(line.CharacterAvatar) != null, $"{type}: {line.CharacterAvatar}");
+                }
+            }
+        }
+
+        // ------------------------------------------------------------------ quests
+
+        [Fact]
+        public void APlayerStartsTheQuestFromTheTrackerWithItsFragmentsAndGoesToItsFirstBattle()
+        {
+            ReturningPlayerInKingdom(player =>
+            {
+                player.PlayerLevel = 2;
+                player.QuestFragmentsOwned.Add(new QuestFragmentPossession { FragmentType = QuestFragmentType.StarCallerUnlock, Amount = 3 });
+            });
+            QuestManager quests = GenericManager<QuestManager>.Instance;
+
+            Do("OnToggleQuestSummary");
+            QuestSummaryRow row = UnityEngine.Object.FindObjectOfType<QuestSummaryRow>();
+            Assert.Equal("Quest Title Star Caller Unlock", Text(row, "_questTitle"));
+            Do("OnQuestSummaryRowTapped");
+            QuestDetailPanel detail = UnityEngine.Object.FindObjectOfType<QuestDetailPanel>();
+            Assert.Equal("Quest Detail Stage Button Start Quest", detail.QuestAdvanceButtonText.text);
+
+            Do("OnAdvanceQuestPressed");
+            Assert.Equal(QuestStatus.Started, quests.GetQuestStatus(QuestIdentifier.StarCallerUnlock));
+            Assert.Equal(0, quests.GetFragmentsOwned(QuestFragmentType.StarCallerUnlock));
+            Assert.Equal("Quest Detail Stage Button Battle", detail.QuestAdvanceButtonText.text);
+            Assert.Equal("1/2", Text(row, "_progressText"));
+
+            Do("OnAdvanceQuestPressed");
+            Assert.Equal(QuestIdentifier.StarCallerUnlock, GenericManager<PlayerManager>.Instance.ActiveBattleQuest);
+            Assert.True(Engine.RunUntil(() => GameHost.CurrentState == GameState.BeginBattle, 200), "left the Kingdom for the quest battle");
+        }
+
+        [Fact]
+        public void AQuestStartsWithItsLevelAndFragmentsAndCompletesAfterItsStages()
+        {
+            ReturningPlayerInKingdom();
+            QuestManager quests = GenericManager<QuestManager>.Instance;
+            PlayerData player = GenericManager<PlayerManager>.Instance.PlayerData;
+            const QuestIdentifier quest = QuestIdentifier.StarCallerUnlock;
+            const QuestFragmentType fragment = QuestFragmentType.StarCallerUnlock;
+
+            // Level 1: not listed, cannot start.
+            quests.RefreshQuests();
+            Assert.Empty(quests.GetTrackedQuests());
+            Assert.False(quests.CanStartQuest(quest));
+
+            // Level 2: listed; fragments still wanted, so chests drop them.
+            player.PlayerLevel = 2;
+            quests.RefreshQuests();
+            Assert.Single(quests.GetTrackedQuests());
+            Assert.False(quests.CanStartQuest(quest));
+            Assert.True(quests.ShouldDropFragmentsFromChest());
+            Assert.False(quests.UpdateFragments(fragment, -1));
+            for (int i = 0; i < 3; i++)
+            {
+                GameHost.Assets.Get<FragmentReward>("Reward_StarCallerFragment").AddRewardToInventory();
+            }
+            Assert.False(quests.ShouldDropFragmentsFromChest());
+            Assert.True(quests.CanStartQuest(quest));
+
+            quests.AdvanceQuest(quest);
+            Assert.Equal(0, quests.GetFragmentsOwned(fragment));
+            Assert.False(quests.CanStartQuest(quest));
+            Assert.False(quests.CanCompleteQuest(quest));
+
+            // Two stages won (as the quest battles advance it), then it can be completed.
+            quests.AdvanceQuest(quest);
+            quests.AdvanceQuest(quest);
+            Assert.True(quests.CanCompleteQuest(quest));
+        }
+    }
+}
