@@ -14,17 +14,27 @@ namespace SiegeCastles.Tests
     public class QuestsEventsTests
     {
         /// <summary>A returning player (first-time experience ended, player data edited before the save) in the Kingdom.</summary>
-        private static string ReturningPlayerInKingdom(Action<PlayerData> edit = null)
+        private static string ReturningPlayerInKingdom(Action<PlayerData> edit = null, string eventJson = null)
         {
             string data = BootTests.NewDataFolder();
             BootTests.BootNewPlayerToTutorial(data);
             GenericManager<TutorialManager>.Instance.EndFirstTimeExperience();
             edit?.Invoke(GenericManager<PlayerManager>.Instance.PlayerData);
             Engine.SetApplicationFocus(false);
+            if (eventJson != null)
+            {
+                PlayFab.PlayFabStandInServer.SetTitleData("Event", eventJson);
+            }
             GameHost.Boot(data);
             Assert.True(Engine.RunUntil(() => BootTests.InScene("Kingdom", GameState.Kingdom), 3000), "reached the Kingdom");
             return data;
         }
+
+        /// <summary>The title data "Event" holding the shipped Halloween event with these changes.</summary>
+        private static string Event(string start = "2026-10-24T00:00:00", string end = "2099-12-31T00:00:00", string minimumVersion = "1.7.0") =>
+            "{\"Events\":[{\"Id\":\"Halloween2026\",\"EventID\":\"Halloween\",\"MinimumClientVersion\":\"" + minimumVersion + "\",\"EventActive\":true,\"GauntletActive\":true," +
+            "\"EventPopupSettings\":{\"ShowPopup\":true,\"PopupFrequencyHours\":24,\"HideIfOwnedAnyItemIDs\":[]},\"StartTimestamp\":\"" + start + "\",\"EndTimestamp\":\"" + end + "\"," +
+            "\"StaticProductID\":\"\",\"StoreEventCategoryRules\":[]}]}";
 
         private static void Do(string line, int frames = 200)
         {
@@ -148,6 +158,61 @@ namespace SiegeCastles.Tests
             quests.AdvanceQuest(quest);
             quests.AdvanceQuest(quest);
             Assert.True(quests.CanCompleteQuest(quest));
+        }
+    
+        // ------------------------------------------------------------------ events
+
+        [Fact]
+        public void AnActiveEventShowsItsPopupOnEnteringTheKingdomWhoseStoreButtonOpensTheStoreOncePerFrequency()
+        {
+            ReturningPlayerInKingdom(eventJson: Event());
+            EventPopup popup = ((EventPopup[])GameHost.Get(GenericManager<PopupManager>.Instance, "_eventPopups"))[0];
+            Engine.Run(5);
+            Assert.True(popup.gameObject.activeSelf);
+
+            Do("OpenStore");
+            Assert.True(Engine.RunUntil(() => GameHost.CurrentState == GameState.Store, 300), "the store opened");
+            Assert.False(popup.gameObject.activeSelf);
+            Assert.Equal(TimeManager.GetCurrentTime().Date, GenericManager<PlayerManager>.Instance.PlayerData.LastTimeShowedEventPopup.Date);
+
+            Do("BackToKingdom");
+            Assert.True(Engine.RunUntil(() => GameHost.CurrentState == GameState.Kingdom, 300), "back in the Kingdom");
+            Engine.Run(5);
+            Assert.False(popup.gameObject.activeSelf); // shown less than PopupFrequencyHours ago
+        }
+
+        [Fact]
+        public void AnEventIsActiveInsideItsWindowForClientsOfItsVersionAndItsPopupWaitsForItsFrequency()
+        {
+            ReturningPlayerInKingdom();
+            EventManager events = GenericManager<EventManager>.Instance;
+            EventPopup popup = ((EventPopup[])GameHost.Get(GenericManager<PopupManager>.Instance, "_eventPopups"))[0];
+            Assert.Null(events.GetActiveEvent()); // the shipped Halloween event has ended
+            Assert.False(popup.gameObject.activeSelf);
+
+            GameEvent Parse(string json) => Newtonsoft.Json.JsonConvert.DeserializeObject<EventWrapper>(json).Events[0];
+            Assert.True(events.IsEventActive(Parse(Event())));
+            Assert.False(events.IsEventActive(Parse(Event(start: "2099-01-01T00:00:00"))));
+            Assert.False(events.IsEventActive(Parse(Event(end: "2026-11-07T00:00:00"))));
+            Assert.True(events.IsEventActive(Parse(Event(minimumVersion: "1.6.9"))));
+            Assert.False(events.IsEventActive(Parse(Event(minimumVersion: "1.8.0"))));
+            Assert.False(events.IsEventActive(Parse(Event(minimumVersion: ""))));
+            Assert.False(events.IsEventActive(Parse(Event(minimumVersion: "one"))));
+            GameEvent debug = Parse(Event(end: "2026-11-07T00:00:00"));
+            debug.DebugActive = true;
+            Assert.True(events.IsEventActive(debug));
+
+            PlayFab.PlayFabStandInServer.SetTitleData("Event", Event());
+            GenericManager<PlayFabManager>.Instance.GetTitleData(null); // as the next login's title data would
+            Engine.Run(10);
+            events.Initialize();
+            PlayerData player = GenericManager<PlayerManager>.Instance.PlayerData;
+            player.LastTimeShowedEventPopup = TimeManager.GetCurrentTime().AddHours(-23);
+            events.ShowEventPopup();
+            Assert.False(popup.gameObject.activeSelf);
+            player.LastTimeShowedEventPopup = TimeManager.GetCurrentTime().AddHours(-25);
+            events.ShowEventPopup();
+            Assert.True(popup.gameObject.activeSelf);
         }
     }
 }
