@@ -6,6 +6,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.StandIn;
 using UnityUtilities;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace SiegeCastles.Tests
@@ -14,7 +15,7 @@ namespace SiegeCastles.Tests
     public class QuestsEventsTests
     {
         /// <summary>A returning player (first-time experience ended, player data edited before the save) in the Kingdom.</summary>
-        private static string ReturningPlayerInKingdom(Action<PlayerData> edit = null, string eventJson = null)
+        private static string ReturningPlayerInKingdom(Action<PlayerData> edit = null, string eventJson = null, bool rival = false)
         {
             string data = BootTests.NewDataFolder();
             BootTests.BootNewPlayerToTutorial(data);
@@ -25,9 +26,32 @@ namespace SiegeCastles.Tests
             {
                 PlayFab.PlayFabStandInServer.SetTitleData("Event", eventJson);
             }
+            if (rival)
+            {
+                AddRival(data);
+            }
             GameHost.Boot(data);
             Assert.True(Engine.RunUntil(() => BootTests.InScene("Kingdom", GameState.Kingdom), 3000), "reached the Kingdom");
             return data;
+        }
+
+        /// <summary>Another player on the servers: an account named Rival4321 whose castle (a copy of the player's) is in the leaderboard.</summary>
+        private static void AddRival(string data)
+        {
+            string path = System.IO.Path.Combine(data, "playfab-state.json");
+            JObject state = JObject.Parse(System.IO.File.ReadAllText(path));
+            const string id = "5EC0ND0000000001";
+            state["Accounts"][id] = new JObject { ["PlayFabId"] = id, ["Created"] = "2026-12-01T00:00:00Z", ["CustomId"] = "rival", ["DisplayName"] = "Rival4321" };
+            JObject matchmaking = (JObject)state["Matchmaking"];
+            JObject rival = (JObject)((JProperty)matchmaking["Players"].First).Value.DeepClone();
+            rival["PlayerId"] = matchmaking["NextPlayerId"];
+            rival["PlayerIdentifier"] = id;
+            rival["DisplayName"] = "Rival4321";
+            rival["PowerScore"] = 350;
+            rival["WinStreak"] = 4;
+            matchmaking["Players"][id] = rival;
+            matchmaking["NextPlayerId"] = (int)matchmaking["NextPlayerId"] + 1;
+            System.IO.File.WriteAllText(path, state.ToString());
         }
 
         /// <summary>The title data "Event" holding the shipped Halloween event with these changes.</summary>
@@ -213,6 +237,52 @@ namespace SiegeCastles.Tests
             player.LastTimeShowedEventPopup = TimeManager.GetCurrentTime().AddHours(-25);
             events.ShowEventPopup();
             Assert.True(popup.gameObject.activeSelf);
+        }
+    
+        // ------------------------------------------------------------------ leaderboard and challenges
+
+        [Fact]
+        public void TheLeaderboardListsThePlayersAndARowOffersTheChallengeThatStartsTheBattle()
+        {
+            ReturningPlayerInKingdom(rival: true);
+
+            Do("GoToLeaderboard");
+            Do("ToggleLeaderboardPanel");
+            Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectsOfType<LeaderboardEntryRowBehaviour>().Length == 2, 100), "two rows");
+            LeaderboardEntryRowBehaviour[] rows = UnityEngine.Object.FindObjectsOfType<LeaderboardEntryRowBehaviour>().OrderBy(row => row.Rank).ToArray();
+            Assert.Equal(new[] { "Rival4321", "Player 1" }, rows.Select(row => Text(row, "_nameText")));
+            Assert.Equal(new[] { "4", "0" }, rows.Select(row => Text(row, "_winStreakText")));
+            Assert.StartsWith("Week ", ((TMP_Text)GameHost.Get(UnityEngine.Object.FindObjectOfType<LeaderboardTabController>(), "_titleRowTitle")).text);
+
+            Do("OnChallengeClicked"); // the player's own row cannot be challenged
+            ChallengePopup challenge = GenericManager<PopupManager>.Instance.ChallengePopup;
+            Assert.True(Engine.RunUntil(() => challenge.gameObject.activeSelf, 100), "the challenge popup opened");
+            Assert.Equal("Rival4321", challenge.InputField.text);
+            Assert.Equal("5EC0ND0000000001", GenericManager<MatchmakingManager>.Instance.CachedOpponent.PlayerPlayFabId);
+
+            Do("LoadBattle");
+            Assert.Equal(NextGameState.ToChallenge, GenericManager<StateManager>.Instance.NextState);
+            Assert.True(Engine.RunUntil(() => GameHost.CurrentState == GameState.BeginBattle, 200), "left the Kingdom for the challenge");
+        }
+
+        [Fact]
+        public void AChallengeByNameFindsThatPlayerAndANameNobodyHasGivesTheGamesError()
+        {
+            ReturningPlayerInKingdom(rival: true);
+            ChallengePopup challenge = GenericManager<PopupManager>.Instance.ChallengePopup;
+            challenge.ShowPopup(); // as the castle building screen's challenge button opens it
+
+            Do("type ChallengeNameInput Nobody1234");
+            Do("LoadBattle");
+            ErrorMessagePopup error = GenericManager<PopupManager>.Instance.ErrorMessagePopup;
+            Assert.True(Engine.RunUntil(() => error.gameObject.activeSelf, 100), "the error popup opened");
+            Assert.Equal("Challenge Player Not Found", Text(error, "_displayMessage"));
+            Assert.Null(GenericManager<MatchmakingManager>.Instance.CachedOpponent);
+
+            Do("type ChallengeNameInput Rival4321");
+            Do("LoadBattle");
+            Assert.True(Engine.RunUntil(() => GenericManager<StateManager>.Instance.NextState == NextGameState.ToChallenge, 100), "the challenge starts");
+            Assert.Equal("Rival4321", GenericManager<MatchmakingManager>.Instance.CachedOpponent.ThirdPartyName);
         }
     }
 }
