@@ -299,7 +299,7 @@ namespace SiegeCastles
             for (var i = 0; i < Castles.Length; i++)
             {
                 var castle = Castles[i];
-                var resultStateForOpponent = castle == Castles[0] ? BattleResultState.Victory : BattleResultState.Defeat;
+                var resultStateForOpponent = castle == Castles[0] ? BattleResultState.Defeat : BattleResultState.Victory;
                 var time = 3f;
 
                 if (castle.ThroneRoom.Destroyed)
