@@ -11,6 +11,7 @@ namespace SiegeCastles.Host
             Engine.RegisterScene("LoadScene", BuildLoadScene);
             Engine.RegisterScene("Tutorial", BuildTutorial);
             Engine.RegisterScene("Kingdom", BuildKingdom);
+            Engine.RegisterScene("AutoBattle", BuildAutoBattle);
         }
     }
 }

@@ -1,0 +1,123 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+namespace SiegeCastles.Host
+{
+    /// <summary>
+    /// The host's view of a battle, printed to the log (the game itself logs none of it): the battle states, each shot
+    /// (a projectile the game adds to a castle's flying projectiles), each room's loss of hit points, destroyed rooms,
+    /// lost weapons and the result. It only reads the game's state.
+    /// </summary>
+    public class BattleLog : MonoBehaviour
+    {
+        private readonly HashSet<Projectile> _shots = new HashSet<Projectile>();
+        private readonly Dictionary<CastleRoomBase, float> _roomHP = new Dictionary<CastleRoomBase, float>();
+        private readonly Dictionary<Castle, int> _weapons = new Dictionary<Castle, int>();
+        private BattleState _battleState = BattleState.Countdown;
+        private BattleResultState _result = BattleResultState.NotDefined;
+        private bool _shown;
+        private int[] _progress;
+
+        /// <summary>The battle end screen's result and win streak texts, and what the battle gave the player.</summary>
+        private void LogBattleEndScreen()
+        {
+            if (_shown)
+            {
+                return;
+            }
+            _shown = true;
+            GameObject end = GameObject.Find("BattleEndCanvas");
+            foreach (string name in new[] { "BattleResultText", "WinStreakText" })
+            {
+                Transform text = end != null ? end.transform.Find(name) ?? end.transform.Find("RewardContent/" + name) : null;
+                if (text != null)
+                {
+                    Debug.Log($"[battle] {name}: {text.GetComponent<TMPro.TextMeshProUGUI>().text}");
+                }
+            }
+            int[] now = Progress();
+            Debug.Log($"[battle] rewards: chest points {now[0]} (+{now[0] - _progress[0]}), experience {now[1]} (+{now[1] - _progress[1]}), " +
+                      $"gold {now[2]} (+{now[2] - _progress[2]}), gems {now[3]} (+{now[3] - _progress[3]}); win streak {now[4]}, matches played {now[5]}");
+        }
+
+        private static int[] Progress()
+        {
+            PlayerResourceData resources = PlayerManager.Instance.PlayerResourceData;
+            return new[]
+            {
+                resources.ChestPoints, resources.Experience, resources.Gold, resources.Gems,
+                PlayerManager.Instance.PlayerData.WinStreak, SaveLoadManager.Instance.CurrentPlayerData.MatchesPlayed,
+            };
+        }
+
+        private static string Side(BattleManagerBase battle, Castle castle) => castle == battle.Castles[0] ? "A" : "B";
+
+        private void LateUpdate()
+        {
+            BattleManagerBase battle = BattleManagerBase.Instance;
+            if (battle == null || battle.Castles[0] == null || battle.Castles[1] == null)
+            {
+                return;
+            }
+            if (battle.BattleState != _battleState)
+            {
+                _battleState = battle.BattleState;
+                if (_battleState == BattleState.OnBattle)
+                {
+                    _progress = Progress();
+                }
+                Debug.Log($"[battle] {_battleState}");
+            }
+            if (battle.BattleResultState != _result)
+            {
+                _result = battle.BattleResultState;
+                Debug.Log($"[battle] result {_result}");
+            }
+            if (_battleState == BattleState.BattleOver || _battleState == BattleState.BattleOverExit)
+            {
+                LogBattleEndScreen();
+                return;
+            }
+            _shown = false;
+            if (_battleState != BattleState.OnBattle && _battleState != BattleState.BeginBattleOver)
+            {
+                return;
+            }
+            foreach (Castle castle in battle.Castles)
+            {
+                string side = Side(battle, castle);
+                foreach (Projectile shot in castle.FlyingCatapultProjectiles.Concat(castle.FlyingBallistaProjectiles)
+                             .Concat(castle.FlyingCannonProjectiles).Concat(castle.FlyingTrebuchetProjectiles))
+                {
+                    if (shot != null && _shots.Add(shot))
+                    {
+                        Debug.Log($"[battle] {side} fires {shot.name} from x={shot.transform.position.x:0.0}");
+                    }
+                }
+                foreach (CastleRoomBase room in castle.Rooms.ToArray())
+                {
+                    if (room == null || room.RoomData == null)
+                    {
+                        continue;
+                    }
+                    float hp = room.RoomHP;
+                    if (_roomHP.TryGetValue(room, out float before) && before - hp >= 1f)
+                    {
+                        string what = room.RoomData.RoomInterior == RoomInterior.KingsRoom ? "throne room" : room.RoomData.RoomBlockType.ToString();
+                        Debug.Log($"[battle] {side} {what} ({room.RoomData.Y},{room.RoomData.X}) HP {before:0} -> {hp:0}{(hp <= 0f ? " destroyed" : "")}");
+                    }
+                    if (!_roomHP.ContainsKey(room) || before - hp >= 1f)
+                    {
+                        _roomHP[room] = hp;
+                    }
+                }
+                if (_weapons.TryGetValue(castle, out int weapons) && castle.RemainingWeapons < weapons)
+                {
+                    Debug.Log($"[battle] {side} lost a weapon, {castle.RemainingWeapons} left");
+                }
+                _weapons[castle] = castle.RemainingWeapons;
+            }
+        }
+    }
+}
