@@ -103,5 +103,72 @@ namespace SiegeCastles.Tests
             Assert.Equal(1, GenericManager<SaveLoadManager>.Instance.CurrentPlayerData.MatchesPlayed);
             Assert.Equal(result == BattleResultState.Victory ? 1 : 0, Player.WinStreak);
         }
+
+        /// <summary>Stops both AIs, so that only the test's blow decides the battle.</summary>
+        private static void HoldFire()
+        {
+            foreach (AIPlayerAgentBeta agent in Object.FindObjectsOfType<AIPlayerAgentBeta>())
+            {
+                agent.Active = false;
+            }
+        }
+
+        private static void DestroyThrone(Castle castle) =>
+            castle.Rooms.Single(room => room.RoomData.RoomInterior == RoomInterior.KingsRoom).RoomHP = 0f;
+
+        private static void DestroyWeapons(Castle castle)
+        {
+            foreach (TowerWeaponBase weapon in castle.Weapons.Where(weapon => weapon != null && weapon.gameObject.activeInHierarchy))
+            {
+                weapon.DealDamage(100000f);
+            }
+        }
+
+        /// <summary>
+        /// The end conditions, the draw rules (GameIsDraw within the 3 s leniency) and the rewards of each result: a lost throne
+        /// or a castle without offence gives the other side the win; both thrones, both offences, or the winner's own throne lost
+        /// during the leniency, a draw. Chest points: the battle's 6 spirit points × 4 on a victory, × 0.5 on a draw, × 0.25 on
+        /// a defeat; experience 2, 0.2 and 0.1 of the power ratio's share (so a draw earns a tenth and a defeat a twentieth of a victory's); the win streak grows only on a victory.
+        /// </summary>
+        [Theory]
+        [InlineData("opponent throne", BattleResultState.Victory, 24)]
+        [InlineData("player throne", BattleResultState.Defeat, 2)]
+        [InlineData("opponent weapons", BattleResultState.Victory, 24)]
+        [InlineData("player weapons", BattleResultState.Defeat, 2)]
+        [InlineData("both thrones", BattleResultState.Draw, 3)]
+        [InlineData("both weapons", BattleResultState.Draw, 3)]
+        [InlineData("opponent weapons, then the player's throne within the leniency", BattleResultState.Draw, 3)]
+        [InlineData("player weapons, then the opponent's throne within the leniency", BattleResultState.Draw, 3)]
+        public void EndConditionsDecideTheResultAndItsRewards(string blow, BattleResultState expected, int chestPointsGained)
+        {
+            ReturningPlayerInTheKingdom();
+            int chestPoints = Resources.ChestPoints;
+            GoToAutoBattle();
+            HoldFire();
+            Player.WinStreak = 2;
+            Castle player = Battle.Castles[0], opponent = Battle.Castles[1];
+
+            switch (blow)
+            {
+                case "opponent throne": DestroyThrone(opponent); break;
+                case "player throne": DestroyThrone(player); break;
+                case "opponent weapons": DestroyWeapons(opponent); break;
+                case "player weapons": DestroyWeapons(player); break;
+                case "both thrones": DestroyThrone(opponent); DestroyThrone(player); break;
+                case "both weapons": DestroyWeapons(opponent); DestroyWeapons(player); break;
+                case "opponent weapons, then the player's throne within the leniency": DestroyWeapons(opponent); Engine.Run(45); DestroyThrone(player); break;
+                case "player weapons, then the opponent's throne within the leniency": DestroyWeapons(player); Engine.Run(45); DestroyThrone(opponent); break;
+            }
+            RunToBattleOver();
+
+            Assert.Equal(expected, Battle.BattleResultState);
+            Assert.Equal(chestPoints + chestPointsGained, Resources.ChestPoints);
+            ResourceManager resources = GenericManager<ResourceManager>.Instance;
+            int gained = resources.ExperienceGainedFromBattle(expected, player.GetPowerScore(), opponent.GetPowerScore());
+            int victory = resources.ExperienceGainedFromBattle(BattleResultState.Victory, player.GetPowerScore(), opponent.GetPowerScore());
+            float share = expected == BattleResultState.Victory ? 1f : expected == BattleResultState.Draw ? 0.1f : 0.05f;
+            Assert.InRange(gained, victory * share - 1f, victory * share + 1f);
+            Assert.Equal(expected == BattleResultState.Victory ? 3 : 0, Player.WinStreak);
+        }
     }
 }
