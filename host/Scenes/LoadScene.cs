@@ -65,6 +65,7 @@ namespace SiegeCastles.Host
                 new TranslationAssetMapping { LanguageType = SystemLanguage.English, Asset = GameHost.Assets.Get<TextAsset>("English") },
             });
 
+            BuildStorePopups(created.OfType<PopupManager>().Single());
             foreach (Component component in new Component[] { start, migrations, state }.Concat(created))
             {
                 GameHost.Fill(component);

@@ -271,9 +271,8 @@ namespace SiegeCastles.Host
             // Store (GameState.BeginStore/Store/ExitStore).
             Canvas storeCanvas = UiRoot("StoreCanvas");
             StoreManager store = GameHost.Make("StoreManager").AddComponent<StoreManager>();
-            store.StoreUiController = InactivePanel<StoreUIController>("StoreUI", storeCanvas.transform);
+            store.StoreUiController = BuildStore(storeCanvas.transform, store);
             GameHost.Set(store, "_kingdomManager", kingdomRoot);
-            GameHost.MakeButton("BackToKingdom", store.StoreUiController.transform, store.BackToKingdom);
 
             // The building mode's return button and the tutorial finger canvas, used by the first-time tutorial.
             Canvas buildingInventoryCanvas = UiRoot("BuildingInventoryCanvas");

@@ -1,5 +1,6 @@
 // Stand-in for Unity IAP's local receipt validation (UnityEngine.Purchasing.Security): it accepts only receipts
-// that the billing stand-in issued (same bytes, valid signature, same app id) and throws IAPSecurityException otherwise.
+// that the billing stand-in issued (same bytes, valid signature, same app id) and throws IAPSecurityException otherwise;
+// and for the key classes Unity IAP's obfuscator generates into the project (GooglePlayTangle, AppleTangle).
 using System;
 
 namespace UnityEngine.Purchasing.Security
@@ -42,5 +43,19 @@ namespace UnityEngine.Purchasing.Security
                 throw new InvalidBundleIdException($"Receipt is for app {packageName}, not {_appBundleId}");
             }
         }
+    }
+
+    /// <summary>
+    /// The store keys that Unity IAP's obfuscator writes into the project (GooglePlayTangle, AppleTangle) for the validator.
+    /// The stand-in store signs its receipts with a key of its own, so the keys handed on here are empty.
+    /// </summary>
+    public static class GooglePlayTangle
+    {
+        public static byte[] Data() => new byte[0];
+    }
+
+    public static class AppleTangle
+    {
+        public static byte[] Data() => new byte[0];
     }
 }

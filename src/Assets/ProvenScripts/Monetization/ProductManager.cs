@@ -67,6 +67,7 @@ namespace SiegeCastles
             }
 
             _apprienManager = new ApprienManager(GetApplicationId(), GetApprienIntegrationType(), _apprienConfiguration.Token);
+            _purchaseValidator = new CrossPlatformValidator(GooglePlayTangle.Data(), AppleTangle.Data(), GetApplicationId());
             UnityPurchasing.Initialize(this, _storeProducts);
 
             for (int i = 0; i < StoreData.StoreProducts.Count; i++)

@@ -89,6 +89,7 @@ namespace SiegeCastles
 
         public void Show(bool value)
         {
+            gameObject.SetActive(value);
         }
 
         public void SetProductID(string productID)
