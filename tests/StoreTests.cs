@@ -95,6 +95,7 @@ namespace SiegeCastles.Tests
             Assert.Equal("<sprite=31> 20", Text("Pressed_WoodBlock5", "ButtonText"));
             Assert.Equal("<sprite=31> 50", Text("Pressed_Class1", "ButtonText"));
             Assert.Equal("Owned", Text("Pressed_AvatarHoodedQueen1", "ButtonText"));
+            Assert.False(GameHost.Tap("Pressed_AvatarHoodedQueen1"));
 
             Press("BackToKingdom");
             Assert.True(Engine.RunUntil(() => GameHost.CurrentState == GameState.Kingdom, 300), "back in the Kingdom");
@@ -205,6 +206,7 @@ namespace SiegeCastles.Tests
             Assert.True(Engine.RunUntil(() => Player.OwnedAvatars.Contains(AvatarType.HoodedQueen1), 100), "avatar granted");
             Assert.Equal(gems - 30, Gems);
             Assert.Equal("Owned", Text("Pressed_AvatarHoodedQueen1", "ButtonText"));
+            Assert.False(GameHost.Tap("Pressed_AvatarHoodedQueen1"));
 
             Press("Pressed_IslandAutumnTheme");
             Engine.Run(5);
@@ -286,6 +288,40 @@ namespace SiegeCastles.Tests
             Assert.False(Starts());
             bundle.TimeFromFirstLoginToOffer = "00:00:00";
             Assert.True(Starts());
+        }
+
+        [Fact]
+        public void ChestBoughtWithGemsGrantsThreeRewardsAndTheAdChestOfferWaitsForItsAdsAndCooldown()
+        {
+            BootReturningPlayerToKingdom();
+            OpenStore();
+            int gems = Gems;
+            Chest chest = ChestViewManager.Instance.Chest;
+
+            Press("Pressed_Class1");
+            Press("Confirm");
+            Assert.True(Engine.RunUntil(() => chest.IsPurchased, 100), "chest bought");
+            Assert.Equal(gems - 50, Gems);
+            Assert.All(chest.RewardSlots, slot => Assert.NotEqual("", slot._rewardNameText.GetComponent<TextMeshProUGUI>().text));
+
+            StoreData store = GenericManager<SaveLoadManager>.Instance.CurrentStoreData;
+            Assert.False(GameHost.Tap("Purchase")); // no ads watched yet
+            store.ChestOfferViewedAds = Constants.Reference.AdsPerChestOffer;
+            Engine.Run(2);
+            Press("Purchase");
+            Assert.Equal(0, store.ChestOfferViewedAds);
+            Assert.False(Shown("Purchase")); // cooling down
+            try
+            {
+                TimeManager.CheatedHours = Constants.Reference.ChestOfferCooldown + 1;
+                Engine.Run(2);
+                Assert.True(Shown("Purchase"));
+                Assert.False(GameHost.Tap("Purchase"));
+            }
+            finally
+            {
+                TimeManager.CheatedHours = 0;
+            }
         }
     }
 }
