@@ -13,7 +13,7 @@ namespace SiegeCastles.Host
     /// holds. Each buy button is named after the method it calls and the product it buys: "OnButtonClicked_HardCurrencyPackSmall1"
     /// (a real-money product or bundle), "OnButtonClicked_SoftCurrencyOffer" (the limited gold offer), "Pressed_WoodT1" (a gold item),
     /// "Pressed_WoodBlock5" (a gem item), "Pressed_Class1" (a chest bought with gems), "Purchase" (the ad chest offer);
-    /// the popups' buttons are "Confirm", "Cancel" (PaymentConfirmationPopup), "OpenStore" and "Show" (BundleOfferPopup, Show(false)).
+    /// the popups' buttons are those host/Popups.cs names ("Confirm", "Cancel", "Close"; "OpenStore").
     /// </summary>
     public static partial class Scenes
     {
@@ -80,11 +80,10 @@ namespace SiegeCastles.Host
             confirmationObject.SetActive(false);
             PaymentConfirmationPopup confirmation = confirmationObject.AddComponent<PaymentConfirmationPopup>();
             GameHost.Set(confirmation, "_confirmText", Text("ConfirmText", confirmationObject.transform));
-            confirmation.ConfirmButton = GameHost.MakeButton("Confirm", confirmationObject.transform, confirmation.Confirm);
-            GameHost.MakeButton("Cancel", confirmationObject.transform, confirmation.Cancel);
             confirmation._hCItem = PaymentItem("HardCurrencyItem", CurrencyType.Hard, confirmationObject.transform);
             confirmation._sCItem = PaymentItem("SoftCurrencyItem", CurrencyType.Soft, confirmationObject.transform);
             confirmation._sRItem = PaymentItem("ScrapItem", CurrencyType.Scrap, confirmationObject.transform);
+            Popups.AddButtons(confirmation);
             GameHost.Set(popups, "paymentConfirmationPopup", confirmation);
 
             GameObject offerObject = GameHost.Make("BundleOfferPopup", popups.transform, ui: true);
@@ -96,8 +95,7 @@ namespace SiegeCastles.Host
             GameHost.Set(offer, "_remainingTime", Text("RemainingTime", offerObject.transform));
             GameHost.Set(offer, "_description", Text("Description", offerObject.transform));
             GameHost.Set(offer, "_tierFrames", TierFrames());
-            GameHost.MakeButton("OpenStore", offerObject.transform, offer.OpenStore);
-            GameHost.MakeButton("Show", offerObject.transform, () => offer.Show(false));
+            Popups.AddButtons(offer);
             GameHost.Set(popups, "bundleOfferPopup", offer);
         }
 
