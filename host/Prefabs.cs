@@ -29,6 +29,7 @@ namespace SiegeCastles.Host
             Scenes.RegisterKingdomPrefabs();
             Scenes.RegisterQuestPrefabs();
             RoomPrefabs.Register();
+            Scenes.RegisterBattlePrefabs();
         }
     }
 }
