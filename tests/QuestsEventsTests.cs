@@ -194,7 +194,7 @@ namespace SiegeCastles.Tests
             Engine.Run(5);
             Assert.True(popup.gameObject.activeSelf);
 
-            Do("OpenStore");
+            Do("press PopupManager/popupCanvas/EventPopup_Halloween/OpenStore"); // the store's bundle offer may show its own OpenStore
             Assert.True(Engine.RunUntil(() => GameHost.CurrentState == GameState.Store, 300), "the store opened");
             Assert.False(popup.gameObject.activeSelf);
             Assert.Equal(TimeManager.GetCurrentTime().Date, GenericManager<PlayerManager>.Instance.PlayerData.LastTimeShowedEventPopup.Date);

@@ -283,7 +283,5 @@ namespace SiegeCastles.Host
         /// <summary>Tier frames by tier (0 to 5).</summary>
         private static Sprite[] TierFrames() =>
             Enumerable.Range(0, 6).Select(tier => (Sprite)AssetLoader.BlankArt(typeof(Sprite), "TierFrame" + tier)).ToArray();
-
-        private static TextMeshProUGUI Text(string name, Transform parent) => GameHost.Make(name, parent, ui: true).AddComponent<TextMeshProUGUI>();
     }
 }
