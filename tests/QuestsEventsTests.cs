@@ -15,7 +15,7 @@ namespace SiegeCastles.Tests
     public class QuestsEventsTests
     {
         /// <summary>A returning player (first-time experience ended, player data edited before the save) in the Kingdom.</summary>
-        private static string ReturningPlayerInKingdom(Action<PlayerData> edit = null, string eventJson = null, bool rival = false)
+        private static string ReturningPlayerInKingdom(Action<PlayerData> edit = null, string eventJson = null, bool rival = false, double? gauntletHoursAgo = null)
         {
             string data = BootTests.NewDataFolder();
             BootTests.BootNewPlayerToTutorial(data);
@@ -29,6 +29,10 @@ namespace SiegeCastles.Tests
             if (rival)
             {
                 AddRival(data);
+            }
+            if (gauntletHoursAgo.HasValue)
+            {
+                SetGauntletTimer(data, DateTime.UtcNow.AddHours(-gauntletHoursAgo.Value));
             }
             GameHost.Boot(data);
             Assert.True(Engine.RunUntil(() => BootTests.InScene("Kingdom", GameState.Kingdom), 3000), "reached the Kingdom");
@@ -51,6 +55,16 @@ namespace SiegeCastles.Tests
             rival["WinStreak"] = 4;
             matchmaking["Players"][id] = rival;
             matchmaking["NextPlayerId"] = (int)matchmaking["NextPlayerId"] + 1;
+            System.IO.File.WriteAllText(path, state.ToString());
+        }
+
+        /// <summary>The player's gauntlet timer (PlayerServerTimers.Gauntlet) on the matchmaking server, as a Play at that time set it.</summary>
+        private static void SetGauntletTimer(string data, DateTime started)
+        {
+            string path = System.IO.Path.Combine(data, "playfab-state.json");
+            JObject state = JObject.Parse(System.IO.File.ReadAllText(path));
+            JObject player = (JObject)((JProperty)state["Matchmaking"]["Players"].First).Value;
+            player["Timers"] = new JObject { [((int)PlayerServerTimers.Gauntlet).ToString()] = started };
             System.IO.File.WriteAllText(path, state.ToString());
         }
 
@@ -283,6 +297,56 @@ namespace SiegeCastles.Tests
             Do("LoadBattle");
             Assert.True(Engine.RunUntil(() => GenericManager<StateManager>.Instance.NextState == NextGameState.ToChallenge, 100), "the challenge starts");
             Assert.Equal("Rival4321", GenericManager<MatchmakingManager>.Instance.CachedOpponent.ThirdPartyName);
+        }
+    
+        // ------------------------------------------------------------------ gauntlet
+
+        private static void LevelFourAndEventPopupSeen(PlayerData player)
+        {
+            player.PlayerLevel = 4;
+            player.LastTimeShowedEventPopup = DateTime.UtcNow;
+        }
+
+        [Fact]
+        public void DuringAGauntletEventTheGauntletPopupPlaysARewardedRunAndSetsTheServerTimer()
+        {
+            ReturningPlayerInKingdom(LevelFourAndEventPopupSeen, Event());
+            KingdomCanvasController canvas = KingdomCanvasController.Instance;
+            Assert.True(canvas.HalloweenGauntletButton.activeSelf);
+            Assert.True(canvas.HalloweenGauntletNotificationIcon.activeSelf);
+
+            Do("GauntletButtonPressed");
+            GauntletPopupController popup = UnityEngine.Object.FindObjectOfType<GauntletPopupController>();
+            Assert.Equal("Game Mode Play", Text(popup, "_buttonText"));
+            Do("StartButtonPressed");
+
+            Assert.True(Engine.RunUntil(() => GameHost.CurrentState == GameState.BeginBattle, 200), "left the Kingdom for the gauntlet");
+            Assert.True(GenericManager<PlayerManager>.Instance.GauntletModeRewarded);
+            Assert.Equal(0, (int)GenericManager<PlayerManager>.Instance.GetServerTimerTimeSpan(PlayerServerTimers.Gauntlet).Value.TotalMinutes);
+            Assert.False(GenericManager<PlayerManager>.Instance.CanStartGauntletChallenge());
+        }
+
+        [Fact]
+        public void TheGauntletWaitsForItsLevelAndEventAndOffersPracticeUntilItsTimerIs24HoursOld()
+        {
+            ReturningPlayerInKingdom(player => player.PlayerLevel = 4); // the shipped event has ended
+            Assert.False(KingdomCanvasController.Instance.HalloweenGauntletButton.activeSelf);
+
+            ReturningPlayerInKingdom(LevelFourAndEventPopupSeen, Event(), gauntletHoursAgo: 25);
+            Assert.True(GenericManager<PlayerManager>.Instance.CanStartGauntletChallenge());
+
+            ReturningPlayerInKingdom(player => player.PlayerLevel = 3, Event());
+            Assert.False(KingdomCanvasController.Instance.HalloweenGauntletButton.activeSelf);
+
+            ReturningPlayerInKingdom(LevelFourAndEventPopupSeen, Event(), gauntletHoursAgo: 23);
+            Assert.False(KingdomCanvasController.Instance.HalloweenGauntletNotificationIcon.activeSelf);
+            Do("GauntletButtonPressed");
+            GauntletPopupController popup = UnityEngine.Object.FindObjectOfType<GauntletPopupController>();
+            Assert.Equal("Game Mode Practice", Text(popup, "_buttonText"));
+            Assert.StartsWith("Gauntlet Mode Try Again In 59m", Text(popup, "_timer"));
+            Do("StartButtonPressed");
+            Assert.True(Engine.RunUntil(() => GameHost.CurrentState == GameState.BeginBattle, 200), "left the Kingdom for practice");
+            Assert.False(GenericManager<PlayerManager>.Instance.GauntletModeRewarded);
         }
     }
 }
