@@ -28,6 +28,7 @@ namespace SiegeCastles.Host
             GameHost.AddPrefab(Engine.CreatePrefab("AppsFlyerObject"));
             Scenes.RegisterKingdomPrefabs();
             RoomPrefabs.Register();
+            Scenes.RegisterGenericRewardPrefabs();
         }
     }
 }

@@ -65,6 +65,8 @@ namespace SiegeCastles.Host
                 new TranslationAssetMapping { LanguageType = SystemLanguage.English, Asset = GameHost.Assets.Get<TextAsset>("English") },
             });
 
+            BuildChestsCouponsPopups(created.OfType<PopupManager>().Single());
+
             foreach (Component component in new Component[] { start, migrations, state }.Concat(created))
             {
                 GameHost.Fill(component);

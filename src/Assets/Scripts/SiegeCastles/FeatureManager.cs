@@ -280,7 +280,8 @@ namespace SiegeCastles
                 TreatmentFeatureDefinition = GetTreatmentFeatureDataOrDefault(path, new T())
             };
             LogFeature(feature);
-            return feature;
+            // Not in the title data: left default, so that the getters fall back to the backup feature.
+            return feature.GlobalFeatureDefinition.IsDefault() ? default : feature;
         }
 
         private void LogFeature<T>(Feature<T> feature) where T : struct
@@ -289,10 +290,13 @@ namespace SiegeCastles
         }
 
         private void AddNewAndRemoveMatching<T>(List<Feature<T>> featureList,
-            Feature<T> feature) where T : struct
+            Feature<T> feature, string path) where T : struct
         {
-            featureList.RemoveAll(f => f.Id == feature.Id);
-            featureList.Add(feature);
+            featureList.RemoveAll(f => f.Id == path);
+            if (!feature.IsDefault())
+            {
+                featureList.Add(feature);
+            }
         }
 
         public void Initialize()
@@ -300,8 +304,8 @@ namespace SiegeCastles
             Debug.Log($"Features: {Environment.NewLine}");
             var path = MakeInterstitialPath(InterstitialAdSource.NextBattle);
             var path2 = MakeInterstitialPath(InterstitialAdSource.ReturnToKingdom);
-            AddNewAndRemoveMatching(SaveLoadManager.Instance.CurrentFeatureData.BattleInterstitialFeatures, CreateFeature<BattleInterstitialFeatureData>(path));
-            AddNewAndRemoveMatching(SaveLoadManager.Instance.CurrentFeatureData.BattleInterstitialFeatures, CreateFeature<BattleInterstitialFeatureData>(path2));
+            AddNewAndRemoveMatching(SaveLoadManager.Instance.CurrentFeatureData.BattleInterstitialFeatures, CreateFeature<BattleInterstitialFeatureData>(path), path);
+            AddNewAndRemoveMatching(SaveLoadManager.Instance.CurrentFeatureData.BattleInterstitialFeatures, CreateFeature<BattleInterstitialFeatureData>(path2), path2);
             
             path = ChestRewardPath;
             SaveLoadManager.Instance.CurrentFeatureData.ChestRewardFeatureData = CreateFeature<ChestRewardUnlockFeatureData>(path);
@@ -337,16 +341,16 @@ namespace SiegeCastles
             SaveLoadManager.Instance.CurrentFeatureData.BoostedBattleRewardedAdFeatureData = CreateFeature<BoostedBattleRewardedAdFeatureData>(path);
 
             path = MakeStoreProductPath(IAPProduct.StarterBundleNew);
-            AddNewAndRemoveMatching(SaveLoadManager.Instance.CurrentFeatureData.StoreProductFeatures, CreateFeature<StoreProductFeatureData>(path));
+            AddNewAndRemoveMatching(SaveLoadManager.Instance.CurrentFeatureData.StoreProductFeatures, CreateFeature<StoreProductFeatureData>(path), path);
             
             path = MakeStoreProductPath(IAPProduct.FollowUpBundle1New);
-            AddNewAndRemoveMatching(SaveLoadManager.Instance.CurrentFeatureData.StoreProductFeatures, CreateFeature<StoreProductFeatureData>(path));
+            AddNewAndRemoveMatching(SaveLoadManager.Instance.CurrentFeatureData.StoreProductFeatures, CreateFeature<StoreProductFeatureData>(path), path);
 
             path = MakeStoreProductPath(IAPProduct.FollowUpBundle2New);
-            AddNewAndRemoveMatching(SaveLoadManager.Instance.CurrentFeatureData.StoreProductFeatures, CreateFeature<StoreProductFeatureData>(path));
+            AddNewAndRemoveMatching(SaveLoadManager.Instance.CurrentFeatureData.StoreProductFeatures, CreateFeature<StoreProductFeatureData>(path), path);
 
             path = MakeStoreProductPath(IAPProduct.FollowUpBundle3New);
-            AddNewAndRemoveMatching(SaveLoadManager.Instance.CurrentFeatureData.StoreProductFeatures, CreateFeature<StoreProductFeatureData>(path));
+            AddNewAndRemoveMatching(SaveLoadManager.Instance.CurrentFeatureData.StoreProductFeatures, CreateFeature<StoreProductFeatureData>(path), path);
         }
         
         private string MakePropertyPath(string basePath, string propertyName)

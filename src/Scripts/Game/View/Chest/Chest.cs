@@ -246,6 +246,7 @@ namespace SiegeCastles
 			}
 
 			AcceptRewardsButton.gameObject.SetActive(true);
+			RerollRewardsButton.gameObject.SetActive(true);
 
 			if (PlayerManager.Instance.PlayerData.ActivateFirstTutorial == 1)
 			{

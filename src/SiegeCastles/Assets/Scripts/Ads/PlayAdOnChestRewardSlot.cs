@@ -8,7 +8,7 @@ namespace SiegeCastles
 
 		protected override void OnRewardSuccess()
 		{
-			Chest.Instance.SelectSlot(RewardSlot);
+			Chest.Instance.SelectSlot(RewardSlot, adReward: true);
 		}
 	}
 }
