@@ -110,5 +110,170 @@ namespace SiegeCastles.Tests
             Assert.False(GameHost.Tap("RerollRewards"));
             Assert.True(chest.Opened);
         }
+
+        [Fact]
+        public void PlayerRedeemsACouponCodeAndGetsItsRewardsOneByOne()
+        {
+            BootReturningPlayerToKingdom();
+            int gold = Resource(ResourceType.Gold);
+            int chestPoints = Resource(ResourceType.ChestPoints);
+            int gems = Resource(ResourceType.Gems);
+            int cannons = Saves.CurrentInventoryData.Weapons.Where(w => w.WeaponType == TowerTopArmStatus.Cannon).Sum(w => w.Quantity);
+
+            EnterCode("SC1 GIFT K1N");
+            GenericRewardsPopup rewards = GenericManager<PopupManager>.Instance.GenericRewardsPopup;
+            Assert.True(Engine.RunUntil(() => rewards.gameObject.activeSelf, 300), "rewards shown");
+            var shown = new System.Collections.Generic.List<GenericRewardType>();
+            while (rewards.gameObject.activeSelf)
+            {
+                shown.Add(rewards.GetComponentInChildren<GenericReward>().Type);
+                Tap("LoadReward");
+            }
+
+            Assert.Equal(new[] { GenericRewardType.Gold, GenericRewardType.Gems, GenericRewardType.Chest, GenericRewardType.Weapon, GenericRewardType.Avatar }, shown);
+            Assert.Equal(gold + 250, Resource(ResourceType.Gold));
+            Assert.Equal(chestPoints + 100, Resource(ResourceType.ChestPoints));
+            Assert.Equal(cannons + 2, Saves.CurrentInventoryData.Weapons.Where(w => w.WeaponType == TowerTopArmStatus.Cannon).Sum(w => w.Quantity));
+            Assert.Contains(AvatarType.YoungKing1, GenericManager<PlayerManager>.Instance.PlayerData.OwnedAvatars);
+            Assert.Equal(gems + 100, Resource(ResourceType.Gems)); // granted by the server
+
+            // A code that doesn't exist, and one already redeemed: the game's messages.
+            ErrorMessagePopup error = GenericManager<PopupManager>.Instance.ErrorMessagePopup;
+            string Message() => ((TextMeshProUGUI)GameHost.Get(error, "_displayMessage")).text;
+            EnterCode("zzz-zzzz-zzz");
+            Assert.True(Engine.RunUntil(() => error.gameObject.activeSelf, 100));
+            Assert.Equal(GenericManager<TranslationService>.Instance.Get(LocalizationKey.RedeemCodeValidationInvalid), Message());
+            Object.FindObjectsOfType<TMP_InputField>().Single(field => field.name == "RedeemCodeInput").text = "sc1-gift-k1n"; // TODO GameHost.Type once on main
+            Tap("CheckCode");
+            Assert.True(Engine.RunUntil(() => Message() == GenericManager<TranslationService>.Instance.Get(LocalizationKey.RedeemCodeValidationDuplicate), 100));
+            Assert.Equal(gold + 250, Resource(ResourceType.Gold));
+        }
+
+        [Fact]
+        public void CouponCodesAreNormalisedToTheirFormat()
+        {
+            Assert.Equal("sc1-gift-k1n", CouponManager.ValidateCouponFormat("SC1-GIFT-K1N"));
+            Assert.Equal("sc1-gift-k1n", CouponManager.ValidateCouponFormat("sc1giftk1n"));
+            Assert.Equal("sc1-gift-k1n", CouponManager.ValidateCouponFormat("sc1 gift k1n"));
+            Assert.Equal("short", CouponManager.ValidateCouponFormat("SHORT"));
+            Assert.False(CouponManager.CouponIsValid("short"));
+        }
+
+        [Fact]
+        public void PlayerWhoGainsEnoughExperienceLevelsUpAndGetsTheLevelsRewards()
+        {
+            BootReturningPlayerToKingdom();
+            PlayerData player = GenericManager<PlayerManager>.Instance.PlayerData;
+            Assert.Equal(1, player.PlayerLevel);
+            int gold = Resource(ResourceType.Gold);
+            int chestPoints = Resource(ResourceType.ChestPoints);
+            LevelUpPopup popup = GenericManager<PopupManager>.Instance.LevelUpPopup;
+
+            Resources.GiveResource(ResourceType.Experience, Resources.RequiredExperienceForNextLevel(1) + 5, "Test", "Test");
+            Assert.True(Engine.RunUntil(() => popup.gameObject.activeSelf, 60), "level-up shown");
+
+            Assert.Equal(2, player.PlayerLevel);
+            Assert.Equal(5, Resource(ResourceType.Experience));
+            GameHost.Assets.Get<LevelUpRewards>("LevelUpRewards").GetRewards(2, out LevelUpRewards.Rewards rewards);
+            Assert.Equal(gold + rewards.Gold, Resource(ResourceType.Gold));
+            Assert.Equal(chestPoints + rewards.Chest, Resource(ResourceType.ChestPoints));
+            Assert.Equal(Resources.GetMaxSpiritPoints(), Resource(ResourceType.SpiritPoints)); // Bread.Refill is on in the title data
+            Tap("ClosePopup");
+            Assert.False(popup.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void FeaturesComeFromTheTitleDataAndFallBackToTheBackupWhereItLacksThem()
+        {
+            BootReturningPlayerToKingdom();
+
+            // In the title data (values other than the backup's).
+            Assert.Equal(2, Features.GetChestRerollCount());
+            Assert.Equal(RewardUnlockType.HC_OR_VIDEO, Features.GetChestRewardUnlockType());
+            Assert.True(Features.ShouldForceOnline(AlwaysOnlineLocation.Store));
+            BattleInterstitialFeatureData nextBattle = Features.GetFeatureDefinition(InterstitialAdSource.NextBattle);
+            Assert.Equal((FeatureDataSource.Global, 2, 60), (nextBattle.DataSource, nextBattle.BattleInterval, nextBattle.MinimumIntervalSeconds));
+            Assert.Equal(1, Features.GetGauntletContinueCount());
+            Assert.True(Features.GetBreadRefill() && Features.GetSkipStory() && Features.GetExtraFarmJob() && Features.GetBoostedBattleRewardedAdFeatureData().Active);
+
+            // Not in it: the backup features.
+            Assert.Equal((FeatureDataSource.Backup, 35), (Features.GetBreadRewardedAdFeatureData().DataSource, Features.GetBreadRewardedAdFeature()));
+            Assert.Equal((FeatureDataSource.Backup, false), (Features.GetFeatureDefinition(InterstitialAdSource.ReturnToKingdom).DataSource, Features.IsInterstitialEnabled() && !Features.GetFeatureDefinition(InterstitialAdSource.ReturnToKingdom).ShowAds ? false : true));
+            Assert.Equal((FeatureDataSource.Backup, 4), (Features.GetReviewRequestFeature().DataSource, Features.GetReviewRequestFeature().MinimumLevelToShow));
+            Assert.Empty(Features.GetStoreProductFeatures());
+
+            // The chest view shows both unlocks (HC_OR_VIDEO) on a locked slot, and the reroll count.
+            Resources.GiveResource(ResourceType.ChestPoints, 50, "Test", "Test");
+            Tap("GoToChest");
+            Tap("OpenChest");
+            Tap("SlotClick0", 200);
+            Assert.True(GameHost.Tap("PlayAdOnChestRewardSlot1") && GameHost.Tap("HardCurrencySpendingComponent1"));
+        }
+
+        [Fact]
+        public void InterstitialsFollowTheBattleIntervalAndTheMinimumTimeBetweenAds()
+        {
+            BootReturningPlayerToKingdom();
+            AdManager ads = GenericManager<AdManager>.Instance;
+            int shown = 0;
+            ads.AdvertisementService.AdShowStartSuccess += ad => shown += ad.Type == AdvertisementType.Interstitial ? 1 : 0;
+            int closed = 0;
+
+            int Attempt(InterstitialAdSource source)
+            {
+                ads.AttemptToShowInterstitial(source, () => closed++);
+                Engine.Run(3);
+                return shown;
+            }
+
+            Assert.Equal(0, Attempt(InterstitialAdSource.NextBattle)); // 1 battle without an ad, interval 2
+            Assert.Equal(1, Attempt(InterstitialAdSource.NextBattle));
+            Assert.Equal(1, Attempt(InterstitialAdSource.NextBattle)); // 1 battle since the last ad
+            Assert.Equal(1, Attempt(InterstitialAdSource.NextBattle)); // 2 battles, but within 60 s of the last ad
+            Assert.Equal(1, Attempt(InterstitialAdSource.ReturnToKingdom)); // the backup: no ads there
+            Assert.Equal(5, closed); // the game goes on after each, ad or not
+        }
+
+        private static RewardItemBase Reward(ChestRewardType type, int tier)
+        {
+            RewardItemBase reward = type == ChestRewardType.MainQuestFragment ? ScriptableObject.CreateInstance<FragmentReward>() : ScriptableObject.CreateInstance<ResourceReward>();
+            reward.RewardType = type;
+            reward.Tier = tier;
+            return reward;
+        }
+
+        private static LootTable Table(LootTableSamplingStrategy strategy, params (int Weight, RewardItemBase Reward)[] items)
+        {
+            LootTable table = ScriptableObject.CreateInstance<ChestLootTable>();
+            GameHost.Set(table, "_items", items.Select(i => new LootTableItem { Weight = i.Weight, RewardItem = i.Reward }).ToList());
+            GameHost.Set(table, "_childLootTables", new System.Collections.Generic.List<LootTable>());
+            GameHost.Set(table, "_samplingStrategy", strategy);
+            return table;
+        }
+
+        [Fact]
+        public void ChestLootIsDrawnByWeightWithoutRepeatsWhereTheTableSaysSoAndFragmentsOnlyWhenAQuestWantsThem()
+        {
+            BootReturningPlayerToKingdom(); // the QuestManager: no open quest wants fragments
+            Assert.False(GenericManager<QuestManager>.Instance.ShouldDropFragmentsFromChest());
+            RewardItemBase gold = Reward(ChestRewardType.ResourceGold, 0), scrap = Reward(ChestRewardType.ResourceExperience, 0);
+            RewardItemBase never = Reward(ChestRewardType.ResourceSpiritPoints, 0), fragment = Reward(ChestRewardType.MainQuestFragment, 0);
+
+            for (int draw = 0; draw < 50; draw++)
+            {
+                var unique = Table(LootTableSamplingStrategy.Unique, (5, gold), (5, scrap), (0, never), (100, fragment)).GetRewards(3);
+                Assert.Equal(2, unique.Count); // no repeats, the weight-0 item and the fragment are never drawn
+                Assert.Equal(2, unique.Distinct().Count());
+
+                var withoutReplacement = Table(LootTableSamplingStrategy.WithoutReplacement, (1, gold), (2, scrap)).GetRewards(3);
+                Assert.Equal((1, 2), (withoutReplacement.Count(r => r == gold), withoutReplacement.Count(r => r == scrap)));
+
+                Assert.Equal(3, Table(LootTableSamplingStrategy.WithReplacement, (1, gold)).GetRewards(3).Count(r => r == gold));
+            }
+
+            // Without a QuestManager (no quests known), fragments are drawn.
+            GenericManager<QuestManager>.Instance = null;
+            Assert.Equal(new[] { fragment }, Table(LootTableSamplingStrategy.Unique, (1, fragment), (0, never)).GetRewards(1));
+        }
     }
 }

@@ -13,8 +13,8 @@ namespace SiegeCastles.Host
     /// </summary>
     public static partial class Scenes
     {
-        /// <summary>Builds the chest view's parts into chest, and the kingdom parts beside the chest button and in the options panel.</summary>
-        private static void BuildChestsAndCoupons(Chest chest, Transform chestButton, Transform optionsPanel)
+        /// <summary>Builds the chest view's parts into chest, and the kingdom parts beside the chest button.</summary>
+        private static void BuildChestsAndCoupons(Chest chest, Transform chestButton)
         {
             Transform view = chest.transform;
             GameObject chestToOpen = GameHost.MakeButton("OpenChest", view, chest.OpenChest).gameObject;
@@ -92,7 +92,7 @@ namespace SiegeCastles.Host
             GameHost.Fill(bar);
             barObject.SetActive(true);
 
-            GameHost.MakeButton("RedeemCodeButton", optionsPanel, () => { }).gameObject.AddComponent<RedeemCodeButton>();
+            GameHost.MakeButton("RedeemCodeButton", chestButton.parent, () => { }).gameObject.AddComponent<RedeemCodeButton>();
         }
 
         private static TextMeshProUGUI Text(string name, Transform parent) => GameHost.Make(name, parent, ui: true).AddComponent<TextMeshProUGUI>();

@@ -267,7 +267,7 @@ namespace SiegeCastles.Host
             chestManager.Chest = chest;
             GameHost.Set(chestManager, "_chestView", chestView);
             Button chestReturn = GameHost.MakeButton("ChestReturnToKingdom", chestView.transform, chestManager.GoToKingdom);
-            BuildChestsAndCoupons(chest, toChest.transform, optionsMaster.transform);
+            BuildChestsAndCoupons(chest, toChest.transform);
 
             // Store (GameState.BeginStore/Store/ExitStore).
             Canvas storeCanvas = UiRoot("StoreCanvas");

@@ -11,6 +11,8 @@ namespace UnityUtilities
         {
             var items = sequence.ToList();
             float totalWeight = items.Sum(weightSelector);
+            if (totalWeight <= 0f)
+                return default;
             float point = UnityEngine.Random.Range(0f, totalWeight);
             foreach (var item in items)
             {
