@@ -29,6 +29,7 @@ namespace SiegeCastles.Host
             Scenes.RegisterKingdomPrefabs();
             RoomPrefabs.Register();
             Scenes.RegisterBattlePrefabs();
+            Scenes.RegisterGenericRewardPrefabs();
         }
     }
 }

@@ -66,6 +66,8 @@ namespace SiegeCastles.Host
             });
 
             BuildStorePopups(created.OfType<PopupManager>().Single());
+            BuildChestsCouponsPopups(created.OfType<PopupManager>().Single());
+
             foreach (Component component in new Component[] { start, migrations, state }.Concat(created))
             {
                 GameHost.Fill(component);

@@ -1,0 +1,279 @@
+using System;
+using System.IO;
+using System.Linq;
+using SiegeCastles.Host;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using UnityUtilities;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace SiegeCastles.Tests
+{
+    /// <summary>Chests, coupon codes, rewarded ads and interstitials, feature toggles from title data, level-up rewards.</summary>
+    public class ChestsCouponsAdsTests
+    {
+        private static ResourceManager Resources => GenericManager<ResourceManager>.Instance;
+        private static SaveLoadManager Saves => GenericManager<SaveLoadManager>.Instance;
+        private static FeatureManager Features => GenericManager<FeatureManager>.Instance;
+
+        /// <summary>A player who has ended the first-time experience comes back and reaches the Kingdom.</summary>
+        private static void BootReturningPlayerToKingdom()
+        {
+            string data = Path.Combine(Path.GetTempPath(), "sc-test-" + Path.GetRandomFileName());
+            BootTests.BootNewPlayerToTutorial(data);
+            GenericManager<TutorialManager>.Instance.EndFirstTimeExperience();
+            Engine.SetApplicationFocus(false);
+            GameHost.Boot(data);
+            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Kingdom" && GameHost.CurrentState == GameState.Kingdom, 3000), "reached the Kingdom");
+        }
+
+        /// <summary>Taps the button as soon as it is shown, then runs a few frames.</summary>
+        private static void Tap(string button, int maxFrames = 300)
+        {
+            bool tapped = false;
+            Assert.True(Engine.RunUntil(() => tapped = tapped || GameHost.Tap(button), maxFrames), button + " shown");
+            Engine.Run(5);
+        }
+
+        private static int Resource(ResourceType type)
+        {
+            Resources.GetResource(type, out int value);
+            return value;
+        }
+
+        private static int InventoryCount()
+        {
+            InventoryData inventory = Saves.CurrentInventoryData;
+            return inventory.RoomBlocks.Sum(i => i.Quantity) + inventory.Weapons.Sum(i => i.Quantity)
+                   + inventory.Interiors.Sum(i => i.Quantity) + inventory.Decorations.Sum(i => i.Quantity);
+        }
+
+        private static void EnterCode(string code)
+        {
+            Tap("RedeemCodeButton");
+            Object.FindObjectsOfType<TMP_InputField>().Single(field => field.name == "RedeemCodeInput").text = code; // TODO GameHost.Type once on main
+            Tap("CheckCode");
+        }
+
+        [Fact]
+        public void PlayerOpensAChestPicksOneUnlocksOneByAdAndOneByGemsAcceptsAndRerolls()
+        {
+            BootReturningPlayerToKingdom();
+            Tap("GoToChest");
+            Assert.True(Engine.RunUntil(() => GameHost.CurrentState == GameState.Chest, 300));
+            ChestData chest = Saves.CurrentChestData;
+
+            // Too few chest points: the open is refused.
+            Tap("OpenChest");
+            Assert.False(chest.Opened);
+
+            Resources.GiveResource(ResourceType.ChestPoints, 100, "Test", "Test");
+            Resources.AddHardCurrency(100, "Test", "Test");
+            Engine.Run(60);
+            Tap("Next");
+            Assert.Equal(1, chest.Rarity); // the second tier, 100 points
+            Tap("Prev");
+            Assert.Equal(0, chest.Rarity); // the first tier, 50 points
+            Tap("OpenChest");
+            Assert.True(chest.Opened);
+            Assert.Equal(50, Resource(ResourceType.ChestPoints));
+            Assert.Equal(3, chest.Rewards.Select(r => (r.RewardType, r.Tier)).Distinct().Count());
+
+            int inventoryAndResources = InventoryCount() + Resource(ResourceType.Gold) + Resource(ResourceType.Scrap);
+            Tap("SlotClick0", 200);
+            Assert.True(chest.Rewards[0].Claimed);
+            Tap("PlayAdOnChestRewardSlot1");
+            Engine.Run(5);
+            Assert.True(chest.Rewards[1].Claimed && chest.Rewards[1].AdReward);
+            int gems = Resource(ResourceType.Gems);
+            Tap("HardCurrencySpendingComponent2");
+            Tap("Confirm");
+            Assert.True(Engine.RunUntil(() => chest.Rewards[2].Claimed, 300), "slot unlocked by gems");
+            Assert.True(Resource(ResourceType.Gems) < gems);
+
+            Tap("AcceptRewards");
+            Assert.False(chest.Opened);
+            Assert.True(InventoryCount() + Resource(ResourceType.Gold) + Resource(ResourceType.Scrap) > inventoryAndResources);
+
+            // The next chest (the last 50 points) is rerolled up to the title data's count (2), then no more.
+            Engine.Run(120);
+            Tap("OpenChest");
+            for (int reroll = 1; reroll <= 2; reroll++)
+            {
+                Tap("RerollRewards", 200);
+                Assert.Equal(reroll, chest.Reroll);
+            }
+            Engine.Run(200);
+            Assert.False(GameHost.Tap("RerollRewards"));
+            Assert.True(chest.Opened);
+        }
+
+        [Fact]
+        public void PlayerRedeemsACouponCodeAndGetsItsRewardsOneByOne()
+        {
+            BootReturningPlayerToKingdom();
+            int gold = Resource(ResourceType.Gold);
+            int chestPoints = Resource(ResourceType.ChestPoints);
+            int gems = Resource(ResourceType.Gems);
+            int cannons = Saves.CurrentInventoryData.Weapons.Where(w => w.WeaponType == TowerTopArmStatus.Cannon).Sum(w => w.Quantity);
+
+            EnterCode("SC1 GIFT K1N");
+            GenericRewardsPopup rewards = GenericManager<PopupManager>.Instance.GenericRewardsPopup;
+            Assert.True(Engine.RunUntil(() => rewards.gameObject.activeSelf, 300), "rewards shown");
+            var shown = new System.Collections.Generic.List<GenericRewardType>();
+            while (rewards.gameObject.activeSelf)
+            {
+                shown.Add(rewards.GetComponentInChildren<GenericReward>().Type);
+                Tap("LoadReward");
+            }
+
+            Assert.Equal(new[] { GenericRewardType.Gold, GenericRewardType.Gems, GenericRewardType.Chest, GenericRewardType.Weapon, GenericRewardType.Avatar }, shown);
+            Assert.Equal(gold + 250, Resource(ResourceType.Gold));
+            Assert.Equal(chestPoints + 100, Resource(ResourceType.ChestPoints));
+            Assert.Equal(cannons + 2, Saves.CurrentInventoryData.Weapons.Where(w => w.WeaponType == TowerTopArmStatus.Cannon).Sum(w => w.Quantity));
+            Assert.Contains(AvatarType.YoungKing1, GenericManager<PlayerManager>.Instance.PlayerData.OwnedAvatars);
+            Assert.Equal(gems + 100, Resource(ResourceType.Gems)); // granted by the server
+
+            // A code that doesn't exist, and one already redeemed: the game's messages.
+            ErrorMessagePopup error = GenericManager<PopupManager>.Instance.ErrorMessagePopup;
+            string Message() => ((TextMeshProUGUI)GameHost.Get(error, "_displayMessage")).text;
+            EnterCode("zzz-zzzz-zzz");
+            Assert.True(Engine.RunUntil(() => error.gameObject.activeSelf, 100));
+            Assert.Equal(GenericManager<TranslationService>.Instance.Get(LocalizationKey.RedeemCodeValidationInvalid), Message());
+            Object.FindObjectsOfType<TMP_InputField>().Single(field => field.name == "RedeemCodeInput").text = "sc1-gift-k1n"; // TODO GameHost.Type once on main
+            Tap("CheckCode");
+            Assert.True(Engine.RunUntil(() => Message() == GenericManager<TranslationService>.Instance.Get(LocalizationKey.RedeemCodeValidationDuplicate), 100));
+            Assert.Equal(gold + 250, Resource(ResourceType.Gold));
+        }
+
+        [Fact]
+        public void CouponCodesAreNormalisedToTheirFormat()
+        {
+            Assert.Equal("sc1-gift-k1n", CouponManager.ValidateCouponFormat("SC1-GIFT-K1N"));
+            Assert.Equal("sc1-gift-k1n", CouponManager.ValidateCouponFormat("sc1giftk1n"));
+            Assert.Equal("sc1-gift-k1n", CouponManager.ValidateCouponFormat("sc1 gift k1n"));
+            Assert.Equal("short", CouponManager.ValidateCouponFormat("SHORT"));
+            Assert.False(CouponManager.CouponIsValid("short"));
+        }
+
+        [Fact]
+        public void PlayerWhoGainsEnoughExperienceLevelsUpAndGetsTheLevelsRewards()
+        {
+            BootReturningPlayerToKingdom();
+            PlayerData player = GenericManager<PlayerManager>.Instance.PlayerData;
+            Assert.Equal(1, player.PlayerLevel);
+            int gold = Resource(ResourceType.Gold);
+            int chestPoints = Resource(ResourceType.ChestPoints);
+            LevelUpPopup popup = GenericManager<PopupManager>.Instance.LevelUpPopup;
+
+            Resources.GiveResource(ResourceType.Experience, Resources.RequiredExperienceForNextLevel(1) + 5, "Test", "Test");
+            Assert.True(Engine.RunUntil(() => popup.gameObject.activeSelf, 60), "level-up shown");
+
+            Assert.Equal(2, player.PlayerLevel);
+            Assert.Equal(5, Resource(ResourceType.Experience));
+            GameHost.Assets.Get<LevelUpRewards>("LevelUpRewards").GetRewards(2, out LevelUpRewards.Rewards rewards);
+            Assert.Equal(gold + rewards.Gold, Resource(ResourceType.Gold));
+            Assert.Equal(chestPoints + rewards.Chest, Resource(ResourceType.ChestPoints));
+            Assert.Equal(Resources.GetMaxSpiritPoints(), Resource(ResourceType.SpiritPoints)); // Bread.Refill is on in the title data
+            Tap("ClosePopup");
+            Assert.False(popup.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void FeaturesComeFromTheTitleDataAndFallBackToTheBackupWhereItLacksThem()
+        {
+            BootReturningPlayerToKingdom();
+
+            // In the title data (values other than the backup's).
+            Assert.Equal(2, Features.GetChestRerollCount());
+            Assert.Equal(RewardUnlockType.HC_OR_VIDEO, Features.GetChestRewardUnlockType());
+            Assert.True(Features.ShouldForceOnline(AlwaysOnlineLocation.Store));
+            BattleInterstitialFeatureData nextBattle = Features.GetFeatureDefinition(InterstitialAdSource.NextBattle);
+            Assert.Equal((FeatureDataSource.Global, 2, 60), (nextBattle.DataSource, nextBattle.BattleInterval, nextBattle.MinimumIntervalSeconds));
+            Assert.Equal(1, Features.GetGauntletContinueCount());
+            Assert.True(Features.GetBreadRefill() && Features.GetSkipStory() && Features.GetExtraFarmJob() && Features.GetBoostedBattleRewardedAdFeatureData().Active);
+
+            // Not in it: the backup features.
+            Assert.Equal((FeatureDataSource.Backup, 35), (Features.GetBreadRewardedAdFeatureData().DataSource, Features.GetBreadRewardedAdFeature()));
+            Assert.Equal((FeatureDataSource.Backup, false), (Features.GetFeatureDefinition(InterstitialAdSource.ReturnToKingdom).DataSource, Features.IsInterstitialEnabled() && !Features.GetFeatureDefinition(InterstitialAdSource.ReturnToKingdom).ShowAds ? false : true));
+            Assert.Equal((FeatureDataSource.Backup, 4), (Features.GetReviewRequestFeature().DataSource, Features.GetReviewRequestFeature().MinimumLevelToShow));
+            Assert.Empty(Features.GetStoreProductFeatures());
+
+            // The chest view shows both unlocks (HC_OR_VIDEO) on a locked slot, and the reroll count.
+            Resources.GiveResource(ResourceType.ChestPoints, 50, "Test", "Test");
+            Tap("GoToChest");
+            Tap("OpenChest");
+            Tap("SlotClick0", 200);
+            Assert.True(GameHost.Tap("PlayAdOnChestRewardSlot1") && GameHost.Tap("HardCurrencySpendingComponent1"));
+        }
+
+        [Fact]
+        public void InterstitialsFollowTheBattleIntervalAndTheMinimumTimeBetweenAds()
+        {
+            BootReturningPlayerToKingdom();
+            AdManager ads = GenericManager<AdManager>.Instance;
+            int shown = 0;
+            ads.AdvertisementService.AdShowStartSuccess += ad => shown += ad.Type == AdvertisementType.Interstitial ? 1 : 0;
+            int closed = 0;
+
+            int Attempt(InterstitialAdSource source)
+            {
+                ads.AttemptToShowInterstitial(source, () => closed++);
+                Engine.Run(3);
+                return shown;
+            }
+
+            Assert.Equal(0, Attempt(InterstitialAdSource.NextBattle)); // 1 battle without an ad, interval 2
+            Assert.Equal(1, Attempt(InterstitialAdSource.NextBattle));
+            Assert.Equal(1, Attempt(InterstitialAdSource.NextBattle)); // 1 battle since the last ad
+            Assert.Equal(1, Attempt(InterstitialAdSource.NextBattle)); // 2 battles, but within 60 s of the last ad
+            Assert.Equal(1, Attempt(InterstitialAdSource.ReturnToKingdom)); // the backup: no ads there
+            Assert.Equal(5, closed); // the game goes on after each, ad or not
+        }
+
+        private static RewardItemBase Reward(ChestRewardType type, int tier)
+        {
+            RewardItemBase reward = type == ChestRewardType.MainQuestFragment ? ScriptableObject.CreateInstance<FragmentReward>() : ScriptableObject.CreateInstance<ResourceReward>();
+            reward.RewardType = type;
+            reward.Tier = tier;
+            return reward;
+        }
+
+        private static LootTable Table(LootTableSamplingStrategy strategy, params (int Weight, RewardItemBase Reward)[] items)
+        {
+            LootTable table = ScriptableObject.CreateInstance<ChestLootTable>();
+            GameHost.Set(table, "_items", items.Select(i => new LootTableItem { Weight = i.Weight, RewardItem = i.Reward }).ToList());
+            GameHost.Set(table, "_childLootTables", new System.Collections.Generic.List<LootTable>());
+            GameHost.Set(table, "_samplingStrategy", strategy);
+            return table;
+        }
+
+        [Fact]
+        public void ChestLootIsDrawnByWeightWithoutRepeatsWhereTheTableSaysSoAndFragmentsOnlyWhenAQuestWantsThem()
+        {
+            BootReturningPlayerToKingdom(); // the QuestManager: no open quest wants fragments
+            Assert.False(GenericManager<QuestManager>.Instance.ShouldDropFragmentsFromChest());
+            RewardItemBase gold = Reward(ChestRewardType.ResourceGold, 0), scrap = Reward(ChestRewardType.ResourceExperience, 0);
+            RewardItemBase never = Reward(ChestRewardType.ResourceSpiritPoints, 0), fragment = Reward(ChestRewardType.MainQuestFragment, 0);
+
+            for (int draw = 0; draw < 50; draw++)
+            {
+                var unique = Table(LootTableSamplingStrategy.Unique, (5, gold), (5, scrap), (0, never), (100, fragment)).GetRewards(3);
+                Assert.Equal(2, unique.Count); // no repeats, the weight-0 item and the fragment are never drawn
+                Assert.Equal(2, unique.Distinct().Count());
+
+                var withoutReplacement = Table(LootTableSamplingStrategy.WithoutReplacement, (1, gold), (2, scrap)).GetRewards(3);
+                Assert.Equal((1, 2), (withoutReplacement.Count(r => r == gold), withoutReplacement.Count(r => r == scrap)));
+
+                Assert.Equal(3, Table(LootTableSamplingStrategy.WithReplacement, (1, gold)).GetRewards(3).Count(r => r == gold));
+            }
+
+            // Without a QuestManager (no quests known), fragments are drawn.
+            GenericManager<QuestManager>.Instance = null;
+            Assert.Equal(new[] { fragment }, Table(LootTableSamplingStrategy.Unique, (1, fragment), (0, never)).GetRewards(1));
+        }
+    }
+}
