@@ -12,7 +12,8 @@ namespace SiegeCastles.Host
         public static void Register()
         {
             GameObject audio = Engine.CreatePrefab("AudioManager");
-            GameHost.Fill(audio.AddComponent<AudioManager>());
+            Scenes.AudioMixers(audio.AddComponent<AudioManager>());
+            GameHost.Fill(audio.GetComponent<AudioManager>());
             GameObject particles = Engine.CreatePrefab("ParticleManager");
             GameHost.Fill(particles.AddComponent<ParticleManager>());
 

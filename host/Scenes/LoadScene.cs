@@ -63,8 +63,10 @@ namespace SiegeCastles.Host
             GameHost.Set(created.OfType<TranslationService>().Single(), "_translationMappings", new[]
             {
                 new TranslationAssetMapping { LanguageType = SystemLanguage.English, Asset = GameHost.Assets.Get<TextAsset>("English") },
+                new TranslationAssetMapping { LanguageType = SystemLanguage.German, Asset = GameHost.Assets.Get<TextAsset>("German") },
             });
 
+            BuildCorePopups(created.OfType<PopupManager>().Single());
             foreach (Component component in new Component[] { start, migrations, state }.Concat(created))
             {
                 GameHost.Fill(component);

@@ -215,21 +215,7 @@ namespace SiegeCastles.Host
             Button storeHC = GameHost.MakeButton("StoreHCButton", resourcesCanvas.transform, () => kingdom.GoToStore());
             GameHost.Set(kingdom, "_resourcesCanvas", resourcesCanvas.gameObject);
 
-            // Options (its button panel is what SetOptionsButtonActive toggles).
-            Canvas optionsCanvas = UiRoot("OptionsCanvas");
-            GameObject optionsButtonPanel = GameHost.Make("OptionsButtonPanel", optionsCanvas.transform, ui: true);
-            GameHost.MakeButton("ToggleOptionsPanel", optionsButtonPanel.transform, () => kingdom.GoToOptions());
-            GameObject optionsMaster = GameHost.Make("OptionsMasterPanel", optionsCanvas.transform, ui: true);
-            optionsMaster.SetActive(false);
-            GameObject optionsBlocker = GameHost.Make("OptionsBGBlocker", optionsCanvas.transform, ui: true);
-            optionsBlocker.SetActive(false);
-            OptionsPanelController options = optionsCanvas.gameObject.AddComponent<OptionsPanelController>();
-            GameHost.Set(options, "_optionsBGBlocker", optionsBlocker);
-            GameHost.Set(options, "_optionsButtonPanel", optionsButtonPanel);
-            GameHost.Set(options, "_optionsMasterPanel", optionsMaster);
-            GameHost.Set(options, "_playerProfilePanel", InactivePanel<PlayerProfileAndSettingsPanelController>("PlayerProfilePanel", optionsMaster.transform));
-            GameObject appleRestore = GameHost.MakeButton("RestoreAppleTransactions", optionsMaster.transform, options.RestoreAppleTransactions).gameObject;
-            GameHost.Set(options, "_appleRestoreTransactionsButton", appleRestore);
+            OptionsPanelController options = BuildOptions(kingdom);
             GameHost.Set(kingdom, "_optionsPanel", options);
 
             // Leaderboard (GoToLeaderboard activates it).
@@ -306,7 +292,7 @@ namespace SiegeCastles.Host
             GameHost.Set(tutorial, "_firstExperienceAnimator", fingerAnimator);
             GameHost.Set(tutorial, "_kingdomUIMotherPanel", masterGroup);
             GameHost.Set(tutorial, "_screenSpaceUI", kingdomCanvasRoot.gameObject);
-            GameHost.Set(tutorial, "_optionsPanel", optionsButtonPanel);
+            GameHost.Set(tutorial, "_optionsPanel", GameHost.Get(options, "_optionsButtonPanel"));
             GameHost.Set(tutorial, "_returnToKingdomButton", buildingReturn);
             GameHost.Set(tutorial, "_buildingPanelBlocker", buildingPanelBlocker);
             GameHost.Set(tutorial, "_tutorialFinger", finger);
