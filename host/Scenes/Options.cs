@@ -34,6 +34,9 @@ namespace SiegeCastles.Host
             GameObject appleRestore = GameHost.MakeButton("RestoreAppleTransactions", optionsMaster.transform, options.RestoreAppleTransactions).gameObject;
             GameHost.Set(options, "_appleRestoreTransactionsButton", appleRestore);
 
+            // The scene's EventSystem, which the name field's edit button selects the field through.
+            GameHost.Make("EventSystem").AddComponent<EventSystem>();
+
             // Escape acts on the top registered EscapeButton, or in the Kingdom opens the exit confirmation.
             EscapeButton escape = GameHost.Make("EscapeButton", optionsCanvas.transform).AddComponent<EscapeButton>();
             escape._onPressed = new UnityEvent();
