@@ -82,5 +82,112 @@ namespace SiegeCastles.Tests
             OpenOptions(3);
             Assert.Equal("Einstellungen", TextOf("Text_ProfilePageSettings"));
         }
+
+        /// <summary>The player types into the input field and leaves it (its end-edit event).</summary>
+        private static void Type(string field, string text)
+        {
+            TMP_InputField input = GameObject.Find(field).GetComponent<TMP_InputField>();
+            input.ActivateInputField();
+            input.text = text;
+            input.DeactivateInputField();
+            Engine.Run(5);
+        }
+
+        [Fact]
+        public void PlayerChangesNameAvatarAndIslandThemeAndSeesLevelAndExperience()
+        {
+            BootToKingdom(NewReturningPlayer());
+            PlayFabManager playFab = GenericManager<PlayFabManager>.Instance;
+            GenericManager<ResourceManager>.Instance.GiveResource(ResourceType.Experience, 3, "TEST", "TEST");
+            Tap("ToggleOptionsPanel"); // opens on the profile tab
+            Assert.Equal("1", TextOf("PlayerLevel"));
+            int required = GenericManager<ResourceManager>.Instance.RequiredExperienceForNextLevel(1);
+            Assert.Equal(3f / required, GameObject.Find("ExperienceMeter").GetComponent<UnityEngine.UI.Image>().fillAmount, 3);
+            Assert.False(GameObject.Find("DeveloperCheats") != null, "no developer cheats without the tag");
+
+            Tap("OnEditNameButtonPressed");
+            Type("NameInputField", "<b>Sir Lancelot</b>");
+
+            Assert.Equal("bSir Lancelot/b", Player.PlayerName);
+            Assert.Equal("bSir Lancelot/b", playFab.UserName);
+            Assert.True(playFab.UserDigits.All(char.IsDigit));
+            Assert.Equal("<noparse>bSir Lancelot/b</noparse>", TextOf("PlayerName"));
+
+            Type("NameInputField", "");
+            Assert.Equal("bSir Lancelot/b", playFab.UserName); // PlayFab refuses an empty name
+            Assert.Equal("<noparse>bSir Lancelot/b</noparse>", TextOf("PlayerName"));
+
+            Tap("Avatar.ChangeIndexArrowPressed(1)");
+            Assert.Equal(AvatarType.Queen, Player.CurrentAvatarType);
+            Assert.Equal("Avatar_Queen_UI", GameObject.Find("PlayerProfile").GetComponentsInChildren<UnityEngine.UI.Image>(true).Single(i => i.name == "playerAvatarImage").sprite.name);
+
+            GenericManager<PlayerManager>.Instance.UniqueAddTheme(IslandTheme.Winter); // as bought in the store
+            Tap("Skin.ChangeIndexArrowPressed(1)");
+            Assert.Equal(IslandTheme.Winter, Player.CurrentIslandTheme);
+            Assert.NotNull(KingdomStateManager.Instance.KingdomController.transform.Find("KingdomIsland_Winter(Clone)"));
+            Assert.NotNull(KingdomStateManager.Instance.KingdomController.GetBuilding(BuildingType.Farm));
+        }
+
+        [Fact]
+        public void MusicFollowsStateAndThemeAndVolumeAndMuteSetTheMixers()
+        {
+            string data = NewReturningPlayer();
+            BootToKingdom(data);
+            AudioManager audio = GenericManager<AudioManager>.Instance;
+            AudioSource Music(string track) => (AudioSource)GameHost.Get(audio, track);
+            Engine.Run(100); // the music fades in over 3 s
+            Assert.Equal(1f, Music("KingdomMusicGrass").volume, 2);
+
+            Tap("GoToStore");
+            Engine.Run(100);
+            Assert.Equal(1f, Music("StoreMusicGrass").volume, 2);
+            Assert.Equal(0f, Music("KingdomMusicGrass").volume, 2);
+            Tap("BackToKingdom");
+            Engine.Run(100);
+            GenericManager<PlayerManager>.Instance.UniqueAddTheme(IslandTheme.Winter); // as bought in the store
+            GenericManager<PlayerManager>.Instance.ApplyIslandTheme(IslandTheme.Winter);
+            Engine.Run(100);
+            Assert.Equal(1f, Music("KingdomMusicWinter").volume, 2);
+
+            OpenOptions(3);
+            UnityEngine.UI.Slider slider = GameObject.Find("MusicSlider").GetComponent<UnityEngine.UI.Slider>();
+            slider.value = 0.5f; // dragged
+            slider.GetComponent<UnityEngine.EventSystems.EventTrigger>().OnPointerUp(null);
+            Assert.True(audio.MusicAudioMixer.GetFloat("MusicVolume", out float decibels));
+            Assert.Equal(-6.02f, decibels, 2);
+            Tap("ToggleMute");
+            Assert.True(audio.SoundEffectsMuted);
+            Assert.Equal("Muted", audio.MusicAudioMixer.CurrentSnapshot.name);
+
+            Engine.SetApplicationFocus(false);
+            BootToKingdom(data);
+            Assert.Equal(0.5f, Player.MusicVolume);
+            Assert.True(GenericManager<AudioManager>.Instance.MusicAudioMixer.GetFloat("MusicVolume", out decibels));
+            Assert.Equal(-6.02f, decibels, 2);
+        }
+
+        [Fact]
+        public void DeveloperCheatsChangeTheGameAsNamed()
+        {
+            BootToKingdom(NewReturningPlayer(developer: true));
+            ResourceManager resources = GenericManager<ResourceManager>.Instance;
+            resources.GetResource(ResourceType.Gold, out int gold);
+            System.DateTime now = TimeManager.GetCurrentTime();
+            OpenOptions(3);
+            Tap("ToggleDevButtons");
+
+            Tap("CheatGold(1000)");
+            Tap("SetLevel(10)");
+            Tap("TimeskipButtonPressed");
+            Tap("CheatResourcesAndItems");
+
+            Assert.True(resources.GetResource(ResourceType.Gold, out int cheated));
+            Assert.Equal(gold + 1000 + 10000, cheated);
+            Assert.Equal(10, Player.PlayerLevel);
+            Assert.True(TimeManager.GetCurrentTime() >= now.AddDays(1));
+            Assert.Contains(IslandTheme.Autumn, Player.OwnedIslandThemes);
+            Assert.Contains(GenericManager<SaveLoadManager>.Instance.CurrentInventoryData.Interiors, item => item.Interior == RoomInterior.StarCaller);
+            TimeManager.CheatedDays = 0;
+        }
     }
 }

@@ -347,6 +347,8 @@ namespace SiegeCastles
 
             GenericManager<JobManager>.Instance.ReadActiveJobsFromKingdomData();
             GenericManager<TranslationService>.Instance.TryChangeLanguageOrDefault(CurrentPlayerData.SelectedLanguage);
+            GenericManager<AudioManager>.Instance.SetMusicVolume(CurrentPlayerData.MusicVolume);
+            GenericManager<AudioManager>.Instance.SetSFXVolume(CurrentPlayerData.SFXVolume);
             GenericManager<QuestManager>.Instance.RefreshQuests();
             OnSaveLoaded?.Invoke();
         }
