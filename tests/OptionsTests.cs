@@ -189,5 +189,70 @@ namespace SiegeCastles.Tests
             Assert.Contains(GenericManager<SaveLoadManager>.Instance.CurrentInventoryData.Interiors, item => item.Interior == RoomInterior.StarCaller);
             TimeManager.CheatedDays = 0;
         }
+
+        /// <summary>The player changes the avatar in the options and leaves; back in the app, the save reaches the cloud (checked every 10 s).</summary>
+        private static void ChangeAvatarAndSyncToCloud()
+        {
+            Tap("ToggleOptionsPanel");
+            Tap("Avatar.ChangeIndexArrowPressed(1)");
+            Engine.SetApplicationFocus(false);
+            Engine.SetApplicationFocus(true);
+            Assert.True(Engine.RunUntil(() => GenericManager<SaveLoadManager>.Instance.SaveVersion == GenericManager<PlayFabManager>.Instance.GetCurrentCloudSaveVersion(), 1500), "saved to the cloud");
+        }
+
+        /// <summary>A second device logged in to the same account: the same PlayFab stand-in state and device id, no local save.</summary>
+        private static void CopyAccount(string from, string to)
+        {
+            Directory.CreateDirectory(to);
+            foreach (string file in new[] { "playfab-state.json", "device-id.txt" })
+            {
+                File.Copy(Path.Combine(from, file), Path.Combine(to, file), true);
+            }
+        }
+
+        [Fact]
+        public void PlayerOnASecondDeviceGetsTheNewerSaveFromTheCloud()
+        {
+            string first = NewReturningPlayer();
+            BootToKingdom(first);
+            ulong firstVersion = GenericManager<SaveLoadManager>.Instance.SaveVersion;
+            Engine.SetApplicationFocus(false);
+
+            string second = NewDataFolder();
+            CopyAccount(first, second);
+            GameHost.Boot(second);
+            Tap("AcceptPrivacyPolicy");
+            Assert.True(Engine.RunUntil(() => GameHost.CurrentState == GameState.Kingdom, 3000), "reached the Kingdom");
+            Assert.Equal(AvatarType.King, Player.CurrentAvatarType);
+            ChangeAvatarAndSyncToCloud();
+            ulong secondVersion = GenericManager<SaveLoadManager>.Instance.SaveVersion;
+            Assert.True(secondVersion > firstVersion);
+
+            CopyAccount(second, first);
+            BootToKingdom(first);
+
+            Assert.Equal(AvatarType.Queen, Player.CurrentAvatarType);
+            Assert.True(GenericManager<SaveLoadManager>.Instance.SaveVersion >= secondVersion);
+        }
+
+        [Fact]
+        public void OlderCloudSaveNeverOverwritesTheNewerLocalOne()
+        {
+            string data = NewReturningPlayer();
+            BootToKingdom(data);
+            Engine.SetApplicationFocus(true);
+            Engine.Run(400);
+            string olderCloud = File.ReadAllText(Path.Combine(data, "playfab-state.json"));
+            ChangeAvatarAndSyncToCloud();
+            Engine.SetApplicationFocus(false);
+            ulong localVersion = GenericManager<SaveLoadManager>.Instance.SaveVersion;
+            File.WriteAllText(Path.Combine(data, "playfab-state.json"), olderCloud); // the cloud has an older save
+
+            BootToKingdom(data);
+
+            Assert.Equal(AvatarType.Queen, Player.CurrentAvatarType);
+            Assert.True(GenericManager<SaveLoadManager>.Instance.SaveVersion >= localVersion);
+            Assert.True(Engine.RunUntil(() => GenericManager<PlayFabManager>.Instance.GetCurrentCloudSaveVersion() >= localVersion, 1500), "the newer local save reached the cloud");
+        }
     }
 }
