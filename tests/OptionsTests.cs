@@ -254,5 +254,54 @@ namespace SiegeCastles.Tests
             Assert.True(GenericManager<SaveLoadManager>.Instance.SaveVersion >= localVersion);
             Assert.True(Engine.RunUntil(() => GenericManager<PlayFabManager>.Instance.GetCurrentCloudSaveVersion() >= localVersion, 1500), "the newer local save reached the cloud");
         }
+
+        [Fact]
+        public void TranslationsFallBackToEnglishAndKeepTheirParametersAcrossALanguageChange()
+        {
+            GameHost.Boot(NewDataFolder());
+            Assert.True(Engine.RunUntil(() => GenericManager<TranslationService>.Instance != null, 200), "translations loaded");
+            TranslationService translations = GenericManager<TranslationService>.Instance;
+            GameObject go = new GameObject("Cost", typeof(RectTransform));
+            go.SetActive(false);
+            TextMeshProUGUI text = go.AddComponent<TextMeshProUGUI>();
+            TMProToLocalized localized = go.AddComponent<TMProToLocalized>();
+            GameHost.Set(localized, "_textComponent", text);
+            GameHost.Set(localized, "_localizationKey", LocalizationKey.KingdomBuildCost);
+            go.SetActive(true);
+
+            localized.SetParameters(250);
+            Assert.Equal("Cost 250", text.text);
+            translations.ChangeLanguage(SystemLanguage.German);
+            Assert.Equal("Kosten 250", text.text);
+            localized.SetParameters(1, 2); // the text has one parameter: refused
+            Assert.Equal("Kosten 250", text.text);
+
+            Assert.Equal("Settings Restore Purchases", translations.Get(LocalizationKey.SettingsRestorePurchases)); // not in German
+            Assert.Equal("Missing localization", translations.Get("NoSuchKey"));
+            translations.TryChangeLanguageOrDefault(SystemLanguage.French); // not shipped: English
+            Assert.Equal(SystemLanguage.English, translations.CurrentLanguage);
+            Assert.Equal("Cost 250", text.text);
+        }
+
+        [Fact]
+        public void RenamedPlayerKeepsTheNameTagAndTheNameAtTheNextStart()
+        {
+            string data = NewReturningPlayer();
+            BootToKingdom(data);
+            PlayFabManager playFab = GenericManager<PlayFabManager>.Instance;
+            string digits = playFab.UserDigits;
+            Tap("ToggleOptionsPanel");
+
+            Type("NameInputField", "Lancelot");
+            Assert.Equal("Lancelot" + digits, playFab.UserNameFull);
+            Assert.Equal("#" + digits, TextOf("NameTag"));
+            Type("NameInputField", "Lancelot");
+            Assert.Equal("Lancelot" + digits, playFab.UserNameFull);
+
+            Engine.SetApplicationFocus(false);
+            BootToKingdom(data);
+            Assert.Equal("Lancelot", Player.PlayerName);
+            Assert.Equal("Lancelot" + digits, GenericManager<PlayFabManager>.Instance.UserNameFull);
+        }
     }
 }
