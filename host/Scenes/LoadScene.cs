@@ -66,7 +66,7 @@ namespace SiegeCastles.Host
                 new TranslationAssetMapping { LanguageType = SystemLanguage.German, Asset = GameHost.Assets.Get<TextAsset>("German") },
             });
 
-            BuildCorePopups(created.OfType<PopupManager>().Single());
+            BuildStorePopups(created.OfType<PopupManager>().Single());
             foreach (Component component in new Component[] { start, migrations, state }.Concat(created))
             {
                 GameHost.Fill(component);

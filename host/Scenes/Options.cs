@@ -11,8 +11,7 @@ namespace SiegeCastles.Host
     /// <summary>
     /// The Kingdom's options: the options canvas with its master panel (PlayerProfileAndSettingsPanelController and its
     /// profile and settings tabs: profile, name, avatar, island theme, language, volume and mute, links, restore and
-    /// redeem, credits, the developer cheats), the Escape handler, and the boot scene's exit confirmation and review
-    /// request popups. Buttons that call a method with an argument are named "Method(argument)".
+    /// redeem, credits, the developer cheats) and the Escape handler. Buttons that call a method with an argument are named "Method(argument)".
     /// </summary>
     public static partial class Scenes
     {
@@ -190,26 +189,6 @@ namespace SiegeCastles.Host
             return cheats;
         }
 
-        /// <summary>
-        /// The boot scene's exit confirmation and review request popups (PopupManager holds them), closed until shown,
-        /// with their buttons.
-        /// </summary>
-        private static void BuildCorePopups(PopupManager popups)
-        {
-            GameObject exitObject = GameHost.Make("ExitConfirmationPopup", popups.transform, ui: true);
-            exitObject.SetActive(false);
-            ExitConfirmationPopup exit = exitObject.AddComponent<ExitConfirmationPopup>();
-            GameHost.MakeButton("ExitPressed", exitObject.transform, exit.ExitPressed);
-            GameHost.Set(popups, "_exitConfirmationPopup", exit);
-
-            GameObject reviewObject = GameHost.Make("ReviewRequestPopup", popups.transform, ui: true);
-            reviewObject.SetActive(false);
-            ReviewRequestPopup review = reviewObject.AddComponent<ReviewRequestPopup>();
-            GameHost.MakeButton("RatingPressed", reviewObject.transform, review.RatingPressed);
-            GameHost.MakeButton("FeedbackPressed", reviewObject.transform, review.FeedbackPressed);
-            GameHost.Set(popups, "_reviewRequestPopup", review);
-        }
-
         /// <summary>The AudioManager prefab's mixers, with the "Normal" and "Muted" snapshots AudioButtonScript transitions to.</summary>
         public static void AudioMixers(AudioManager audio)
         {
@@ -250,8 +229,6 @@ namespace SiegeCastles.Host
             go.AddComponent<EventTrigger>().triggers.Add(release);
             return slider;
         }
-
-        private static TextMeshProUGUI Text(string name, Transform parent) => GameHost.Make(name, parent, ui: true).AddComponent<TextMeshProUGUI>();
 
         /// <summary>A text that TMProToLocalized keeps in the current language.</summary>
         private static TextMeshProUGUI Localized(LocalizationKey key, Transform parent)
