@@ -1,0 +1,307 @@
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using SiegeCastles.Host;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using UnityUtilities;
+using Xunit;
+
+namespace SiegeCastles.Tests
+{
+    /// <summary>The options and the rest of the core, through the host: a returning player in the Kingdom opens the options.</summary>
+    public class OptionsTests
+    {
+        private static string NewDataFolder() => Path.Combine(Path.GetTempPath(), "sc-test-" + Path.GetRandomFileName());
+
+        private static PlayerData Player => GenericManager<PlayerManager>.Instance.PlayerData;
+
+        /// <summary>A new player ends the first-time experience and leaves the app; with the PlayFab tag Developer if asked.</summary>
+        private static string NewReturningPlayer(bool developer = false)
+        {
+            string data = NewDataFolder();
+            BootTests.BootNewPlayerToTutorial(data);
+            GenericManager<TutorialManager>.Instance.EndFirstTimeExperience();
+            Engine.SetApplicationFocus(false);
+            if (developer)
+            {
+                string state = Path.Combine(data, "playfab-state.json");
+                JObject json = JObject.Parse(File.ReadAllText(state));
+                foreach (JProperty account in ((JObject)json["Accounts"]).Properties())
+                {
+                    ((JArray)account.Value["Tags"]).Add("Developer");
+                }
+                File.WriteAllText(state, json.ToString());
+            }
+            return data;
+        }
+
+        /// <summary>Starts the game in the folder and runs to the Kingdom.</summary>
+        private static void BootToKingdom(string data)
+        {
+            GameHost.Boot(data);
+            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Kingdom" && GameHost.CurrentState == GameState.Kingdom, 3000), "reached the Kingdom");
+        }
+
+        /// <summary>Taps the button once it is shown, then runs a frame.</summary>
+        private static void Tap(string button)
+        {
+            bool tapped = false;
+            Assert.True(Engine.RunUntil(() => tapped = tapped || GameHost.Tap(button), 300), "tapped " + button);
+            Engine.Step();
+        }
+
+        private static void OpenOptions(int tab)
+        {
+            Tap("ToggleOptionsPanel");
+            Tap($"OpenTab({tab})");
+        }
+
+        private static string TextOf(string name) => GameObject.Find(name).GetComponent<TextMeshProUGUI>().text;
+
+        [Fact]
+        public void ChosenLanguageChangesEveryLocalizedTextAndIsAppliedAtTheNextStart()
+        {
+            string data = NewReturningPlayer();
+            BootToKingdom(data);
+            OpenOptions(3);
+            Assert.Equal("Profile Page Settings", TextOf("Text_ProfilePageSettings"));
+
+            Tap("Language.ChangeIndexArrowPressed(1)");
+
+            Assert.Equal(SystemLanguage.German, Player.SelectedLanguage);
+            Assert.Equal("Einstellungen", TextOf("Text_ProfilePageSettings"));
+            Assert.Equal("Musik", TextOf("Text_SettingsVolumeMusic"));
+            Assert.Equal("Settings Restore Purchases", TextOf("Text_SettingsRestorePurchases")); // no German text: English
+
+            Engine.SetApplicationFocus(false);
+            BootToKingdom(data);
+            Assert.Equal(SystemLanguage.German, GenericManager<TranslationService>.Instance.CurrentLanguage);
+            OpenOptions(3);
+            Assert.Equal("Einstellungen", TextOf("Text_ProfilePageSettings"));
+        }
+
+        /// <summary>The player types into the input field and leaves it (its end-edit event).</summary>
+        private static void Type(string field, string text)
+        {
+            TMP_InputField input = GameObject.Find(field).GetComponent<TMP_InputField>();
+            input.ActivateInputField();
+            input.text = text;
+            input.DeactivateInputField();
+            Engine.Run(5);
+        }
+
+        [Fact]
+        public void PlayerChangesNameAvatarAndIslandThemeAndSeesLevelAndExperience()
+        {
+            BootToKingdom(NewReturningPlayer());
+            PlayFabManager playFab = GenericManager<PlayFabManager>.Instance;
+            GenericManager<ResourceManager>.Instance.GiveResource(ResourceType.Experience, 3, "TEST", "TEST");
+            Tap("ToggleOptionsPanel"); // opens on the profile tab
+            Assert.Equal("1", TextOf("PlayerLevel"));
+            int required = GenericManager<ResourceManager>.Instance.RequiredExperienceForNextLevel(1);
+            Assert.Equal(3f / required, GameObject.Find("ExperienceMeter").GetComponent<UnityEngine.UI.Image>().fillAmount, 3);
+            Assert.False(GameObject.Find("DeveloperCheats") != null, "no developer cheats without the tag");
+
+            Tap("OnEditNameButtonPressed");
+            Type("NameInputField", "<b>Sir Lancelot</b>");
+
+            Assert.Equal("bSir Lancelot/b", Player.PlayerName);
+            Assert.Equal("bSir Lancelot/b", playFab.UserName);
+            Assert.True(playFab.UserDigits.All(char.IsDigit));
+            Assert.Equal("<noparse>bSir Lancelot/b</noparse>", TextOf("PlayerName"));
+
+            Type("NameInputField", "");
+            Assert.Equal("bSir Lancelot/b", playFab.UserName); // PlayFab refuses an empty name
+            Assert.Equal("<noparse>bSir Lancelot/b</noparse>", TextOf("PlayerName"));
+
+            Tap("Avatar.ChangeIndexArrowPressed(1)");
+            Assert.Equal(AvatarType.Queen, Player.CurrentAvatarType);
+            Assert.Equal("Avatar_Queen_UI", GameObject.Find("PlayerProfile").GetComponentsInChildren<UnityEngine.UI.Image>(true).Single(i => i.name == "playerAvatarImage").sprite.name);
+
+            GenericManager<PlayerManager>.Instance.UniqueAddTheme(IslandTheme.Winter); // as bought in the store
+            Tap("Skin.ChangeIndexArrowPressed(1)");
+            Assert.Equal(IslandTheme.Winter, Player.CurrentIslandTheme);
+            Assert.NotNull(KingdomStateManager.Instance.KingdomController.transform.Find("KingdomIsland_Winter(Clone)"));
+            Assert.NotNull(KingdomStateManager.Instance.KingdomController.GetBuilding(BuildingType.Farm));
+        }
+
+        [Fact]
+        public void MusicFollowsStateAndThemeAndVolumeAndMuteSetTheMixers()
+        {
+            string data = NewReturningPlayer();
+            BootToKingdom(data);
+            AudioManager audio = GenericManager<AudioManager>.Instance;
+            AudioSource Music(string track) => (AudioSource)GameHost.Get(audio, track);
+            Engine.Run(100); // the music fades in over 3 s
+            Assert.Equal(1f, Music("KingdomMusicGrass").volume, 2);
+
+            Tap("GoToStore");
+            Engine.Run(100);
+            Assert.Equal(1f, Music("StoreMusicGrass").volume, 2);
+            Assert.Equal(0f, Music("KingdomMusicGrass").volume, 2);
+            Tap("BackToKingdom");
+            Engine.Run(100);
+            GenericManager<PlayerManager>.Instance.UniqueAddTheme(IslandTheme.Winter); // as bought in the store
+            GenericManager<PlayerManager>.Instance.ApplyIslandTheme(IslandTheme.Winter);
+            Engine.Run(100);
+            Assert.Equal(1f, Music("KingdomMusicWinter").volume, 2);
+
+            OpenOptions(3);
+            UnityEngine.UI.Slider slider = GameObject.Find("MusicSlider").GetComponent<UnityEngine.UI.Slider>();
+            slider.value = 0.5f; // dragged
+            slider.GetComponent<UnityEngine.EventSystems.EventTrigger>().OnPointerUp(null);
+            Assert.True(audio.MusicAudioMixer.GetFloat("MusicVolume", out float decibels));
+            Assert.Equal(-6.02f, decibels, 2);
+            Tap("ToggleMute");
+            Assert.True(audio.SoundEffectsMuted);
+            Assert.Equal("Muted", audio.MusicAudioMixer.CurrentSnapshot.name);
+
+            Engine.SetApplicationFocus(false);
+            BootToKingdom(data);
+            Assert.Equal(0.5f, Player.MusicVolume);
+            Assert.True(GenericManager<AudioManager>.Instance.MusicAudioMixer.GetFloat("MusicVolume", out decibels));
+            Assert.Equal(-6.02f, decibels, 2);
+        }
+
+        [Fact]
+        public void DeveloperCheatsChangeTheGameAsNamed()
+        {
+            BootToKingdom(NewReturningPlayer(developer: true));
+            ResourceManager resources = GenericManager<ResourceManager>.Instance;
+            resources.GetResource(ResourceType.Gold, out int gold);
+            System.DateTime now = TimeManager.GetCurrentTime();
+            OpenOptions(3);
+            Tap("ToggleDevButtons");
+
+            Tap("CheatGold(1000)");
+            Tap("SetLevel(10)");
+            Tap("TimeskipButtonPressed");
+            Tap("CheatResourcesAndItems");
+
+            Assert.True(resources.GetResource(ResourceType.Gold, out int cheated));
+            Assert.Equal(gold + 1000 + 10000, cheated);
+            Assert.Equal(10, Player.PlayerLevel);
+            Assert.True(TimeManager.GetCurrentTime() >= now.AddDays(1));
+            Assert.Contains(IslandTheme.Autumn, Player.OwnedIslandThemes);
+            Assert.Contains(GenericManager<SaveLoadManager>.Instance.CurrentInventoryData.Interiors, item => item.Interior == RoomInterior.StarCaller);
+            TimeManager.CheatedDays = 0;
+        }
+
+        /// <summary>The player changes the avatar in the options and leaves; back in the app, the save reaches the cloud (checked every 10 s).</summary>
+        private static void ChangeAvatarAndSyncToCloud()
+        {
+            Tap("ToggleOptionsPanel");
+            Tap("Avatar.ChangeIndexArrowPressed(1)");
+            Engine.SetApplicationFocus(false);
+            Engine.SetApplicationFocus(true);
+            Assert.True(Engine.RunUntil(() => GenericManager<SaveLoadManager>.Instance.SaveVersion == GenericManager<PlayFabManager>.Instance.GetCurrentCloudSaveVersion(), 1500), "saved to the cloud");
+        }
+
+        /// <summary>A second device logged in to the same account: the same PlayFab stand-in state and device id, no local save.</summary>
+        private static void CopyAccount(string from, string to)
+        {
+            Directory.CreateDirectory(to);
+            foreach (string file in new[] { "playfab-state.json", "device-id.txt" })
+            {
+                File.Copy(Path.Combine(from, file), Path.Combine(to, file), true);
+            }
+        }
+
+        [Fact]
+        public void PlayerOnASecondDeviceGetsTheNewerSaveFromTheCloud()
+        {
+            string first = NewReturningPlayer();
+            BootToKingdom(first);
+            ulong firstVersion = GenericManager<SaveLoadManager>.Instance.SaveVersion;
+            Engine.SetApplicationFocus(false);
+
+            string second = NewDataFolder();
+            CopyAccount(first, second);
+            GameHost.Boot(second);
+            Tap("AcceptPrivacyPolicy");
+            Assert.True(Engine.RunUntil(() => GameHost.CurrentState == GameState.Kingdom, 3000), "reached the Kingdom");
+            Assert.Equal(AvatarType.King, Player.CurrentAvatarType);
+            ChangeAvatarAndSyncToCloud();
+            ulong secondVersion = GenericManager<SaveLoadManager>.Instance.SaveVersion;
+            Assert.True(secondVersion > firstVersion);
+
+            CopyAccount(second, first);
+            BootToKingdom(first);
+
+            Assert.Equal(AvatarType.Queen, Player.CurrentAvatarType);
+            Assert.True(GenericManager<SaveLoadManager>.Instance.SaveVersion >= secondVersion);
+        }
+
+        [Fact]
+        public void OlderCloudSaveNeverOverwritesTheNewerLocalOne()
+        {
+            string data = NewReturningPlayer();
+            BootToKingdom(data);
+            Engine.SetApplicationFocus(true);
+            Engine.Run(400);
+            string olderCloud = File.ReadAllText(Path.Combine(data, "playfab-state.json"));
+            ChangeAvatarAndSyncToCloud();
+            Engine.SetApplicationFocus(false);
+            ulong localVersion = GenericManager<SaveLoadManager>.Instance.SaveVersion;
+            File.WriteAllText(Path.Combine(data, "playfab-state.json"), olderCloud); // the cloud has an older save
+
+            BootToKingdom(data);
+
+            Assert.Equal(AvatarType.Queen, Player.CurrentAvatarType);
+            Assert.True(GenericManager<SaveLoadManager>.Instance.SaveVersion >= localVersion);
+            Assert.True(Engine.RunUntil(() => GenericManager<PlayFabManager>.Instance.GetCurrentCloudSaveVersion() >= localVersion, 1500), "the newer local save reached the cloud");
+        }
+
+        [Fact]
+        public void TranslationsFallBackToEnglishAndKeepTheirParametersAcrossALanguageChange()
+        {
+            GameHost.Boot(NewDataFolder());
+            Assert.True(Engine.RunUntil(() => GenericManager<TranslationService>.Instance != null, 200), "translations loaded");
+            TranslationService translations = GenericManager<TranslationService>.Instance;
+            GameObject go = new GameObject("Cost", typeof(RectTransform));
+            go.SetActive(false);
+            TextMeshProUGUI text = go.AddComponent<TextMeshProUGUI>();
+            TMProToLocalized localized = go.AddComponent<TMProToLocalized>();
+            GameHost.Set(localized, "_textComponent", text);
+            GameHost.Set(localized, "_localizationKey", LocalizationKey.KingdomBuildCost);
+            go.SetActive(true);
+
+            localized.SetParameters(250);
+            Assert.Equal("Cost 250", text.text);
+            translations.ChangeLanguage(SystemLanguage.German);
+            Assert.Equal("Kosten 250", text.text);
+            localized.SetParameters(1, 2); // the text has one parameter: refused
+            Assert.Equal("Kosten 250", text.text);
+
+            Assert.Equal("Settings Restore Purchases", translations.Get(LocalizationKey.SettingsRestorePurchases)); // not in German
+            Assert.Equal("Missing localization", translations.Get("NoSuchKey"));
+            translations.TryChangeLanguageOrDefault(SystemLanguage.French); // not shipped: English
+            Assert.Equal(SystemLanguage.English, translations.CurrentLanguage);
+            Assert.Equal("Cost 250", text.text);
+        }
+
+        [Fact]
+        public void RenamedPlayerKeepsTheNameTagAndTheNameAtTheNextStart()
+        {
+            string data = NewReturningPlayer();
+            BootToKingdom(data);
+            PlayFabManager playFab = GenericManager<PlayFabManager>.Instance;
+            string digits = playFab.UserDigits;
+            Tap("ToggleOptionsPanel");
+
+            Type("NameInputField", "Lancelot");
+            Assert.Equal("Lancelot" + digits, playFab.UserNameFull);
+            Assert.Equal("#" + digits, TextOf("NameTag"));
+            Type("NameInputField", "Lancelot");
+            Assert.Equal("Lancelot" + digits, playFab.UserNameFull);
+
+            Engine.SetApplicationFocus(false);
+            BootToKingdom(data);
+            Assert.Equal("Lancelot", Player.PlayerName);
+            Assert.Equal("Lancelot" + digits, GenericManager<PlayFabManager>.Instance.UserNameFull);
+        }
+    }
+}
