@@ -341,6 +341,8 @@ namespace SiegeCastles.Host
             GameHost.Set(tutorial, "_TapHereToStartMerge", Point("TapHereToStartMerge", buildingInventoryCanvas.transform));
             GameHost.Set(tutorial, "_TapHereToCloseMerge", GameHost.MakeButton("TapHereToCloseMerge", buildingInventoryCanvas.transform, () => { }));
 
+            BuildKingdomPanels(panelMaster, buildingsList, taskList, toKingdomList, credits, creditsCanvas.gameObject);
+
             // The rest of each component's references: live scene objects of the type, shipped assets, placeholders.
             foreach (Component component in new Component[]
                      {

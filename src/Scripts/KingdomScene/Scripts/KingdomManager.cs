@@ -74,8 +74,8 @@ namespace SiegeCastles {
         public void AddMissingBuildings() {
             var missingBuildings = new System.Collections.Generic.Dictionary<BuildingType, BuildingData>();
 
-            for (int i = 0; i < System.Enum.GetNames(typeof(BuildingType)).Length; i++) {
-                var buildingType = (BuildingType)i;
+            foreach (BuildingType buildingType in System.Enum.GetValues(typeof(BuildingType))) {
+                if (buildingType == BuildingType.None || buildingType == BuildingType.Castle) continue;
 
                 missingBuildings[buildingType] = new BuildingData { BuildingType = buildingType, Tier = 0, UpgradeLevel = 1 };
             }
