@@ -27,6 +27,7 @@ namespace SiegeCastles.Host
             GameHost.AddPrefab(loader);
             GameHost.AddPrefab(Engine.CreatePrefab("AppsFlyerObject"));
             Scenes.RegisterKingdomPrefabs();
+            Scenes.RegisterBuildingPrefabs();
             RoomPrefabs.Register();
         }
     }

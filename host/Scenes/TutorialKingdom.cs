@@ -276,12 +276,7 @@ namespace SiegeCastles.Host
             GameHost.MakeButton("BackToKingdom", store.StoreUiController.transform, store.BackToKingdom);
 
             // The building mode's return button and the tutorial finger canvas, used by the first-time tutorial.
-            Canvas buildingInventoryCanvas = UiRoot("BuildingInventoryCanvas");
-            GameObject buildingReturn = GameHost.MakeButton("BuildingReturnToKingdom", buildingInventoryCanvas.transform, () => kingdom.GoToKingdom()).gameObject;
-            GameObject buildingPanelBlocker = GameHost.Make("BuildingPanelBlocker", buildingInventoryCanvas.transform, ui: true);
-            buildingPanelBlocker.SetActive(false);
-            ScrollRect inventoryScroll = GameHost.Make("InventoryScrollView", buildingInventoryCanvas.transform, ui: true).AddComponent<ScrollRect>();
-            inventoryScroll.content = (RectTransform)GameHost.Make("Content", inventoryScroll.transform, ui: true).transform;
+            var (buildingInventoryCanvas, buildingReturn, buildingPanelBlocker, inventoryScroll) = BuildBuilding(castle, workshop);
 
             Camera rewardChestCamera = GameHost.Make("RewardChestCamera").AddComponent<Camera>();
             rewardChestCamera.orthographic = true;
