@@ -94,6 +94,7 @@ namespace SiegeCastles.Host
             // The merge toggle shown in building mode between this room and the one on its right.
             GameObject mergeObject = GameHost.Make("MergeButton", room.transform);
             mergeObject.AddComponent<SpriteRenderer>();
+            mergeObject.AddComponent<BoxCollider2D>().isTrigger = true; // OnMouseDown
             MergeButton mergeButton = mergeObject.AddComponent<MergeButton>();
             GameHost.Set(mergeButton, "_castleRoom", castleRoom);
             mergeObject.SetActive(false);

@@ -55,10 +55,17 @@ namespace SiegeCastles.Tests
         /// <summary>What a tap on the item's cell and then on the grid cell does (the pointer down over each).</summary>
         private static void Place(string itemName, int y, int x)
         {
-            Cell(itemName).PointerDown();
+            Select(itemName);
             Cell(itemName).PointerUp();
             GridCell(y, x).OnActivate();
             Engine.Run(2);
+        }
+
+        /// <summary>The item's tab, then the pointer down and up on its cell.</summary>
+        private static void Select(string itemName)
+        {
+            Tap($"TabPressed({(int)Cell(itemName).ItemData.ItemType})");
+            Cell(itemName).PointerDown();
         }
 
         private static int Free(string itemName)
@@ -73,12 +80,137 @@ namespace SiegeCastles.Tests
             EnterBuilding();
 
             Assert.Equal(Castle.Width * Castle.Height, Builder.Castle.GridCells.Count);
-            Assert.True(Panel.isActiveAndEnabled, $"inventory panel shown {Panel.gameObject.activeSelf} {Panel.transform.parent.gameObject.activeSelf} {Panel.enabled} {Panel.transform.parent.name}");
+            Assert.True(Panel.isActiveAndEnabled, "inventory panel shown");
             // The starting inventory: 4 wood blocks, 3 of them in the first castle; one catapult, on its tower top.
             Assert.Equal("x1", Cell("WoodT1").GetComponentsInChildren<TextMeshProUGUI>(true).First(t => t.name == "Quantity").text);
             Assert.Equal(0, Free("CatapultT1"));
             Assert.NotNull(GameObject.Find("Cell_0_0"));
             Assert.NotNull(GameObject.Find("Item_WoodT1"));
+        }
+
+        private static RoomData Room(int y, int x) => Builder.Castle.GetRoomData(y, x);
+
+        private static CastleData SavedBlueprint(string data, int slot)
+        {
+            var save = JsonConvert.DeserializeObject<System.Collections.Generic.Dictionary<string, string>>(File.ReadAllText(Path.Combine(data, "SaveData")));
+            return JsonConvert.DeserializeObject<PlayerCastles>(save["PLAYER_CASTLES"]).PlayerCastlesData[slot];
+        }
+
+        [Fact]
+        public void PlacedRoomIsSavedAndPostedWhenThePlayerGoesBackToTheKingdom()
+        {
+            string data = EnterBuilding();
+
+            Place("WoodT1", 0, 0);
+            Assert.Equal(RoomBlockType.RoomBlock, Room(0, 0).RoomBlockType);
+            Assert.Equal(0, Free("WoodT1"));
+            Tap("GoToKingdom");
+            Assert.True(Engine.RunUntil(() => GameHost.CurrentState == GameState.Kingdom, 600), "back in the Kingdom");
+            Engine.Run(60);
+
+            Assert.Contains(SavedBlueprint(data, 0).SavedCastleRooms, room => room.Y == 0 && room.X == 0 && room.RoomBlockType == RoomBlockType.RoomBlock);
+            string posted = (string)Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(PlayFab.PlayFabStandInServer.StateFilePath))
+                .SelectToken("Matchmaking.Players").First.First["CastleJson"];
+            Assert.Contains(JsonConvert.DeserializeObject<CastleData>(posted).SavedCastleRooms, room => room.Y == 0 && room.X == 0);
+        }
+
+        private static bool AnyBuildable() => Builder.Castle.GridCells.Any(cell => cell.Status == GridStatus.Buildable);
+
+        [Fact]
+        public void PlacementFollowsTheGridRulesAndRefusesWhatTheRulesForbid()
+        {
+            EnterBuilding();
+            Inventory.AddRoomBlock(1, BlockMaterial.CrystalT5);   // rewards: a block worth more power than the castle may hold,
+            Inventory.AddWeapon(1, 1, TowerTopArmStatus.Ballista); // and a ballista
+
+            // A room block goes on the bottom row or beside or above a room; never in the air, never on the top row.
+            Select("WoodT1");
+            Assert.Equal(GridStatus.Buildable, GridCell(0, 0).Status);
+            Assert.Equal(GridStatus.Buildable, GridCell(1, 1).Status);
+            Assert.Equal(GridStatus.Empty, GridCell(2, 0).Status);
+            Assert.Equal(GridStatus.Blocked, GridCell(Castle.Height - 1, 0).Status);
+            GridCell(2, 0).OnActivate();
+            Assert.Equal(RoomBlockType.Empty, Room(2, 0).RoomBlockType);
+
+            // Over the castle's power limit: nowhere.
+            Select("CrystalT5");
+            Assert.False(AnyBuildable());
+            GridCell(0, 0).OnActivate();
+            Assert.Equal(RoomBlockType.Empty, Room(0, 0).RoomBlockType);
+
+            // A weapon goes only on a tower top, once per free copy.
+            Select("BallistaT1");
+            Assert.Equal(GridStatus.Empty, GridCell(0, 1).Status);
+            Place("BallistaT1", 1, 1);
+            Assert.Equal(TowerTopArmStatus.Ballista, Room(1, 1).ArmStatus);
+            Assert.Equal(0, Free("BallistaT1"));
+            Place("BallistaT1", 1, 3);
+            Assert.Equal(TowerTopArmStatus.NotArmed, Room(1, 3).ArmStatus);
+
+            // The last free wood block, then none is left to place.
+            Place("WoodT1", 0, 0);
+            Assert.Equal(RoomBlockType.RoomBlock, Room(0, 0).RoomBlockType);
+            Place("WoodT1", 0, 4);
+            Assert.Equal(RoomBlockType.Empty, Room(0, 4).RoomBlockType);
+        }
+
+        [Fact]
+        public void DemolishRemovesTheWeaponThenTheRoomButNeverTheKingsRoom()
+        {
+            EnterBuilding();
+            Tap("DemolishButtonPressed");
+
+            GridCell(1, 2).OnActivate();
+            Assert.Equal(RoomBlockType.TowerTop, Room(1, 2).RoomBlockType);
+            Assert.Equal(TowerTopArmStatus.NotArmed, Room(1, 2).ArmStatus);
+            Assert.Equal(1, Free("CatapultT1"));
+            GridCell(0, 3).OnActivate();
+            Assert.Equal(RoomBlockType.Empty, Room(0, 3).RoomBlockType);
+            Assert.Equal(2, Free("WoodT1"));
+            GridCell(0, 2).OnActivate();
+            Assert.Equal(RoomInterior.KingsRoom, Room(0, 2).RoomInterior);
+        }
+
+        [Fact]
+        public void MergeButtonJoinsAndSplitsNeighbouringRooms()
+        {
+            EnterBuilding();
+            Inventory.AddRoomBlock(1, BlockMaterial.WoodT1);
+            Place("WoodT1", 1, 1);
+            Place("WoodT1", 1, 2);
+            Tap("TabPressed(0)"); // nothing selected: the merge buttons show between rooms above the bottom row
+            MergeButton bottom = ((CastleRoom)Room(0, 1).Room).GetComponentInChildren<MergeButton>(true);
+            MergeButton left = ((CastleRoom)Room(1, 1).Room).GetComponentInChildren<MergeButton>(true);
+            Assert.False(bottom.gameObject.activeSelf);
+            Assert.True(left.gameObject.activeSelf);
+
+            Assert.True(Room(1, 1).JoinedToRight); // a new room joins its neighbours
+
+            left.SendMessage("OnMouseDown");
+            Assert.False(Room(1, 1).JoinedToRight);
+            Assert.False(Room(1, 2).JoinedToLeft);
+            left.SendMessage("OnMouseDown");
+            Assert.True(Room(1, 1).JoinedToRight);
+            Assert.True(Room(1, 2).JoinedToLeft);
+        }
+
+        [Fact]
+        public void SwitchingBlueprintSlotLoadsThatSlot()
+        {
+            EnterBuilding();
+            Place("WoodT1", 0, 0);
+
+            Toggle("LoadPlayerCastle(2)");
+            Assert.Equal(1, GenericManager<PlayerManager>.Instance.PlayerData.CurrentCastleBlueprint);
+            Assert.Equal(RoomBlockType.Empty, Room(0, 0).RoomBlockType);
+            Toggle("LoadPlayerCastle(1)");
+            Assert.Equal(RoomBlockType.RoomBlock, Room(0, 0).RoomBlockType);
+        }
+
+        private static void Toggle(string name)
+        {
+            GameObject.Find(name).GetComponent<UnityEngine.UI.Toggle>().isOn = true;
+            Engine.Run(3);
         }
     }
 }

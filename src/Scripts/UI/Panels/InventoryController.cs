@@ -793,6 +793,7 @@ namespace SiegeCastles
         
         public void GoToKingdom()
         {
+            GenericManager<CastleBuildManager>.Instance.SaveCurrentCastle(false);
             GenericManager<SaveLoadManager>.Instance.Save(false);
             GenericManager<MatchmakingManager>.Instance.CachedOpponent = null;
             GenericManager<TransitionManager>.Instance.OrderTransition(0.5f, 1f);
