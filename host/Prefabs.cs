@@ -29,6 +29,7 @@ namespace SiegeCastles.Host
             Scenes.RegisterKingdomPrefabs();
             Scenes.RegisterBuildingPrefabs();
             RoomPrefabs.Register();
+            Scenes.RegisterBattlePrefabs();
         }
     }
 }
