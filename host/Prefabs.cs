@@ -28,6 +28,7 @@ namespace SiegeCastles.Host
             GameHost.AddPrefab(loader);
             GameHost.AddPrefab(Engine.CreatePrefab("AppsFlyerObject"));
             Scenes.RegisterKingdomPrefabs();
+            Scenes.RegisterBuildingPrefabs();
             RoomPrefabs.Register();
             Scenes.RegisterBattlePrefabs();
             Scenes.RegisterGenericRewardPrefabs();
