@@ -192,10 +192,18 @@ namespace SiegeCastles.Tests
             Assert.False(quests.CanStartQuest(quest));
             Assert.False(quests.CanCompleteQuest(quest));
 
-            // Two stages won (as the quest battles advance it), then it can be completed.
+            // Two stages won (as the quest battles advance it), then completed for its rewards.
             quests.AdvanceQuest(quest);
             quests.AdvanceQuest(quest);
             Assert.True(quests.CanCompleteQuest(quest));
+            GenericManager<ResourceManager>.Instance.GetResource(ResourceType.Gold, out int gold);
+            quests.AdvanceQuest(quest);
+            Assert.Equal(QuestStatus.Completed, quests.GetQuestStatus(quest));
+            GenericManager<ResourceManager>.Instance.GetResource(ResourceType.Gold, out int goldAfter);
+            Assert.Equal(gold + 100, goldAfter);
+            Assert.Contains(GenericManager<InventoryManager>.Instance.InventoryData.Interiors, item => item.Interior == RoomInterior.StarCaller);
+            Assert.True(GenericManager<PopupManager>.Instance.GenericRewardsPopup.gameObject.activeSelf);
+            Assert.False(quests.CanStartQuest(quest)); // not repeatable
         }
     
         // ------------------------------------------------------------------ events
