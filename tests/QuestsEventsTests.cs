@@ -284,7 +284,11 @@ namespace SiegeCastles.Tests
 
             Do("LoadBattle");
             Assert.Equal(NextGameState.ToChallenge, GenericManager<StateManager>.Instance.NextState);
-            Assert.True(Engine.RunUntil(() => GameHost.CurrentState == GameState.BeginBattle, 200), "left the Kingdom for the challenge");
+            Assert.True(Engine.RunUntil(() => GameHost.CurrentState == GameState.Battle, 300), "the challenge battle started");
+
+            // The auto battle against that castle ends, and the player goes back to the Kingdom.
+            Do("BackToKingdom", 5000);
+            Assert.True(Engine.RunUntil(() => BootTests.InScene("Kingdom", GameState.Kingdom), 500), "back in the Kingdom");
         }
 
         [Fact]
