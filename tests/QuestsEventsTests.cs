@@ -179,12 +179,16 @@ namespace SiegeCastles.Tests
             Assert.Single(quests.GetTrackedQuests());
             Assert.False(quests.CanStartQuest(quest));
             Assert.True(quests.ShouldDropFragmentsFromChest());
+            FragmentReward fragmentReward = GameHost.Assets.Get<FragmentReward>("Reward_StarCallerFragment");
+            ChestLootTable chest = GameHost.Assets.Get<ChestLootTable>("ChestLootTable_1");
+            Assert.Contains(fragmentReward, chest.GetRewards(12)); // every reward of the table, once each
             Assert.False(quests.UpdateFragments(fragment, -1));
             for (int i = 0; i < 3; i++)
             {
-                GameHost.Assets.Get<FragmentReward>("Reward_StarCallerFragment").AddRewardToInventory();
+                fragmentReward.AddRewardToInventory();
             }
             Assert.False(quests.ShouldDropFragmentsFromChest());
+            Assert.DoesNotContain(fragmentReward, chest.GetRewards(12));
             Assert.True(quests.CanStartQuest(quest));
 
             quests.AdvanceQuest(quest);
