@@ -26,7 +26,11 @@ namespace SiegeCastles.Host
                 [typeof(LevelUpPopup)] = new (string, string, Action<Component>)[] { (null, "ClosePopup", popup => ((LevelUpPopup)popup).ClosePopup()) },
                 [typeof(GenericRewardsPopup)] = new (string, string, Action<Component>)[] { (null, "LoadReward", popup => ((GenericRewardsPopup)popup).LoadReward()) },
                 [typeof(RedeemCodePopup)] = new (string, string, Action<Component>)[] { (null, "CheckCode", popup => ((RedeemCodePopup)popup).CheckCode()) },
-                [typeof(BundleOfferPopup)] = new (string, string, Action<Component>)[] { (null, "OpenStore", popup => ((BundleOfferPopup)popup).OpenStore()) },
+                [typeof(BundleOfferPopup)] = new (string, string, Action<Component>)[]
+                {
+                    (null, "OpenStore", popup => ((BundleOfferPopup)popup).OpenStore()),
+                    (null, "Close", popup => ((BundleOfferPopup)popup).Show(false)),
+                },
                 [typeof(EventPopup)] = new (string, string, Action<Component>)[]
                 {
                     (null, "ClosePopup", popup => ((EventPopup)popup).ClosePopup()),

@@ -29,6 +29,10 @@ namespace SiegeCastles.Tests
             GameHost.Boot(data);
             Assert.True(Engine.RunUntil(InKingdom, 3000), "reached the Kingdom");
             Engine.Run(30);
+            if (GenericManager<PopupManager>.Instance.BundleOfferPopup.gameObject.activeSelf)
+            {
+                Tap("Close"); // the timed bundle's offer, shown on entering the Kingdom
+            }
         }
 
         /// <summary>Taps the button of that name once it is shown, then runs a few frames.</summary>
@@ -130,7 +134,8 @@ namespace SiegeCastles.Tests
             Assert.Equal("1/1", Workers);
 
             Tap("TasksButton");
-            Assert.Equal(new[] { JobIdentifier.FarmJobFast1, JobIdentifier.FarmJobMedium1 }, KingdomCanvasController.Instance.KingdomTaskListController.Cards.Select(c => c.JobSettings.JobIdentifier));
+            // the third is the extra farm job that the title data's FarmJob.Extra feature adds
+            Assert.Equal(new[] { JobIdentifier.FarmJobFast1, JobIdentifier.FarmJobMedium1, JobIdentifier.FarmJobSlow1 }, KingdomCanvasController.Instance.KingdomTaskListController.Cards.Select(c => c.JobSettings.JobIdentifier));
             Tap("OnClick");
             Assert.Equal("1/1", Text("WorkersValue"));
             Tap("SubpanelAcceptClicked");

@@ -177,12 +177,15 @@ namespace SiegeCastles.Tests
             Tap("ToggleDevButtons");
 
             Tap("CheatGold(1000)");
+            Assert.True(resources.GetResource(ResourceType.Gold, out int cheatedGold));
+            Assert.Equal(gold + 1000, cheatedGold);
             Tap("SetLevel(10)");
             Tap("TimeskipButtonPressed");
+            resources.GetResource(ResourceType.Gold, out int levelled); // with the level-up's rewards
             Tap("CheatResourcesAndItems");
 
             Assert.True(resources.GetResource(ResourceType.Gold, out int cheated));
-            Assert.Equal(gold + 1000 + 10000, cheated);
+            Assert.Equal(levelled + 10000, cheated);
             Assert.Equal(10, Player.PlayerLevel);
             Assert.True(TimeManager.GetCurrentTime() >= now.AddDays(1));
             Assert.Contains(IslandTheme.Autumn, Player.OwnedIslandThemes);

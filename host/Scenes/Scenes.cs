@@ -1,3 +1,5 @@
+using TMPro;
+using UnityEngine;
 using UnityEngine.StandIn;
 
 namespace SiegeCastles.Host
@@ -13,5 +15,8 @@ namespace SiegeCastles.Host
             Engine.RegisterScene("Kingdom", BuildKingdom);
             Engine.RegisterScene("AutoBattle", BuildAutoBattle);
         }
+
+        /// <summary>A text on a new UI object.</summary>
+        private static TextMeshProUGUI Text(string name, Transform parent) => GameHost.Make(name, parent, ui: true).AddComponent<TextMeshProUGUI>();
     }
 }

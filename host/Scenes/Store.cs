@@ -73,19 +73,9 @@ namespace SiegeCastles.Host
             return store;
         }
 
-        /// <summary>The store popups PopupManager holds: the payment confirmation and the bundle offer.</summary>
+        /// <summary>The bundle offer popup that PopupManager holds.</summary>
         private static void BuildStorePopups(PopupManager popups)
         {
-            GameObject confirmationObject = GameHost.Make("PaymentConfirmationPopup", popups.transform, ui: true);
-            confirmationObject.SetActive(false);
-            PaymentConfirmationPopup confirmation = confirmationObject.AddComponent<PaymentConfirmationPopup>();
-            GameHost.Set(confirmation, "_confirmText", Text("ConfirmText", confirmationObject.transform));
-            confirmation._hCItem = PaymentItem("HardCurrencyItem", CurrencyType.Hard, confirmationObject.transform);
-            confirmation._sCItem = PaymentItem("SoftCurrencyItem", CurrencyType.Soft, confirmationObject.transform);
-            confirmation._sRItem = PaymentItem("ScrapItem", CurrencyType.Scrap, confirmationObject.transform);
-            Popups.AddButtons(confirmation);
-            GameHost.Set(popups, "paymentConfirmationPopup", confirmation);
-
             GameObject offerObject = GameHost.Make("BundleOfferPopup", popups.transform, ui: true);
             offerObject.SetActive(false);
             BundleOfferPopup offer = offerObject.AddComponent<BundleOfferPopup>();
@@ -269,15 +259,6 @@ namespace SiegeCastles.Host
             Button button = go.AddComponent<Button>();
             button.targetGraphic = go.AddComponent<Image>();
             return button;
-        }
-
-        private static PaymentConfirmationItem PaymentItem(string name, CurrencyType type, Transform parent)
-        {
-            GameObject go = GameHost.Make(name, parent, ui: true);
-            PaymentConfirmationItem item = go.AddComponent<PaymentConfirmationItem>();
-            GameHost.Set(item, "_type", type);
-            GameHost.Set(item, "_cost", Text("Cost", go.transform));
-            return item;
         }
 
         /// <summary>Tier frames by tier (0 to 5).</summary>
