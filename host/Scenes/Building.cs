@@ -263,6 +263,7 @@ namespace SiegeCastles.Host
 
         // ------------------------------------------------------------------ helpers
 
+
         /// <summary>A button whose image is its target graphic (the inventory tints its tabs).</summary>
         private static Button TabButton(string name, Transform parent, UnityEngine.Events.UnityAction onClick)
         {

@@ -196,6 +196,7 @@ namespace SiegeCastles.Host
 
         // ------------------------------------------------------------------ widgets
 
+
         private static ScrollRect Scroll(string name, Transform parent)
         {
             ScrollRect scroll = GameHost.Make(name, parent, ui: true).AddComponent<ScrollRect>();
