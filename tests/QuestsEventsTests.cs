@@ -364,5 +364,54 @@ namespace SiegeCastles.Tests
             Assert.True(Engine.RunUntil(() => GameHost.CurrentState == GameState.BeginBattle, 200), "left the Kingdom for practice");
             Assert.False(GenericManager<PlayerManager>.Instance.GauntletModeRewarded);
         }
+    
+        // ------------------------------------------------------------------ first-time experience
+
+        [Fact]
+        public void ANewPlayerIsLedThroughTheBuilderTheFirstAutoBattleAndTheFirstChest()
+        {
+            string data = BootTests.NewDataFolder();
+            BootTests.BootNewPlayerToTutorial(data);
+            TutorialManager tutorial = GenericManager<TutorialManager>.Instance;
+
+            Do("ContinueToKingdom", 300);
+            Assert.True(Engine.RunUntil(() => GenericManager<DialogueManager>.Instance.DialogueRunning, 300), "KingdomTutorialDialogue1");
+            for (int i = 0; i < 3; i++)
+            {
+                Do("press");
+            }
+            Assert.Equal(TutorialState.IndicateBuilding, tutorial.TutorialState);
+
+            // The builder: the castle's blocks and weapon are in place, the weapons tab, KingdomTutorialDialogue2, back.
+            Do("GoToBuilding", 300);
+            Do("TabPressed(2)", 300);
+            Do("press");
+            Do("press");
+            Assert.Equal(TutorialState.TapToBattle, tutorial.TutorialState);
+            Do("GoToKingdom", 300);
+
+            // The first auto battle, then back to the Kingdom where the finger points once the battle is over.
+            Do("GoToAutoBattle", 300);
+            Assert.True(Engine.RunUntil(() => BootTests.InScene("AutoBattle", GameState.Battle), 600), "the first auto battle");
+            Do("press TutorialFinger", 5000);
+            Assert.Equal(TutorialState.ReturnToKingdomFromBattle, tutorial.TutorialState);
+            Do("BackToKingdom", 300);
+            Assert.True(Engine.RunUntil(() => BootTests.InScene("Kingdom", GameState.Kingdom), 600), "back in the Kingdom");
+            Do("press", 300); // KingdomTutorialDialogue3
+
+            // The first chest: the middle reward is free, the others bought with gems, then accepted.
+            Do("GoToChest", 300);
+            Do("OpenChest", 300);
+            Do("SlotClick1", 300);
+            Do("HardCurrencySpendingComponent0", 300);
+            Do("Confirm", 300);
+            Engine.Run(30);
+            Do("HardCurrencySpendingComponent2", 300);
+            Do("Confirm", 300);
+            Do("AcceptRewards", 300);
+            Do("ChestReturnToKingdom", 300);
+            Assert.True(Engine.RunUntil(() => BootTests.InScene("Kingdom", GameState.Kingdom), 600), "back from the chest");
+            Assert.Equal(1, GenericManager<PlayerManager>.Instance.PlayerData.ActivateFirstTutorial);
+        }
     }
 }

@@ -41,6 +41,7 @@ namespace SiegeCastles.Host
             GameHost.Set(manager, "_moonstoneRewardText", Text("MoonstoneRewardText", boosted.transform));
             GameHost.Set(manager, "_scrapRewardText", Text("ScrapRewardText", boosted.transform));
             GameHost.Set(manager, "_debriLayers", (LayerMask)LayerMask.GetMask("Debris"));
+            BuildFirstTimeAutoBattle(manager, parts);
 
             root.SetActive(true);
         }

@@ -168,7 +168,7 @@ namespace SiegeCastles.Host
 
             // Kingdom buttons, each named after the method it calls.
             Transform group = masterGroup.transform;
-            Button toBuilding = GameHost.MakeButton("GoToBuilding", group, () => kingdom.GoToBuilding());
+            Button toBuilding = GameHost.MakeButton("GoToBuilding", kingdomCanvasRoot.transform, () => kingdom.GoToBuilding());
             Button toStore = GameHost.MakeButton("GoToStore", group, () => kingdom.GoToStore());
             Button toAutoBattle = GameHost.MakeButton("GoToAutoBattle", group, () => kingdom.GoToAutoBattle());
             Button toChest = GameHost.MakeButton("GoToChest", group, () => kingdom.GoToChest());
