@@ -368,7 +368,7 @@ namespace SiegeCastles.Tests
         // ------------------------------------------------------------------ first-time experience
 
         [Fact]
-        public void ANewPlayerIsLedThroughTheBuilderTheFirstAutoBattleAndTheFirstChest()
+        public void ANewPlayerIsLedThroughTheFirstTimeExperienceToItsEndAndThenReturnsToTheKingdom()
         {
             string data = BootTests.NewDataFolder();
             BootTests.BootNewPlayerToTutorial(data);
@@ -390,14 +390,12 @@ namespace SiegeCastles.Tests
             Assert.Equal(TutorialState.TapToBattle, tutorial.TutorialState);
             Do("GoToKingdom", 300);
 
-            // The first auto battle, then back to the Kingdom where the finger points once the battle is over.
+            // The first auto battle; the finger points at BackToKingdom once it is over.
             Do("GoToAutoBattle", 300);
-            Assert.True(Engine.RunUntil(() => BootTests.InScene("AutoBattle", GameState.Battle), 600), "the first auto battle");
             Do("press TutorialFinger", 5000);
             Assert.Equal(TutorialState.ReturnToKingdomFromBattle, tutorial.TutorialState);
             Do("BackToKingdom", 300);
-            Assert.True(Engine.RunUntil(() => BootTests.InScene("Kingdom", GameState.Kingdom), 600), "back in the Kingdom");
-            Do("press", 300); // KingdomTutorialDialogue3
+            Do("press", 600); // KingdomTutorialDialogue3
 
             // The first chest: the middle reward is free, the others bought with gems, then accepted.
             Do("GoToChest", 300);
@@ -410,8 +408,45 @@ namespace SiegeCastles.Tests
             Do("Confirm", 300);
             Do("AcceptRewards", 300);
             Do("ChestReturnToKingdom", 300);
-            Assert.True(Engine.RunUntil(() => BootTests.InScene("Kingdom", GameState.Kingdom), 600), "back from the chest");
-            Assert.Equal(1, GenericManager<PlayerManager>.Instance.PlayerData.ActivateFirstTutorial);
+            Do("ClosePopup", 600); // level 2
+            Do("press", 300); // KingdomTutorialDialogue4
+
+            // The farm built (5 s), KingdomTutorialDialogue5 and 6.
+            Do("press KingdomButton", 300);
+            Do("OnClick");
+            Do("SubpanelAcceptClicked");
+            Do("press", 300);
+            BuildingController farm = KingdomStateManager.Instance.KingdomController.GetBuilding(BuildingType.Farm);
+            Assert.True(Engine.RunUntil(() => tutorial.TutorialState == TutorialState.WaitingForFarm, 300), "farm built");
+            Do("OnClick");
+            Do("SubpanelAcceptClicked");
+            Assert.Equal(1, farm.BuildingData.Tier);
+            Do("press", 300);
+            Do("press");
+
+            // The farm task, its gem time skip, its result and KingdomTutorialDialogue7.
+            Do("press Farm");
+            Do("OnClick");
+            Do("SubpanelAcceptClicked");
+            Assert.Equal(TutorialState.WaitingForHardCurrencyTimeSkip, tutorial.TutorialState); // the finger on the task's gem time skip
+            Do("Pressed");
+            Do("Confirm");
+            Assert.True(Engine.RunUntil(() => tutorial.TutorialState == TutorialState.WaitingForTaskResult && farm.ActiveJobReady(), 300), "task skipped");
+            Engine.Run(20);
+            Do("OnClick");
+            Do("SubpanelAcceptClicked");
+            for (int i = 0; i < 7; i++)
+            {
+                Do("press", 300);
+            }
+            Assert.Equal(TutorialState.EndOfTutorial, tutorial.TutorialState);
+            Assert.Equal(0, GenericManager<PlayerManager>.Instance.PlayerData.ActivateFirstTutorial);
+
+            // The next start is a returning player's.
+            Engine.SetApplicationFocus(false);
+            GameHost.Boot(data);
+            Assert.True(Engine.RunUntil(() => BootTests.InScene("Kingdom", GameState.Kingdom), 3000), "reached the Kingdom");
+            Assert.Equal(0, GenericManager<PlayerManager>.Instance.PlayerData.ActivateFirstTutorial);
         }
     }
 }

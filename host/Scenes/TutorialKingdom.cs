@@ -252,7 +252,7 @@ namespace SiegeCastles.Host
             ChestViewManager chestManager = GameHost.Make("ChestViewManager").AddComponent<ChestViewManager>();
             chestManager.Chest = chest;
             GameHost.Set(chestManager, "_chestView", chestView);
-            Button chestReturn = GameHost.MakeButton("ChestReturnToKingdom", chestView.transform, chestManager.GoToKingdom);
+            Button chestReturn = GameHost.MakeButton("ChestReturnToKingdom", chestView.transform, chest.CheckForUnclaimedRewards);
             BuildChestsAndCoupons(chest, toChest.transform);
 
             // Store (GameState.BeginStore/Store/ExitStore).
