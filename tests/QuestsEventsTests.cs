@@ -448,5 +448,22 @@ namespace SiegeCastles.Tests
             Assert.True(Engine.RunUntil(() => BootTests.InScene("Kingdom", GameState.Kingdom), 3000), "reached the Kingdom");
             Assert.Equal(0, GenericManager<PlayerManager>.Instance.PlayerData.ActivateFirstTutorial);
         }
+    
+        [Fact]
+        public void SkipStoryShowsWhenTheSkipStoryFeatureIsOnAndLeadsToTheKingdomTutorial()
+        {
+            BootTests.BootNewPlayerToTutorial(BootTests.NewDataFolder());
+            Do("SkipStory");
+            Assert.True(Engine.RunUntil(() => BootTests.InScene("Kingdom", GameState.Kingdom), 600), "the Kingdom");
+            Assert.Equal(1, GenericManager<PlayerManager>.Instance.PlayerData.ActivateFirstTutorial);
+            Assert.True(Engine.RunUntil(() => GenericManager<DialogueManager>.Instance.DialogueRunning, 100), "KingdomTutorialDialogue1");
+
+            GameHost.Boot(BootTests.NewDataFolder());
+            PlayFab.PlayFabStandInServer.SetTitleData("Skip.Story", "{\"Status\":\"Enabled\",\"Data\":{\"DataSource\":\"Global\",\"SkipStory\":false}}");
+            bool accepted = false;
+            Assert.True(Engine.RunUntil(() => accepted = accepted || GameHost.Tap("AcceptPrivacyPolicy"), 1000), "privacy policy shown");
+            Assert.True(Engine.RunUntil(() => BootTests.InScene("Tutorial", GameState.Tutorial), 3000), "reached the Tutorial");
+            Assert.False(GameHost.Tap("SkipStory"));
+        }
     }
 }
