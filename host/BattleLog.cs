@@ -66,6 +66,10 @@ namespace SiegeCastles.Host
                 if (_battleState == BattleState.OnBattle)
                 {
                     _progress = Progress();
+                    foreach (Castle castle in battle.Castles)
+                    {
+                        Debug.Log($"[battle] castle {Side(battle, castle)}: {castle.Rooms.Count(room => room != null)} rooms, {castle.RemainingWeapons} weapons, power score {castle.GetPowerScore()}, throne {(castle.ThroneRoom.Destroyed ? "lost" : "standing")}");
+                    }
                 }
                 Debug.Log($"[battle] {_battleState}");
             }

@@ -170,5 +170,55 @@ namespace SiegeCastles.Tests
             Assert.InRange(gained, victory * share - 1f, victory * share + 1f);
             Assert.Equal(expected == BattleResultState.Victory ? 3 : 0, Player.WinStreak);
         }
+    
+        [Fact]
+        public void RematchForGemsReplaysTheSameOpponentAndReportsItsResult()
+        {
+            ReturningPlayerInTheKingdom();
+            GoToAutoBattle();
+            HoldFire();
+            string opponentCastle = JsonOf(Battle.Castles[1]);
+            DestroyThrone(Battle.Castles[0]);
+            RunToBattleOver();
+            Assert.Equal(BattleResultState.Defeat, Battle.BattleResultState);
+            int gems = Resources.Gems;
+            int chestPoints = Resources.ChestPoints;
+
+            Tap("RematchBattle");
+            Tap("Confirm");
+            Assert.True(Engine.RunUntil(() => Battle.BattleState == BattleState.OnBattle, 1500), "the rematch began");
+
+            Assert.Equal(gems - 3, Resources.Gems);
+            Assert.Equal(chestPoints - GenericManager<ResourceManager>.Instance.ChestPointsGainedFromBattle(BattleResultState.Defeat, 6), Resources.ChestPoints);
+            Assert.Equal(opponentCastle, JsonOf(Battle.Castles[1]));
+            Assert.False(Battle.Castles[0].ThroneRoom.Destroyed);
+            Assert.Equal(Battle.Castles[0].Rooms.Count, GenericManager<SaveLoadManager>.Instance.CurrentPlayerCastles.PlayerCastlesData[0].SavedCastleRooms.Length);
+            RunToBattleOver();
+            Engine.Run(60);
+            JArray matches = ReportedMatches();
+            Assert.Equal(2, matches.Count);
+            Assert.Equal((int)Battle.BattleResultState, (int)matches[1]["Result"]);
+        }
+
+        private static string JsonOf(Castle castle) =>
+            string.Join(";", castle.Rooms.Where(room => room != null).Select(room => $"{room.RoomData.Y},{room.RoomData.X},{room.RoomData.RoomBlockType},{room.RoomData.ArmStatus}").OrderBy(room => room));
+
+        [Fact]
+        public void NextBattleLoadsANewAutoBattleThatTakesSpiritPointsAndFightsToAResult()
+        {
+            ReturningPlayerInTheKingdom();
+            GoToAutoBattle();
+            RunToBattleOver();
+            AutoBattleManager first = Battle;
+            int spiritPoints = Resources.SpiritPoints;
+
+            Tap("NextBattle");
+            Assert.True(Engine.RunUntil(() => Battle != first && InScene("AutoBattle", GameState.Battle) && Battle.BattleState == BattleState.OnBattle, 1500), "the next battle began");
+            Assert.Equal(spiritPoints - GenericManager<ResourceManager>.Instance.GetSpiritPointsToBattle(), Resources.SpiritPoints);
+            RunToBattleOver();
+            Assert.Equal(2, GenericManager<SaveLoadManager>.Instance.CurrentPlayerData.MatchesPlayed);
+            Engine.Run(60);
+            Assert.Equal(2, ReportedMatches().Count(match => (int)match["Result"] != 0));
+        }
     }
 }

@@ -92,11 +92,30 @@ namespace UnityEngine
         private static bool IsSimulated(Collider2D c, out Rigidbody2D body)
         {
             body = null;
-            if (!Alive(c) || !c.enabled || !c.gameObject.activeInHierarchy) return false;
+            if (!Alive(c) || !c.enabled || !c.gameObject.activeInHierarchy || Gone(c.gameObject)) return false;
             body = c.attachedRigidbody;
             if (Alive(body) && !body.simulated) return false;
             if (!Alive(body)) body = null;
             return true;
+        }
+
+        // Objects whose Destroy was asked before this physics step (by a host tap or a network callback, which here run
+        // before the step, in Unity in the Update before the frame's end) are gone for Unity's next physics step: left out.
+        private static readonly HashSet<GameObject> s_Gone = new HashSet<GameObject>();
+
+        private static void CollectGone()
+        {
+            s_Gone.Clear();
+            foreach (var obj in Engine.DestroyedThisFrame())
+                if (obj is GameObject go) s_Gone.Add(go);
+        }
+
+        private static bool Gone(GameObject go)
+        {
+            if (s_Gone.Count == 0) return false;
+            for (var t = go.transform; t != null; t = t.parent)
+                if (s_Gone.Contains(t.gameObject)) return true;
+            return false;
         }
 
         // ---------------------------------------------------------------- queries
@@ -130,6 +149,7 @@ namespace UnityEngine
         private static void Step(float dt)
         {
             if (dt <= 0f) return;
+            CollectGone();
 
             // Bodies and colliders taking part in this frame.
             var bodies = new List<Rigidbody2D>();
@@ -137,7 +157,7 @@ namespace UnityEngine
             {
                 b.m_InStep = false;
                 b.m_Cluster = null;
-                if (!Alive(b) || !b.simulated || !b.gameObject.activeInHierarchy) continue;
+                if (!Alive(b) || !b.simulated || !b.gameObject.activeInHierarchy || Gone(b.gameObject)) continue;
                 b.m_InStep = true;
                 bodies.Add(b);
             }

@@ -290,6 +290,13 @@ namespace UnityEngine.StandIn
             s_PendingDestroy.Add((obj, s_Time + Math.Max(0f, t)));
         }
 
+        /// <summary>The objects due to be destroyed at the end of this frame.</summary>
+        internal static IEnumerable<Object> DestroyedThisFrame()
+        {
+            foreach (var (obj, due) in s_PendingDestroy)
+                if (!obj.m_Destroyed && due <= s_Time + 1e-6) yield return obj;
+        }
+
         private static void ProcessDestroys()
         {
             for (int guard = 0; guard < 100 && s_PendingDestroy.Count > 0; guard++)

@@ -395,6 +395,7 @@ namespace SiegeCastles
         public void RepeatBattle()
         {
             _repeat = true;
+            _sentMatchResult = false;
             BattleResultState = BattleResultState.NotDefined;
             SetBattleEndCanvasActive(false);
             _rewardEffect.SetActive(false);
