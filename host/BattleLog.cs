@@ -66,6 +66,11 @@ namespace SiegeCastles.Host
                 if (_battleState == BattleState.OnBattle)
                 {
                     _progress = Progress();
+                    var opponent = (MatchmakingOpponent)GameHost.Get(battle, "_opponent");
+                    if (opponent != null)
+                    {
+                        Debug.Log($"[battle] opponent {opponent.OpponentName} ({opponent.OpponentType}, level {opponent.OpponentLevel}, server power score {opponent.ServerPowerScore}, {opponent.OpponentTheme} island)");
+                    }
                     foreach (Castle castle in battle.Castles)
                     {
                         Debug.Log($"[battle] castle {Side(battle, castle)}: {castle.Rooms.Count(room => room != null)} rooms, {castle.RemainingWeapons} weapons, power score {castle.GetPowerScore()}, throne {(castle.ThroneRoom.Destroyed ? "lost" : "standing")}");

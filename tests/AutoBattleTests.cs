@@ -220,5 +220,53 @@ namespace SiegeCastles.Tests
             Engine.Run(60);
             Assert.Equal(2, ReportedMatches().Count(match => (int)match["Result"] != 0));
         }
+    
+        private static MatchmakingOpponent Opponent => (MatchmakingOpponent)GameHost.Get(Battle, "_opponent");
+
+        private static JObject MatchmakingState() => (JObject)JObject.Parse(File.ReadAllText(PlayFabStandInServer.StateFilePath))["Matchmaking"];
+
+        /// <summary>
+        /// The opponent is the castle on the server closest to the win-streak-adjusted power score (the first castle's 50 at a
+        /// streak of 8 looks for 60: "Edda of the Vale", 70, rather than "Tomas the Elder", 40); the match is reported against
+        /// that player, whose castle earns an AFK win when the attacker loses. With no castles on the server the opponent is a
+        /// bot: the shipped castle closest to the score (at a streak of 0, 40: Castle_Bot_tier1_A) with a generated name.
+        /// </summary>
+        [Fact]
+        public void MatchmakingChoosesTheClosestServerCastleElseABot()
+        {
+            string data = ReturningPlayerInTheKingdom();
+            Player.WinStreak = 8;
+            GoToAutoBattle();
+            Assert.Equal("Edda of the Vale", Opponent.OpponentName);
+            Assert.Equal(BattleOpponentType.PvP, Opponent.OpponentType);
+            Assert.Equal(70, Battle.Castles[1].GetPowerScore());
+            HoldFire();
+            DestroyThrone(Battle.Castles[0]);
+            RunToBattleOver();
+            Engine.Run(60);
+            JObject server = MatchmakingState();
+            JObject edda = (JObject)server["Players"]["SEEDED0000000002"];
+            Assert.Equal((int)edda["PlayerId"], (int)server["Matches"].Single()["OpponentId"]);
+            Assert.Equal((int)BattleResultState.Defeat, (int)server["Matches"].Single()["Result"]);
+            Assert.Equal(1, (int)edda["UnclaimedAfkWins"]);
+
+            // A server that holds no other castles: a bot.
+            Engine.SetApplicationFocus(false);
+            foreach (JProperty player in ((JObject)server["Players"]).Properties().Where(player => player.Name.StartsWith("SEEDED")).ToList())
+            {
+                player.Remove();
+            }
+            JObject state = JObject.Parse(File.ReadAllText(PlayFabStandInServer.StateFilePath));
+            state["Matchmaking"] = server;
+            File.WriteAllText(PlayFabStandInServer.StateFilePath, state.ToString());
+            GameHost.Boot(data);
+            Assert.True(Engine.RunUntil(() => InScene("Kingdom", GameState.Kingdom), 3000), "reached the Kingdom");
+            GoToAutoBattle();
+            Assert.Equal(BattleOpponentType.Bot, Opponent.OpponentType);
+            Assert.Equal("Castle_Bot_tier1_A", Opponent.OpponentIdentifier);
+            Assert.Equal(GameHost.Assets.Get<TextAsset>("Castle_Bot_tier1_A").text, Opponent.RawCastleData);
+            Assert.Equal(2, Opponent.OpponentName.Split(' ').Length);
+            Assert.Equal(0, (int)MatchmakingState()["Matches"].Last()["OpponentId"]);
+        }
     }
 }

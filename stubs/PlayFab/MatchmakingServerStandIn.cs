@@ -1,7 +1,8 @@
 // Stands in for the game's own matchmaking server (the URLs of the game's ServerConfiguration), reached
 // through the PlayFab CloudScript function "MatchMakingCall". It keeps the posted castles, players,
 // match results, player timers, AFK rewards and leaderboard standing in the PlayFab stand-in's state
-// file and answers {status_code, message, data} with data the JSON text the game's DTOs read.
+// file and answers {status_code, message, data} with data the JSON text the game's DTOs read. A fresh server
+// holds the castles of a few other players (Data/MatchmakingPlayers.json).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -17,6 +18,7 @@ namespace PlayFab
     {
         public int NextPlayerId = 1;
         public int NextMatchResultId = 1;
+        public bool Seeded;  // the seed's players (MatchmakingPlayers.json) are in
         public Dictionary<string, MatchmakingPlayer> Players = new Dictionary<string, MatchmakingPlayer>(); // by player_identifier (PlayFabId)
         public List<MatchmakingMatch> Matches = new List<MatchmakingMatch>();
     }
@@ -104,7 +106,26 @@ namespace PlayFab
             ("player", new[] { "GET" }, GetPlayer),
         };
 
-        private static MatchmakingState State => PlayFabStandInServer.State.Matchmaking;
+        private static MatchmakingState State
+        {
+            get
+            {
+                var state = PlayFabStandInServer.State.Matchmaking;
+                if (!state.Seeded)
+                {
+                    // A fresh server already holds the castles a few other players posted.
+                    state.Seeded = true;
+                    foreach (var seeded in PlayFabStandInServer.Seed.MatchmakingPlayers)
+                    {
+                        var player = JsonConvert.DeserializeObject<MatchmakingPlayer>(JsonConvert.SerializeObject(seeded));
+                        player.PlayerId = state.NextPlayerId++;
+                        player.CastleUpdated = DateTime.UtcNow;
+                        state.Players[player.PlayerIdentifier] = player;
+                    }
+                }
+                return state;
+            }
+        }
 
         /// <summary>Answers one request of the player with this PlayFabId (the CloudScript caller).</summary>
         public static MatchmakingResponse Handle(string playFabId, string endpoint, string method, string body, string clientVersion)

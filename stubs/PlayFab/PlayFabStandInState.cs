@@ -67,6 +67,7 @@ namespace PlayFab
         public List<CatalogItem> Catalog = new List<CatalogItem>();
         public List<StandInCoupon> Coupons = new List<StandInCoupon>();
         public List<StandInVirtualCurrency> VirtualCurrencies = new List<StandInVirtualCurrency>();
+        public List<MatchmakingPlayer> MatchmakingPlayers = new List<MatchmakingPlayer>();  // castles other players posted before
 
         public static string Folder => Path.Combine(AppContext.BaseDirectory, "PlayFabData");
 
@@ -121,6 +122,14 @@ namespace PlayFab
             if (!seed.VirtualCurrencies.Exists(c => c.CurrencyCode == "HC"))
             {
                 seed.VirtualCurrencies.Add(new StandInVirtualCurrency { CurrencyCode = "HC", DisplayName = "HC", InitialDeposit = 0 });
+            }
+
+            var players = ReadObject("MatchmakingPlayers.json");
+            foreach (var player in players?["Players"] as JArray ?? new JArray())
+            {
+                var seeded = player.ToObject<MatchmakingPlayer>();
+                seeded.CastleJson = player["Castle"]?.ToString(Formatting.None);
+                seed.MatchmakingPlayers.Add(seeded);
             }
 
             return seed;
