@@ -32,7 +32,11 @@ namespace SiegeCastles.Host
                     (null, "ClosePopup", popup => ((EventPopup)popup).ClosePopup()),
                     (null, "OpenStore", popup => ((EventPopup)popup).OpenStore()),
                 },
-                [typeof(AFKMatchRewardPopup)] = new (string, string, Action<Component>)[] { ("_acceptButton", "Accept", popup => ((AFKMatchRewardPopup)popup).Accept()) },
+                [typeof(AFKMatchRewardPopup)] = new (string, string, Action<Component>)[]
+                {
+                    ("_acceptButton", "Accept", popup => ((AFKMatchRewardPopup)popup).Accept()),
+                    ("_doubleButton", "PlayAdOnDoubleAFKReward", popup => ((AFKMatchRewardPopup)popup).PlayAdOnDoubleAfkReward.OnButtonClicked()),
+                },
                 [typeof(ChallengePopup)] = new (string, string, Action<Component>)[]
                 {
                     (null, "LoadBattle", popup => ((ChallengePopup)popup).LoadBattle()),
@@ -63,6 +67,10 @@ namespace SiegeCastles.Host
             if (s_inputFields.TryGetValue(popup.GetType(), out var input) && GameHost.Get(popup, input.field) is TMP_InputField field && field != null)
             {
                 field.name = input.name;
+            }
+            if (popup is AFKMatchRewardPopup afkRewards)
+            {
+                Scenes.FillAfkMatchRewardPopup(afkRewards);
             }
             if (!s_buttons.TryGetValue(popup.GetType(), out var buttons))
             {

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -9,6 +10,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityUtilities;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace SiegeCastles.Tests
 {
@@ -27,12 +29,19 @@ namespace SiegeCastles.Tests
         private static PlayerResourceData Resources => GenericManager<PlayerManager>.Instance.PlayerResourceData;
 
         /// <summary>A returning player (first-time experience ended, saved) boots again in the folder and reaches the Kingdom.</summary>
-        private static string ReturningPlayerInTheKingdom()
+        private static string ReturningPlayerInTheKingdom(Action<JObject> whileAway = null)
         {
             string data = NewDataFolder();
             BootTests.BootNewPlayerToTutorial(data);
             GenericManager<TutorialManager>.Instance.EndFirstTimeExperience();
             Engine.SetApplicationFocus(false);
+            if (whileAway != null)
+            {
+                // What the matchmaking server came to hold while the player was away.
+                JObject state = JObject.Parse(File.ReadAllText(PlayFabStandInServer.StateFilePath));
+                whileAway((JObject)state["Matchmaking"]);
+                File.WriteAllText(PlayFabStandInServer.StateFilePath, state.ToString());
+            }
             GameHost.Boot(data);
             Assert.True(Engine.RunUntil(() => InScene("Kingdom", GameState.Kingdom), 3000), "reached the Kingdom");
             return data;
@@ -267,6 +276,37 @@ namespace SiegeCastles.Tests
             Assert.Equal(GameHost.Assets.Get<TextAsset>("Castle_Bot_tier1_A").text, Opponent.RawCastleData);
             Assert.Equal(2, Opponent.OpponentName.Split(' ').Length);
             Assert.Equal(0, (int)MatchmakingState()["Matches"].Last()["OpponentId"]);
+        }
+    
+        /// <summary>
+        /// Two defences of the player's castle won while away: the Kingdom shows the AFK reward popup; Accept claims them on
+        /// the server and gives log10(2^10 + 100) × (Town tier, at least 1) = 3 gold; the double-reward ad doubles the gold
+        /// and adds a gem per win (at most 3).
+        /// </summary>
+        [Theory]
+        [InlineData("Accept", 3, 0)]
+        [InlineData("PlayAdOnDoubleAFKReward", 6, 2)]
+        public void AfkWinsAreClaimedFromThePopupForGold(string button, int gold, int gems)
+        {
+            ReturningPlayerInTheKingdom(server =>
+            {
+                foreach (JObject player in ((JObject)server["Players"]).Properties().Select(player => player.Value).Where(player => !((string)player["PlayerIdentifier"]).StartsWith("SEEDED")))
+                {
+                    player["UnclaimedAfkWins"] = 2;
+                }
+            });
+            int goldBefore = Resources.Gold;
+            int gemsBefore = Resources.Gems;
+            AFKMatchRewardPopup popup = GenericManager<PopupManager>.Instance.AFKMatchRewardPopup;
+            Assert.True(Engine.RunUntil(() => popup.gameObject.activeInHierarchy, 600), "the AFK reward popup is shown");
+
+            Tap(button);
+            Assert.True(Engine.RunUntil(() => !popup.gameObject.activeInHierarchy, 300), "the popup closed");
+
+            Assert.Equal(goldBefore + gold, Resources.Gold);
+            Assert.Equal(gemsBefore + gems, Resources.Gems);
+            Engine.Run(30);
+            Assert.Equal(0, (int)MatchmakingState()["Players"][GenericManager<PlayFabManager>.Instance.PlayFabId]["UnclaimedAfkWins"]);
         }
     }
 }

@@ -51,5 +51,21 @@ namespace SiegeCastles.Host
             GameHost.Fill(avatar);
             return avatar;
         }
+    
+        /// <summary>
+        /// What the AFK reward popup's prefab holds beyond placeholders: the gold's animation points, the double-reward ad's
+        /// multiplier (2), and its Animator on the popup, whose "Accept" plays the closing animation that ends in ClosePopup.
+        /// </summary>
+        public static void FillAfkMatchRewardPopup(AFKMatchRewardPopup popup)
+        {
+            GameHost.Set(popup, "map", new ResourceAnimator.ResourceAnimatorMap(ResourceType.Gold, Point("GoldStart", popup.transform), Point("GoldEnd", popup.transform)));
+            GameHost.Set(popup.PlayAdOnDoubleAfkReward, "_rewardMultiplier", 2);
+            Animator animator = popup.GetComponent<Animator>() ?? popup.gameObject.AddComponent<Animator>();
+            animator.AddState("Shown", 1f, "Shown");
+            animator.AddState("Accepted", 0.5f, "Accepted");
+            animator.AddTransition("Accept", "Accepted");
+            animator.AddTriggerEvent("Accept", 0.5f, "ClosePopup");
+            GameHost.Set(popup, "_animator", animator);
+        }
     }
 }
