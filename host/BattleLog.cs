@@ -12,6 +12,7 @@ namespace SiegeCastles.Host
     public class BattleLog : MonoBehaviour
     {
         private readonly HashSet<Projectile> _shots = new HashSet<Projectile>();
+        private readonly Dictionary<BaseTrooper, UnitState> _troops = new Dictionary<BaseTrooper, UnitState>();
         private readonly Dictionary<CastleRoomBase, float> _roomHP = new Dictionary<CastleRoomBase, float>();
         private readonly Dictionary<Castle, int> _weapons = new Dictionary<Castle, int>();
         private BattleState _battleState = BattleState.Countdown;
@@ -103,6 +104,22 @@ namespace SiegeCastles.Host
                     {
                         Debug.Log($"[battle] {side} fires {shot.name} from x={shot.transform.position.x:0.0}");
                     }
+                }
+                foreach (BaseTrooper troop in castle.AttackingTrooper.ToArray())
+                {
+                    if (troop == null)
+                    {
+                        continue;
+                    }
+                    if (!_troops.TryGetValue(troop, out UnitState state))
+                    {
+                        Debug.Log($"[battle] {side} sends {troop.name.Replace("(Clone)", "")} ({troop.UnitHP:0} HP)");
+                    }
+                    else if (state != troop.UnitState)
+                    {
+                        Debug.Log($"[battle] {side} {troop.name.Replace("(Clone)", "")} {troop.UnitState} at x={troop.transform.position.x:0.0} ({troop.UnitHP:0} HP)");
+                    }
+                    _troops[troop] = troop.UnitState;
                 }
                 foreach (CastleRoomBase room in castle.Rooms.ToArray())
                 {

@@ -308,5 +308,34 @@ namespace SiegeCastles.Tests
             Engine.Run(30);
             Assert.Equal(0, (int)MatchmakingState()["Players"][GenericManager<PlayFabManager>.Instance.PlayFabId]["UnclaimedAfkWins"]);
         }
+    
+        /// <summary>
+        /// A castle out of weapons sends its garrison's footmen at once: they walk to the enemy throne room and besiege it
+        /// (2.5 HP a second each, growing 1% a second) until it falls, and the castle whose troops took it wins.
+        /// </summary>
+        [Fact]
+        public void GarrisonTroopsWalkToTheEnemyThroneAndBesiegeItToVictory()
+        {
+            ReturningPlayerInTheKingdom();
+            RoomData garrisonRoom = GenericManager<SaveLoadManager>.Instance.CurrentPlayerCastles.PlayerCastlesData[0].SavedCastleRooms.Single(room => room != null && room.Y == 0 && room.X == 1);
+            garrisonRoom.RoomInterior = RoomInterior.Footmen;
+            garrisonRoom.InteriorTier = 1;
+            GoToAutoBattle();
+            Object.FindObjectsOfType<AIPlayerAgentBeta>().Single(agent => agent.Castle == Battle.Castles[1]).Active = false;
+            Castle player = Battle.Castles[0], opponent = Battle.Castles[1];
+            CastleRoomBase throne = opponent.Rooms.Single(room => room.RoomData.RoomInterior == RoomInterior.KingsRoom);
+            DestroyWeapons(player);
+
+            bool besieged = false;
+            Assert.True(Engine.RunUntil(() =>
+            {
+                besieged |= player.AttackingTrooper.Any(troop => troop != null && troop.UnitState == UnitState.SiegeFight) && throne.RoomHP < 100f;
+                return Battle.BattleState == BattleState.BattleOver;
+            }, 9000), "the battle ended");
+
+            Assert.True(besieged, "troops besieged the throne");
+            Assert.True(opponent.ThroneRoom.Destroyed);
+            Assert.Equal(BattleResultState.Victory, Battle.BattleResultState);
+        }
     }
 }

@@ -74,6 +74,7 @@ namespace SiegeCastles.Host
                 environmentReferences.WaterPlaneAnimator = IslandAnimator("WaterPlane", environment.transform);
                 GameHost.AddPrefab(environment);
             }
+            TroopPrefabs.Register();
         }
 
         private static void LinkCastleAssets(Castle castle) => GameHost.AfterLoad(() =>

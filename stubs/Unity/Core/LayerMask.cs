@@ -24,6 +24,7 @@ namespace UnityEngine
             names[10] = "Debris";
             names[11] = "BubbleCollider";
             names[12] = "ProjectileCollideBubble";
+            names[13] = "Troops";
             for (int i = 0; i < names.Length; i++) names[i] ??= "";
             return names;
         }
