@@ -96,6 +96,9 @@ namespace SiegeCastles.Tests
             Assert.Equal("<sprite=31> 50", Text("Pressed_Class1", "ButtonText"));
             Assert.Equal("Owned", Text("Pressed_AvatarHoodedQueen1", "ButtonText"));
             Assert.False(GameHost.Tap("Pressed_AvatarHoodedQueen1"));
+            Press("BackToKingdom");
+            OpenStore();
+            Assert.Equal("Owned", Text("Pressed_AvatarHoodedQueen1", "ButtonText")); // PlayFab's inventory holds it
 
             Press("BackToKingdom");
             Assert.True(Engine.RunUntil(() => GameHost.CurrentState == GameState.Kingdom, 300), "back in the Kingdom");
@@ -207,6 +210,9 @@ namespace SiegeCastles.Tests
             Assert.Equal(gems - 30, Gems);
             Assert.Equal("Owned", Text("Pressed_AvatarHoodedQueen1", "ButtonText"));
             Assert.False(GameHost.Tap("Pressed_AvatarHoodedQueen1"));
+            Press("BackToKingdom");
+            OpenStore();
+            Assert.Equal("Owned", Text("Pressed_AvatarHoodedQueen1", "ButtonText")); // PlayFab's inventory holds it
 
             Press("Pressed_IslandAutumnTheme");
             Engine.Run(5);

@@ -181,7 +181,7 @@ namespace PlayFab
             Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
             Send("/Client/SubtractUserVirtualCurrency", request, customData,
-                () => PlayFabStandInServer.ModifyVirtualCurrency(request.VirtualCurrency, request.Amount, true), resultCallback, errorCallback);
+                () => PlayFabStandInServer.ModifyVirtualCurrency(request.VirtualCurrency, request.Amount, true, request.CustomTags), resultCallback, errorCallback);
         }
 
         public static void GetUserInventory(GetUserInventoryRequest request, Action<GetUserInventoryResult> resultCallback,

@@ -1,5 +1,6 @@
 // Stands in for the PlayFab title servers behind the client API: accounts by login id, title data,
-// user data, virtual currency, catalog, inventory, coupons, display names, tags, player events,
+// user data, virtual currency (a subtraction tagged "PurchasedItemID" grants that catalog item, as the title's rule
+// for purchases with virtual currency does), catalog, inventory, coupons, display names, tags, player events,
 // receipt validation and CloudScript ("timeStamp", "MatchMakingCall"). State lives in
 // <Engine.DataFolder>/playfab-state.json and is written after every change.
 using System;
@@ -570,7 +571,7 @@ namespace PlayFab
             }
         }
 
-        internal static ModifyUserVirtualCurrencyResult ModifyVirtualCurrency(string code, int amount, bool subtract)
+        internal static ModifyUserVirtualCurrencyResult ModifyVirtualCurrency(string code, int amount, bool subtract, Dictionary<string, string> customTags = null)
         {
             var caller = Caller;
             CheckCurrency(code);
@@ -585,6 +586,11 @@ namespace PlayFab
             }
             var change = subtract ? -amount : amount;
             caller.VirtualCurrency[code] = balance + change;
+            // The title's rule for purchases with virtual currency: the catalog item the subtraction is tagged with is granted.
+            if (subtract && customTags != null && customTags.TryGetValue("PurchasedItemID", out var purchasedItemId))
+            {
+                GrantItem(caller, purchasedItemId, "Purchased with " + code);
+            }
             Save();
             UnityEngine.Debug.Log($"PlayFab stand-in: {code} {change:+#;-#;0} = {balance + change}");
             return new ModifyUserVirtualCurrencyResult
