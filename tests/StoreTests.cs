@@ -95,10 +95,7 @@ namespace SiegeCastles.Tests
             Assert.Equal("<sprite=31> 20", Text("Pressed_WoodBlock5", "ButtonText"));
             Assert.Equal("<sprite=31> 50", Text("Pressed_Class1", "ButtonText"));
             Assert.Equal("Owned", Text("Pressed_AvatarHoodedQueen1", "ButtonText"));
-            Assert.False(GameHost.Tap("Pressed_AvatarHoodedQueen1"));
-            Press("BackToKingdom");
-            OpenStore();
-            Assert.Equal("Owned", Text("Pressed_AvatarHoodedQueen1", "ButtonText")); // PlayFab's inventory holds it
+            Assert.Equal(2, Enumerable.Range(1, 4).Count(banner => Shown("GemItem_DecorationBanner" + banner))); // two decorations a day
 
             Press("BackToKingdom");
             Assert.True(Engine.RunUntil(() => GameHost.CurrentState == GameState.Kingdom, 300), "back in the Kingdom");

@@ -31,6 +31,11 @@ namespace SiegeCastles.Host
             HCPurchasableProduct.WoodBlock5, HCPurchasableProduct.StoneBlock3, HCPurchasableProduct.IslandAutumnTheme, HCPurchasableProduct.AvatarHoodedQueen1,
         };
 
+        private static readonly HCPurchasableProduct[] s_gemDecorations =
+        {
+            HCPurchasableProduct.DecorationBanner1, HCPurchasableProduct.DecorationBanner2, HCPurchasableProduct.DecorationBanner3, HCPurchasableProduct.DecorationBanner4,
+        };
+
         private static readonly ChestProduct[] s_chestProducts = { ChestProduct.Class1, ChestProduct.Class2, ChestProduct.Class3, ChestProduct.Class4 };
 
         /// <summary>The store panel (closed until the store opens) with its product groups and views.</summary>
@@ -64,7 +69,13 @@ namespace SiegeCastles.Host
             Transform goldItems = GameHost.Make("StoreItemGroupGold", root.transform, ui: true).transform;
             GameHost.Set(store, "_softCurrencyPurchasableProducts", s_goldItems.Select(product => GoldItemView(product, goldItems)).ToList());
             Transform gemItems = GameHost.Make("StoreItemGroupGems", root.transform, ui: true).transform;
-            GameHost.Set(store, "_hardCurrencyPurchasableProducts", s_gemItems.Select(product => GemItemView(product, gemItems)).ToList());
+            // The decorations rotate: StoreItemGroup shows two of them a day.
+            StoreItemGroup decorationGroup = GameHost.Make("StoreItemGroupDecorations", root.transform, ui: true).AddComponent<StoreItemGroup>();
+            List<HardCurrencyStoreProduct> decorations = s_gemDecorations.Select(product => GemItemView(product, decorationGroup.transform)).ToList();
+            GameHost.Set(decorationGroup, "_count", 2);
+            GameHost.Set(decorationGroup, "_timer", 24);
+            GameHost.Set(decorationGroup, "_items", decorations.Select(item => item.gameObject).ToList());
+            GameHost.Set(store, "_hardCurrencyPurchasableProducts", s_gemItems.Select(product => GemItemView(product, gemItems)).Concat(decorations).ToList());
 
             Transform chests = GameHost.Make("StoreItemGroupChests", root.transform, ui: true).transform;
             GameHost.Set(store, "_HardCurrencyChestProducts", s_chestProducts.Select(product => ChestView(product, chests, withGems: true)).ToList());
