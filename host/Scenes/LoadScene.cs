@@ -63,13 +63,17 @@ namespace SiegeCastles.Host
             GameHost.Set(created.OfType<TranslationService>().Single(), "_translationMappings", new[]
             {
                 new TranslationAssetMapping { LanguageType = SystemLanguage.English, Asset = GameHost.Assets.Get<TextAsset>("English") },
+                new TranslationAssetMapping { LanguageType = SystemLanguage.German, Asset = GameHost.Assets.Get<TextAsset>("German") },
             });
 
             BuildStorePopups(created.OfType<PopupManager>().Single());
+            BuildChestsCouponsPopups(created.OfType<PopupManager>().Single());
+
             foreach (Component component in new Component[] { start, migrations, state }.Concat(created))
             {
                 GameHost.Fill(component);
             }
+            BuildPaymentConfirmationPopup(created.OfType<PopupManager>().Single());
         }
 
         /// <summary>The transition canvas with its black screen, and the main camera with PinchZoom.</summary>

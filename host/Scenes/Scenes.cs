@@ -1,3 +1,5 @@
+using TMPro;
+using UnityEngine;
 using UnityEngine.StandIn;
 
 namespace SiegeCastles.Host
@@ -11,6 +13,10 @@ namespace SiegeCastles.Host
             Engine.RegisterScene("LoadScene", BuildLoadScene);
             Engine.RegisterScene("Tutorial", BuildTutorial);
             Engine.RegisterScene("Kingdom", BuildKingdom);
+            Engine.RegisterScene("AutoBattle", BuildAutoBattle);
         }
+
+        /// <summary>A text on a new UI object.</summary>
+        private static TextMeshProUGUI Text(string name, Transform parent) => GameHost.Make(name, parent, ui: true).AddComponent<TextMeshProUGUI>();
     }
 }
