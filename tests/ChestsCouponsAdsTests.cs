@@ -54,7 +54,7 @@ namespace SiegeCastles.Tests
         private static void EnterCode(string code)
         {
             Tap("RedeemCodeButton");
-            Object.FindObjectsOfType<TMP_InputField>().Single(field => field.name == "RedeemCodeInput").text = code; // TODO GameHost.Type once on main
+            Assert.True(Engine.RunUntil(() => GameHost.Type("RedeemCodeInput", code), 100), "code typed");
             Tap("CheckCode");
         }
 
@@ -143,7 +143,7 @@ namespace SiegeCastles.Tests
             EnterCode("zzz-zzzz-zzz");
             Assert.True(Engine.RunUntil(() => error.gameObject.activeSelf, 100));
             Assert.Equal(GenericManager<TranslationService>.Instance.Get(LocalizationKey.RedeemCodeValidationInvalid), Message());
-            Object.FindObjectsOfType<TMP_InputField>().Single(field => field.name == "RedeemCodeInput").text = "sc1-gift-k1n"; // TODO GameHost.Type once on main
+            Assert.True(GameHost.Type("RedeemCodeInput", "sc1-gift-k1n"));
             Tap("CheckCode");
             Assert.True(Engine.RunUntil(() => Message() == GenericManager<TranslationService>.Instance.Get(LocalizationKey.RedeemCodeValidationDuplicate), 100));
             Assert.Equal(gold + 250, Resource(ResourceType.Gold));

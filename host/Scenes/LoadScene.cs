@@ -65,7 +65,7 @@ namespace SiegeCastles.Host
                 new TranslationAssetMapping { LanguageType = SystemLanguage.English, Asset = GameHost.Assets.Get<TextAsset>("English") },
             });
 
-            BuildChestsCouponsPopups(created.OfType<PopupManager>().Single());
+            BuildLevelUpPopup(created.OfType<PopupManager>().Single());
 
             foreach (Component component in new Component[] { start, migrations, state }.Concat(created))
             {

@@ -8,9 +8,9 @@ using UnityEngine.UI;
 namespace SiegeCastles.Host
 {
     /// <summary>
-    /// PopupManager's popups for chests, coupons and level-ups: the RedeemCodePopup with its input field, the
-    /// GenericRewardsPopup (one reward prefab per tap, from the GenericRewards asset), the LevelUpPopup with its
-    /// reward cards, and the PaymentConfirmationPopup's Confirm/Cancel buttons. Each waits closed until shown.
+    /// The GenericReward prefabs that the GenericRewards asset names (the GenericRewardsPopup shows one per tap), and
+    /// PopupManager's LevelUpPopup with its reward cards. The popups' buttons and the RedeemCodePopup's input field
+    /// come with the popups (see Popups).
     /// </summary>
     public static partial class Scenes
     {
@@ -32,22 +32,12 @@ namespace SiegeCastles.Host
             }
         }
 
-        /// <summary>Builds the popups into the PopupManager (under it, closed) before it is filled.</summary>
-        private static void BuildChestsCouponsPopups(PopupManager popups)
+        /// <summary>Builds the LevelUpPopup with its reward cards into the PopupManager (under it, closed) before it is filled.</summary>
+        private static void BuildLevelUpPopup(PopupManager popups)
         {
-            Transform parent = popups.transform;
-
-            RedeemCodePopup redeem = ClosedPopup<RedeemCodePopup>("RedeemCodePopup", parent);
-            GameHost.Set(redeem, "_inputField", GameHost.Make("RedeemCodeInput", redeem.transform, ui: true).AddComponent<TMP_InputField>());
-            GameHost.MakeButton("CheckCode", redeem.transform, redeem.CheckCode);
-            GameHost.MakeButton("CloseRedeemCodePopup", redeem.transform, () => redeem.ShowPopup(false));
-            GameHost.Set(popups, "_redeemCodePopup", redeem);
-
-            GenericRewardsPopup rewards = ClosedPopup<GenericRewardsPopup>("GenericRewardsPopup", parent);
-            GameHost.MakeButton("LoadReward", rewards.transform, rewards.LoadReward);
-            GameHost.Set(popups, "_genericRewardsPopup", rewards);
-
-            LevelUpPopup levelUp = ClosedPopup<LevelUpPopup>("LevelUpPopup", parent);
+            GameObject levelUpObject = GameHost.Make("LevelUpPopup", popups.transform, ui: true);
+            levelUpObject.SetActive(false);
+            LevelUpPopup levelUp = levelUpObject.AddComponent<LevelUpPopup>();
             GameHost.Set(levelUp, "_levelUpNumber", Text("LevelUpNumber", levelUp.transform));
             GameHost.Set(levelUp, "_breadRefillText", Text("BreadRefillText", levelUp.transform));
             GameHost.Set(levelUp, "_cards", new[] { LevelUpRewardType.Chest, LevelUpRewardType.Gems, LevelUpRewardType.Gold, LevelUpRewardType.Power }
@@ -61,25 +51,8 @@ namespace SiegeCastles.Host
                 }).ToArray());
             GameHost.Set(levelUp, "map", new ResourceAnimator.ResourceAnimatorMap(ResourceType.SpiritPoints,
                 Point("BreadRefillStart", levelUp.transform), Point("BreadRefillEnd", levelUp.transform)));
-            GameHost.MakeButton("ClosePopup", levelUp.transform, levelUp.ClosePopup);
             GameHost.Set(popups, "_levelUpPopup", levelUp);
-
-            PaymentConfirmationPopup payment = ClosedPopup<PaymentConfirmationPopup>("PaymentConfirmationPopup", parent);
-            payment.ConfirmButton = GameHost.MakeButton("Confirm", payment.transform, payment.Confirm);
-            GameHost.MakeButton("Cancel", payment.transform, payment.Cancel);
-            GameHost.Set(popups, "paymentConfirmationPopup", payment);
-
-            foreach (Component popup in new Component[] { redeem, rewards, levelUp, payment })
-            {
-                GameHost.Fill(popup);
-            }
-        }
-
-        private static T ClosedPopup<T>(string name, Transform parent) where T : Component
-        {
-            GameObject go = GameHost.Make(name, parent, ui: true);
-            go.SetActive(false);
-            return go.AddComponent<T>();
+            GameHost.Fill(levelUp);
         }
     }
 }
