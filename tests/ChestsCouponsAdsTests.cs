@@ -8,7 +8,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityUtilities;
 using Xunit;
-using Object = UnityEngine.Object;
 
 namespace SiegeCastles.Tests
 {
@@ -198,7 +197,8 @@ namespace SiegeCastles.Tests
 
             // Not in it: the backup features.
             Assert.Equal((FeatureDataSource.Backup, 35), (Features.GetBreadRewardedAdFeatureData().DataSource, Features.GetBreadRewardedAdFeature()));
-            Assert.Equal((FeatureDataSource.Backup, false), (Features.GetFeatureDefinition(InterstitialAdSource.ReturnToKingdom).DataSource, Features.IsInterstitialEnabled() && !Features.GetFeatureDefinition(InterstitialAdSource.ReturnToKingdom).ShowAds ? false : true));
+            BattleInterstitialFeatureData returnToKingdom = Features.GetFeatureDefinition(InterstitialAdSource.ReturnToKingdom);
+            Assert.Equal((FeatureDataSource.Backup, false), (returnToKingdom.DataSource, returnToKingdom.ShowAds));
             Assert.Equal((FeatureDataSource.Backup, 4), (Features.GetReviewRequestFeature().DataSource, Features.GetReviewRequestFeature().MinimumLevelToShow));
             Assert.Empty(Features.GetStoreProductFeatures());
 
