@@ -111,6 +111,30 @@ namespace SiegeCastles.Tests
         }
 
         [Fact]
+        public void TheChestButtonPulsesOnceEveryTwoSecondsWhileAChestCanBeOpened()
+        {
+            BootReturningPlayerToKingdom();
+            GameHost.Set(GenericManager<VisualEffects>.Instance, "_pulsingMagnitude_1", 1f);
+            Transform icon = GameObject.Find("ChestIcon").transform;
+            Engine.Run(10);
+            Assert.Equal(1f, icon.localScale.x); // no chest points: no pulse
+
+            Resources.GiveResource(ResourceType.ChestPoints, 50, "Test", "Test");
+            var pulseEnds = new System.Collections.Generic.List<int>();
+            float scale = icon.localScale.x;
+            for (int frame = 0; frame < 200; frame++)
+            {
+                Engine.Run(1);
+                if (icon.localScale.x < scale)
+                {
+                    pulseEnds.Add(frame);
+                }
+                scale = icon.localScale.x;
+            }
+            Assert.Equal(new[] { 61, 61 }, pulseEnds.Zip(pulseEnds.Skip(1), (a, b) => b - a).Take(2)); // 2 s at 1/30 s a frame, and the frame that starts the next
+        }
+
+        [Fact]
         public void PlayerRedeemsACouponCodeAndGetsItsRewardsOneByOne()
         {
             BootReturningPlayerToKingdom();

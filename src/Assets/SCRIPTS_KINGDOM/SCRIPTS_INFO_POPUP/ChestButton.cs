@@ -38,13 +38,13 @@ namespace SiegeCastles
                 }
             }
 
-            if ((_pulseAnimation == null || !_pulseAnimation.MoveNext()) && pulse)
+            if ((_pulseAnimation == null || !GenericManager<VisualEffects>.Instance.IconPulsing) && pulse)
             {
                 _pulseAnimation = GenericManager<VisualEffects>.Instance.IconPulsing_1(rectTransform);
                 StartCoroutine(_pulseAnimation);
             }
 
-            if (_pulseAnimation != null && _pulseAnimation.MoveNext() && !pulse)
+            if (_pulseAnimation != null && GenericManager<VisualEffects>.Instance.IconPulsing && !pulse)
             {
                 StopCoroutine(_pulseAnimation);
             }
