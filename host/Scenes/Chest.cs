@@ -8,8 +8,8 @@ namespace SiegeCastles.Host
 {
     /// <summary>
     /// The Kingdom's chest view (Chest with its TreasureSelection, three RewardSlots, the chest to open and the
-    /// Accept/Reroll buttons), the chest button's pulse and chest-points bar on the kingdom canvas, and the
-    /// RedeemCodeButton in the options panel.
+    /// Accept/Reroll buttons), and on the kingdom canvas the chest button's pulse, the chest-points bar and the
+    /// RedeemCodeButton.
     /// </summary>
     public static partial class Scenes
     {
