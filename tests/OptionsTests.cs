@@ -83,13 +83,11 @@ namespace SiegeCastles.Tests
             Assert.Equal("Einstellungen", TextOf("Text_ProfilePageSettings"));
         }
 
-        /// <summary>The player types into the input field and leaves it (its end-edit event).</summary>
+        /// <summary>Types into the input field once it is shown, then runs the frames PlayFab's answer takes.</summary>
         private static void Type(string field, string text)
         {
-            TMP_InputField input = GameObject.Find(field).GetComponent<TMP_InputField>();
-            input.ActivateInputField();
-            input.text = text;
-            input.DeactivateInputField();
+            bool typed = false;
+            Assert.True(Engine.RunUntil(() => typed = typed || GameHost.Type(field, text), 300), "typed into " + field);
             Engine.Run(5);
         }
 
@@ -302,6 +300,43 @@ namespace SiegeCastles.Tests
             BootToKingdom(data);
             Assert.Equal("Lancelot", Player.PlayerName);
             Assert.Equal("Lancelot" + digits, GenericManager<PlayFabManager>.Instance.UserNameFull);
+        }
+
+        /// <summary>Presses a key once the scene is ready, then runs a frame.</summary>
+        private static void Key(string key)
+        {
+            bool pressed = false;
+            Assert.True(Engine.RunUntil(() => pressed = pressed || GameHost.Key(key), 300), "pressed " + key);
+            Engine.Run(2);
+        }
+
+        [Fact]
+        public void EscapeInTheKingdomAsksToExitAndExitQuits()
+        {
+            BootToKingdom(NewReturningPlayer());
+            GameObject exit = GenericManager<PopupManager>.Instance.ExitConfirmationPopup.gameObject;
+            Assert.False(exit.activeSelf);
+
+            Key("Escape");
+            Assert.True(exit.activeSelf);
+            Tap("ExitPressed");
+            Assert.True(Engine.QuitRequested);
+        }
+
+        [Fact]
+        public void LinksOpenTheirAddresses()
+        {
+            BootToKingdom(NewReturningPlayer());
+            var opened = new System.Collections.Generic.List<string>();
+            Application.LogCallback log = (text, stack, type) => { if (text.StartsWith("Application.OpenURL: ")) opened.Add(text.Substring(21)); };
+            Application.logMessageReceived += log;
+            OpenOptions(3);
+            Tap("OpenURL(Discord)");
+            Tap("OpenURL(Feedback)");
+            Application.logMessageReceived -= log;
+
+            Assert.Equal("https://discord.gg/DISCORD_INVITE_CODE", opened[0]);
+            Assert.EndsWith("entry.FEEDBACK_ENTRY_ID=" + GenericManager<PlayFabManager>.Instance.PlayFabId, opened[1]);
         }
     }
 }
