@@ -338,5 +338,25 @@ namespace SiegeCastles.Tests
             Assert.Equal("https://discord.gg/DISCORD_INVITE_CODE", opened[0]);
             Assert.EndsWith("entry.FEEDBACK_ENTRY_ID=" + GenericManager<PlayFabManager>.Instance.PlayFabId, opened[1]);
         }
+
+        [Fact]
+        public void DeepLinkIsReadAtAColdStart()
+        {
+            string data = NewReturningPlayer();
+            try
+            {
+                Application.absoluteURL = "siegecastles://open";
+                BootToKingdom(data);
+                Assert.Equal("NULL", GenericManager<DeepLinkManager>.Instance.DeepLinkID);
+
+                Application.absoluteURL = "siegecastles://open?gauntlet";
+                BootToKingdom(data);
+                Assert.Equal("gauntlet", GenericManager<DeepLinkManager>.Instance.DeepLinkID);
+            }
+            finally
+            {
+                Application.absoluteURL = "";
+            }
+        }
     }
 }

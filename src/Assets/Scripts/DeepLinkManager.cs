@@ -33,7 +33,7 @@ namespace SiegeCastles
         {
             DeepLinkURL = url;
             Debug.Log("Deeplink URL : " + DeepLinkURL);
-            DeepLinkID = url.Split("?"[0])[1];
+            DeepLinkID = url.Contains("?") ? url.Split("?"[0])[1] : "NULL";
             Debug.Log("Deeplink ID : " + DeepLinkID);
             OnDeepLinkActivated();
         }

@@ -359,6 +359,7 @@ namespace SiegeCastles
             LastStoredMigrationVersion = code;
 
             MigrationsDone = true;
+            SessionStartedTimestamp = TimeManager.GetCurrentTime();
             PlayFabManager.OnCloudSaveLoaded += OnCloudSaveLoaded;
             GenericManager<EventManager>.Instance.Initialize();
             GenericManager<AnalyticsManager>.Instance.SetDimensions(CurrentPlayerData.IsDeveloper);
