@@ -1,6 +1,6 @@
 // Stands in for UnityEngine.AudioClip and AudioSource, and UnityEngine.Audio's AudioMixer,
 // AudioMixerSnapshot and AudioMixerGroup. No sound is made: a source plays its clip on the frame clock
-// (unscaled, as audio ignores timeScale) and they hold their settings.
+// (unscaled, as audio ignores timeScale) and they hold their settings; a mixer logs the values and snapshots set on it.
 using System.Collections.Generic;
 using UnityEngine.Audio;
 
@@ -181,11 +181,13 @@ namespace UnityEngine.Audio
                     CurrentSnapshot = snapshots[i];
                 }
             }
+            if (CurrentSnapshot != null) Debug.Log($"Audio mixer {name}: snapshot {CurrentSnapshot.name}");
         }
 
         public bool SetFloat(string name, float value)
         {
             m_Floats[name] = value;
+            Debug.Log($"Audio mixer {this.name}: {name} = {value:0.0}");
             return true;
         }
 
