@@ -28,8 +28,10 @@ namespace SiegeCastles.Host
             GameHost.AddPrefab(loader);
             GameHost.AddPrefab(Engine.CreatePrefab("AppsFlyerObject"));
             Scenes.RegisterKingdomPrefabs();
+            Scenes.RegisterBuildingPrefabs();
             RoomPrefabs.Register();
             Scenes.RegisterBattlePrefabs();
+            Scenes.RegisterGenericRewardPrefabs();
         }
     }
 }

@@ -253,6 +253,7 @@ namespace SiegeCastles.Host
             chestManager.Chest = chest;
             GameHost.Set(chestManager, "_chestView", chestView);
             Button chestReturn = GameHost.MakeButton("ChestReturnToKingdom", chestView.transform, chestManager.GoToKingdom);
+            BuildChestsAndCoupons(chest, toChest.transform);
 
             // Store (GameState.BeginStore/Store/ExitStore).
             Canvas storeCanvas = UiRoot("StoreCanvas");
@@ -261,12 +262,7 @@ namespace SiegeCastles.Host
             GameHost.Set(store, "_kingdomManager", kingdomRoot);
 
             // The building mode's return button and the tutorial finger canvas, used by the first-time tutorial.
-            Canvas buildingInventoryCanvas = UiRoot("BuildingInventoryCanvas");
-            GameObject buildingReturn = GameHost.MakeButton("BuildingReturnToKingdom", buildingInventoryCanvas.transform, () => kingdom.GoToKingdom()).gameObject;
-            GameObject buildingPanelBlocker = GameHost.Make("BuildingPanelBlocker", buildingInventoryCanvas.transform, ui: true);
-            buildingPanelBlocker.SetActive(false);
-            ScrollRect inventoryScroll = GameHost.Make("InventoryScrollView", buildingInventoryCanvas.transform, ui: true).AddComponent<ScrollRect>();
-            inventoryScroll.content = (RectTransform)GameHost.Make("Content", inventoryScroll.transform, ui: true).transform;
+            var (buildingInventoryCanvas, buildingReturn, buildingPanelBlocker, inventoryScroll) = BuildBuilding(castle, workshop);
 
             Camera rewardChestCamera = GameHost.Make("RewardChestCamera").AddComponent<Camera>();
             rewardChestCamera.orthographic = true;
@@ -325,6 +321,8 @@ namespace SiegeCastles.Host
             GameHost.Set(tutorial, "_TapHereToSelectMerge", Point("TapHereToSelectMerge", buildingInventoryCanvas.transform));
             GameHost.Set(tutorial, "_TapHereToStartMerge", Point("TapHereToStartMerge", buildingInventoryCanvas.transform));
             GameHost.Set(tutorial, "_TapHereToCloseMerge", GameHost.MakeButton("TapHereToCloseMerge", buildingInventoryCanvas.transform, () => { }));
+
+            BuildKingdomPanels(panelMaster, buildingsList, taskList, toKingdomList, credits, creditsCanvas.gameObject);
 
             // The rest of each component's references: live scene objects of the type, shipped assets, placeholders.
             foreach (Component component in new Component[]
