@@ -361,5 +361,37 @@ namespace SiegeCastles.Tests
                 Application.absoluteURL = "";
             }
         }
+
+        /// <summary>The player visits the store and comes back: the Kingdom begins again.</summary>
+        private static void BackFromTheStore()
+        {
+            Tap("GoToStore");
+            Tap("BackToKingdom");
+            Assert.True(Engine.RunUntil(() => GameHost.CurrentState == GameState.Kingdom, 600), "back in the Kingdom");
+            Engine.Run(2);
+        }
+
+        [Fact]
+        public void ReviewRequestShowsWhenItsConditionsHoldAndRecordsTheAnswer()
+        {
+            BootToKingdom(NewReturningPlayer());
+            BehaviourData behaviour = GenericManager<SaveLoadManager>.Instance.CurrentBehaviourData;
+            GameObject review = GenericManager<PopupManager>.Instance.ReviewRequestPopup.gameObject;
+            Player.PlayerLevel = 4; // the backup Review.Request feature: level 4, a win streak of 1, a battle this session
+            Player.WinStreak = 1;
+            BackFromTheStore();
+            Assert.False(review.activeSelf, "no battle this session");
+
+            behaviour.HasBattledInThisSession = true; // as a battle sets it
+            BackFromTheStore();
+            Assert.True(review.activeSelf);
+            Tap("RatingPressed");
+            Assert.True(behaviour.HasGivenRating);
+            Assert.Contains("\\\"HasGivenRating\\\":true", File.ReadAllText(Path.Combine(Engine.DataFolder, "SaveData")));
+
+            review.SetActive(false);
+            BackFromTheStore();
+            Assert.False(review.activeSelf, "not again within the interval");
+        }
     }
 }
