@@ -83,13 +83,11 @@ namespace SiegeCastles.Tests
             Assert.Equal("Einstellungen", TextOf("Text_ProfilePageSettings"));
         }
 
-        /// <summary>The player types into the input field and leaves it (its end-edit event).</summary>
+        /// <summary>Types into the input field once it is shown, then runs the frames PlayFab's answer takes.</summary>
         private static void Type(string field, string text)
         {
-            TMP_InputField input = GameObject.Find(field).GetComponent<TMP_InputField>();
-            input.ActivateInputField();
-            input.text = text;
-            input.DeactivateInputField();
+            bool typed = false;
+            Assert.True(Engine.RunUntil(() => typed = typed || GameHost.Type(field, text), 300), "typed into " + field);
             Engine.Run(5);
         }
 
@@ -305,6 +303,95 @@ namespace SiegeCastles.Tests
             BootToKingdom(data);
             Assert.Equal("Lancelot", Player.PlayerName);
             Assert.Equal("Lancelot" + digits, GenericManager<PlayFabManager>.Instance.UserNameFull);
+        }
+
+        /// <summary>Presses a key once the scene is ready, then runs a frame.</summary>
+        private static void Key(string key)
+        {
+            bool pressed = false;
+            Assert.True(Engine.RunUntil(() => pressed = pressed || GameHost.Key(key), 300), "pressed " + key);
+            Engine.Run(2);
+        }
+
+        [Fact]
+        public void EscapeInTheKingdomAsksToExitAndExitQuits()
+        {
+            BootToKingdom(NewReturningPlayer());
+            GameObject exit = GenericManager<PopupManager>.Instance.ExitConfirmationPopup.gameObject;
+            Assert.False(exit.activeSelf);
+
+            Key("Escape");
+            Assert.True(exit.activeSelf);
+            Tap("ExitPressed");
+            Assert.True(Engine.QuitRequested);
+        }
+
+        [Fact]
+        public void LinksOpenTheirAddresses()
+        {
+            BootToKingdom(NewReturningPlayer());
+            var opened = new System.Collections.Generic.List<string>();
+            Application.LogCallback log = (text, stack, type) => { if (text.StartsWith("Application.OpenURL: ")) opened.Add(text.Substring(21)); };
+            Application.logMessageReceived += log;
+            OpenOptions(3);
+            Tap("OpenURL(Discord)");
+            Tap("OpenURL(Feedback)");
+            Application.logMessageReceived -= log;
+
+            Assert.Equal("https://discord.gg/DISCORD_INVITE_CODE", opened[0]);
+            Assert.EndsWith("entry.FEEDBACK_ENTRY_ID=" + GenericManager<PlayFabManager>.Instance.PlayFabId, opened[1]);
+        }
+
+        [Fact]
+        public void DeepLinkIsReadAtAColdStart()
+        {
+            string data = NewReturningPlayer();
+            try
+            {
+                Application.absoluteURL = "siegecastles://open";
+                BootToKingdom(data);
+                Assert.Equal("NULL", GenericManager<DeepLinkManager>.Instance.DeepLinkID);
+
+                Application.absoluteURL = "siegecastles://open?gauntlet";
+                BootToKingdom(data);
+                Assert.Equal("gauntlet", GenericManager<DeepLinkManager>.Instance.DeepLinkID);
+            }
+            finally
+            {
+                Application.absoluteURL = "";
+            }
+        }
+
+        /// <summary>The player visits the store and comes back: the Kingdom begins again.</summary>
+        private static void BackFromTheStore()
+        {
+            Tap("GoToStore");
+            Tap("BackToKingdom");
+            Assert.True(Engine.RunUntil(() => GameHost.CurrentState == GameState.Kingdom, 600), "back in the Kingdom");
+            Engine.Run(2);
+        }
+
+        [Fact]
+        public void ReviewRequestShowsWhenItsConditionsHoldAndRecordsTheAnswer()
+        {
+            BootToKingdom(NewReturningPlayer());
+            BehaviourData behaviour = GenericManager<SaveLoadManager>.Instance.CurrentBehaviourData;
+            GameObject review = GenericManager<PopupManager>.Instance.ReviewRequestPopup.gameObject;
+            Player.PlayerLevel = 4; // the backup Review.Request feature: level 4, a win streak of 1, a battle this session
+            Player.WinStreak = 1;
+            BackFromTheStore();
+            Assert.False(review.activeSelf, "no battle this session");
+
+            behaviour.HasBattledInThisSession = true; // as a battle sets it
+            BackFromTheStore();
+            Assert.True(review.activeSelf);
+            Tap("RatingPressed");
+            Assert.True(behaviour.HasGivenRating);
+            Assert.Contains("\\\"HasGivenRating\\\":true", File.ReadAllText(Path.Combine(Engine.DataFolder, "SaveData")));
+
+            review.SetActive(false);
+            BackFromTheStore();
+            Assert.False(review.activeSelf, "not again within the interval");
         }
     }
 }
