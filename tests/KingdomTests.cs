@@ -22,13 +22,19 @@ namespace SiegeCastles.Tests
         /// <summary>A player who ended the first-time experience comes back and reaches the Kingdom.</summary>
         private static void ReturningPlayerInTheKingdom()
         {
-            string data = Path.Combine(Path.GetTempPath(), "sc-test-" + Path.GetRandomFileName());
-            BootTests.BootNewPlayerToTutorial(data);
-            GenericManager<TutorialManager>.Instance.EndFirstTimeExperience();
-            Engine.SetApplicationFocus(false);
+            string data = BootTests.NewDataFolder();
+            BootTests.PlayThroughFirstTimeExperience(data);
             GameHost.Boot(data);
             Assert.True(Engine.RunUntil(InKingdom, 3000), "reached the Kingdom");
             Engine.Run(30);
+        }
+
+        /// <summary>Presses the scene object of that name (the pointer goes down over it, then up), then runs a few frames.</summary>
+        private static void Press(string name)
+        {
+            bool pressed = false;
+            Assert.True(Engine.RunUntil(() => pressed = pressed || GameHost.Press(name), 300), "pressed " + name);
+            Engine.Run(3);
         }
 
         /// <summary>Taps the button of that name once it is shown, then runs a few frames.</summary>
@@ -60,11 +66,11 @@ namespace SiegeCastles.Tests
         private static void BuildTheFarm()
         {
             OrderTheFarm();
+            Tap("ClosePanel");
             Assert.True(Engine.RunUntil(Farm.ActiveJobReady, 300), "farm built");
-            Tap("OnClick");
+            Press("Farm");
             Tap("SubpanelAcceptClicked");
             Assert.Equal(1, Farm.BuildingData.Tier);
-            Tap("KingdomButton"); // closes the list
         }
 
         [Fact]
@@ -84,8 +90,9 @@ namespace SiegeCastles.Tests
             Assert.Equal(JobType.BuildingTierUpgrade, Farm.ActiveJob.JobType);
             Assert.Equal(5, Farm.ActiveJob.GetJobLength());
 
+            Tap("ClosePanel");
             Assert.True(Engine.RunUntil(() => Farm.GetComponentsInChildren<SpriteRenderer>().Any(r => r.name == "JobReadyFlag" && r.enabled), 300), "ready flag shown");
-            Tap("OnClick");
+            Press("Farm");
             Assert.True(GameObject.Find("BuildingCompletedPanel").activeSelf);
             Tap("SubpanelAcceptClicked");
 
@@ -129,16 +136,17 @@ namespace SiegeCastles.Tests
             BuildTheFarm();
             Assert.Equal("1/1", Workers);
 
-            Tap("TasksButton");
+            Press("Farm");
             Assert.Equal(new[] { JobIdentifier.FarmJobFast1, JobIdentifier.FarmJobMedium1 }, KingdomCanvasController.Instance.KingdomTaskListController.Cards.Select(c => c.JobSettings.JobIdentifier));
             Tap("OnClick");
             Assert.Equal("1/1", Text("WorkersValue"));
             Tap("SubpanelAcceptClicked");
             Assert.Equal((1, 0), (Farm.ActiveJob.AssignedWorkers, Kingdom.GetAvailableWorkers()));
+            Tap("ClosePanel");
 
             Resources.TakeResource(ResourceType.SpiritPoints, 50, "Test", "Test");
             Assert.True(Engine.RunUntil(Farm.ActiveJobReady, 60 * 30 + 30), "task done");
-            Tap("OnClick");
+            Press("Farm");
             Assert.True(GameObject.Find("TaskCompletedPanel").activeSelf);
             Tap("SubpanelAcceptClicked");
 
@@ -196,7 +204,7 @@ namespace SiegeCastles.Tests
             Resources.GetResource(ResourceType.Scrap, out int scrap);
 
             Engine.Run(10); // the job tick sets it ready and rolls
-            tavern.BuildingOpened(); // the player presses the Tavern
+            Press("Tavern");
             Assert.True(GameObject.Find("TaskCompletedPanel").activeSelf);
             Assert.Equal(BuildingMasterPanelStatus.TaskFailed, BuildingPanelMasterController.Instance.Status);
             Tap("SubpanelAcceptClicked");
@@ -217,7 +225,7 @@ namespace SiegeCastles.Tests
             Engine.Run(40);
             int price = Resources.HardCurrencySubstitutionForTime(Farm.ActiveJob.GetRemainingSeconds(), .47f);
 
-            Tap("Pressed");
+            Tap("Pressed_TimeSkip");
             Tap("Confirm");
             Assert.True(Engine.RunUntil(() => Gems == gems - price, 100), "gems subtracted");
             Assert.True(Farm.ActiveJobReady());
@@ -236,7 +244,7 @@ namespace SiegeCastles.Tests
             int gems = Gems;
             Engine.Run(40);
 
-            Tap("Pressed");
+            Tap("Pressed_TimeSkip");
             ErrorMessagePopup error = GenericManager<PopupManager>.Instance.ErrorMessagePopup;
             Assert.True(Engine.RunUntil(() => error.gameObject.activeSelf, 100), "error shown");
             Assert.Equal(GenericManager<TranslationService>.Instance.Get(LocalizationKey.NotEnoughHardCurrency), error.GetComponentInChildren<TextMeshProUGUI>().text);

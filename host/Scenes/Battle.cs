@@ -198,6 +198,5 @@ namespace SiegeCastles.Host
             return controller;
         }
 
-        private static TextMeshProUGUI Text(string name, Transform parent) => GameHost.Make(name, parent, ui: true).AddComponent<TextMeshProUGUI>();
     }
 }

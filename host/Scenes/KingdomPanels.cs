@@ -28,7 +28,10 @@ namespace SiegeCastles.Host
             GameHost.MakeButton("ClosePanel", buildingsList.transform, buildingsList.ClosePanel);
             GameHost.Fill(buildingsList);
 
-            ListButton(kingdomButton.GetComponent<Button>(), buildingsList.gameObject);
+            PanelControlButton kingdomPanelButton = kingdomButton.AddComponent<PanelControlButton>();
+            kingdomPanelButton.ElementsToControl.Add(buildingsList.gameObject);
+            GameHost.Set(kingdomPanelButton, "ActionToElements", UIAction.Toggle);
+            kingdomButton.GetComponent<Button>().onClick.AddListener(kingdomPanelButton.Clicked);
 
             // The task list of a built building: Normal jobs in the first scroll view, Weighted (Tavern) offers in the second
             // with the re-draw timer and its button.
@@ -46,8 +49,6 @@ namespace SiegeCastles.Host
             GameHost.Set(taskList, "_extraJob", GameHost.Assets.Get<JobSettings>("Job_FarmJobSlow1"));
             GameHost.MakeButton("ClosePanel", taskList.transform, taskList.ClosePanel);
             GameHost.Fill(taskList);
-            // Beside the KingdomButton, the button that opens the task list on the default building (Town, else Farm).
-            ListButton(GameHost.MakeButton("TasksButton", kingdomButton.transform.parent, () => { }), taskList.gameObject);
 
             // The panels BuildingPanelMasterController opens.
             foreach (string field in new[] { "_buildingConfirmationPanel", "_buildingCompletedPanel" })
@@ -59,20 +60,6 @@ namespace SiegeCastles.Host
 
             // The credits' way back to the kingdom.
             GameHost.MakeButton("BackToKingdom", creditsCanvas.transform, credits.BackToKingdom);
-        }
-
-        /// <summary>
-        /// A PanelControlButton that toggles a list panel and closes the other one; a tap on the island does not close it
-        /// (the island opens the task list on the pointer going down).
-        /// </summary>
-        private static void ListButton(Button button, GameObject list)
-        {
-            PanelControlButton panelButton = button.gameObject.AddComponent<PanelControlButton>();
-            panelButton.ElementsToControl.Add(list);
-            panelButton.CloseOtherPanelsWhenActive = true;
-            panelButton.CloseOnEmptyClick = false;
-            GameHost.Set(panelButton, "ActionToElements", UIAction.Toggle);
-            button.onClick.AddListener(panelButton.Clicked);
         }
 
         /// <summary>The confirmation or completed panel of a building: name, description, reward, price, time, stars, icon.</summary>
@@ -177,8 +164,8 @@ namespace SiegeCastles.Host
 
             GameObject bottom = GameHost.Make("CardBottom", root, ui: true);
             card.CardBottom = (RectTransform)bottom.transform;
-            // The gem time skip: HardCurrencySpendingComponent's purchase button (its listener is Pressed), shown by the timer while time remains.
-            GameObject timeSkipObject = GameHost.Make("Pressed", bottom.transform, ui: true);
+            // The gem time skip: HardCurrencySpendingComponent's purchase button (its listener is Pressed, named as the store names its own), shown by the timer while time remains.
+            GameObject timeSkipObject = GameHost.Make("Pressed_TimeSkip", bottom.transform, ui: true);
             Image timeSkipImage = timeSkipObject.AddComponent<Image>();
             Button timeSkipButton = timeSkipObject.AddComponent<Button>();
             timeSkipButton.targetGraphic = timeSkipImage;
@@ -196,7 +183,7 @@ namespace SiegeCastles.Host
 
         // ------------------------------------------------------------------ widgets
 
-        private static TextMeshProUGUI Text(string name, Transform parent) => GameHost.Make(name, parent, ui: true).AddComponent<TextMeshProUGUI>();
+        // Text(name, parent), a TextMeshProUGUI on a new object, is Store.cs's.
 
         private static ScrollRect Scroll(string name, Transform parent)
         {

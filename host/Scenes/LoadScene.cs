@@ -70,7 +70,6 @@ namespace SiegeCastles.Host
             {
                 GameHost.Fill(component);
             }
-            BuildPaymentConfirmationPopup(created.OfType<PopupManager>().Single());
         }
 
         /// <summary>The transition canvas with its black screen, and the main camera with PinchZoom.</summary>
