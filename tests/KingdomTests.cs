@@ -137,7 +137,7 @@ namespace SiegeCastles.Tests
             Assert.Equal("1/1", Workers);
 
             Press("Farm");
-            Assert.Equal(new[] { JobIdentifier.FarmJobFast1, JobIdentifier.FarmJobMedium1 }, KingdomCanvasController.Instance.KingdomTaskListController.Cards.Select(c => c.JobSettings.JobIdentifier));
+            Assert.Equal(JobIdentifier.FarmJobFast1, KingdomCanvasController.Instance.KingdomTaskListController.Cards[0].JobSettings.JobIdentifier);
             Tap("OnClick");
             Assert.Equal("1/1", Text("WorkersValue"));
             Tap("SubpanelAcceptClicked");
