@@ -216,6 +216,31 @@ namespace SiegeCastles.Tests
         }
 
         [Fact]
+        public void TheTavernOffersAWeightedDrawThatIsSavedAndRedrawnAfterItsTimer()
+        {
+            ReturningPlayerInTheKingdom();
+            BuildingController tavern = KingdomStateManager.Instance.KingdomController.GetBuilding(BuildingType.Tavern);
+            tavern.BuildingData.Tier = 1;
+            tavern.UpdateBuildingView();
+
+            Press("Tavern");
+            Engine.Run(10);
+            KingdomTaskListController taskList = KingdomCanvasController.Instance.KingdomTaskListController;
+            Assert.True(taskList.ScrollPanel2.gameObject.activeSelf);
+            JobSettingsGroupData offers = Kingdom.KingdomData.JobSettingsGroups.Single(group => group.JobType == JobType.TavernTier1);
+            Assert.Equal(3, offers.JobIdentifiers.Count);
+            Assert.Equal(offers.JobIdentifiers, taskList.Cards.Select(card => card.JobSettings.JobIdentifier));
+            System.DateTime drawn = offers.StartTime;
+
+            TimeManager.CheatedHours += 5; // past the group's JobTimer, 4 h
+            Engine.Run(10);
+            TimeManager.CheatedHours -= 5;
+            Assert.True(offers.StartTime > drawn);
+            Assert.Equal(3, offers.JobIdentifiers.Count);
+            Assert.Equal(offers.JobIdentifiers, taskList.Cards.Select(card => card.JobSettings.JobIdentifier));
+        }
+
+        [Fact]
         public void APlayerSkipsTheFarmBuildTimeWithGems()
         {
             ReturningPlayerInTheKingdom();
