@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Reflection;
-using TMPro;
 using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
@@ -10,8 +9,8 @@ namespace SiegeCastles.Host
 {
     /// <summary>
     /// The kingdom's building and task panels, as the Kingdom scene and its card prefabs hold them: the building list
-    /// with BuildingSlotCardController cards (opened by the KingdomButton's PanelControlButton), the task list with
-    /// TaskSlotCardController cards (Normal and Weighted groups), the confirmation and completed panels of
+    /// with BuildingSlotCardController cards (toggled by the KingdomButton's PanelControlButton), the task list with
+    /// TaskSlotCardController cards (Normal and Weighted groups; a built building pressed on the island opens it), the confirmation and completed panels of
     /// BuildingPanelMasterController (BuildingPanelController, ManagePanelController with its WorkersSlotPanel), the
     /// cards' gem time skip (HardCurrencyTimeSkip with its HardCurrencySpendingComponent), and the credits' way back.
     /// Buttons are named after the method they call.
@@ -183,7 +182,7 @@ namespace SiegeCastles.Host
 
         // ------------------------------------------------------------------ widgets
 
-        // Text(name, parent), a TextMeshProUGUI on a new object, is Store.cs's.
+        // Text(name, parent), a TextMeshProUGUI on a new object, is the one all the scene builders share (Scenes.Text).
 
         private static ScrollRect Scroll(string name, Transform parent)
         {
