@@ -295,6 +295,14 @@ namespace SiegeCastles.Tests
 
             Assert.Equal(GenericManager<ProductManager>.Instance.HasUnseenSoftCurrencyOffer(), canvas.StoreButtonNotificationIcon.activeSelf);
             Assert.Equal("1/1", Workers);
+
+            // The Workshop's button shows once the Workshop is built, and opens it.
+            Assert.Null(GameObject.Find("WorkshopButtonPressed"));
+            BuildingController workshop = KingdomStateManager.Instance.KingdomController.GetBuilding(BuildingType.Workshop);
+            workshop.BuildingData.Tier = 1;
+            workshop.UpdateBuildingView();
+            Tap("WorkshopButtonPressed");
+            Assert.NotNull(GameObject.Find("KingdomCanvas/Workshop"));
         }
 
         [Fact]
