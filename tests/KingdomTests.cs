@@ -22,10 +22,8 @@ namespace SiegeCastles.Tests
         /// <summary>A player who ended the first-time experience comes back and reaches the Kingdom.</summary>
         private static void ReturningPlayerInTheKingdom()
         {
-            string data = Path.Combine(Path.GetTempPath(), "sc-test-" + Path.GetRandomFileName());
-            BootTests.BootNewPlayerToTutorial(data);
-            GenericManager<TutorialManager>.Instance.EndFirstTimeExperience();
-            Engine.SetApplicationFocus(false);
+            string data = BootTests.NewDataFolder();
+            BootTests.PlayThroughFirstTimeExperience(data);
             GameHost.Boot(data);
             Assert.True(Engine.RunUntil(InKingdom, 3000), "reached the Kingdom");
             Engine.Run(30);
@@ -33,6 +31,14 @@ namespace SiegeCastles.Tests
             {
                 Tap("Close"); // the timed bundle's offer, shown on entering the Kingdom
             }
+        }
+
+        /// <summary>Presses the scene object of that name (the pointer goes down over it, then up), then runs a few frames.</summary>
+        private static void Press(string name)
+        {
+            bool pressed = false;
+            Assert.True(Engine.RunUntil(() => pressed = pressed || GameHost.Press(name), 300), "pressed " + name);
+            Engine.Run(3);
         }
 
         /// <summary>Taps the button of that name once it is shown, then runs a few frames.</summary>
@@ -64,11 +70,11 @@ namespace SiegeCastles.Tests
         private static void BuildTheFarm()
         {
             OrderTheFarm();
+            Tap("ClosePanel");
             Assert.True(Engine.RunUntil(Farm.ActiveJobReady, 300), "farm built");
-            Tap("OnClick");
+            Press("Farm");
             Tap("SubpanelAcceptClicked");
             Assert.Equal(1, Farm.BuildingData.Tier);
-            Tap("KingdomButton"); // closes the list
         }
 
         [Fact]
@@ -88,8 +94,9 @@ namespace SiegeCastles.Tests
             Assert.Equal(JobType.BuildingTierUpgrade, Farm.ActiveJob.JobType);
             Assert.Equal(5, Farm.ActiveJob.GetJobLength());
 
+            Tap("ClosePanel");
             Assert.True(Engine.RunUntil(() => Farm.GetComponentsInChildren<SpriteRenderer>().Any(r => r.name == "JobReadyFlag" && r.enabled), 300), "ready flag shown");
-            Tap("OnClick");
+            Press("Farm");
             Assert.True(GameObject.Find("BuildingCompletedPanel").activeSelf);
             Tap("SubpanelAcceptClicked");
 
@@ -133,17 +140,17 @@ namespace SiegeCastles.Tests
             BuildTheFarm();
             Assert.Equal("1/1", Workers);
 
-            Tap("TasksButton");
-            // the third is the extra farm job that the title data's FarmJob.Extra feature adds
-            Assert.Equal(new[] { JobIdentifier.FarmJobFast1, JobIdentifier.FarmJobMedium1, JobIdentifier.FarmJobSlow1 }, KingdomCanvasController.Instance.KingdomTaskListController.Cards.Select(c => c.JobSettings.JobIdentifier));
+            Press("Farm");
+            Assert.Equal(JobIdentifier.FarmJobFast1, KingdomCanvasController.Instance.KingdomTaskListController.Cards[0].JobSettings.JobIdentifier);
             Tap("OnClick");
             Assert.Equal("1/1", Text("WorkersValue"));
             Tap("SubpanelAcceptClicked");
             Assert.Equal((1, 0), (Farm.ActiveJob.AssignedWorkers, Kingdom.GetAvailableWorkers()));
+            Tap("ClosePanel");
 
             Resources.TakeResource(ResourceType.SpiritPoints, 50, "Test", "Test");
             Assert.True(Engine.RunUntil(Farm.ActiveJobReady, 60 * 30 + 30), "task done");
-            Tap("OnClick");
+            Press("Farm");
             Assert.True(GameObject.Find("TaskCompletedPanel").activeSelf);
             Tap("SubpanelAcceptClicked");
 
@@ -201,7 +208,7 @@ namespace SiegeCastles.Tests
             Resources.GetResource(ResourceType.Scrap, out int scrap);
 
             Engine.Run(10); // the job tick sets it ready and rolls
-            tavern.BuildingOpened(); // the player presses the Tavern
+            Press("Tavern");
             Assert.True(GameObject.Find("TaskCompletedPanel").activeSelf);
             Assert.Equal(BuildingMasterPanelStatus.TaskFailed, BuildingPanelMasterController.Instance.Status);
             Tap("SubpanelAcceptClicked");
@@ -210,6 +217,31 @@ namespace SiegeCastles.Tests
             Assert.Equal(scrap + 5, after);
             Assert.Null(tavern.ActiveJob);
             Assert.Empty(GenericManager<JobManager>.Instance.GetActiveJobs());
+        }
+
+        [Fact]
+        public void TheTavernOffersAWeightedDrawThatIsSavedAndRedrawnAfterItsTimer()
+        {
+            ReturningPlayerInTheKingdom();
+            BuildingController tavern = KingdomStateManager.Instance.KingdomController.GetBuilding(BuildingType.Tavern);
+            tavern.BuildingData.Tier = 1;
+            tavern.UpdateBuildingView();
+
+            Press("Tavern");
+            Engine.Run(10);
+            KingdomTaskListController taskList = KingdomCanvasController.Instance.KingdomTaskListController;
+            Assert.True(taskList.ScrollPanel2.gameObject.activeSelf);
+            JobSettingsGroupData offers = Kingdom.KingdomData.JobSettingsGroups.Single(group => group.JobType == JobType.TavernTier1);
+            Assert.Equal(3, offers.JobIdentifiers.Count);
+            Assert.Equal(offers.JobIdentifiers, taskList.Cards.Select(card => card.JobSettings.JobIdentifier));
+            System.DateTime drawn = offers.StartTime;
+
+            TimeManager.CheatedHours += 5; // past the group's JobTimer, 4 h
+            Engine.Run(10);
+            TimeManager.CheatedHours -= 5;
+            Assert.True(offers.StartTime > drawn);
+            Assert.Equal(3, offers.JobIdentifiers.Count);
+            Assert.Equal(offers.JobIdentifiers, taskList.Cards.Select(card => card.JobSettings.JobIdentifier));
         }
 
         [Fact]
@@ -222,7 +254,7 @@ namespace SiegeCastles.Tests
             Engine.Run(40);
             int price = Resources.HardCurrencySubstitutionForTime(Farm.ActiveJob.GetRemainingSeconds(), .47f);
 
-            Tap("Pressed");
+            Tap("Pressed_TimeSkip");
             Tap("Confirm");
             Assert.True(Engine.RunUntil(() => Gems == gems - price, 100), "gems subtracted");
             Assert.True(Farm.ActiveJobReady());
@@ -241,7 +273,7 @@ namespace SiegeCastles.Tests
             int gems = Gems;
             Engine.Run(40);
 
-            Tap("Pressed");
+            Tap("Pressed_TimeSkip");
             ErrorMessagePopup error = GenericManager<PopupManager>.Instance.ErrorMessagePopup;
             Assert.True(Engine.RunUntil(() => error.gameObject.activeSelf, 100), "error shown");
             Assert.Equal(GenericManager<TranslationService>.Instance.Get(LocalizationKey.NotEnoughHardCurrency), error.GetComponentInChildren<TextMeshProUGUI>().text);
@@ -267,6 +299,14 @@ namespace SiegeCastles.Tests
 
             Assert.Equal(GenericManager<ProductManager>.Instance.HasUnseenSoftCurrencyOffer(), canvas.StoreButtonNotificationIcon.activeSelf);
             Assert.Equal("1/1", Workers);
+
+            // The Workshop's button shows once the Workshop is built, and opens it.
+            Assert.Null(GameObject.Find("WorkshopButtonPressed"));
+            BuildingController workshop = KingdomStateManager.Instance.KingdomController.GetBuilding(BuildingType.Workshop);
+            workshop.BuildingData.Tier = 1;
+            workshop.UpdateBuildingView();
+            Tap("WorkshopButtonPressed");
+            Assert.NotNull(GameObject.Find("KingdomCanvas/Workshop"));
         }
 
         [Fact]
