@@ -52,13 +52,21 @@ namespace SiegeCastles.Tests
 
         private static CastleGridCell GridCell(int y, int x) => Builder.Castle.GridCells.First(cell => cell._Ypos == y && cell._Xpos == x);
 
-        /// <summary>What a tap on the item's cell and then on the grid cell does (the pointer down over each).</summary>
+        /// <summary>The item's tab, then a drag from the item's cell onto the grid cell (host line `drag Item_… Cell_Y_X`).</summary>
         private static void Place(string itemName, int y, int x)
         {
-            Select(itemName);
-            Cell(itemName).PointerUp();
-            GridCell(y, x).OnActivate();
-            Engine.Run(2);
+            Tap($"TabPressed({(int)Cell(itemName).ItemData.ItemType})");
+            Engine.Run(1); // the cells of the tab shown are named on their first frame
+            Assert.True(GameHost.Drag("Item_" + itemName, $"Cell_{y}_{x}"), "drag " + itemName);
+            Assert.True(Engine.RunUntil(() => !Pointer.Busy, 20));
+            Engine.Run(1);
+        }
+
+        private static void Press(string name)
+        {
+            Assert.True(GameHost.Press(name), "press " + name);
+            Assert.True(Engine.RunUntil(() => !Pointer.Busy, 20));
+            Engine.Run(1);
         }
 
         /// <summary>The item's tab, then the pointer down and up on its cell.</summary>
@@ -104,7 +112,7 @@ namespace SiegeCastles.Tests
             Place("WoodT1", 0, 0);
             Assert.Equal(RoomBlockType.RoomBlock, Room(0, 0).RoomBlockType);
             Assert.Equal(0, Free("WoodT1"));
-            Tap("GoToKingdom");
+            Press("GoToKingdom");
             Assert.True(Engine.RunUntil(() => GameHost.CurrentState == GameState.Kingdom, 600), "back in the Kingdom");
             Engine.Run(60);
 
@@ -160,14 +168,14 @@ namespace SiegeCastles.Tests
             EnterBuilding();
             Tap("DemolishButtonPressed");
 
-            GridCell(1, 2).OnActivate();
+            Press("Cell_1_2");
             Assert.Equal(RoomBlockType.TowerTop, Room(1, 2).RoomBlockType);
             Assert.Equal(TowerTopArmStatus.NotArmed, Room(1, 2).ArmStatus);
             Assert.Equal(1, Free("CatapultT1"));
-            GridCell(0, 3).OnActivate();
+            Press("Cell_0_3");
             Assert.Equal(RoomBlockType.Empty, Room(0, 3).RoomBlockType);
             Assert.Equal(2, Free("WoodT1"));
-            GridCell(0, 2).OnActivate();
+            Press("Cell_0_2");
             Assert.Equal(RoomInterior.KingsRoom, Room(0, 2).RoomInterior);
         }
 
@@ -186,10 +194,10 @@ namespace SiegeCastles.Tests
 
             Assert.True(Room(1, 1).JoinedToRight); // a new room joins its neighbours
 
-            left.SendMessage("OnMouseDown");
+            Press("MergeButton");
             Assert.False(Room(1, 1).JoinedToRight);
             Assert.False(Room(1, 2).JoinedToLeft);
-            left.SendMessage("OnMouseDown");
+            Press("MergeButton");
             Assert.True(Room(1, 1).JoinedToRight);
             Assert.True(Room(1, 2).JoinedToLeft);
         }

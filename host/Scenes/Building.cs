@@ -263,8 +263,6 @@ namespace SiegeCastles.Host
 
         // ------------------------------------------------------------------ helpers
 
-        private static TextMeshProUGUI Text(string name, Transform parent) => GameHost.Make(name, parent, ui: true).AddComponent<TextMeshProUGUI>();
-
         /// <summary>A button whose image is its target graphic (the inventory tints its tabs).</summary>
         private static Button TabButton(string name, Transform parent, UnityEngine.Events.UnityAction onClick)
         {

@@ -196,7 +196,6 @@ namespace SiegeCastles.Host
 
         // ------------------------------------------------------------------ widgets
 
-        private static TextMeshProUGUI Text(string name, Transform parent) => GameHost.Make(name, parent, ui: true).AddComponent<TextMeshProUGUI>();
 
         private static ScrollRect Scroll(string name, Transform parent)
         {

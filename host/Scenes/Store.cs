@@ -271,14 +271,6 @@ namespace SiegeCastles.Host
             return button;
         }
 
-        private static PaymentConfirmationItem PaymentItem(string name, CurrencyType type, Transform parent)
-        {
-            GameObject go = GameHost.Make(name, parent, ui: true);
-            PaymentConfirmationItem item = go.AddComponent<PaymentConfirmationItem>();
-            GameHost.Set(item, "_type", type);
-            GameHost.Set(item, "_cost", Text("Cost", go.transform));
-            return item;
-        }
 
         /// <summary>Tier frames by tier (0 to 5).</summary>
         private static Sprite[] TierFrames() =>
