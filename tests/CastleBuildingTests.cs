@@ -220,5 +220,50 @@ namespace SiegeCastles.Tests
             GameObject.Find(name).GetComponent<UnityEngine.UI.Toggle>().isOn = true;
             Engine.Run(3);
         }
+
+        private static string Shown(string name) => GameObject.Find(name).GetComponent<TextMeshProUGUI>().text;
+
+        private static bool Shows(string name) => GameObject.Find(name) != null;
+
+        private static string[] CellOrder(string group) =>
+            GameObject.Find(group).transform.GetChild(0).Cast<Transform>().Where(cell => cell.gameObject.activeSelf).Select(cell => cell.name).ToArray();
+
+        [Fact]
+        public void InventoryPanelShowsEachTabSortsGroupsAndDescribesTheItems()
+        {
+            EnterBuilding();
+            Inventory.AddWeapon(1, 2, TowerTopArmStatus.Catapult);
+            Inventory.AddWeapon(1, 1, TowerTopArmStatus.Catapult, new[] { 0, 2, 0, 0, 0 }, "Bertha");
+
+            Press("Item_WoodT1");
+            Assert.Equal("Wood Room (Tier 1)", Shown("ItemName"));
+            Assert.Equal("Wood room. Hit points 100, mass 10.", Shown("ItemDescription"));
+            Tap("TabPressed(1)");
+            Assert.True(Shows("InteriorsView") && !Shows("RoomBlocksView"));
+            Tap("TabPressed(3)");
+            Assert.True(Shows("DecorationsView") && !Shows("InteriorsView"));
+            Tap("TabPressed(2)");
+            Assert.True(Shows("WeaponsView") && !Shows("DecorationsView"));
+            Press("Item_CatapultT1");
+            Assert.Equal("Catapult. Cooldown 3.5s, damage x3, HP 100, projectile speed 25, projectile mass 1.", Shown("ItemDescription"));
+            Press("Item_CatapultT1_02000_Bertha");
+            Assert.Equal("Bertha", Shown("ItemName"));
+
+            // Sorted by power, ascending (the defaults); the order button turns it to descending.
+            Assert.Equal(new[] { "Item_CatapultT1", "Item_CatapultT1_02000_Bertha", "Item_CatapultT2" }, CellOrder("WeaponsCatapults"));
+            Press("InventorySortingButton"); // sort type: power
+            Press("InventoryOrdersButton");
+            Assert.Equal(SortOrder.Descend, InventorySorting.GetSortOrder(SortType.Power));
+            Assert.Equal(new[] { "Item_CatapultT2", "Item_CatapultT1_02000_Bertha", "Item_CatapultT1" }, CellOrder("WeaponsCatapults"));
+
+            // Grouped by upgrades: only upgraded weapons show.
+            Press("InventoryGroupButton");
+            Assert.Equal(GroupType.Upgraded, InventoryGrouping.GroupType);
+            Assert.Equal(new[] { "Item_CatapultT1_02000_Bertha" }, CellOrder("WeaponsCatapults"));
+
+            // The orders tab selects the armed tower top and shows its weapon's orders.
+            Tap("TabPressed(4)");
+            Assert.True(Shows("WeaponSettingsView(Clone)"));
+        }
     }
 }

@@ -206,7 +206,7 @@ namespace SiegeCastles.Host
             GameHost.Set(inventory, "_weaponsView", ItemView("WeaponsView", scroll.content, InventoryItemType.WeaponItem));
             GameHost.Set(inventory, "_decorationsView", ItemView("DecorationsView", scroll.content, InventoryItemType.DecorationItem));
             GameHost.Set(inventory, "_settingsView", GameHost.Make("SettingsView", scroll.content, ui: true).transform);
-            GameObject description = GameHost.Make("Description", panel, ui: true);
+            GameObject description = GameHost.Make("InventoryDescription", panel, ui: true);
             inventory._descriptionContent = description.AddComponent<ContentSizeFitter>();
             GameHost.Set(inventory, "_itemName", Text("ItemName", description.transform));
             GameHost.Set(inventory, "_itemDescriptionText", Text("ItemDescription", description.transform));
