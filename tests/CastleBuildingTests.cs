@@ -265,5 +265,59 @@ namespace SiegeCastles.Tests
             Tap("TabPressed(4)");
             Assert.True(Shows("WeaponSettingsView(Clone)"));
         }
+
+        private static string ErrorShown()
+        {
+            ErrorMessagePopup popup = GenericManager<PopupManager>.Instance.ErrorMessagePopup;
+            return popup.gameObject.activeSelf ? ((TextMeshProUGUI)GameHost.Get(popup, "_displayMessage")).text : null;
+        }
+
+        private static void BuildForge() => GenericManager<KingdomManager>.Instance.KingdomData.Buildings[(int)BuildingType.Forge].Tier = 1;
+
+        [Fact]
+        public void ForgeMergesThreeFreeBlocksIntoOneOfTheNextTier()
+        {
+            EnterBuilding();
+            Inventory.AddRoomBlock(3, BlockMaterial.WoodT1); // 4 free
+            Press("Item_WoodT1");
+            Press("MergeButtonPressed");
+            Assert.Equal("Castle Inventory Error No Forge", ErrorShown());
+
+            BuildForge();
+            Press("Item_WoodT1");
+            Press("MergeButtonPressed");
+            Assert.True(Shows("MergePopup"));
+            Assert.True(GenericManager<StateManager>.Instance.MergeState);
+            Tap("Merge");
+            Assert.Equal(4, Cell("WoodT1").ItemData.Quantity); // 3 of the 7 merged
+            Assert.Equal(1, Cell("WoodT2").ItemData.Quantity);
+            Engine.Run(70); // the merge animation ends: Ready
+            Assert.True(Panel.MergePopup.IsReady);
+            Tap("Merge"); // claim
+            Tap("Close");
+            Assert.False(GenericManager<StateManager>.Instance.MergeState);
+
+            Press("Item_WoodT1"); // 1 free
+            Press("MergeButtonPressed");
+            Assert.Equal("Castle Inventory Error Less Than 3", ErrorShown());
+        }
+
+        [Fact]
+        public void MergingUpgradedWeaponsRefundsTheirUpgradesInScrap()
+        {
+            EnterBuilding();
+            BuildForge();
+            Inventory.AddWeapon(3, 1, TowerTopArmStatus.Ballista, new[] { 0, 2, 0, 0, 0 });
+            GenericManager<ResourceManager>.Instance.GetResource(ResourceType.Scrap, out int scrap);
+            Tap("TabPressed(2)");
+            Press("Item_BallistaT1_02000");
+            Press("MergeButtonPressed");
+            Tap("Merge");
+
+            // Two Beast levels at base cost 100: 104 + 408 scrap; 80 % back for each of the three.
+            Assert.True(GenericManager<ResourceManager>.Instance.GetResource(ResourceType.Scrap, out int refunded));
+            Assert.Equal(scrap + 3 * 410, refunded);
+            Assert.Contains(Inventory.InventoryData.Weapons, weapon => weapon.WeaponType == TowerTopArmStatus.Ballista && weapon.Tier == 2 && !weapon.AnyUpgrade());
+        }
     }
 }
