@@ -52,13 +52,21 @@ namespace SiegeCastles.Tests
 
         private static CastleGridCell GridCell(int y, int x) => Builder.Castle.GridCells.First(cell => cell._Ypos == y && cell._Xpos == x);
 
-        /// <summary>What a tap on the item's cell and then on the grid cell does (the pointer down over each).</summary>
+        /// <summary>The item's tab, then a drag from the item's cell onto the grid cell (host line `drag Item_… Cell_Y_X`).</summary>
         private static void Place(string itemName, int y, int x)
         {
-            Select(itemName);
-            Cell(itemName).PointerUp();
-            GridCell(y, x).OnActivate();
-            Engine.Run(2);
+            Tap($"TabPressed({(int)Cell(itemName).ItemData.ItemType})");
+            Engine.Run(1); // the cells of the tab shown are named on their first frame
+            Assert.True(GameHost.Drag("Item_" + itemName, $"Cell_{y}_{x}"), "drag " + itemName);
+            Assert.True(Engine.RunUntil(() => !Pointer.Busy, 20));
+            Engine.Run(1);
+        }
+
+        private static void Press(string name)
+        {
+            Assert.True(GameHost.Press(name), "press " + name);
+            Assert.True(Engine.RunUntil(() => !Pointer.Busy, 20));
+            Engine.Run(1);
         }
 
         /// <summary>The item's tab, then the pointer down and up on its cell.</summary>
@@ -104,7 +112,7 @@ namespace SiegeCastles.Tests
             Place("WoodT1", 0, 0);
             Assert.Equal(RoomBlockType.RoomBlock, Room(0, 0).RoomBlockType);
             Assert.Equal(0, Free("WoodT1"));
-            Tap("GoToKingdom");
+            Press("GoToKingdom");
             Assert.True(Engine.RunUntil(() => GameHost.CurrentState == GameState.Kingdom, 600), "back in the Kingdom");
             Engine.Run(60);
 
@@ -160,14 +168,14 @@ namespace SiegeCastles.Tests
             EnterBuilding();
             Tap("DemolishButtonPressed");
 
-            GridCell(1, 2).OnActivate();
+            Press("Cell_1_2");
             Assert.Equal(RoomBlockType.TowerTop, Room(1, 2).RoomBlockType);
             Assert.Equal(TowerTopArmStatus.NotArmed, Room(1, 2).ArmStatus);
             Assert.Equal(1, Free("CatapultT1"));
-            GridCell(0, 3).OnActivate();
+            Press("Cell_0_3");
             Assert.Equal(RoomBlockType.Empty, Room(0, 3).RoomBlockType);
             Assert.Equal(2, Free("WoodT1"));
-            GridCell(0, 2).OnActivate();
+            Press("Cell_0_2");
             Assert.Equal(RoomInterior.KingsRoom, Room(0, 2).RoomInterior);
         }
 
@@ -186,10 +194,10 @@ namespace SiegeCastles.Tests
 
             Assert.True(Room(1, 1).JoinedToRight); // a new room joins its neighbours
 
-            left.SendMessage("OnMouseDown");
+            Press("MergeButton");
             Assert.False(Room(1, 1).JoinedToRight);
             Assert.False(Room(1, 2).JoinedToLeft);
-            left.SendMessage("OnMouseDown");
+            Press("MergeButton");
             Assert.True(Room(1, 1).JoinedToRight);
             Assert.True(Room(1, 2).JoinedToLeft);
         }
@@ -211,6 +219,105 @@ namespace SiegeCastles.Tests
         {
             GameObject.Find(name).GetComponent<UnityEngine.UI.Toggle>().isOn = true;
             Engine.Run(3);
+        }
+
+        private static string Shown(string name) => GameObject.Find(name).GetComponent<TextMeshProUGUI>().text;
+
+        private static bool Shows(string name) => GameObject.Find(name) != null;
+
+        private static string[] CellOrder(string group) =>
+            GameObject.Find(group).transform.GetChild(0).Cast<Transform>().Where(cell => cell.gameObject.activeSelf).Select(cell => cell.name).ToArray();
+
+        [Fact]
+        public void InventoryPanelShowsEachTabSortsGroupsAndDescribesTheItems()
+        {
+            EnterBuilding();
+            Inventory.AddWeapon(1, 2, TowerTopArmStatus.Catapult);
+            Inventory.AddWeapon(1, 1, TowerTopArmStatus.Catapult, new[] { 0, 2, 0, 0, 0 }, "Bertha");
+
+            Press("Item_WoodT1");
+            Assert.Equal("Wood Room (Tier 1)", Shown("ItemName"));
+            Assert.Equal("Wood room. Hit points 100, mass 10.", Shown("ItemDescription"));
+            Tap("TabPressed(1)");
+            Assert.True(Shows("InteriorsView") && !Shows("RoomBlocksView"));
+            Tap("TabPressed(3)");
+            Assert.True(Shows("DecorationsView") && !Shows("InteriorsView"));
+            Tap("TabPressed(2)");
+            Assert.True(Shows("WeaponsView") && !Shows("DecorationsView"));
+            Press("Item_CatapultT1");
+            Assert.Equal("Catapult. Cooldown 3.5s, damage x3, HP 100, projectile speed 25, projectile mass 1.", Shown("ItemDescription"));
+            Press("Item_CatapultT1_02000_Bertha");
+            Assert.Equal("Bertha", Shown("ItemName"));
+
+            // Sorted by power, ascending (the defaults); the order button turns it to descending.
+            Assert.Equal(new[] { "Item_CatapultT1", "Item_CatapultT1_02000_Bertha", "Item_CatapultT2" }, CellOrder("WeaponsCatapults"));
+            Press("InventorySortingButton"); // sort type: power
+            Press("InventoryOrdersButton");
+            Assert.Equal(SortOrder.Descend, InventorySorting.GetSortOrder(SortType.Power));
+            Assert.Equal(new[] { "Item_CatapultT2", "Item_CatapultT1_02000_Bertha", "Item_CatapultT1" }, CellOrder("WeaponsCatapults"));
+
+            // Grouped by upgrades: only upgraded weapons show.
+            Press("InventoryGroupButton");
+            Assert.Equal(GroupType.Upgraded, InventoryGrouping.GroupType);
+            Assert.Equal(new[] { "Item_CatapultT1_02000_Bertha" }, CellOrder("WeaponsCatapults"));
+
+            // The orders tab selects the armed tower top and shows its weapon's orders.
+            Tap("TabPressed(4)");
+            Assert.True(Shows("WeaponSettingsView(Clone)"));
+        }
+
+        private static string ErrorShown()
+        {
+            ErrorMessagePopup popup = GenericManager<PopupManager>.Instance.ErrorMessagePopup;
+            return popup.gameObject.activeSelf ? ((TextMeshProUGUI)GameHost.Get(popup, "_displayMessage")).text : null;
+        }
+
+        private static void BuildForge() => GenericManager<KingdomManager>.Instance.KingdomData.Buildings[(int)BuildingType.Forge].Tier = 1;
+
+        [Fact]
+        public void ForgeMergesThreeFreeBlocksIntoOneOfTheNextTier()
+        {
+            EnterBuilding();
+            Inventory.AddRoomBlock(3, BlockMaterial.WoodT1); // 4 free
+            Press("Item_WoodT1");
+            Press("MergeButtonPressed");
+            Assert.Equal("Castle Inventory Error No Forge", ErrorShown());
+
+            BuildForge();
+            Press("Item_WoodT1");
+            Press("MergeButtonPressed");
+            Assert.True(Shows("MergePopup"));
+            Assert.True(GenericManager<StateManager>.Instance.MergeState);
+            Tap("Merge");
+            Assert.Equal(4, Cell("WoodT1").ItemData.Quantity); // 3 of the 7 merged
+            Assert.Equal(1, Cell("WoodT2").ItemData.Quantity);
+            Engine.Run(70); // the merge animation ends: Ready
+            Assert.True(Panel.MergePopup.IsReady);
+            Tap("Merge"); // claim
+            Tap("Close");
+            Assert.False(GenericManager<StateManager>.Instance.MergeState);
+
+            Press("Item_WoodT1"); // 1 free
+            Press("MergeButtonPressed");
+            Assert.Equal("Castle Inventory Error Less Than 3", ErrorShown());
+        }
+
+        [Fact]
+        public void MergingUpgradedWeaponsRefundsTheirUpgradesInScrap()
+        {
+            EnterBuilding();
+            BuildForge();
+            Inventory.AddWeapon(3, 1, TowerTopArmStatus.Ballista, new[] { 0, 2, 0, 0, 0 });
+            GenericManager<ResourceManager>.Instance.GetResource(ResourceType.Scrap, out int scrap);
+            Tap("TabPressed(2)");
+            Press("Item_BallistaT1_02000");
+            Press("MergeButtonPressed");
+            Tap("Merge");
+
+            // Two Beast levels at base cost 100: 104 + 408 scrap; 80 % back for each of the three.
+            Assert.True(GenericManager<ResourceManager>.Instance.GetResource(ResourceType.Scrap, out int refunded));
+            Assert.Equal(scrap + 3 * 410, refunded);
+            Assert.Contains(Inventory.InventoryData.Weapons, weapon => weapon.WeaponType == TowerTopArmStatus.Ballista && weapon.Tier == 2 && !weapon.AnyUpgrade());
         }
     }
 }
