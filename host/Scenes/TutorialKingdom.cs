@@ -323,6 +323,7 @@ namespace SiegeCastles.Host
             GameHost.Set(tutorial, "_TapHereToCloseMerge", GameHost.MakeButton("TapHereToCloseMerge", buildingInventoryCanvas.transform, () => { }));
 
             BuildKingdomPanels(panelMaster, buildingsList, taskList, toKingdomList, credits, creditsCanvas.gameObject);
+            BuildQuestsEventsAndLeaderboard(kingdomCanvas, leaderboard);
 
             // The rest of each component's references: live scene objects of the type, shipped assets, placeholders.
             foreach (Component component in new Component[]
