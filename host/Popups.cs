@@ -29,7 +29,7 @@ namespace SiegeCastles.Host
                 [typeof(BundleOfferPopup)] = new (string, string, Action<Component>)[]
                 {
                     (null, "OpenStore", popup => ((BundleOfferPopup)popup).OpenStore()),
-                    (null, "Close", popup => ((BundleOfferPopup)popup).Show(false)),
+                    (null, "Show(false)", popup => ((BundleOfferPopup)popup).Show(false)),
                 },
                 [typeof(EventPopup)] = new (string, string, Action<Component>)[]
                 {

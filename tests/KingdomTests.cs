@@ -29,7 +29,7 @@ namespace SiegeCastles.Tests
             Engine.Run(30);
             if (GenericManager<PopupManager>.Instance.BundleOfferPopup.gameObject.activeSelf)
             {
-                Tap("Close"); // the timed bundle's offer, shown on entering the Kingdom
+                Tap("Show(false)"); // the timed bundle's offer, shown on entering the Kingdom
             }
         }
 
