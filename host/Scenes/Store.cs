@@ -12,7 +12,7 @@ namespace SiegeCastles.Host
     /// holds. Each buy button is named after the method it calls and the product it buys: "OnButtonClicked_HardCurrencyPackSmall1"
     /// (a real-money product or bundle), "OnButtonClicked_SoftCurrencyOffer" (the limited gold offer), "Pressed_WoodT1" (a gold item),
     /// "Pressed_WoodBlock5" (a gem item), "Pressed_Class1" (a chest bought with gems), "Purchase" (the ad chest offer);
-    /// the popups' buttons are those host/Popups.cs names ("Confirm", "Cancel", "Close"; "OpenStore").
+    /// the popups' buttons are those host/Popups.cs names ("Confirm", "Cancel", "Close"; "OpenStore", "Close").
     /// </summary>
     public static partial class Scenes
     {
