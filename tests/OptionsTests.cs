@@ -132,7 +132,7 @@ namespace SiegeCastles.Tests
             string data = NewReturningPlayer();
             BootToKingdom(data);
             AudioManager audio = GenericManager<AudioManager>.Instance;
-            AudioSource Music(string track) => (AudioSource)GameHost.Get(audio, track);
+            AudioSource Music(string track) => (AudioSource)GameHost.Get(GenericManager<AudioManager>.Instance, track);
             Engine.Run(100); // the music fades in over 3 s
             Assert.Equal(1f, Music("KingdomMusicGrass").volume, 2);
 
@@ -141,6 +141,11 @@ namespace SiegeCastles.Tests
             Assert.Equal(1f, Music("StoreMusicGrass").volume, 2);
             Assert.Equal(0f, Music("KingdomMusicGrass").volume, 2);
             Tap("BackToKingdom");
+            Engine.Run(100);
+            Tap("GoToBuilding");
+            Engine.Run(100);
+            Assert.Equal(1f, Music("BuildingMusicGrass").volume, 2);
+            Tap("GoToKingdom");
             Engine.Run(100);
             GenericManager<PlayerManager>.Instance.UniqueAddTheme(IslandTheme.Winter); // as bought in the store
             GenericManager<PlayerManager>.Instance.ApplyIslandTheme(IslandTheme.Winter);
@@ -162,6 +167,11 @@ namespace SiegeCastles.Tests
             Assert.Equal(0.5f, Player.MusicVolume);
             Assert.True(GenericManager<AudioManager>.Instance.MusicAudioMixer.GetFloat("MusicVolume", out decibels));
             Assert.Equal(-6.02f, decibels, 2);
+
+            Tap("GoToAutoBattle");
+            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "AutoBattle" && GameHost.CurrentState == GameState.Battle, 1500), "in the battle");
+            Engine.Run(160); // the battle music fades in over 5 s
+            Assert.Equal(1f, Music("BattleMusicWinter").volume, 2);
         }
 
         [Fact]
