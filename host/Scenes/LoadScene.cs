@@ -67,13 +67,12 @@ namespace SiegeCastles.Host
             });
 
             BuildStorePopups(created.OfType<PopupManager>().Single());
-            BuildChestsCouponsPopups(created.OfType<PopupManager>().Single());
+            BuildLevelUpPopup(created.OfType<PopupManager>().Single());
 
             foreach (Component component in new Component[] { start, migrations, state }.Concat(created))
             {
                 GameHost.Fill(component);
             }
-            BuildPaymentConfirmationPopup(created.OfType<PopupManager>().Single());
         }
 
         /// <summary>The transition canvas with its black screen, and the main camera with PinchZoom.</summary>
