@@ -353,18 +353,26 @@ namespace SiegeCastles.Tests
         }
 
         [Fact]
-        public void DeepLinkIsReadAtAColdStart()
+        public void DeepLinkIsActedOnWhenTheKingdomBegins()
         {
             string data = NewReturningPlayer();
+            BootToKingdom(data);
+            Player.PlayerLevel = 4; // the gauntlet is shown from level 4 while an event runs it
+            Engine.SetApplicationFocus(false);
+            PlayFab.PlayFabStandInServer.SetTitleData("Event", "{\"Events\":[{\"Id\":\"Halloween2026\",\"EventID\":\"Halloween\",\"DeeplinkID\":\"halloween\"," +
+                "\"MinimumClientVersion\":\"1.7.0\",\"EventActive\":true,\"GauntletActive\":true,\"EventPopupSettings\":{\"ShowPopup\":true,\"PopupFrequencyHours\":24," +
+                "\"HideIfOwnedAnyItemIDs\":[]},\"StartTimestamp\":\"2026-10-24T00:00:00\",\"EndTimestamp\":\"2099-12-31T00:00:00\",\"StaticProductID\":\"\",\"StoreEventCategoryRules\":[]}]}");
             try
             {
-                Application.absoluteURL = "siegecastles://open";
+                Application.absoluteURL = "siegecastles://open"; // no id: no link
                 BootToKingdom(data);
                 Assert.Equal("NULL", GenericManager<DeepLinkManager>.Instance.DeepLinkID);
 
                 Application.absoluteURL = "siegecastles://open?gauntlet";
                 BootToKingdom(data);
-                Assert.Equal("gauntlet", GenericManager<DeepLinkManager>.Instance.DeepLinkID);
+                Engine.Run(2);
+                Assert.True(((GauntletPopupController)GameHost.Get(KingdomStateManager.Instance.KingdomController.KingdomCanvasController, "_gauntletPopupController")).gameObject.activeSelf);
+                Assert.Equal("NULL", GenericManager<DeepLinkManager>.Instance.DeepLinkID); // acted on once
             }
             finally
             {
