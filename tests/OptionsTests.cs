@@ -132,7 +132,7 @@ namespace SiegeCastles.Tests
             string data = NewReturningPlayer();
             BootToKingdom(data);
             AudioManager audio = GenericManager<AudioManager>.Instance;
-            AudioSource Music(string track) => (AudioSource)GameHost.Get(audio, track);
+            AudioSource Music(string track) => (AudioSource)GameHost.Get(GenericManager<AudioManager>.Instance, track);
             Engine.Run(100); // the music fades in over 3 s
             Assert.Equal(1f, Music("KingdomMusicGrass").volume, 2);
 
@@ -141,6 +141,11 @@ namespace SiegeCastles.Tests
             Assert.Equal(1f, Music("StoreMusicGrass").volume, 2);
             Assert.Equal(0f, Music("KingdomMusicGrass").volume, 2);
             Tap("BackToKingdom");
+            Engine.Run(100);
+            Tap("GoToBuilding");
+            Engine.Run(100);
+            Assert.Equal(1f, Music("BuildingMusicGrass").volume, 2);
+            Tap("GoToKingdom");
             Engine.Run(100);
             GenericManager<PlayerManager>.Instance.UniqueAddTheme(IslandTheme.Winter); // as bought in the store
             GenericManager<PlayerManager>.Instance.ApplyIslandTheme(IslandTheme.Winter);
@@ -162,6 +167,11 @@ namespace SiegeCastles.Tests
             Assert.Equal(0.5f, Player.MusicVolume);
             Assert.True(GenericManager<AudioManager>.Instance.MusicAudioMixer.GetFloat("MusicVolume", out decibels));
             Assert.Equal(-6.02f, decibels, 2);
+
+            Tap("GoToAutoBattle");
+            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "AutoBattle" && GameHost.CurrentState == GameState.Battle, 1500), "in the battle");
+            Engine.Run(160); // the battle music fades in over 5 s
+            Assert.Equal(1f, Music("BattleMusicWinter").volume, 2);
         }
 
         [Fact]
@@ -343,18 +353,26 @@ namespace SiegeCastles.Tests
         }
 
         [Fact]
-        public void DeepLinkIsReadAtAColdStart()
+        public void DeepLinkIsActedOnWhenTheKingdomBegins()
         {
             string data = NewReturningPlayer();
+            BootToKingdom(data);
+            Player.PlayerLevel = 4; // the gauntlet is shown from level 4 while an event runs it
+            Engine.SetApplicationFocus(false);
+            PlayFab.PlayFabStandInServer.SetTitleData("Event", "{\"Events\":[{\"Id\":\"Halloween2026\",\"EventID\":\"Halloween\",\"DeeplinkID\":\"halloween\"," +
+                "\"MinimumClientVersion\":\"1.7.0\",\"EventActive\":true,\"GauntletActive\":true,\"EventPopupSettings\":{\"ShowPopup\":true,\"PopupFrequencyHours\":24," +
+                "\"HideIfOwnedAnyItemIDs\":[]},\"StartTimestamp\":\"2026-10-24T00:00:00\",\"EndTimestamp\":\"2099-12-31T00:00:00\",\"StaticProductID\":\"\",\"StoreEventCategoryRules\":[]}]}");
             try
             {
-                Application.absoluteURL = "siegecastles://open";
+                Application.absoluteURL = "siegecastles://open"; // no id: no link
                 BootToKingdom(data);
                 Assert.Equal("NULL", GenericManager<DeepLinkManager>.Instance.DeepLinkID);
 
                 Application.absoluteURL = "siegecastles://open?gauntlet";
                 BootToKingdom(data);
-                Assert.Equal("gauntlet", GenericManager<DeepLinkManager>.Instance.DeepLinkID);
+                Engine.Run(2);
+                Assert.True(((GauntletPopupController)GameHost.Get(KingdomStateManager.Instance.KingdomController.KingdomCanvasController, "_gauntletPopupController")).gameObject.activeSelf);
+                Assert.Equal("NULL", GenericManager<DeepLinkManager>.Instance.DeepLinkID); // acted on once
             }
             finally
             {
