@@ -8,7 +8,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityUtilities;
 using Xunit;
-using Object = UnityEngine.Object;
 
 namespace SiegeCastles.Tests
 {
@@ -54,7 +53,7 @@ namespace SiegeCastles.Tests
         private static void EnterCode(string code)
         {
             Tap("RedeemCodeButton");
-            Object.FindObjectsOfType<TMP_InputField>().Single(field => field.name == "RedeemCodeInput").text = code; // TODO GameHost.Type once on main
+            Assert.True(Engine.RunUntil(() => GameHost.Type("RedeemCodeInput", code), 100), "code typed");
             Tap("CheckCode");
         }
 
@@ -112,6 +111,30 @@ namespace SiegeCastles.Tests
         }
 
         [Fact]
+        public void TheChestButtonPulsesOnceEveryTwoSecondsWhileAChestCanBeOpened()
+        {
+            BootReturningPlayerToKingdom();
+            GameHost.Set(GenericManager<VisualEffects>.Instance, "_pulsingMagnitude_1", 1f);
+            Transform icon = GameObject.Find("ChestIcon").transform;
+            Engine.Run(10);
+            Assert.Equal(1f, icon.localScale.x); // no chest points: no pulse
+
+            Resources.GiveResource(ResourceType.ChestPoints, 50, "Test", "Test");
+            var pulseEnds = new System.Collections.Generic.List<int>();
+            float scale = icon.localScale.x;
+            for (int frame = 0; frame < 200; frame++)
+            {
+                Engine.Run(1);
+                if (icon.localScale.x < scale)
+                {
+                    pulseEnds.Add(frame);
+                }
+                scale = icon.localScale.x;
+            }
+            Assert.Equal(new[] { 61, 61 }, pulseEnds.Zip(pulseEnds.Skip(1), (a, b) => b - a).Take(2)); // 2 s at 1/30 s a frame, and the frame that starts the next
+        }
+
+        [Fact]
         public void PlayerRedeemsACouponCodeAndGetsItsRewardsOneByOne()
         {
             BootReturningPlayerToKingdom();
@@ -143,7 +166,7 @@ namespace SiegeCastles.Tests
             EnterCode("zzz-zzzz-zzz");
             Assert.True(Engine.RunUntil(() => error.gameObject.activeSelf, 100));
             Assert.Equal(GenericManager<TranslationService>.Instance.Get(LocalizationKey.RedeemCodeValidationInvalid), Message());
-            Object.FindObjectsOfType<TMP_InputField>().Single(field => field.name == "RedeemCodeInput").text = "sc1-gift-k1n"; // TODO GameHost.Type once on main
+            Assert.True(GameHost.Type("RedeemCodeInput", "sc1-gift-k1n"));
             Tap("CheckCode");
             Assert.True(Engine.RunUntil(() => Message() == GenericManager<TranslationService>.Instance.Get(LocalizationKey.RedeemCodeValidationDuplicate), 100));
             Assert.Equal(gold + 250, Resource(ResourceType.Gold));
@@ -198,7 +221,8 @@ namespace SiegeCastles.Tests
 
             // Not in it: the backup features.
             Assert.Equal((FeatureDataSource.Backup, 35), (Features.GetBreadRewardedAdFeatureData().DataSource, Features.GetBreadRewardedAdFeature()));
-            Assert.Equal((FeatureDataSource.Backup, false), (Features.GetFeatureDefinition(InterstitialAdSource.ReturnToKingdom).DataSource, Features.IsInterstitialEnabled() && !Features.GetFeatureDefinition(InterstitialAdSource.ReturnToKingdom).ShowAds ? false : true));
+            BattleInterstitialFeatureData returnToKingdom = Features.GetFeatureDefinition(InterstitialAdSource.ReturnToKingdom);
+            Assert.Equal((FeatureDataSource.Backup, false), (returnToKingdom.DataSource, returnToKingdom.ShowAds));
             Assert.Equal((FeatureDataSource.Backup, 4), (Features.GetReviewRequestFeature().DataSource, Features.GetReviewRequestFeature().MinimumLevelToShow));
             Assert.Empty(Features.GetStoreProductFeatures());
 

@@ -331,6 +331,11 @@ namespace SiegeCastles.Tests
             Tap("ChestReturnToKingdom");
             Assert.True(Engine.RunUntil(InKingdom, 300), "back from the chest");
 
+            Tap("GoToOptions");
+            Assert.NotNull(GameObject.Find("OptionsMasterPanel"));
+            Tap("ToggleOptionsPanel");
+            Assert.Null(GameObject.Find("OptionsMasterPanel"));
+
             Tap("GoToLeaderboard");
             Assert.True(GameObject.Find("LeaderboardPanel").activeSelf);
             Tap("ToggleLeaderboardPanel");

@@ -67,7 +67,7 @@ namespace SiegeCastles.Host
             });
 
             BuildStorePopups(created.OfType<PopupManager>().Single());
-            BuildChestsCouponsPopups(created.OfType<PopupManager>().Single());
+            BuildLevelUpPopup(created.OfType<PopupManager>().Single());
 
             foreach (Component component in new Component[] { start, migrations, state }.Concat(created))
             {

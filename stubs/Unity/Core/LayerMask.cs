@@ -25,6 +25,7 @@ namespace UnityEngine
             names[11] = "BubbleCollider";
             names[12] = "ProjectileCollideBubble";
             names[13] = "GridCells";
+            names[14] = "Troops";
             for (int i = 0; i < names.Length; i++) names[i] ??= "";
             return names;
         }
