@@ -141,7 +141,8 @@ namespace SiegeCastles.Tests
             Assert.Equal("1/1", Workers);
 
             Press("Farm");
-            Assert.Equal(JobIdentifier.FarmJobFast1, KingdomCanvasController.Instance.KingdomTaskListController.Cards[0].JobSettings.JobIdentifier);
+            // the third is the extra farm job that the title data's FarmJob.Extra feature adds
+            Assert.Equal(new[] { JobIdentifier.FarmJobFast1, JobIdentifier.FarmJobMedium1, JobIdentifier.FarmJobSlow1 }, KingdomCanvasController.Instance.KingdomTaskListController.Cards.Select(c => c.JobSettings.JobIdentifier));
             Tap("OnClick");
             Assert.Equal("1/1", Text("WorkersValue"));
             Tap("SubpanelAcceptClicked");
@@ -329,6 +330,11 @@ namespace SiegeCastles.Tests
             Assert.True(Engine.RunUntil(() => GameHost.CurrentState == GameState.Chest, 300), "chest");
             Tap("ChestReturnToKingdom");
             Assert.True(Engine.RunUntil(InKingdom, 300), "back from the chest");
+
+            Tap("GoToOptions");
+            Assert.NotNull(GameObject.Find("OptionsMasterPanel"));
+            Tap("ToggleOptionsPanel");
+            Assert.Null(GameObject.Find("OptionsMasterPanel"));
 
             Tap("GoToLeaderboard");
             Assert.True(GameObject.Find("LeaderboardPanel").activeSelf);
