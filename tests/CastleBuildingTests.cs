@@ -319,5 +319,49 @@ namespace SiegeCastles.Tests
             Assert.Equal(scrap + 3 * 410, refunded);
             Assert.Contains(Inventory.InventoryData.Weapons, weapon => weapon.WeaponType == TowerTopArmStatus.Ballista && weapon.Tier == 2 && !weapon.AnyUpgrade());
         }
+
+        [Fact]
+        public void WorkshopScrapsAFreeRoomBlockAfterConfirmation()
+        {
+            EnterBuilding();
+            GenericManager<KingdomManager>.Instance.KingdomData.Buildings[(int)BuildingType.Workshop].Tier = 1;
+            GenericManager<ResourceManager>.Instance.GetResource(ResourceType.Scrap, out int scrap);
+            Tap("TabPressed(0)");
+            Press("Item_WoodT1");
+            Tap("InventoryScrapButton");
+            Tap("Confirm");
+            Engine.Run(5);
+
+            Assert.True(GenericManager<ResourceManager>.Instance.GetResource(ResourceType.Scrap, out int scrapped));
+            Assert.Equal(scrap + 1, scrapped); // WoodT1 releases 1
+            Assert.Equal(3, Cell("WoodT1").ItemData.Quantity);
+            Assert.False(Builder.IsDisabled);
+        }
+
+        private static int Stacks(TowerTopArmStatus type, int tier) => Inventory.InventoryData.Weapons.Count(weapon => weapon.WeaponType == type && weapon.Tier == tier);
+
+        [Fact]
+        public void ItemsStackByTypeTierUpgradesAndNameAndLeaveAtZero()
+        {
+            string data = BootReturningPlayer(); // one plain tier-1 catapult
+
+            Inventory.AddWeapon(1, 1, TowerTopArmStatus.Catapult, new int[5], "");     // no upgrades, no name: the same stack
+            Inventory.AddWeapon(1, 1, TowerTopArmStatus.Catapult, new[] { 0, 1, 0, 0, 0 }, "Bertha");
+            Inventory.AddWeapon(1, 1, TowerTopArmStatus.Catapult, new[] { 0, 1, 0, 0, 0 }, "BERTHA"); // names compare without case
+            Inventory.AddWeapon(1, 1, TowerTopArmStatus.Catapult, new[] { 0, 0, 1, 0, 0 }, "Bertha"); // other upgrades
+            Inventory.AddWeapon(1, 2, TowerTopArmStatus.Catapult);
+            Inventory.AddWeapon(1, 1, TowerTopArmStatus.Ballista);
+            Assert.Equal(3, Stacks(TowerTopArmStatus.Catapult, 1));
+            Assert.Equal(2, Inventory.InventoryData.Weapons.First(weapon => weapon.WeaponType == TowerTopArmStatus.Catapult && weapon.Name == null).Quantity);
+            Assert.Equal(2, Inventory.InventoryData.Weapons.First(weapon => weapon.Name == "Bertha" && weapon.Upgrades[1] == 1).Quantity);
+            Assert.Equal(1, Stacks(TowerTopArmStatus.Catapult, 2));
+            Assert.Equal(1, Stacks(TowerTopArmStatus.Ballista, 1));
+
+            Inventory.RemoveWeapon(2, new WeaponInventoryItem(2, 1, TowerTopArmStatus.Catapult, new[] { 0, 1, 0, 0, 0 }, "bertha"));
+            Assert.Equal(2, Stacks(TowerTopArmStatus.Catapult, 1));
+            var save = JsonConvert.DeserializeObject<System.Collections.Generic.Dictionary<string, string>>(File.ReadAllText(Path.Combine(data, "SaveData")));
+            InventoryData saved = JsonConvert.DeserializeObject<InventoryData>(save["INVENTORY"]);
+            Assert.Equal(4, saved.Weapons.Count);
+        }
     }
 }

@@ -256,8 +256,7 @@ namespace SiegeCastles.Host
             GameHost.Set(scrap, "_text", Text("Text", scrap.transform));
             scrap.gameObject.SetActive(false);
             GameHost.Set(popup, "_scrapDisplay", scrap);
-            GameHost.MakeButton("Merge", popupObject.transform, popup.Merge);
-            GameHost.MakeButton("Close", popupObject.transform, popup.Close);
+            Popups.AddButtons(popup);
             return popup;
         }
 
