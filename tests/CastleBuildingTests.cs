@@ -208,18 +208,13 @@ namespace SiegeCastles.Tests
             EnterBuilding();
             Place("WoodT1", 0, 0);
 
-            Toggle("LoadPlayerCastle(2)");
+            Press("LoadPlayerCastle(2)");
             Assert.Equal(1, GenericManager<PlayerManager>.Instance.PlayerData.CurrentCastleBlueprint);
             Assert.Equal(RoomBlockType.Empty, Room(0, 0).RoomBlockType);
-            Toggle("LoadPlayerCastle(1)");
+            Press("LoadPlayerCastle(1)");
             Assert.Equal(RoomBlockType.RoomBlock, Room(0, 0).RoomBlockType);
         }
 
-        private static void Toggle(string name)
-        {
-            GameObject.Find(name).GetComponent<UnityEngine.UI.Toggle>().isOn = true;
-            Engine.Run(3);
-        }
 
         private static string Shown(string name) => GameObject.Find(name).GetComponent<TextMeshProUGUI>().text;
 

@@ -185,6 +185,9 @@ namespace SiegeCastles.Host
                 int number = slot;
                 Toggle toggle = GameHost.Make($"LoadPlayerCastle({number})", castleSelection.transform, ui: true).AddComponent<Toggle>();
                 toggle.group = castleSelection;
+                // The event system hands a click on the toggle to Toggle.OnPointerClick; the host's pointer reaches EventTriggers.
+                EventTrigger click = toggle.gameObject.AddComponent<EventTrigger>();
+                click.triggers.Add(TriggerEntry(EventTriggerType.PointerClick, data => toggle.OnPointerClick(data as PointerEventData)));
                 toggle.onValueChanged.AddListener(on =>
                 {
                     if (on)
