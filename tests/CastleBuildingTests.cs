@@ -358,5 +358,28 @@ namespace SiegeCastles.Tests
             InventoryData saved = JsonConvert.DeserializeObject<InventoryData>(save["INVENTORY"]);
             Assert.Equal(4, saved.Weapons.Count);
         }
+
+        [Fact]
+        public void OrdersTabCyclesTheArmedTowersAndSetsTheirTargetPriorities()
+        {
+            string data = EnterBuilding();
+            Inventory.AddWeapon(1, 1, TowerTopArmStatus.Ballista);
+            Place("BallistaT1", 1, 1);
+            Tap("TabPressed(0)");
+
+            Tap("TabPressed(4)");
+            CastleGridCell first = ItemVessel.ItemVesselRef.Item.GridCell;
+            Tap("TabPressed(4)");
+            CastleGridCell second = ItemVessel.ItemVesselRef.Item.GridCell;
+            Assert.Equal(new[] { 1, 2 }, new[] { first._Xpos, second._Xpos }.OrderBy(x => x));
+            Press("TroopsHigh");
+            Press("KingIgnore");
+            Press("GoToKingdom");
+            Assert.True(Engine.RunUntil(() => GameHost.CurrentState == GameState.Kingdom, 600), "back in the Kingdom");
+
+            RoomData saved = SavedBlueprint(data, 0).SavedCastleRooms.First(room => room != null && room.Y == 1 && room.X == second._Xpos);
+            Assert.Equal(WeaponTargetPriority.High, saved.WeaponPriorityData.First(order => order.WeaponTarget == WeaponTarget.Troops).WeaponTargetPriority);
+            Assert.Equal(WeaponTargetPriority.Ignore, saved.WeaponPriorityData.First(order => order.WeaponTarget == WeaponTarget.King).WeaponTargetPriority);
+        }
     }
 }

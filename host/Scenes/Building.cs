@@ -45,14 +45,50 @@ namespace SiegeCastles.Host
         {
             GameHost.AddPrefab(BuildGridCell());
             GameHost.AddPrefab(BuildInventoryCell());
-            GameObject weaponSettings = Engine.CreatePrefab(WeaponSettingsViewPrefab);
+            GameObject weaponSettings = Engine.CreatePrefab(WeaponSettingsViewPrefab, typeof(RectTransform));
             weaponSettings.SetActive(false); // its OnEnable reads the selected tower top: it waits closed
             weaponSettings.AddComponent<WeaponSettingsView>();
+            foreach (WeaponTarget target in Enum.GetValues(typeof(WeaponTarget)))
+            {
+                WeaponSettingsGroup group = SettingsGroup<WeaponSettingsGroup>(target.ToString(), weaponSettings.transform,
+                    Enum.GetNames(typeof(WeaponTargetPriority)).Select(priority => target + priority));
+                GameHost.Set(group, "_weaponTarget", target);
+            }
             GameHost.AddPrefab(weaponSettings);
-            GameObject interiorSettings = Engine.CreatePrefab(InteriorsSettingsViewPrefab);
+            GameObject interiorSettings = Engine.CreatePrefab(InteriorsSettingsViewPrefab, typeof(RectTransform));
             interiorSettings.SetActive(false);
             interiorSettings.AddComponent<InteriorsSettingsView>();
+            foreach (RoomInterior troops in new[] { RoomInterior.Footmen, RoomInterior.Pikemen, RoomInterior.Archers })
+            {
+                InteriorSettingsGroup group = SettingsGroup<InteriorSettingsGroup>(troops.ToString(), interiorSettings.transform,
+                    new[] { 10, 25, 100, 200 }.Select(usage => troops + "Usage" + usage));
+                GameHost.Set(group, "_RoomInterior", troops);
+            }
             GameHost.AddPrefab(interiorSettings);
+        }
+
+        /// <summary>
+        /// An orders group: its text and its four toggles in a toggle group, each calling the group's OnChanged(its index)
+        /// when it changes (the editor's persistent calls), named for host lines (e.g. KingHigh, FootmenUsage200).
+        /// </summary>
+        private static T SettingsGroup<T>(string name, Transform parent, IEnumerable<string> toggleNames) where T : Component
+        {
+            GameObject groupObject = GameHost.Make(name, parent, ui: true);
+            groupObject.SetActive(false);
+            groupObject.AddComponent<ToggleGroup>();
+            int index = 0;
+            foreach (string toggleName in toggleNames)
+            {
+                GameObject toggleObject = GameHost.Make(toggleName, groupObject.transform, ui: true);
+                Toggle toggle = toggleObject.AddComponent<Toggle>();
+                ToggleRelay relay = toggleObject.AddComponent<ToggleRelay>();
+                relay.Index = index++;
+                toggle.onValueChanged.AddListener(relay.Changed);
+                toggleObject.AddComponent<EventTrigger>().triggers.Add(TriggerEntry(EventTriggerType.PointerClick, relay.Click));
+            }
+            T group = groupObject.AddComponent<T>();
+            GameHost.Set(group, "_priorityText", Text("Priority", groupObject.transform));
+            return group;
         }
 
         /// <summary>
@@ -338,6 +374,21 @@ namespace SiegeCastles.Host
         public void Down(BaseEventData eventData) => GetComponent<InventoryCellController>().PointerDown();
 
         public void Up(BaseEventData eventData) => GetComponent<InventoryCellController>().PointerUp();
+    }
+
+    /// <summary>
+    /// An orders toggle's wiring as the editor stores it: in its group, a change calls the group's OnChanged(index), and
+    /// the event system hands a click to Toggle.OnPointerClick (the host's pointer reaches EventTriggers).
+    /// </summary>
+    public class ToggleRelay : MonoBehaviour
+    {
+        public int Index;
+
+        private void Awake() => GetComponent<Toggle>().group = transform.parent.GetComponent<ToggleGroup>();
+
+        public void Changed(bool isOn) => transform.parent.SendMessage("OnChanged", Index);
+
+        public void Click(BaseEventData eventData) => GetComponent<Toggle>().OnPointerClick(eventData as PointerEventData);
     }
 
     /// <summary>
