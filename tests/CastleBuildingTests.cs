@@ -31,9 +31,10 @@ namespace SiegeCastles.Tests
         }
 
         /// <summary>A returning player taps the castle button and waits for the building mode.</summary>
-        private static string EnterBuilding()
+        private static string EnterBuilding(System.Action inTheKingdom = null)
         {
             string data = BootReturningPlayer();
+            inTheKingdom?.Invoke();
             bool tapped = false;
             Assert.True(Engine.RunUntil(() => tapped = tapped || GameHost.Tap("CastleButtonPressed"), 300), "castle button");
             Assert.True(Engine.RunUntil(() => GameHost.CurrentState == GameState.Building && !GenericManager<TransitionManager>.Instance.InTransition, 600), "building mode");
@@ -380,6 +381,30 @@ namespace SiegeCastles.Tests
             RoomData saved = SavedBlueprint(data, 0).SavedCastleRooms.First(room => room != null && room.Y == 1 && room.X == second._Xpos);
             Assert.Equal(WeaponTargetPriority.High, saved.WeaponPriorityData.First(order => order.WeaponTarget == WeaponTarget.Troops).WeaponTargetPriority);
             Assert.Equal(WeaponTargetPriority.Ignore, saved.WeaponPriorityData.First(order => order.WeaponTarget == WeaponTarget.King).WeaponTargetPriority);
+        }
+
+        [Fact]
+        public void WorkshopUpgradesAWeaponByConsumingAnotherPayingGemsWhenScrapIsShort()
+        {
+            EnterBuilding(() => GenericManager<KingdomManager>.Instance.KingdomData.Buildings[(int)BuildingType.Workshop].Tier = 1);
+            Inventory.AddWeapon(2, 1, TowerTopArmStatus.Catapult); // 3 catapults, 2 free
+            Tap("WorkshopButtonPressed");
+            Tap("WorkshopUpgrade.ShowPopup");
+            Tap("Workshop_CatapultT1"); // upgrade a catapult: Beast, consuming the other free catapult
+            Assert.Equal("-104", Shown("Price")); // level 1 at base cost 100: 100 + 2 × (1 + 1)
+            Tap("WorkshopResults.ShowPopup");
+            Assert.True(GameHost.Type("WeaponNameInput", "Bertha"));
+            Tap("Confirm"); // no scrap: 104 scrap are paid as 35 gems
+            Assert.True(Engine.RunUntil(() => GenericManager<PopupManager>.Instance.PaymentConfirmationPopup.gameObject.activeSelf, 30));
+            GenericManager<ResourceManager>.Instance.GetResource(ResourceType.Gems, out int gems);
+            Tap("Confirm");
+            Engine.Run(30);
+
+            Assert.True(GenericManager<ResourceManager>.Instance.GetResource(ResourceType.Gems, out int paid));
+            Assert.Equal(gems - 35, paid);
+            WeaponInventoryItem upgraded = Inventory.InventoryData.Weapons.Single(weapon => weapon.Name == "Bertha");
+            Assert.Equal(new[] { 0, 1, 0, 0, 0 }, upgraded.Upgrades);
+            Assert.Equal(1, Inventory.InventoryData.Weapons.Single(weapon => weapon.Name == null).Quantity);
         }
     }
 }

@@ -22,6 +22,7 @@ namespace SiegeCastles.Host
         public const string InventoryCellPrefab = "InventoryCell";
         public const string WeaponSettingsViewPrefab = "WeaponSettingsView";
         public const string InteriorsSettingsViewPrefab = "InteriorsSettingsView";
+        public const string WorkshopItemPrefab = "WorkshopItem";
 
         /// <summary>The layer of the grid cells (CastleBuildManager.GridCellsLayerMask).</summary>
         public const string GridCellsLayer = "GridCells";
@@ -65,6 +66,8 @@ namespace SiegeCastles.Host
                 GameHost.Set(group, "_RoomInterior", troops);
             }
             GameHost.AddPrefab(interiorSettings);
+            GameHost.AddPrefab(BuildWorkshopItem(Engine.CreatePrefab(WorkshopItemPrefab, typeof(RectTransform))));
+            GameHost.Prefab(WorkshopItemPrefab).AddComponent<HostName>(); // the list's weapons are named after their item
         }
 
         /// <summary>
@@ -255,6 +258,8 @@ namespace SiegeCastles.Host
             inventory.MergePopup = BuildMergePopup(canvas.transform);
             inventoryObject.SetActive(true); // InventoryController.Awake (when the scene wakes): builds the cells, then hides the panel
 
+            BuildWorkshop(workshop);
+
             // The canvas is awake with the scene (the inventory registers itself and hides), then hidden until BeginState shows it.
             canvas.gameObject.AddComponent<BuildCanvasAnimation>().Panel = inventoryObject;
             return (canvas, kingdomButton.gameObject, panelBlocker, scroll);
@@ -297,6 +302,98 @@ namespace SiegeCastles.Host
             GameHost.Set(popup, "_scrapDisplay", scrap);
             Popups.AddButtons(popup);
             return popup;
+        }
+
+        /// <summary>
+        /// A weapon as the workshop shows it (icon, power, free count, upgrade badges); a press calls WorkshopItem.OnClick.
+        /// </summary>
+        private static GameObject BuildWorkshopItem(GameObject go)
+        {
+            go.AddComponent<Image>();
+            WorkshopItem item = go.AddComponent<WorkshopItem>();
+            item.Frame = GameHost.Make("Frame", go.transform, ui: true);
+            item.Frame.SetActive(false);
+            GameHost.Set(item, "_image", GameHost.Make("Icon", go.transform, ui: true).AddComponent<Image>());
+            GameHost.Set(item, "_power", Text("Power", go.transform));
+            GameHost.Set(item, "_count", Text("Count", go.transform));
+            GameHost.Set(item, "_arches", ArchetypeBadges(go.transform));
+            go.AddComponent<Button>().onClick.AddListener(item.OnClick);
+            return go;
+        }
+
+        /// <summary>
+        /// The Workshop panel on a canvas of its own (shown from the kingdom and from the building mode): the weapon to
+        /// upgrade, the archetype toggles, the weapon to consume, the results with their price, the weapon list popup and
+        /// the result popup. Its buttons: WorkshopUpgrade.ShowPopup, WorkshopConsume.ShowPopup, WorkshopResults.ShowPopup,
+        /// CloseWorkshop; the list's weapons are named Workshop_ + the item (Workshop_CatapultT1).
+        /// </summary>
+        private static void BuildWorkshop(Workshop workshop)
+        {
+            workshop.transform.SetParent(UiRoot("WorkshopCanvas").transform, false);
+            Transform panel = workshop.transform;
+
+            WorkshopItemPopup list = GameHost.Make("WorkshopItemPopup", panel, ui: true).AddComponent<WorkshopItemPopup>();
+            ContentSizeFitter content = GameHost.Make("Content", list.transform, ui: true).AddComponent<ContentSizeFitter>();
+            GameHost.Set(list, "_content", content);
+            foreach (TowerTopArmStatus type in new[] { TowerTopArmStatus.Catapult, TowerTopArmStatus.Ballista, TowerTopArmStatus.Cannon, TowerTopArmStatus.Trebutchet })
+            {
+                GameObject groupObject = GameHost.Make(type + "Group", content.transform, ui: true);
+                WorkshopItemGroup group = groupObject.AddComponent<WorkshopItemGroup>();
+                group.Type = type;
+                GameHost.Set(group, "_item", GameHost.Prefab(WorkshopItemPrefab).GetComponent<WorkshopItem>());
+                GameHost.Set(group, "_group", GameHost.Make("Items", groupObject.transform, ui: true).transform);
+            }
+            list.gameObject.SetActive(false);
+
+            WorkshopResultPopup resultPopup = GameHost.Make("WorkshopResultPopup", panel, ui: true).AddComponent<WorkshopResultPopup>();
+            GameHost.Set(resultPopup, "_item", BuildWorkshopItem(GameHost.Make("ResultItem", resultPopup.transform, ui: true)).GetComponent<WorkshopItem>());
+            TMP_InputField nameInput = GameHost.Make("WeaponNameInput", resultPopup.transform, ui: true).AddComponent<TMP_InputField>();
+            nameInput.onValueChanged.AddListener(resultPopup.SetName);
+            GameHost.Set(resultPopup, "_input", nameInput);
+            Popups.AddButtons(resultPopup);
+            resultPopup.gameObject.SetActive(false);
+
+            WorkshopUpgrade upgrade = GameHost.Make("WorkshopUpgrade", panel, ui: true).AddComponent<WorkshopUpgrade>();
+            GameHost.Set(upgrade, "_item", BuildWorkshopItem(GameHost.Make("UpgradedItem", upgrade.transform, ui: true)).GetComponent<WorkshopItem>());
+            GameHost.Set(upgrade, "_button", GameHost.MakeButton("WorkshopUpgrade.ShowPopup", upgrade.transform, upgrade.ShowPopup));
+            GameHost.Set(upgrade, "_popup", list);
+
+            WorkshopArchetypes archetypes = GameHost.Make("WorkshopArchetypes", panel, ui: true).AddComponent<WorkshopArchetypes>();
+            ToggleGroup archetypeGroup = GameHost.Make("Toggles", archetypes.transform, ui: true).AddComponent<ToggleGroup>();
+            foreach (ArcheType type in new[] { ArcheType.Beast, ArcheType.Talon, ArcheType.Fervor, ArcheType.Impervius })
+            {
+                GameObject toggleObject = GameHost.Make(type.ToString(), archetypeGroup.transform, ui: true);
+                Toggle toggle = toggleObject.AddComponent<Toggle>();
+                toggle.group = archetypeGroup;
+                WorkshopArchetype archetype = toggleObject.AddComponent<WorkshopArchetype>();
+                archetype.Type = type;
+                toggle.onValueChanged.AddListener(archetype.OnChanged);
+                toggleObject.AddComponent<EventTrigger>().triggers.Add(TriggerEntry(EventTriggerType.PointerClick, data => toggle.OnPointerClick(data as PointerEventData)));
+            }
+            GameHost.Set(archetypes, "_group", archetypeGroup);
+
+            WorkshopConsume consume = GameHost.Make("WorkshopConsume", panel, ui: true).AddComponent<WorkshopConsume>();
+            GameHost.Set(consume, "_item", BuildWorkshopItem(GameHost.Make("ConsumedItem", consume.transform, ui: true)).GetComponent<WorkshopItem>());
+            GameHost.Set(consume, "_button", GameHost.MakeButton("WorkshopConsume.ShowPopup", consume.transform, consume.ShowPopup));
+            GameHost.Set(consume, "_popup", list);
+
+            WorkshopResults results = GameHost.Make("WorkshopResults", panel, ui: true).AddComponent<WorkshopResults>();
+            VerticalLayoutGroup resultRows = GameHost.Make("Results", results.transform, ui: true).AddComponent<VerticalLayoutGroup>();
+            foreach (ResultType type in Enum.GetValues(typeof(ResultType)))
+            {
+                WorkshopResult row = GameHost.Make(type.ToString(), resultRows.transform, ui: true).AddComponent<WorkshopResult>();
+                row.Type = type;
+                GameHost.Set(row, "_current", Text("Current", row.transform));
+                GameHost.Set(row, "_change", Text("Change", row.transform));
+                GameHost.Set(row, "_after", Text("After", row.transform));
+            }
+            GameHost.Set(results, "_group", resultRows);
+            GameHost.Set(results, "_button", GameHost.MakeButton("WorkshopResults.ShowPopup", results.transform, results.ShowPopup));
+            GameHost.Set(results, "_popup", resultPopup);
+
+            WorkshopScrap price = GameHost.Make("WorkshopScrap", panel, ui: true).AddComponent<WorkshopScrap>();
+            GameHost.Set(price, "_text", Text("Price", price.transform));
+            GameHost.MakeButton("CloseWorkshop", panel, () => workshop.gameObject.SetActive(false));
         }
 
         // ------------------------------------------------------------------ helpers
@@ -410,6 +507,11 @@ namespace SiegeCastles.Host
             if (cell != null && cell.ItemData != null)
             {
                 name = "Item_" + ItemName(cell.ItemData);
+            }
+            WorkshopItem weapon = GetComponent<WorkshopItem>();
+            if (weapon != null && weapon.ItemData != null)
+            {
+                name = "Workshop_" + ItemName(weapon.ItemData);
             }
         }
 
