@@ -18,6 +18,7 @@ namespace SiegeCastles.Host
         private BattleState _battleState = BattleState.Countdown;
         private BattleResultState _result = BattleResultState.NotDefined;
         private bool _shown;
+        private float _wind;
         private int[] _progress;
 
         /// <summary>The battle end screen's result and win streak texts, and what the battle gave the player.</summary>
@@ -78,6 +79,11 @@ namespace SiegeCastles.Host
                     }
                 }
                 Debug.Log($"[battle] {_battleState}");
+            }
+            if (battle.WindPower != _wind)
+            {
+                _wind = battle.WindPower;
+                Debug.Log($"[battle] wind {_wind:+0.00;-0.00}");
             }
             if (battle.BattleResultState != _result)
             {

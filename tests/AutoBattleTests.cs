@@ -137,25 +137,29 @@ namespace SiegeCastles.Tests
         /// The end conditions, the draw rules (GameIsDraw within the 3 s leniency) and the rewards of each result: a lost throne
         /// or a castle without offence gives the other side the win; both thrones, both offences, or the winner's own throne lost
         /// during the leniency, a draw. Chest points: the battle's 6 spirit points × 4 on a victory, × 0.5 on a draw, × 0.25 on
-        /// a defeat; experience 2, 0.2 and 0.1 of the power ratio's share (so a draw earns a tenth and a defeat a twentieth of a victory's); the win streak grows only on a victory.
+        /// a defeat; experience 2, 0.2 and 0.1 of the power ratio's share (so a draw earns a tenth and a defeat a twentieth of a victory's); the win streak grows only on a victory; a boosted battle adds gold, gems and scrap.
         /// </summary>
         [Theory]
-        [InlineData("opponent throne", BattleResultState.Victory, 24)]
-        [InlineData("player throne", BattleResultState.Defeat, 2)]
-        [InlineData("opponent weapons", BattleResultState.Victory, 24)]
-        [InlineData("player weapons", BattleResultState.Defeat, 2)]
-        [InlineData("both thrones", BattleResultState.Draw, 3)]
-        [InlineData("both weapons", BattleResultState.Draw, 3)]
-        [InlineData("opponent weapons, then the player's throne within the leniency", BattleResultState.Draw, 3)]
-        [InlineData("player weapons, then the opponent's throne within the leniency", BattleResultState.Draw, 3)]
-        public void EndConditionsDecideTheResultAndItsRewards(string blow, BattleResultState expected, int chestPointsGained)
+        [InlineData("opponent throne", BattleResultState.Victory, 24, false)]
+        [InlineData("opponent throne", BattleResultState.Victory, 24, true)]
+        [InlineData("player throne", BattleResultState.Defeat, 2, false)]
+        [InlineData("opponent weapons", BattleResultState.Victory, 24, false)]
+        [InlineData("player weapons", BattleResultState.Defeat, 2, false)]
+        [InlineData("both thrones", BattleResultState.Draw, 3, false)]
+        [InlineData("both weapons", BattleResultState.Draw, 3, false)]
+        [InlineData("opponent weapons, then the player's throne within the leniency", BattleResultState.Draw, 3, false)]
+        [InlineData("player weapons, then the opponent's throne within the leniency", BattleResultState.Draw, 3, false)]
+        public void EndConditionsDecideTheResultAndItsRewards(string blow, BattleResultState expected, int chestPointsGained, bool boosted)
         {
             ReturningPlayerInTheKingdom();
+            GenericManager<SaveLoadManager>.Instance.CurrentPlayerData.BoostedBattleActivated = boosted; // as the boosted-battle ad leaves it
             int chestPoints = Resources.ChestPoints;
+            int gold = Resources.Gold, gems = Resources.Gems, scrap = Resources.Scrap;
             GoToAutoBattle();
             HoldFire();
             Player.WinStreak = 2;
             Castle player = Battle.Castles[0], opponent = Battle.Castles[1];
+            int playerPower = player.GetPowerScore(), opponentPower = opponent.GetPowerScore();
 
             switch (blow)
             {
@@ -173,11 +177,18 @@ namespace SiegeCastles.Tests
             Assert.Equal(expected, Battle.BattleResultState);
             Assert.Equal(chestPoints + chestPointsGained, Resources.ChestPoints);
             ResourceManager resources = GenericManager<ResourceManager>.Instance;
-            int gained = resources.ExperienceGainedFromBattle(expected, player.GetPowerScore(), opponent.GetPowerScore());
-            int victory = resources.ExperienceGainedFromBattle(BattleResultState.Victory, player.GetPowerScore(), opponent.GetPowerScore());
+            int gained = resources.ExperienceGainedFromBattle(expected, playerPower, opponentPower);
+            int victory = resources.ExperienceGainedFromBattle(BattleResultState.Victory, playerPower, opponentPower);
             float share = expected == BattleResultState.Victory ? 1f : expected == BattleResultState.Draw ? 0.1f : 0.05f;
             Assert.InRange(gained, victory * share - 1f, victory * share + 1f);
             Assert.Equal(expected == BattleResultState.Victory ? 3 : 0, Player.WinStreak);
+
+            // A boosted battle adds 3 × the Town's tier + 1 gold, 2 gems and log(5, opponent's power) × power / 30 scrap.
+            Engine.Run(30); // the gems reach the PlayFab balance on a later frame
+            Assert.Equal(gold + (boosted ? 1 : 0), Resources.Gold);
+            Assert.Equal(gems + (boosted ? 2 : 0), Resources.Gems);
+            Assert.Equal(scrap + (boosted ? Mathf.RoundToInt(Mathf.Log(5f, opponentPower) * opponentPower / 30f) : 0), Resources.Scrap);
+            Assert.False(GenericManager<SaveLoadManager>.Instance.CurrentPlayerData.BoostedBattleActivated);
         }
     
         [Fact]
@@ -336,6 +347,28 @@ namespace SiegeCastles.Tests
             Assert.True(besieged, "troops besieged the throne");
             Assert.True(opponent.ThroneRoom.Destroyed);
             Assert.Equal(BattleResultState.Victory, Battle.BattleResultState);
+        }
+    
+        /// <summary>A castle stronger than the player's level and town allow (here 110 over 100) may not go to battle: an error shows.</summary>
+        [Fact]
+        public void GoToAutoBattleIsRefusedWhileTheCastleIsOverTheMaximumPowerScore()
+        {
+            ReturningPlayerInTheKingdom();
+            Castle castle = KingdomStateManager.Instance.Castle;
+            castle.Y_XRoomGrid[0, 1].RoomInterior = RoomInterior.Footmen;
+            castle.Y_XRoomGrid[0, 1].InteriorTier = 1;
+            castle.Y_XRoomGrid[0, 3].RoomInterior = RoomInterior.Pikemen;
+            castle.Y_XRoomGrid[0, 3].InteriorTier = 1;
+            Assert.True(castle.GetPowerScore() > GenericManager<ResourceManager>.Instance.GetMaxPowerScore());
+
+            Tap("GoToAutoBattle");
+            Engine.Run(90);
+
+            Assert.True(InScene("Kingdom", GameState.Kingdom));
+            ErrorMessagePopup error = GenericManager<PopupManager>.Instance.ErrorMessagePopup;
+            Assert.True(error.gameObject.activeInHierarchy);
+            Assert.Equal(GenericManager<TranslationService>.Instance.Get(LocalizationKey.KingdomEnterBattleCastleInvalidPower),
+                ((TextMeshProUGUI)GameHost.Get(error, "_displayMessage")).text);
         }
     }
 }

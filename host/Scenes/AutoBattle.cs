@@ -1,5 +1,6 @@
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace SiegeCastles.Host
 {
@@ -33,6 +34,13 @@ namespace SiegeCastles.Host
             GameObject repeat = GameHost.MakeButton("RepeatBattle", end, manager.RepeatBattle).gameObject;
             repeat.SetActive(false);
             GameHost.Set(manager, "_rebeatButton", repeat);
+
+            // The boosted-battle ad: its button starts the next battle boosted (PlayAdOnBoostedBattle keeps it hidden as written).
+            GameObject boostedAdObject = GameHost.Make("BoostedBattleAd", end, ui: true);
+            PlayAdOnBoostedBattle boostedAd = boostedAdObject.AddComponent<PlayAdOnBoostedBattle>();
+            Button boostedAdButton = GameHost.MakeButton("PlayAdOnBoostedBattle", boostedAdObject.transform, boostedAd.OnButtonClicked);
+            GameHost.Set(boostedAd, "_boostedBattleActivationButton", boostedAdButton.gameObject);
+            GameHost.Set(boostedAd, "_autoBattleManager", manager);
 
             GameObject boosted = GameHost.Make("RewardContentRight", parts.RewardContent.transform, ui: true);
             boosted.SetActive(false);
