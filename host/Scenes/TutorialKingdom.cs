@@ -215,21 +215,7 @@ namespace SiegeCastles.Host
             Button storeHC = GameHost.MakeButton("StoreHCButton", resourcesCanvas.transform, () => kingdom.GoToStore());
             GameHost.Set(kingdom, "_resourcesCanvas", resourcesCanvas.gameObject);
 
-            // Options (its button panel is what SetOptionsButtonActive toggles).
-            Canvas optionsCanvas = UiRoot("OptionsCanvas");
-            GameObject optionsButtonPanel = GameHost.Make("OptionsButtonPanel", optionsCanvas.transform, ui: true);
-            GameHost.MakeButton("ToggleOptionsPanel", optionsButtonPanel.transform, () => kingdom.GoToOptions());
-            GameObject optionsMaster = GameHost.Make("OptionsMasterPanel", optionsCanvas.transform, ui: true);
-            optionsMaster.SetActive(false);
-            GameObject optionsBlocker = GameHost.Make("OptionsBGBlocker", optionsCanvas.transform, ui: true);
-            optionsBlocker.SetActive(false);
-            OptionsPanelController options = optionsCanvas.gameObject.AddComponent<OptionsPanelController>();
-            GameHost.Set(options, "_optionsBGBlocker", optionsBlocker);
-            GameHost.Set(options, "_optionsButtonPanel", optionsButtonPanel);
-            GameHost.Set(options, "_optionsMasterPanel", optionsMaster);
-            GameHost.Set(options, "_playerProfilePanel", InactivePanel<PlayerProfileAndSettingsPanelController>("PlayerProfilePanel", optionsMaster.transform));
-            GameObject appleRestore = GameHost.MakeButton("RestoreAppleTransactions", optionsMaster.transform, options.RestoreAppleTransactions).gameObject;
-            GameHost.Set(options, "_appleRestoreTransactionsButton", appleRestore);
+            OptionsPanelController options = BuildOptions(kingdom);
             GameHost.Set(kingdom, "_optionsPanel", options);
 
             // Leaderboard (GoToLeaderboard activates it).
@@ -267,21 +253,16 @@ namespace SiegeCastles.Host
             chestManager.Chest = chest;
             GameHost.Set(chestManager, "_chestView", chestView);
             Button chestReturn = GameHost.MakeButton("ChestReturnToKingdom", chestView.transform, chestManager.GoToKingdom);
+            BuildChestsAndCoupons(chest, toChest.transform);
 
             // Store (GameState.BeginStore/Store/ExitStore).
             Canvas storeCanvas = UiRoot("StoreCanvas");
             StoreManager store = GameHost.Make("StoreManager").AddComponent<StoreManager>();
-            store.StoreUiController = InactivePanel<StoreUIController>("StoreUI", storeCanvas.transform);
+            store.StoreUiController = BuildStore(storeCanvas.transform, store, chest);
             GameHost.Set(store, "_kingdomManager", kingdomRoot);
-            GameHost.MakeButton("BackToKingdom", store.StoreUiController.transform, store.BackToKingdom);
 
             // The building mode's return button and the tutorial finger canvas, used by the first-time tutorial.
-            Canvas buildingInventoryCanvas = UiRoot("BuildingInventoryCanvas");
-            GameObject buildingReturn = GameHost.MakeButton("BuildingReturnToKingdom", buildingInventoryCanvas.transform, () => kingdom.GoToKingdom()).gameObject;
-            GameObject buildingPanelBlocker = GameHost.Make("BuildingPanelBlocker", buildingInventoryCanvas.transform, ui: true);
-            buildingPanelBlocker.SetActive(false);
-            ScrollRect inventoryScroll = GameHost.Make("InventoryScrollView", buildingInventoryCanvas.transform, ui: true).AddComponent<ScrollRect>();
-            inventoryScroll.content = (RectTransform)GameHost.Make("Content", inventoryScroll.transform, ui: true).transform;
+            var (buildingInventoryCanvas, buildingReturn, buildingPanelBlocker, inventoryScroll) = BuildBuilding(castle, workshop);
 
             Camera rewardChestCamera = GameHost.Make("RewardChestCamera").AddComponent<Camera>();
             rewardChestCamera.orthographic = true;
@@ -306,7 +287,7 @@ namespace SiegeCastles.Host
             GameHost.Set(tutorial, "_firstExperienceAnimator", fingerAnimator);
             GameHost.Set(tutorial, "_kingdomUIMotherPanel", masterGroup);
             GameHost.Set(tutorial, "_screenSpaceUI", kingdomCanvasRoot.gameObject);
-            GameHost.Set(tutorial, "_optionsPanel", optionsButtonPanel);
+            GameHost.Set(tutorial, "_optionsPanel", GameHost.Get(options, "_optionsButtonPanel"));
             GameHost.Set(tutorial, "_returnToKingdomButton", buildingReturn);
             GameHost.Set(tutorial, "_buildingPanelBlocker", buildingPanelBlocker);
             GameHost.Set(tutorial, "_tutorialFinger", finger);
@@ -340,6 +321,8 @@ namespace SiegeCastles.Host
             GameHost.Set(tutorial, "_TapHereToSelectMerge", Point("TapHereToSelectMerge", buildingInventoryCanvas.transform));
             GameHost.Set(tutorial, "_TapHereToStartMerge", Point("TapHereToStartMerge", buildingInventoryCanvas.transform));
             GameHost.Set(tutorial, "_TapHereToCloseMerge", GameHost.MakeButton("TapHereToCloseMerge", buildingInventoryCanvas.transform, () => { }));
+
+            BuildKingdomPanels(panelMaster, buildingsList, taskList, toKingdomList, credits, creditsCanvas.gameObject);
 
             // The rest of each component's references: live scene objects of the type, shipped assets, placeholders.
             foreach (Component component in new Component[]

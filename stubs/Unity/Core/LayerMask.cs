@@ -24,7 +24,8 @@ namespace UnityEngine
             names[10] = "Debris";
             names[11] = "BubbleCollider";
             names[12] = "ProjectileCollideBubble";
-            names[13] = "Troops";
+            names[13] = "GridCells";
+            names[14] = "Troops";
             for (int i = 0; i < names.Length; i++) names[i] ??= "";
             return names;
         }

@@ -347,6 +347,8 @@ namespace SiegeCastles
 
             GenericManager<JobManager>.Instance.ReadActiveJobsFromKingdomData();
             GenericManager<TranslationService>.Instance.TryChangeLanguageOrDefault(CurrentPlayerData.SelectedLanguage);
+            GenericManager<AudioManager>.Instance.SetMusicVolume(CurrentPlayerData.MusicVolume);
+            GenericManager<AudioManager>.Instance.SetSFXVolume(CurrentPlayerData.SFXVolume);
             GenericManager<QuestManager>.Instance.RefreshQuests();
             OnSaveLoaded?.Invoke();
         }
@@ -357,6 +359,7 @@ namespace SiegeCastles
             LastStoredMigrationVersion = code;
 
             MigrationsDone = true;
+            SessionStartedTimestamp = TimeManager.GetCurrentTime();
             PlayFabManager.OnCloudSaveLoaded += OnCloudSaveLoaded;
             GenericManager<EventManager>.Instance.Initialize();
             GenericManager<AnalyticsManager>.Instance.SetDimensions(CurrentPlayerData.IsDeveloper);
