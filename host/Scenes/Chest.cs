@@ -94,7 +94,5 @@ namespace SiegeCastles.Host
 
             GameHost.MakeButton("RedeemCodeButton", chestButton.parent, () => { }).gameObject.AddComponent<RedeemCodeButton>();
         }
-
-        private static TextMeshProUGUI Text(string name, Transform parent) => GameHost.Make(name, parent, ui: true).AddComponent<TextMeshProUGUI>();
     }
 }
