@@ -8,6 +8,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityUtilities;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace SiegeCastles.Tests
 {
@@ -19,7 +20,7 @@ namespace SiegeCastles.Tests
         private static FeatureManager Features => GenericManager<FeatureManager>.Instance;
 
         /// <summary>A player who has ended the first-time experience comes back and reaches the Kingdom.</summary>
-        private static void BootReturningPlayerToKingdom()
+        private static string BootReturningPlayerToKingdom()
         {
             string data = Path.Combine(Path.GetTempPath(), "sc-test-" + Path.GetRandomFileName());
             BootTests.BootNewPlayerToTutorial(data);
@@ -27,6 +28,7 @@ namespace SiegeCastles.Tests
             Engine.SetApplicationFocus(false);
             GameHost.Boot(data);
             Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Kingdom" && GameHost.CurrentState == GameState.Kingdom, 3000), "reached the Kingdom");
+            return data;
         }
 
         /// <summary>Taps the button as soon as it is shown, then runs a few frames.</summary>
@@ -232,6 +234,41 @@ namespace SiegeCastles.Tests
             Tap("OpenChest");
             Tap("SlotClick0", 200);
             Assert.True(GameHost.Tap("PlayAdOnChestRewardSlot1") && GameHost.Tap("HardCurrencySpendingComponent1"));
+        }
+
+        [Fact]
+        public void TheGoldOfferIsRerolledByARewardedAdOncePerOffer()
+        {
+            string data = BootReturningPlayerToKingdom();
+            ProductManager products = GenericManager<ProductManager>.Instance;
+            bool RerollShown() => Object.FindObjectsOfType<GameObject>().Any(o => o.name == "OnButtonClicked_PlayAdOnGoldOffer");
+            void OpenStore()
+            {
+                Tap("GoToStore");
+                Assert.True(Engine.RunUntil(() => GameHost.CurrentState == GameState.Store, 300), "in the store");
+                Engine.Run(5);
+            }
+            try
+            {
+                TimeManager.CheatedHours = 13; // the offer of 12 h expires and a new one rolls, rerollable once
+                OpenStore();
+                SoftCurrencyProductOffer offer = products.CurrentSoftCurrencyProductOffer;
+                Tap("OnButtonClicked_PlayAdOnGoldOffer");
+                Engine.Run(5);
+                Assert.True(products.CurrentSoftCurrencyProductOffer.StartTime > offer.StartTime, "a new offer");
+                Assert.False(RerollShown());
+
+                // The player comes back later: the rerolled offer is not rerolled again.
+                Engine.SetApplicationFocus(false);
+                GameHost.Boot(data);
+                Assert.True(Engine.RunUntil(() => GameHost.CurrentState == GameState.Kingdom, 3000), "reached the Kingdom");
+                OpenStore();
+                Assert.False(RerollShown());
+            }
+            finally
+            {
+                TimeManager.CheatedHours = 0;
+            }
         }
 
         [Fact]

@@ -115,8 +115,8 @@ namespace SiegeCastles
         {
             if (GenericManager<SaveLoadManager>.Instance.CurrentStoreData.CurrentSoftCurrencyOfferReRollAvailable)
             {
-                GenericManager<SaveLoadManager>.Instance.CurrentStoreData.CurrentSoftCurrencyOfferReRollAvailable = false;
                 GenericManager<ProductManager>.Instance.RollNewSoftCurrencyOffer();
+                GenericManager<SaveLoadManager>.Instance.CurrentStoreData.CurrentSoftCurrencyOfferReRollAvailable = false;
                 ReRollWithAdButton.gameObject.SetActive(false);
             }
         }
