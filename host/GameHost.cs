@@ -176,19 +176,24 @@ namespace SiegeCastles.Host
             }
         }
 
-        /// <summary>Logs whether the scene object of that name is shown, and the texts shown on it.</summary>
+        /// <summary>Logs whether the scene object of that name is shown (waiting for it up to 3 s after the boot), and the texts shown on it.</summary>
         public static bool Show(string objectName)
         {
-            if (!Ready())
+            GameObject target = Ready() ? GameObject.Find(objectName) : null;
+            bool booting = CurrentState == GameState.None || CurrentState == GameState.Starting;
+            if (target == null && (booting || s_showWaits++ < ShowWaitFrames))
             {
                 return false;
             }
-            GameObject target = GameObject.Find(objectName);
+            s_showWaits = 0;
             string texts = target == null ? "" : string.Join(" | ", target.GetComponentsInChildren<TMP_Text>()
                 .Where(text => !string.IsNullOrEmpty(text.text)).Select(text => text.text));
             Debug.Log($"[host] show {objectName}: " + (target == null ? "not shown" : "shown " + texts));
             return true;
         }
+
+        private const int ShowWaitFrames = 90;
+        private static int s_showWaits;
 
         private static bool Covered()
         {

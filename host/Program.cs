@@ -7,7 +7,7 @@ using UnityEngine.StandIn;
 namespace SiegeCastles.Host
 {
     /// <summary>
-    /// The program's start: `dotnet run --project host -- [--data DIR] [--frames N]`.
+    /// The program's start: `dotnet run --project host -- [--data DIR] [--frames N] [--link URL]`.
     /// Sets the data folder, boots the game on the Unity stand-in and runs frames until
     /// Application.Quit or N frames. Each line on standard input is a host line (GameHost.Do): a press, drag, typed text, key, or a tap on the button of that name.
     /// </summary>
@@ -23,6 +23,8 @@ namespace SiegeCastles.Host
                 {
                     case "--data": dataFolder = args[i + 1]; break;
                     case "--frames": frames = int.Parse(args[i + 1]); break;
+                    // The player opens the app through a link (a cold start: Application.absoluteURL).
+                    case "--link": UnityEngine.Application.absoluteURL = args[i + 1]; break;
                     default: Console.Error.WriteLine($"unknown option {args[i]}"); return 2;
                 }
             }
