@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -9,6 +10,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityUtilities;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace SiegeCastles.Tests
 {
@@ -27,12 +29,19 @@ namespace SiegeCastles.Tests
         private static PlayerResourceData Resources => GenericManager<PlayerManager>.Instance.PlayerResourceData;
 
         /// <summary>A returning player (first-time experience ended, saved) boots again in the folder and reaches the Kingdom.</summary>
-        private static string ReturningPlayerInTheKingdom()
+        private static string ReturningPlayerInTheKingdom(Action<JObject> whileAway = null)
         {
             string data = NewDataFolder();
             BootTests.BootNewPlayerToTutorial(data);
             GenericManager<TutorialManager>.Instance.EndFirstTimeExperience();
             Engine.SetApplicationFocus(false);
+            if (whileAway != null)
+            {
+                // What the matchmaking server came to hold while the player was away.
+                JObject state = JObject.Parse(File.ReadAllText(PlayFabStandInServer.StateFilePath));
+                whileAway((JObject)state["Matchmaking"]);
+                File.WriteAllText(PlayFabStandInServer.StateFilePath, state.ToString());
+            }
             GameHost.Boot(data);
             Assert.True(Engine.RunUntil(() => InScene("Kingdom", GameState.Kingdom), 3000), "reached the Kingdom");
             return data;
@@ -128,25 +137,29 @@ namespace SiegeCastles.Tests
         /// The end conditions, the draw rules (GameIsDraw within the 3 s leniency) and the rewards of each result: a lost throne
         /// or a castle without offence gives the other side the win; both thrones, both offences, or the winner's own throne lost
         /// during the leniency, a draw. Chest points: the battle's 6 spirit points × 4 on a victory, × 0.5 on a draw, × 0.25 on
-        /// a defeat; experience 2, 0.2 and 0.1 of the power ratio's share (so a draw earns a tenth and a defeat a twentieth of a victory's); the win streak grows only on a victory.
+        /// a defeat; experience 2, 0.2 and 0.1 of the power ratio's share (so a draw earns a tenth and a defeat a twentieth of a victory's); the win streak grows only on a victory; a boosted battle adds gold, gems and scrap.
         /// </summary>
         [Theory]
-        [InlineData("opponent throne", BattleResultState.Victory, 24)]
-        [InlineData("player throne", BattleResultState.Defeat, 2)]
-        [InlineData("opponent weapons", BattleResultState.Victory, 24)]
-        [InlineData("player weapons", BattleResultState.Defeat, 2)]
-        [InlineData("both thrones", BattleResultState.Draw, 3)]
-        [InlineData("both weapons", BattleResultState.Draw, 3)]
-        [InlineData("opponent weapons, then the player's throne within the leniency", BattleResultState.Draw, 3)]
-        [InlineData("player weapons, then the opponent's throne within the leniency", BattleResultState.Draw, 3)]
-        public void EndConditionsDecideTheResultAndItsRewards(string blow, BattleResultState expected, int chestPointsGained)
+        [InlineData("opponent throne", BattleResultState.Victory, 24, false)]
+        [InlineData("opponent throne", BattleResultState.Victory, 24, true)]
+        [InlineData("player throne", BattleResultState.Defeat, 2, false)]
+        [InlineData("opponent weapons", BattleResultState.Victory, 24, false)]
+        [InlineData("player weapons", BattleResultState.Defeat, 2, false)]
+        [InlineData("both thrones", BattleResultState.Draw, 3, false)]
+        [InlineData("both weapons", BattleResultState.Draw, 3, false)]
+        [InlineData("opponent weapons, then the player's throne within the leniency", BattleResultState.Draw, 3, false)]
+        [InlineData("player weapons, then the opponent's throne within the leniency", BattleResultState.Draw, 3, false)]
+        public void EndConditionsDecideTheResultAndItsRewards(string blow, BattleResultState expected, int chestPointsGained, bool boosted)
         {
             ReturningPlayerInTheKingdom();
+            GenericManager<SaveLoadManager>.Instance.CurrentPlayerData.BoostedBattleActivated = boosted; // as the boosted-battle ad leaves it
             int chestPoints = Resources.ChestPoints;
+            int gold = Resources.Gold, gems = Resources.Gems, scrap = Resources.Scrap;
             GoToAutoBattle();
             HoldFire();
             Player.WinStreak = 2;
             Castle player = Battle.Castles[0], opponent = Battle.Castles[1];
+            int playerPower = player.GetPowerScore(), opponentPower = opponent.GetPowerScore();
 
             switch (blow)
             {
@@ -164,11 +177,198 @@ namespace SiegeCastles.Tests
             Assert.Equal(expected, Battle.BattleResultState);
             Assert.Equal(chestPoints + chestPointsGained, Resources.ChestPoints);
             ResourceManager resources = GenericManager<ResourceManager>.Instance;
-            int gained = resources.ExperienceGainedFromBattle(expected, player.GetPowerScore(), opponent.GetPowerScore());
-            int victory = resources.ExperienceGainedFromBattle(BattleResultState.Victory, player.GetPowerScore(), opponent.GetPowerScore());
+            int gained = resources.ExperienceGainedFromBattle(expected, playerPower, opponentPower);
+            int victory = resources.ExperienceGainedFromBattle(BattleResultState.Victory, playerPower, opponentPower);
             float share = expected == BattleResultState.Victory ? 1f : expected == BattleResultState.Draw ? 0.1f : 0.05f;
             Assert.InRange(gained, victory * share - 1f, victory * share + 1f);
             Assert.Equal(expected == BattleResultState.Victory ? 3 : 0, Player.WinStreak);
+
+            // A boosted battle adds 3 × the Town's tier + 1 gold, 2 gems and log(5, opponent's power) × power / 30 scrap.
+            Engine.Run(30); // the gems reach the PlayFab balance on a later frame
+            Assert.Equal(gold + (boosted ? 1 : 0), Resources.Gold);
+            Assert.Equal(gems + (boosted ? 2 : 0), Resources.Gems);
+            Assert.Equal(scrap + (boosted ? Mathf.RoundToInt(Mathf.Log(5f, opponentPower) * opponentPower / 30f) : 0), Resources.Scrap);
+            Assert.False(GenericManager<SaveLoadManager>.Instance.CurrentPlayerData.BoostedBattleActivated);
+        }
+    
+        [Fact]
+        public void RematchForGemsReplaysTheSameOpponentAndReportsItsResult()
+        {
+            ReturningPlayerInTheKingdom();
+            GoToAutoBattle();
+            HoldFire();
+            string opponentCastle = JsonOf(Battle.Castles[1]);
+            DestroyThrone(Battle.Castles[0]);
+            RunToBattleOver();
+            Assert.Equal(BattleResultState.Defeat, Battle.BattleResultState);
+            int gems = Resources.Gems;
+            int chestPoints = Resources.ChestPoints;
+
+            Tap("RematchBattle");
+            Tap("Confirm");
+            Assert.True(Engine.RunUntil(() => Battle.BattleState == BattleState.OnBattle, 1500), "the rematch began");
+
+            Assert.Equal(gems - 3, Resources.Gems);
+            Assert.Equal(chestPoints - GenericManager<ResourceManager>.Instance.ChestPointsGainedFromBattle(BattleResultState.Defeat, 6), Resources.ChestPoints);
+            Assert.Equal(opponentCastle, JsonOf(Battle.Castles[1]));
+            Assert.False(Battle.Castles[0].ThroneRoom.Destroyed);
+            Assert.Equal(Battle.Castles[0].Rooms.Count, GenericManager<SaveLoadManager>.Instance.CurrentPlayerCastles.PlayerCastlesData[0].SavedCastleRooms.Length);
+            RunToBattleOver();
+            Engine.Run(60);
+            JArray matches = ReportedMatches();
+            Assert.Equal(2, matches.Count);
+            Assert.Equal((int)Battle.BattleResultState, (int)matches[1]["Result"]);
+        }
+
+        private static string JsonOf(Castle castle) =>
+            string.Join(";", castle.Rooms.Where(room => room != null).Select(room => $"{room.RoomData.Y},{room.RoomData.X},{room.RoomData.RoomBlockType},{room.RoomData.ArmStatus}").OrderBy(room => room));
+
+        [Fact]
+        public void NextBattleLoadsANewAutoBattleThatTakesSpiritPointsAndFightsToAResult()
+        {
+            ReturningPlayerInTheKingdom();
+            GoToAutoBattle();
+            RunToBattleOver();
+            AutoBattleManager first = Battle;
+            int spiritPoints = Resources.SpiritPoints;
+
+            Tap("NextBattle");
+            Assert.True(Engine.RunUntil(() => Battle != first && InScene("AutoBattle", GameState.Battle) && Battle.BattleState == BattleState.OnBattle, 1500), "the next battle began");
+            Assert.Equal(spiritPoints - GenericManager<ResourceManager>.Instance.GetSpiritPointsToBattle(), Resources.SpiritPoints);
+            RunToBattleOver();
+            Assert.Equal(2, GenericManager<SaveLoadManager>.Instance.CurrentPlayerData.MatchesPlayed);
+            Engine.Run(60);
+            Assert.Equal(2, ReportedMatches().Count(match => (int)match["Result"] != 0));
+        }
+    
+        private static MatchmakingOpponent Opponent => (MatchmakingOpponent)GameHost.Get(Battle, "_opponent");
+
+        private static JObject MatchmakingState() => (JObject)JObject.Parse(File.ReadAllText(PlayFabStandInServer.StateFilePath))["Matchmaking"];
+
+        /// <summary>
+        /// The opponent is the castle on the server closest to the win-streak-adjusted power score (the first castle's 50 at a
+        /// streak of 8 looks for 60: "Edda of the Vale", 70, rather than "Tomas the Elder", 40); the match is reported against
+        /// that player, whose castle earns an AFK win when the attacker loses. With no castles on the server the opponent is a
+        /// bot: the shipped castle closest to the score (at a streak of 0, 40: Castle_Bot_tier1_A) with a generated name.
+        /// </summary>
+        [Fact]
+        public void MatchmakingChoosesTheClosestServerCastleElseABot()
+        {
+            string data = ReturningPlayerInTheKingdom();
+            Player.WinStreak = 8;
+            GoToAutoBattle();
+            Assert.Equal("Edda of the Vale", Opponent.OpponentName);
+            Assert.Equal(BattleOpponentType.PvP, Opponent.OpponentType);
+            Assert.Equal(70, Battle.Castles[1].GetPowerScore());
+            HoldFire();
+            DestroyThrone(Battle.Castles[0]);
+            RunToBattleOver();
+            Engine.Run(60);
+            JObject server = MatchmakingState();
+            JObject edda = (JObject)server["Players"]["SEEDED0000000002"];
+            Assert.Equal((int)edda["PlayerId"], (int)server["Matches"].Single()["OpponentId"]);
+            Assert.Equal((int)BattleResultState.Defeat, (int)server["Matches"].Single()["Result"]);
+            Assert.Equal(1, (int)edda["UnclaimedAfkWins"]);
+
+            // A server that holds no other castles: a bot.
+            Engine.SetApplicationFocus(false);
+            foreach (JProperty player in ((JObject)server["Players"]).Properties().Where(player => player.Name.StartsWith("SEEDED")).ToList())
+            {
+                player.Remove();
+            }
+            JObject state = JObject.Parse(File.ReadAllText(PlayFabStandInServer.StateFilePath));
+            state["Matchmaking"] = server;
+            File.WriteAllText(PlayFabStandInServer.StateFilePath, state.ToString());
+            GameHost.Boot(data);
+            Assert.True(Engine.RunUntil(() => InScene("Kingdom", GameState.Kingdom), 3000), "reached the Kingdom");
+            GoToAutoBattle();
+            Assert.Equal(BattleOpponentType.Bot, Opponent.OpponentType);
+            Assert.Equal("Castle_Bot_tier1_A", Opponent.OpponentIdentifier);
+            Assert.Equal(GameHost.Assets.Get<TextAsset>("Castle_Bot_tier1_A").text, Opponent.RawCastleData);
+            Assert.Equal(2, Opponent.OpponentName.Split(' ').Length);
+            Assert.Equal(0, (int)MatchmakingState()["Matches"].Last()["OpponentId"]);
+        }
+    
+        /// <summary>
+        /// Two defences of the player's castle won while away: the Kingdom shows the AFK reward popup; Accept claims them on
+        /// the server and gives log10(2^10 + 100) × (Town tier, at least 1) = 3 gold; the double-reward ad doubles the gold
+        /// and adds a gem per win (at most 3).
+        /// </summary>
+        [Theory]
+        [InlineData("Accept", 3, 0)]
+        [InlineData("PlayAdOnDoubleAFKReward", 6, 2)]
+        public void AfkWinsAreClaimedFromThePopupForGold(string button, int gold, int gems)
+        {
+            ReturningPlayerInTheKingdom(server =>
+            {
+                foreach (JObject player in ((JObject)server["Players"]).Properties().Select(player => player.Value).Where(player => !((string)player["PlayerIdentifier"]).StartsWith("SEEDED")))
+                {
+                    player["UnclaimedAfkWins"] = 2;
+                }
+            });
+            int goldBefore = Resources.Gold;
+            int gemsBefore = Resources.Gems;
+            AFKMatchRewardPopup popup = GenericManager<PopupManager>.Instance.AFKMatchRewardPopup;
+            Assert.True(Engine.RunUntil(() => popup.gameObject.activeInHierarchy, 600), "the AFK reward popup is shown");
+
+            Tap(button);
+            Assert.True(Engine.RunUntil(() => !popup.gameObject.activeInHierarchy, 300), "the popup closed");
+
+            Assert.Equal(goldBefore + gold, Resources.Gold);
+            Assert.Equal(gemsBefore + gems, Resources.Gems);
+            Engine.Run(30);
+            Assert.Equal(0, (int)MatchmakingState()["Players"][GenericManager<PlayFabManager>.Instance.PlayFabId]["UnclaimedAfkWins"]);
+        }
+    
+        /// <summary>
+        /// A castle out of weapons sends its garrison's footmen at once: they walk to the enemy throne room and besiege it
+        /// (2.5 HP a second each, growing 1% a second) until it falls, and the castle whose troops took it wins.
+        /// </summary>
+        [Fact]
+        public void GarrisonTroopsWalkToTheEnemyThroneAndBesiegeItToVictory()
+        {
+            ReturningPlayerInTheKingdom();
+            RoomData garrisonRoom = GenericManager<SaveLoadManager>.Instance.CurrentPlayerCastles.PlayerCastlesData[0].SavedCastleRooms.Single(room => room != null && room.Y == 0 && room.X == 1);
+            garrisonRoom.RoomInterior = RoomInterior.Footmen;
+            garrisonRoom.InteriorTier = 1;
+            GoToAutoBattle();
+            Object.FindObjectsOfType<AIPlayerAgentBeta>().Single(agent => agent.Castle == Battle.Castles[1]).Active = false;
+            Castle player = Battle.Castles[0], opponent = Battle.Castles[1];
+            CastleRoomBase throne = opponent.Rooms.Single(room => room.RoomData.RoomInterior == RoomInterior.KingsRoom);
+            DestroyWeapons(player);
+
+            bool besieged = false;
+            Assert.True(Engine.RunUntil(() =>
+            {
+                besieged |= player.AttackingTrooper.Any(troop => troop != null && troop.UnitState == UnitState.SiegeFight) && throne.RoomHP < 100f;
+                return Battle.BattleState == BattleState.BattleOver;
+            }, 9000), "the battle ended");
+
+            Assert.True(besieged, "troops besieged the throne");
+            Assert.True(opponent.ThroneRoom.Destroyed);
+            Assert.Equal(BattleResultState.Victory, Battle.BattleResultState);
+        }
+    
+        /// <summary>A castle stronger than the player's level and town allow (here 110 over 100) may not go to battle: an error shows.</summary>
+        [Fact]
+        public void GoToAutoBattleIsRefusedWhileTheCastleIsOverTheMaximumPowerScore()
+        {
+            ReturningPlayerInTheKingdom();
+            Castle castle = KingdomStateManager.Instance.Castle;
+            castle.Y_XRoomGrid[0, 1].RoomInterior = RoomInterior.Footmen;
+            castle.Y_XRoomGrid[0, 1].InteriorTier = 1;
+            castle.Y_XRoomGrid[0, 3].RoomInterior = RoomInterior.Pikemen;
+            castle.Y_XRoomGrid[0, 3].InteriorTier = 1;
+            Assert.True(castle.GetPowerScore() > GenericManager<ResourceManager>.Instance.GetMaxPowerScore());
+
+            Tap("GoToAutoBattle");
+            Engine.Run(90);
+
+            Assert.True(InScene("Kingdom", GameState.Kingdom));
+            ErrorMessagePopup error = GenericManager<PopupManager>.Instance.ErrorMessagePopup;
+            Assert.True(error.gameObject.activeInHierarchy);
+            Assert.Equal(GenericManager<TranslationService>.Instance.Get(LocalizationKey.KingdomEnterBattleCastleInvalidPower),
+                ((TextMeshProUGUI)GameHost.Get(error, "_displayMessage")).text);
         }
     }
 }

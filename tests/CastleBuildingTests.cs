@@ -31,9 +31,10 @@ namespace SiegeCastles.Tests
         }
 
         /// <summary>A returning player taps the castle button and waits for the building mode.</summary>
-        private static string EnterBuilding()
+        private static string EnterBuilding(System.Action inTheKingdom = null)
         {
             string data = BootReturningPlayer();
+            inTheKingdom?.Invoke();
             bool tapped = false;
             Assert.True(Engine.RunUntil(() => tapped = tapped || GameHost.Tap("CastleButtonPressed"), 300), "castle button");
             Assert.True(Engine.RunUntil(() => GameHost.CurrentState == GameState.Building && !GenericManager<TransitionManager>.Instance.InTransition, 600), "building mode");
@@ -52,13 +53,21 @@ namespace SiegeCastles.Tests
 
         private static CastleGridCell GridCell(int y, int x) => Builder.Castle.GridCells.First(cell => cell._Ypos == y && cell._Xpos == x);
 
-        /// <summary>What a tap on the item's cell and then on the grid cell does (the pointer down over each).</summary>
+        /// <summary>The item's tab, then a drag from the item's cell onto the grid cell (host line `drag Item_… Cell_Y_X`).</summary>
         private static void Place(string itemName, int y, int x)
         {
-            Select(itemName);
-            Cell(itemName).PointerUp();
-            GridCell(y, x).OnActivate();
-            Engine.Run(2);
+            Tap($"TabPressed({(int)Cell(itemName).ItemData.ItemType})");
+            Engine.Run(1); // the cells of the tab shown are named on their first frame
+            Assert.True(GameHost.Drag("Item_" + itemName, $"Cell_{y}_{x}"), "drag " + itemName);
+            Assert.True(Engine.RunUntil(() => !Pointer.Busy, 20));
+            Engine.Run(1);
+        }
+
+        private static void Press(string name)
+        {
+            Assert.True(GameHost.Press(name), "press " + name);
+            Assert.True(Engine.RunUntil(() => !Pointer.Busy, 20));
+            Engine.Run(1);
         }
 
         /// <summary>The item's tab, then the pointer down and up on its cell.</summary>
@@ -104,7 +113,7 @@ namespace SiegeCastles.Tests
             Place("WoodT1", 0, 0);
             Assert.Equal(RoomBlockType.RoomBlock, Room(0, 0).RoomBlockType);
             Assert.Equal(0, Free("WoodT1"));
-            Tap("GoToKingdom");
+            Press("GoToKingdom");
             Assert.True(Engine.RunUntil(() => GameHost.CurrentState == GameState.Kingdom, 600), "back in the Kingdom");
             Engine.Run(60);
 
@@ -160,14 +169,14 @@ namespace SiegeCastles.Tests
             EnterBuilding();
             Tap("DemolishButtonPressed");
 
-            GridCell(1, 2).OnActivate();
+            Press("Cell_1_2");
             Assert.Equal(RoomBlockType.TowerTop, Room(1, 2).RoomBlockType);
             Assert.Equal(TowerTopArmStatus.NotArmed, Room(1, 2).ArmStatus);
             Assert.Equal(1, Free("CatapultT1"));
-            GridCell(0, 3).OnActivate();
+            Press("Cell_0_3");
             Assert.Equal(RoomBlockType.Empty, Room(0, 3).RoomBlockType);
             Assert.Equal(2, Free("WoodT1"));
-            GridCell(0, 2).OnActivate();
+            Press("Cell_0_2");
             Assert.Equal(RoomInterior.KingsRoom, Room(0, 2).RoomInterior);
         }
 
@@ -186,10 +195,10 @@ namespace SiegeCastles.Tests
 
             Assert.True(Room(1, 1).JoinedToRight); // a new room joins its neighbours
 
-            left.SendMessage("OnMouseDown");
+            Press("MergeButton");
             Assert.False(Room(1, 1).JoinedToRight);
             Assert.False(Room(1, 2).JoinedToLeft);
-            left.SendMessage("OnMouseDown");
+            Press("MergeButton");
             Assert.True(Room(1, 1).JoinedToRight);
             Assert.True(Room(1, 2).JoinedToLeft);
         }
@@ -200,17 +209,202 @@ namespace SiegeCastles.Tests
             EnterBuilding();
             Place("WoodT1", 0, 0);
 
-            Toggle("LoadPlayerCastle(2)");
+            Press("LoadPlayerCastle(2)");
             Assert.Equal(1, GenericManager<PlayerManager>.Instance.PlayerData.CurrentCastleBlueprint);
             Assert.Equal(RoomBlockType.Empty, Room(0, 0).RoomBlockType);
-            Toggle("LoadPlayerCastle(1)");
+            Press("LoadPlayerCastle(1)");
             Assert.Equal(RoomBlockType.RoomBlock, Room(0, 0).RoomBlockType);
         }
 
-        private static void Toggle(string name)
+
+        private static string Shown(string name) => GameObject.Find(name).GetComponent<TextMeshProUGUI>().text;
+
+        private static bool Shows(string name) => GameObject.Find(name) != null;
+
+        private static string[] CellOrder(string group) =>
+            GameObject.Find(group).transform.GetChild(0).Cast<Transform>().Where(cell => cell.gameObject.activeSelf).Select(cell => cell.name).ToArray();
+
+        [Fact]
+        public void InventoryPanelShowsEachTabSortsGroupsAndDescribesTheItems()
         {
-            GameObject.Find(name).GetComponent<UnityEngine.UI.Toggle>().isOn = true;
-            Engine.Run(3);
+            EnterBuilding();
+            Inventory.AddWeapon(1, 2, TowerTopArmStatus.Catapult);
+            Inventory.AddWeapon(1, 1, TowerTopArmStatus.Catapult, new[] { 0, 2, 0, 0, 0 }, "Bertha");
+
+            Press("Item_WoodT1");
+            Assert.Equal("Wood Room (Tier 1)", Shown("ItemName"));
+            Assert.Equal("Wood room. Hit points 100, mass 10.", Shown("ItemDescription"));
+            Tap("TabPressed(1)");
+            Assert.True(Shows("InteriorsView") && !Shows("RoomBlocksView"));
+            Tap("TabPressed(3)");
+            Assert.True(Shows("DecorationsView") && !Shows("InteriorsView"));
+            Tap("TabPressed(2)");
+            Assert.True(Shows("WeaponsView") && !Shows("DecorationsView"));
+            Press("Item_CatapultT1");
+            Assert.Equal("Catapult. Cooldown 3.5s, damage x3, HP 100, projectile speed 25, projectile mass 1.", Shown("ItemDescription"));
+            Press("Item_CatapultT1_02000_Bertha");
+            Assert.Equal("Bertha", Shown("ItemName"));
+
+            // Sorted by power, ascending (the defaults); the order button turns it to descending.
+            Assert.Equal(new[] { "Item_CatapultT1", "Item_CatapultT1_02000_Bertha", "Item_CatapultT2" }, CellOrder("WeaponsCatapults"));
+            Press("InventorySortingButton"); // sort type: power
+            Press("InventoryOrdersButton");
+            Assert.Equal(SortOrder.Descend, InventorySorting.GetSortOrder(SortType.Power));
+            Assert.Equal(new[] { "Item_CatapultT2", "Item_CatapultT1_02000_Bertha", "Item_CatapultT1" }, CellOrder("WeaponsCatapults"));
+
+            // Grouped by upgrades: only upgraded weapons show.
+            Press("InventoryGroupButton");
+            Assert.Equal(GroupType.Upgraded, InventoryGrouping.GroupType);
+            Assert.Equal(new[] { "Item_CatapultT1_02000_Bertha" }, CellOrder("WeaponsCatapults"));
+
+            // The orders tab selects the armed tower top and shows its weapon's orders.
+            Tap("TabPressed(4)");
+            Assert.True(Shows("WeaponSettingsView(Clone)"));
+        }
+
+        private static string ErrorShown()
+        {
+            ErrorMessagePopup popup = GenericManager<PopupManager>.Instance.ErrorMessagePopup;
+            return popup.gameObject.activeSelf ? ((TextMeshProUGUI)GameHost.Get(popup, "_displayMessage")).text : null;
+        }
+
+        private static void BuildForge() => GenericManager<KingdomManager>.Instance.KingdomData.Buildings[(int)BuildingType.Forge].Tier = 1;
+
+        [Fact]
+        public void ForgeMergesThreeFreeBlocksIntoOneOfTheNextTier()
+        {
+            EnterBuilding();
+            Inventory.AddRoomBlock(3, BlockMaterial.WoodT1); // 4 free
+            Press("Item_WoodT1");
+            Press("MergeButtonPressed");
+            Assert.Equal("Castle Inventory Error No Forge", ErrorShown());
+
+            BuildForge();
+            Press("Item_WoodT1");
+            Press("MergeButtonPressed");
+            Assert.True(Shows("MergePopup"));
+            Assert.True(GenericManager<StateManager>.Instance.MergeState);
+            Tap("Merge");
+            Assert.Equal(4, Cell("WoodT1").ItemData.Quantity); // 3 of the 7 merged
+            Assert.Equal(1, Cell("WoodT2").ItemData.Quantity);
+            Engine.Run(70); // the merge animation ends: Ready
+            Assert.True(Panel.MergePopup.IsReady);
+            Tap("Merge"); // claim
+            Tap("Close");
+            Assert.False(GenericManager<StateManager>.Instance.MergeState);
+
+            Press("Item_WoodT1"); // 1 free
+            Press("MergeButtonPressed");
+            Assert.Equal("Castle Inventory Error Less Than 3", ErrorShown());
+        }
+
+        [Fact]
+        public void MergingUpgradedWeaponsRefundsTheirUpgradesInScrap()
+        {
+            EnterBuilding();
+            BuildForge();
+            Inventory.AddWeapon(3, 1, TowerTopArmStatus.Ballista, new[] { 0, 2, 0, 0, 0 });
+            GenericManager<ResourceManager>.Instance.GetResource(ResourceType.Scrap, out int scrap);
+            Tap("TabPressed(2)");
+            Press("Item_BallistaT1_02000");
+            Press("MergeButtonPressed");
+            Tap("Merge");
+
+            // Two Beast levels at base cost 100: 104 + 408 scrap; 80 % back for each of the three.
+            Assert.True(GenericManager<ResourceManager>.Instance.GetResource(ResourceType.Scrap, out int refunded));
+            Assert.Equal(scrap + 3 * 410, refunded);
+            Assert.Contains(Inventory.InventoryData.Weapons, weapon => weapon.WeaponType == TowerTopArmStatus.Ballista && weapon.Tier == 2 && !weapon.AnyUpgrade());
+        }
+
+        [Fact]
+        public void WorkshopScrapsAFreeRoomBlockAfterConfirmation()
+        {
+            EnterBuilding();
+            GenericManager<KingdomManager>.Instance.KingdomData.Buildings[(int)BuildingType.Workshop].Tier = 1;
+            GenericManager<ResourceManager>.Instance.GetResource(ResourceType.Scrap, out int scrap);
+            Tap("TabPressed(0)");
+            Press("Item_WoodT1");
+            Tap("InventoryScrapButton");
+            Tap("Confirm");
+            Engine.Run(5);
+
+            Assert.True(GenericManager<ResourceManager>.Instance.GetResource(ResourceType.Scrap, out int scrapped));
+            Assert.Equal(scrap + 1, scrapped); // WoodT1 releases 1
+            Assert.Equal(3, Cell("WoodT1").ItemData.Quantity);
+            Assert.False(Builder.IsDisabled);
+        }
+
+        private static int Stacks(TowerTopArmStatus type, int tier) => Inventory.InventoryData.Weapons.Count(weapon => weapon.WeaponType == type && weapon.Tier == tier);
+
+        [Fact]
+        public void ItemsStackByTypeTierUpgradesAndNameAndLeaveAtZero()
+        {
+            string data = BootReturningPlayer(); // one plain tier-1 catapult
+
+            Inventory.AddWeapon(1, 1, TowerTopArmStatus.Catapult, new int[5], "");     // no upgrades, no name: the same stack
+            Inventory.AddWeapon(1, 1, TowerTopArmStatus.Catapult, new[] { 0, 1, 0, 0, 0 }, "Bertha");
+            Inventory.AddWeapon(1, 1, TowerTopArmStatus.Catapult, new[] { 0, 1, 0, 0, 0 }, "BERTHA"); // names compare without case
+            Inventory.AddWeapon(1, 1, TowerTopArmStatus.Catapult, new[] { 0, 0, 1, 0, 0 }, "Bertha"); // other upgrades
+            Inventory.AddWeapon(1, 2, TowerTopArmStatus.Catapult);
+            Inventory.AddWeapon(1, 1, TowerTopArmStatus.Ballista);
+            Assert.Equal(3, Stacks(TowerTopArmStatus.Catapult, 1));
+            Assert.Equal(2, Inventory.InventoryData.Weapons.First(weapon => weapon.WeaponType == TowerTopArmStatus.Catapult && weapon.Name == null).Quantity);
+            Assert.Equal(2, Inventory.InventoryData.Weapons.First(weapon => weapon.Name == "Bertha" && weapon.Upgrades[1] == 1).Quantity);
+            Assert.Equal(1, Stacks(TowerTopArmStatus.Catapult, 2));
+            Assert.Equal(1, Stacks(TowerTopArmStatus.Ballista, 1));
+
+            Inventory.RemoveWeapon(2, new WeaponInventoryItem(2, 1, TowerTopArmStatus.Catapult, new[] { 0, 1, 0, 0, 0 }, "bertha"));
+            Assert.Equal(2, Stacks(TowerTopArmStatus.Catapult, 1));
+            var save = JsonConvert.DeserializeObject<System.Collections.Generic.Dictionary<string, string>>(File.ReadAllText(Path.Combine(data, "SaveData")));
+            InventoryData saved = JsonConvert.DeserializeObject<InventoryData>(save["INVENTORY"]);
+            Assert.Equal(4, saved.Weapons.Count);
+        }
+
+        [Fact]
+        public void OrdersTabCyclesTheArmedTowersAndSetsTheirTargetPriorities()
+        {
+            string data = EnterBuilding();
+            Inventory.AddWeapon(1, 1, TowerTopArmStatus.Ballista);
+            Place("BallistaT1", 1, 1);
+            Tap("TabPressed(0)");
+
+            Tap("TabPressed(4)");
+            CastleGridCell first = ItemVessel.ItemVesselRef.Item.GridCell;
+            Tap("TabPressed(4)");
+            CastleGridCell second = ItemVessel.ItemVesselRef.Item.GridCell;
+            Assert.Equal(new[] { 1, 2 }, new[] { first._Xpos, second._Xpos }.OrderBy(x => x));
+            Press("TroopsHigh");
+            Press("KingIgnore");
+            Press("GoToKingdom");
+            Assert.True(Engine.RunUntil(() => GameHost.CurrentState == GameState.Kingdom, 600), "back in the Kingdom");
+
+            RoomData saved = SavedBlueprint(data, 0).SavedCastleRooms.First(room => room != null && room.Y == 1 && room.X == second._Xpos);
+            Assert.Equal(WeaponTargetPriority.High, saved.WeaponPriorityData.First(order => order.WeaponTarget == WeaponTarget.Troops).WeaponTargetPriority);
+            Assert.Equal(WeaponTargetPriority.Ignore, saved.WeaponPriorityData.First(order => order.WeaponTarget == WeaponTarget.King).WeaponTargetPriority);
+        }
+
+        [Fact]
+        public void WorkshopUpgradesAWeaponByConsumingAnotherPayingGemsWhenScrapIsShort()
+        {
+            EnterBuilding(() => GenericManager<KingdomManager>.Instance.KingdomData.Buildings[(int)BuildingType.Workshop].Tier = 1);
+            Inventory.AddWeapon(2, 1, TowerTopArmStatus.Catapult); // 3 catapults, 2 free
+            Tap("WorkshopButtonPressed");
+            Tap("WorkshopUpgrade.ShowPopup");
+            Tap("Workshop_CatapultT1"); // upgrade a catapult: Beast, consuming the other free catapult
+            Assert.Equal("-104", Shown("Price")); // level 1 at base cost 100: 100 + 2 × (1 + 1)
+            Tap("WorkshopResults.ShowPopup");
+            Assert.True(GameHost.Type("WeaponNameInput", "Bertha"));
+            Tap("Confirm"); // no scrap: 104 scrap are paid as 35 gems
+            Assert.True(Engine.RunUntil(() => GenericManager<PopupManager>.Instance.PaymentConfirmationPopup.gameObject.activeSelf, 30));
+            GenericManager<ResourceManager>.Instance.GetResource(ResourceType.Gems, out int gems);
+            Tap("Confirm");
+            Engine.Run(30);
+
+            Assert.True(GenericManager<ResourceManager>.Instance.GetResource(ResourceType.Gems, out int paid));
+            Assert.Equal(gems - 35, paid);
+            WeaponInventoryItem upgraded = Inventory.InventoryData.Weapons.Single(weapon => weapon.Name == "Bertha");
+            Assert.Equal(new[] { 0, 1, 0, 0, 0 }, upgraded.Upgrades);
+            Assert.Equal(1, Inventory.InventoryData.Weapons.Single(weapon => weapon.Name == null).Quantity);
         }
     }
 }

@@ -22,6 +22,7 @@ namespace SiegeCastles.Host
         public const string InventoryCellPrefab = "InventoryCell";
         public const string WeaponSettingsViewPrefab = "WeaponSettingsView";
         public const string InteriorsSettingsViewPrefab = "InteriorsSettingsView";
+        public const string WorkshopItemPrefab = "WorkshopItem";
 
         /// <summary>The layer of the grid cells (CastleBuildManager.GridCellsLayerMask).</summary>
         public const string GridCellsLayer = "GridCells";
@@ -45,14 +46,52 @@ namespace SiegeCastles.Host
         {
             GameHost.AddPrefab(BuildGridCell());
             GameHost.AddPrefab(BuildInventoryCell());
-            GameObject weaponSettings = Engine.CreatePrefab(WeaponSettingsViewPrefab);
+            GameObject weaponSettings = Engine.CreatePrefab(WeaponSettingsViewPrefab, typeof(RectTransform));
             weaponSettings.SetActive(false); // its OnEnable reads the selected tower top: it waits closed
             weaponSettings.AddComponent<WeaponSettingsView>();
+            foreach (WeaponTarget target in Enum.GetValues(typeof(WeaponTarget)))
+            {
+                WeaponSettingsGroup group = SettingsGroup<WeaponSettingsGroup>(target.ToString(), weaponSettings.transform,
+                    Enum.GetNames(typeof(WeaponTargetPriority)).Select(priority => target + priority));
+                GameHost.Set(group, "_weaponTarget", target);
+            }
             GameHost.AddPrefab(weaponSettings);
-            GameObject interiorSettings = Engine.CreatePrefab(InteriorsSettingsViewPrefab);
+            GameObject interiorSettings = Engine.CreatePrefab(InteriorsSettingsViewPrefab, typeof(RectTransform));
             interiorSettings.SetActive(false);
             interiorSettings.AddComponent<InteriorsSettingsView>();
+            foreach (RoomInterior troops in new[] { RoomInterior.Footmen, RoomInterior.Pikemen, RoomInterior.Archers })
+            {
+                InteriorSettingsGroup group = SettingsGroup<InteriorSettingsGroup>(troops.ToString(), interiorSettings.transform,
+                    new[] { 10, 25, 100, 200 }.Select(usage => troops + "Usage" + usage));
+                GameHost.Set(group, "_RoomInterior", troops);
+            }
             GameHost.AddPrefab(interiorSettings);
+            GameHost.AddPrefab(BuildWorkshopItem(Engine.CreatePrefab(WorkshopItemPrefab, typeof(RectTransform))));
+            GameHost.Prefab(WorkshopItemPrefab).AddComponent<HostName>(); // the list's weapons are named after their item
+        }
+
+        /// <summary>
+        /// An orders group: its text and its four toggles in a toggle group, each calling the group's OnChanged(its index)
+        /// when it changes (the editor's persistent calls), named for host lines (e.g. KingHigh, FootmenUsage200).
+        /// </summary>
+        private static T SettingsGroup<T>(string name, Transform parent, IEnumerable<string> toggleNames) where T : Component
+        {
+            GameObject groupObject = GameHost.Make(name, parent, ui: true);
+            groupObject.SetActive(false);
+            groupObject.AddComponent<ToggleGroup>();
+            int index = 0;
+            foreach (string toggleName in toggleNames)
+            {
+                GameObject toggleObject = GameHost.Make(toggleName, groupObject.transform, ui: true);
+                Toggle toggle = toggleObject.AddComponent<Toggle>();
+                ToggleRelay relay = toggleObject.AddComponent<ToggleRelay>();
+                relay.Index = index++;
+                toggle.onValueChanged.AddListener(relay.Changed);
+                toggleObject.AddComponent<EventTrigger>().triggers.Add(TriggerEntry(EventTriggerType.PointerClick, relay.Click));
+            }
+            T group = groupObject.AddComponent<T>();
+            GameHost.Set(group, "_priorityText", Text("Priority", groupObject.transform));
+            return group;
         }
 
         /// <summary>
@@ -185,6 +224,9 @@ namespace SiegeCastles.Host
                 int number = slot;
                 Toggle toggle = GameHost.Make($"LoadPlayerCastle({number})", castleSelection.transform, ui: true).AddComponent<Toggle>();
                 toggle.group = castleSelection;
+                // The event system hands a click on the toggle to Toggle.OnPointerClick; the host's pointer reaches EventTriggers.
+                EventTrigger click = toggle.gameObject.AddComponent<EventTrigger>();
+                click.triggers.Add(TriggerEntry(EventTriggerType.PointerClick, data => toggle.OnPointerClick(data as PointerEventData)));
                 toggle.onValueChanged.AddListener(on =>
                 {
                     if (on)
@@ -206,7 +248,7 @@ namespace SiegeCastles.Host
             GameHost.Set(inventory, "_weaponsView", ItemView("WeaponsView", scroll.content, InventoryItemType.WeaponItem));
             GameHost.Set(inventory, "_decorationsView", ItemView("DecorationsView", scroll.content, InventoryItemType.DecorationItem));
             GameHost.Set(inventory, "_settingsView", GameHost.Make("SettingsView", scroll.content, ui: true).transform);
-            GameObject description = GameHost.Make("Description", panel, ui: true);
+            GameObject description = GameHost.Make("InventoryDescription", panel, ui: true);
             inventory._descriptionContent = description.AddComponent<ContentSizeFitter>();
             GameHost.Set(inventory, "_itemName", Text("ItemName", description.transform));
             GameHost.Set(inventory, "_itemDescriptionText", Text("ItemDescription", description.transform));
@@ -215,6 +257,8 @@ namespace SiegeCastles.Host
             GameHost.Set(inventory, "_interiorsSettingsViewPrefab", GameHost.Prefab(InteriorsSettingsViewPrefab));
             inventory.MergePopup = BuildMergePopup(canvas.transform);
             inventoryObject.SetActive(true); // InventoryController.Awake (when the scene wakes): builds the cells, then hides the panel
+
+            BuildWorkshop(workshop);
 
             // The canvas is awake with the scene (the inventory registers itself and hides), then hidden until BeginState shows it.
             canvas.gameObject.AddComponent<BuildCanvasAnimation>().Panel = inventoryObject;
@@ -256,9 +300,100 @@ namespace SiegeCastles.Host
             GameHost.Set(scrap, "_text", Text("Text", scrap.transform));
             scrap.gameObject.SetActive(false);
             GameHost.Set(popup, "_scrapDisplay", scrap);
-            GameHost.MakeButton("Merge", popupObject.transform, popup.Merge);
-            GameHost.MakeButton("Close", popupObject.transform, popup.Close);
+            Popups.AddButtons(popup);
             return popup;
+        }
+
+        /// <summary>
+        /// A weapon as the workshop shows it (icon, power, free count, upgrade badges); a press calls WorkshopItem.OnClick.
+        /// </summary>
+        private static GameObject BuildWorkshopItem(GameObject go)
+        {
+            go.AddComponent<Image>();
+            WorkshopItem item = go.AddComponent<WorkshopItem>();
+            item.Frame = GameHost.Make("Frame", go.transform, ui: true);
+            item.Frame.SetActive(false);
+            GameHost.Set(item, "_image", GameHost.Make("Icon", go.transform, ui: true).AddComponent<Image>());
+            GameHost.Set(item, "_power", Text("Power", go.transform));
+            GameHost.Set(item, "_count", Text("Count", go.transform));
+            GameHost.Set(item, "_arches", ArchetypeBadges(go.transform));
+            go.AddComponent<Button>().onClick.AddListener(item.OnClick);
+            return go;
+        }
+
+        /// <summary>
+        /// The Workshop panel on a canvas of its own (shown from the kingdom and from the building mode): the weapon to
+        /// upgrade, the archetype toggles, the weapon to consume, the results with their price, the weapon list popup and
+        /// the result popup. Its buttons: WorkshopUpgrade.ShowPopup, WorkshopConsume.ShowPopup, WorkshopResults.ShowPopup,
+        /// CloseWorkshop; the list's weapons are named Workshop_ + the item (Workshop_CatapultT1).
+        /// </summary>
+        private static void BuildWorkshop(Workshop workshop)
+        {
+            workshop.transform.SetParent(UiRoot("WorkshopCanvas").transform, false);
+            Transform panel = workshop.transform;
+
+            WorkshopItemPopup list = GameHost.Make("WorkshopItemPopup", panel, ui: true).AddComponent<WorkshopItemPopup>();
+            ContentSizeFitter content = GameHost.Make("Content", list.transform, ui: true).AddComponent<ContentSizeFitter>();
+            GameHost.Set(list, "_content", content);
+            foreach (TowerTopArmStatus type in new[] { TowerTopArmStatus.Catapult, TowerTopArmStatus.Ballista, TowerTopArmStatus.Cannon, TowerTopArmStatus.Trebutchet })
+            {
+                GameObject groupObject = GameHost.Make(type + "Group", content.transform, ui: true);
+                WorkshopItemGroup group = groupObject.AddComponent<WorkshopItemGroup>();
+                group.Type = type;
+                GameHost.Set(group, "_item", GameHost.Prefab(WorkshopItemPrefab).GetComponent<WorkshopItem>());
+                GameHost.Set(group, "_group", GameHost.Make("Items", groupObject.transform, ui: true).transform);
+            }
+            list.gameObject.SetActive(false);
+
+            WorkshopResultPopup resultPopup = GameHost.Make("WorkshopResultPopup", panel, ui: true).AddComponent<WorkshopResultPopup>();
+            GameHost.Set(resultPopup, "_item", BuildWorkshopItem(GameHost.Make("ResultItem", resultPopup.transform, ui: true)).GetComponent<WorkshopItem>());
+            TMP_InputField nameInput = GameHost.Make("WeaponNameInput", resultPopup.transform, ui: true).AddComponent<TMP_InputField>();
+            nameInput.onValueChanged.AddListener(resultPopup.SetName);
+            GameHost.Set(resultPopup, "_input", nameInput);
+            Popups.AddButtons(resultPopup);
+            resultPopup.gameObject.SetActive(false);
+
+            WorkshopUpgrade upgrade = GameHost.Make("WorkshopUpgrade", panel, ui: true).AddComponent<WorkshopUpgrade>();
+            GameHost.Set(upgrade, "_item", BuildWorkshopItem(GameHost.Make("UpgradedItem", upgrade.transform, ui: true)).GetComponent<WorkshopItem>());
+            GameHost.Set(upgrade, "_button", GameHost.MakeButton("WorkshopUpgrade.ShowPopup", upgrade.transform, upgrade.ShowPopup));
+            GameHost.Set(upgrade, "_popup", list);
+
+            WorkshopArchetypes archetypes = GameHost.Make("WorkshopArchetypes", panel, ui: true).AddComponent<WorkshopArchetypes>();
+            ToggleGroup archetypeGroup = GameHost.Make("Toggles", archetypes.transform, ui: true).AddComponent<ToggleGroup>();
+            foreach (ArcheType type in new[] { ArcheType.Beast, ArcheType.Talon, ArcheType.Fervor, ArcheType.Impervius })
+            {
+                GameObject toggleObject = GameHost.Make(type.ToString(), archetypeGroup.transform, ui: true);
+                Toggle toggle = toggleObject.AddComponent<Toggle>();
+                toggle.group = archetypeGroup;
+                WorkshopArchetype archetype = toggleObject.AddComponent<WorkshopArchetype>();
+                archetype.Type = type;
+                toggle.onValueChanged.AddListener(archetype.OnChanged);
+                toggleObject.AddComponent<EventTrigger>().triggers.Add(TriggerEntry(EventTriggerType.PointerClick, data => toggle.OnPointerClick(data as PointerEventData)));
+            }
+            GameHost.Set(archetypes, "_group", archetypeGroup);
+
+            WorkshopConsume consume = GameHost.Make("WorkshopConsume", panel, ui: true).AddComponent<WorkshopConsume>();
+            GameHost.Set(consume, "_item", BuildWorkshopItem(GameHost.Make("ConsumedItem", consume.transform, ui: true)).GetComponent<WorkshopItem>());
+            GameHost.Set(consume, "_button", GameHost.MakeButton("WorkshopConsume.ShowPopup", consume.transform, consume.ShowPopup));
+            GameHost.Set(consume, "_popup", list);
+
+            WorkshopResults results = GameHost.Make("WorkshopResults", panel, ui: true).AddComponent<WorkshopResults>();
+            VerticalLayoutGroup resultRows = GameHost.Make("Results", results.transform, ui: true).AddComponent<VerticalLayoutGroup>();
+            foreach (ResultType type in Enum.GetValues(typeof(ResultType)))
+            {
+                WorkshopResult row = GameHost.Make(type.ToString(), resultRows.transform, ui: true).AddComponent<WorkshopResult>();
+                row.Type = type;
+                GameHost.Set(row, "_current", Text("Current", row.transform));
+                GameHost.Set(row, "_change", Text("Change", row.transform));
+                GameHost.Set(row, "_after", Text("After", row.transform));
+            }
+            GameHost.Set(results, "_group", resultRows);
+            GameHost.Set(results, "_button", GameHost.MakeButton("WorkshopResults.ShowPopup", results.transform, results.ShowPopup));
+            GameHost.Set(results, "_popup", resultPopup);
+
+            WorkshopScrap price = GameHost.Make("WorkshopScrap", panel, ui: true).AddComponent<WorkshopScrap>();
+            GameHost.Set(price, "_text", Text("Price", price.transform));
+            GameHost.MakeButton("CloseWorkshop", panel, () => workshop.gameObject.SetActive(false));
         }
 
         // ------------------------------------------------------------------ helpers
@@ -340,6 +475,21 @@ namespace SiegeCastles.Host
     }
 
     /// <summary>
+    /// An orders toggle's wiring as the editor stores it: in its group, a change calls the group's OnChanged(index), and
+    /// the event system hands a click to Toggle.OnPointerClick (the host's pointer reaches EventTriggers).
+    /// </summary>
+    public class ToggleRelay : MonoBehaviour
+    {
+        public int Index;
+
+        private void Awake() => GetComponent<Toggle>().group = transform.parent.GetComponent<ToggleGroup>();
+
+        public void Changed(bool isOn) => transform.parent.SendMessage("OnChanged", Index);
+
+        public void Click(BaseEventData eventData) => GetComponent<Toggle>().OnPointerClick(eventData as PointerEventData);
+    }
+
+    /// <summary>
     /// Names an instantiated grid cell or inventory cell after what it stands for, so host lines can point at it:
     /// grid cells "Cell_Y_X" (row from the bottom, column from the left), inventory cells "Item_" + the item
     /// (WoodT1, CatapultT1, FootmenT1, …; an upgraded weapon adds its upgrades and its name).
@@ -358,6 +508,11 @@ namespace SiegeCastles.Host
             if (cell != null && cell.ItemData != null)
             {
                 name = "Item_" + ItemName(cell.ItemData);
+            }
+            WorkshopItem weapon = GetComponent<WorkshopItem>();
+            if (weapon != null && weapon.ItemData != null)
+            {
+                name = "Workshop_" + ItemName(weapon.ItemData);
             }
         }
 
