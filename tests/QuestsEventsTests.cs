@@ -63,7 +63,8 @@ namespace SiegeCastles.Tests
         {
             string path = System.IO.Path.Combine(data, "playfab-state.json");
             JObject state = JObject.Parse(System.IO.File.ReadAllText(path));
-            JObject player = (JObject)((JProperty)state["Matchmaking"]["Players"].First).Value;
+            string playFabId = ((JProperty)state["Accounts"].First).Name; // the player's own account, the only one
+            JObject player = (JObject)state["Matchmaking"]["Players"][playFabId];
             player["Timers"] = new JObject { [((int)PlayerServerTimers.Gauntlet).ToString()] = started };
             System.IO.File.WriteAllText(path, state.ToString());
         }
@@ -263,6 +264,7 @@ namespace SiegeCastles.Tests
             player.LastTimeShowedEventPopup = TimeManager.GetCurrentTime().AddHours(-25);
             events.ShowEventPopup();
             Assert.True(popup.gameObject.activeSelf);
+            Do("press PopupManager/popupCanvas/EventPopup_Halloween/ClosePopup"); // EventPopup.Active is static
         }
     
         // ------------------------------------------------------------------ leaderboard and challenges
@@ -276,7 +278,8 @@ namespace SiegeCastles.Tests
             Do("ToggleLeaderboardPanel");
             Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectsOfType<LeaderboardEntryRowBehaviour>().Length == 2, 100), "two rows");
             LeaderboardEntryRowBehaviour[] rows = UnityEngine.Object.FindObjectsOfType<LeaderboardEntryRowBehaviour>().OrderBy(row => row.Rank).ToArray();
-            Assert.Equal(new[] { "Rival4321", "Player 1" }, rows.Select(row => Text(row, "_nameText")));
+            Assert.Equal("Rival4321", Text(rows[0], "_nameText"));
+            Assert.Equal(GenericManager<PlayFabManager>.Instance.PlayFabId, rows[1].Entry.ThirdPartyID);
             Assert.Equal(new[] { "4", "0" }, rows.Select(row => Text(row, "_winStreakText")));
             Assert.StartsWith("Week ", ((TMP_Text)GameHost.Get(UnityEngine.Object.FindObjectOfType<LeaderboardTabController>(), "_titleRowTitle")).text);
 
@@ -351,7 +354,7 @@ namespace SiegeCastles.Tests
             ReturningPlayerInKingdom(LevelFourAndEventPopupSeen, Event(), gauntletHoursAgo: 25);
             Assert.True(GenericManager<PlayerManager>.Instance.CanStartGauntletChallenge());
 
-            ReturningPlayerInKingdom(player => player.PlayerLevel = 3, Event());
+            ReturningPlayerInKingdom(player => { LevelFourAndEventPopupSeen(player); player.PlayerLevel = 3; }, Event());
             Assert.False(KingdomCanvasController.Instance.HalloweenGauntletButton.activeSelf);
 
             ReturningPlayerInKingdom(LevelFourAndEventPopupSeen, Event(), gauntletHoursAgo: 23);
@@ -412,13 +415,15 @@ namespace SiegeCastles.Tests
             Do("press", 300); // KingdomTutorialDialogue4
 
             // The farm built (5 s), KingdomTutorialDialogue5 and 6.
-            Do("press KingdomButton", 300);
+            Engine.Run(30);
+            Do("KingdomButton", 300);
             Do("OnClick");
             Do("SubpanelAcceptClicked");
             Do("press", 300);
             BuildingController farm = KingdomStateManager.Instance.KingdomController.GetBuilding(BuildingType.Farm);
             Assert.True(Engine.RunUntil(() => tutorial.TutorialState == TutorialState.WaitingForFarm, 300), "farm built");
-            Do("OnClick");
+            Engine.Run(30);
+            Do("press Farm");
             Do("SubpanelAcceptClicked");
             Assert.Equal(1, farm.BuildingData.Tier);
             Do("press", 300);
@@ -429,7 +434,7 @@ namespace SiegeCastles.Tests
             Do("OnClick");
             Do("SubpanelAcceptClicked");
             Assert.Equal(TutorialState.WaitingForHardCurrencyTimeSkip, tutorial.TutorialState); // the finger on the task's gem time skip
-            Do("Pressed");
+            Do("Pressed_TimeSkip");
             Do("Confirm");
             Assert.True(Engine.RunUntil(() => tutorial.TutorialState == TutorialState.WaitingForTaskResult && farm.ActiveJobReady(), 300), "task skipped");
             Engine.Run(20);
