@@ -406,5 +406,39 @@ namespace SiegeCastles.Tests
             Assert.Equal(new[] { 0, 1, 0, 0, 0 }, upgraded.Upgrades);
             Assert.Equal(1, Inventory.InventoryData.Weapons.Single(weapon => weapon.Name == null).Quantity);
         }
+
+        [Fact]
+        public void ANamedWeaponMovedToAnotherTowerKeepsItsNameAndStaysUsed()
+        {
+            EnterBuilding();
+            Inventory.AddWeapon(1, 1, TowerTopArmStatus.Ballista, new[] { 0, 0, 0, 1, 0 }, "Bertha");
+            Place("BallistaT1_00010_Bertha", 1, 1);
+            Assert.True(GameHost.Drag("Cell_1_1", "Cell_1_3"));
+            Assert.True(Engine.RunUntil(() => !Pointer.Busy, 20));
+            Engine.Run(1);
+
+            Assert.Equal(TowerTopArmStatus.NotArmed, Room(1, 1).ArmStatus);
+            Assert.Equal("Bertha", Room(1, 3).Name);
+            Assert.Equal(0, Free("BallistaT1_00010_Bertha"));
+        }
+
+        [Fact]
+        public void WorkshopPricesGrowWithTheLevelAndMergesRefundEightyPercent()
+        {
+            // Level L at base cost B: round(B·L² + 2^L·((B/100)^L + 1)).
+            Assert.Equal(104, UpgradeFormulas.GetScrapPrice(100, 1));
+            Assert.Equal(408, UpgradeFormulas.GetScrapPrice(100, 2));
+            Assert.Equal(916, UpgradeFormulas.GetScrapPrice(100, 3));
+            Assert.Equal(206, UpgradeFormulas.GetScrapPrice(200, 1));
+            Assert.Equal(204, UpgradeFormulas.GetScrapPrice(50, 2)); // B/100 in whole numbers: 0
+            Assert.Equal(104 + 408 + 104, UpgradeFormulas.GetTotalPrice(100, new[] { 0, 2, 1, 0, 0 }));
+            Assert.Equal(493, UpgradeFormulas.UpgradesToScrap(100, new[] { 0, 2, 1, 0, 0 }));
+            // Scrap short by n costs ceil(n / 3) gems, at least 1.
+            Assert.Equal(35, UpgradeFormulas.ScrapToGems(104));
+            Assert.Equal(1, UpgradeFormulas.ScrapToGems(0));
+            // Each upgrade adds a fifth of the weapon's power.
+            Assert.Equal(24, UpgradeFormulas.GetPowerScore(20, new[] { 0, 1, 0, 0, 0 }));
+            Assert.Equal(36, UpgradeFormulas.GetPowerScore(20, new[] { 0, 2, 1, 1, 0 }));
+        }
     }
 }

@@ -157,7 +157,7 @@ namespace SiegeCastles
         {
             var roomData = GetRoomData();
 
-            InventoryController.InvController.SelectedItems[(int)InventoryItemType.WeaponItem] = new WeaponInventoryItem(1, roomData.WeaponTier, roomData.ArmStatus, roomData.Upgrades, "", this);
+            InventoryController.InvController.SelectedItems[(int)InventoryItemType.WeaponItem] = new WeaponInventoryItem(1, roomData.WeaponTier, roomData.ArmStatus, roomData.Upgrades, roomData.Name, this);
             InventoryController.InvController.SelectInventory(InventoryItemType.WeaponItem);
         }
 
@@ -518,7 +518,7 @@ namespace SiegeCastles
             InventoryController.InvController.SelectedItems[(int)InventoryItemType.WeaponItem] = null;
             if (weaponType != TowerTopArmStatus.NotArmed)
             {
-                InventoryController.InvController.SelectedItems[(int)InventoryItemType.WeaponItem] = new WeaponInventoryItem(1, roomData.WeaponTier, roomData.ArmStatus, roomData.Upgrades, "", this);
+                InventoryController.InvController.SelectedItems[(int)InventoryItemType.WeaponItem] = new WeaponInventoryItem(1, roomData.WeaponTier, roomData.ArmStatus, roomData.Upgrades, roomData.Name, this);
                 InventoryController.InvController.SelectInventory(InventoryItemType.WeaponItem);
             }
         }
