@@ -164,15 +164,23 @@ namespace SiegeCastles.Tests
         }
 
         [Fact]
-        public void DemolishRemovesTheWeaponThenTheRoomButNeverTheKingsRoom()
+        public void DemolishRemovesTheInteriorOrWeaponThenTheRoomButNeverTheKingsRoom()
         {
             EnterBuilding();
+            Inventory.AddInterior(1, 1, RoomInterior.Footmen);
+            Place("FootmenT1", 0, 2); // not in the King's room
+            Assert.Equal(RoomInterior.KingsRoom, Room(0, 2).RoomInterior);
+            Place("FootmenT1", 0, 3);
+            Assert.Equal(RoomInterior.Footmen, Room(0, 3).RoomInterior);
             Tap("DemolishButtonPressed");
 
             Press("Cell_1_2");
             Assert.Equal(RoomBlockType.TowerTop, Room(1, 2).RoomBlockType);
             Assert.Equal(TowerTopArmStatus.NotArmed, Room(1, 2).ArmStatus);
             Assert.Equal(1, Free("CatapultT1"));
+            Press("Cell_0_3");
+            Assert.Equal(RoomInterior.Empty, Room(0, 3).RoomInterior);
+            Assert.Equal(RoomBlockType.RoomBlock, Room(0, 3).RoomBlockType);
             Press("Cell_0_3");
             Assert.Equal(RoomBlockType.Empty, Room(0, 3).RoomBlockType);
             Assert.Equal(2, Free("WoodT1"));
@@ -439,6 +447,24 @@ namespace SiegeCastles.Tests
             // Each upgrade adds a fifth of the weapon's power.
             Assert.Equal(24, UpgradeFormulas.GetPowerScore(20, new[] { 0, 1, 0, 0, 0 }));
             Assert.Equal(36, UpgradeFormulas.GetPowerScore(20, new[] { 0, 2, 1, 1, 0 }));
+        }
+
+        [Fact]
+        public void GarrisonOrdersSetTheTroopUsageSavedWithTheCastle()
+        {
+            string data = EnterBuilding();
+            Inventory.AddInterior(1, 1, RoomInterior.Footmen);
+            Place("FootmenT1", 0, 1);
+            Tap("TabPressed(0)");
+            Tap("TabPressed(4)"); // the garrison comes first
+            Assert.True(Shows("InteriorsSettingsView(Clone)"));
+            Assert.Equal(25, Room(0, 1).InteriorUsageData.InteriorUsage);
+            Press("FootmenUsage200");
+            Press("GoToKingdom");
+            Assert.True(Engine.RunUntil(() => GameHost.CurrentState == GameState.Kingdom, 600), "back in the Kingdom");
+
+            RoomData saved = SavedBlueprint(data, 0).SavedCastleRooms.First(room => room != null && room.Y == 0 && room.X == 1);
+            Assert.Equal(200, saved.InteriorUsageData.InteriorUsage);
         }
     }
 }

@@ -66,6 +66,10 @@ namespace SiegeCastles.Host
                 GameHost.Set(group, "_RoomInterior", troops);
             }
             GameHost.AddPrefab(interiorSettings);
+            foreach (RoomInterior troops in new[] { RoomInterior.Footmen, RoomInterior.Pikemen, RoomInterior.Archers })
+            {
+                GameHost.AddPrefab(BuildGarrison(troops + "Garrison"));
+            }
             GameHost.AddPrefab(BuildWorkshopItem(Engine.CreatePrefab(WorkshopItemPrefab, typeof(RectTransform))));
             GameHost.Prefab(WorkshopItemPrefab).AddComponent<HostName>(); // the list's weapons are named after their item
         }
@@ -117,6 +121,33 @@ namespace SiegeCastles.Host
             GameHost.Set(cell, "_statusSprite", Enum.GetNames(typeof(GridStatus)).Select(status => (Sprite)AssetLoader.BlankArt(typeof(Sprite), "GridCell" + status)).ToArray());
             prefab.AddComponent<HostName>();
             GameHost.AfterLoad(() => GameHost.Set(cell, "_ordersInLayer", GameHost.Assets.Get<OrdersInLayer>("OrdersInLayer")));
+            return prefab;
+        }
+
+        /// <summary>
+        /// A garrison interior (PrefabList's FootmenGarrison, PikemenGarrison, ArchersGarrison, one for every tier): the Garrison
+        /// with its animators and its battle frame bar, and the troop standing in the room.
+        /// </summary>
+        private static GameObject BuildGarrison(string name)
+        {
+            GameObject prefab = Engine.CreatePrefab(name);
+            Animator animator = prefab.AddComponent<Animator>();
+            animator.AddState("Idle", 1f, "Idle");
+            Garrison garrison = prefab.AddComponent<Garrison>();
+            garrison.Animator = animator;
+            garrison.CharacterRootNodeLocations = new List<float>();
+            GameObject troop = GameHost.Make("Troop", prefab.transform);
+            troop.AddComponent<SpriteRenderer>();
+            Animator troopAnimator = troop.AddComponent<Animator>();
+            troopAnimator.AddState("Idle", 1f, "Idle");
+            GameHost.Set(garrison, "_characterRootNode", troop.transform);
+            GameHost.Set(garrison, "_characterAnimator", troopAnimator);
+            Animator cooldown = GameHost.Make("Cooldown", prefab.transform).AddComponent<Animator>();
+            cooldown.AddState("Idle", 1f, "Idle");
+            GameHost.Set(garrison, "_cooldownAnimator", cooldown);
+            GameObject frameBar = GameHost.Make("FrameBar", prefab.transform);
+            frameBar.SetActive(false);
+            GameHost.Set(garrison, "_sC_BattleInterior_FrameBar", frameBar);
             return prefab;
         }
 

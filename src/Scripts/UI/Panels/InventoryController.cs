@@ -393,7 +393,7 @@ namespace SiegeCastles
                     switch (ItemVessel.ItemVesselRef.Item.ItemType)
                     {
                         case InventoryItemType.InteriorItem:
-                            if (roomData.RoomBlockType == RoomBlockType.Empty)
+                            if (roomData.IsGarrison)
                             {
                                 ItemVessel.ItemVesselRef.Item.GridCell.SetIndicator(true);
                                 _settingsView.gameObject.SetActive(true);
