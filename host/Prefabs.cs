@@ -29,6 +29,7 @@ namespace SiegeCastles.Host
             GameHost.AddPrefab(Engine.CreatePrefab("AppsFlyerObject"));
             Scenes.RegisterKingdomPrefabs();
             Scenes.RegisterBuildingPrefabs();
+            Scenes.RegisterQuestPrefabs();
             RoomPrefabs.Register();
             Scenes.RegisterBattlePrefabs();
             Scenes.RegisterGenericRewardPrefabs();

@@ -119,7 +119,7 @@ namespace SiegeCastles.Tests
 
             Assert.Contains(SavedBlueprint(data, 0).SavedCastleRooms, room => room.Y == 0 && room.X == 0 && room.RoomBlockType == RoomBlockType.RoomBlock);
             string posted = (string)Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(PlayFab.PlayFabStandInServer.StateFilePath))
-                .SelectToken("Matchmaking.Players").First.First["CastleJson"];
+                .SelectToken("Matchmaking.Players." + GenericManager<PlayFabManager>.Instance.PlayFabId + ".CastleJson");
             Assert.Contains(JsonConvert.DeserializeObject<CastleData>(posted).SavedCastleRooms, room => room.Y == 0 && room.X == 0);
         }
 

@@ -83,13 +83,11 @@ namespace SiegeCastles.Tests
             Assert.Equal("Einstellungen", TextOf("Text_ProfilePageSettings"));
         }
 
-        /// <summary>The player types into the input field and leaves it (its end-edit event).</summary>
+        /// <summary>Types into the input field once it is shown, then runs the frames PlayFab's answer takes.</summary>
         private static void Type(string field, string text)
         {
-            TMP_InputField input = GameObject.Find(field).GetComponent<TMP_InputField>();
-            input.ActivateInputField();
-            input.text = text;
-            input.DeactivateInputField();
+            bool typed = false;
+            Assert.True(Engine.RunUntil(() => typed = typed || GameHost.Type(field, text), 300), "typed into " + field);
             Engine.Run(5);
         }
 
@@ -134,7 +132,7 @@ namespace SiegeCastles.Tests
             string data = NewReturningPlayer();
             BootToKingdom(data);
             AudioManager audio = GenericManager<AudioManager>.Instance;
-            AudioSource Music(string track) => (AudioSource)GameHost.Get(audio, track);
+            AudioSource Music(string track) => (AudioSource)GameHost.Get(GenericManager<AudioManager>.Instance, track);
             Engine.Run(100); // the music fades in over 3 s
             Assert.Equal(1f, Music("KingdomMusicGrass").volume, 2);
 
@@ -143,6 +141,11 @@ namespace SiegeCastles.Tests
             Assert.Equal(1f, Music("StoreMusicGrass").volume, 2);
             Assert.Equal(0f, Music("KingdomMusicGrass").volume, 2);
             Tap("BackToKingdom");
+            Engine.Run(100);
+            Tap("GoToBuilding");
+            Engine.Run(100);
+            Assert.Equal(1f, Music("BuildingMusicGrass").volume, 2);
+            Tap("GoToKingdom");
             Engine.Run(100);
             GenericManager<PlayerManager>.Instance.UniqueAddTheme(IslandTheme.Winter); // as bought in the store
             GenericManager<PlayerManager>.Instance.ApplyIslandTheme(IslandTheme.Winter);
@@ -164,6 +167,11 @@ namespace SiegeCastles.Tests
             Assert.Equal(0.5f, Player.MusicVolume);
             Assert.True(GenericManager<AudioManager>.Instance.MusicAudioMixer.GetFloat("MusicVolume", out decibels));
             Assert.Equal(-6.02f, decibels, 2);
+
+            Tap("GoToAutoBattle");
+            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "AutoBattle" && GameHost.CurrentState == GameState.Battle, 1500), "in the battle");
+            Engine.Run(160); // the battle music fades in over 5 s
+            Assert.Equal(1f, Music("BattleMusicWinter").volume, 2);
         }
 
         [Fact]
@@ -177,12 +185,15 @@ namespace SiegeCastles.Tests
             Tap("ToggleDevButtons");
 
             Tap("CheatGold(1000)");
+            Assert.True(resources.GetResource(ResourceType.Gold, out int cheatedGold));
+            Assert.Equal(gold + 1000, cheatedGold);
             Tap("SetLevel(10)");
             Tap("TimeskipButtonPressed");
+            resources.GetResource(ResourceType.Gold, out int levelled); // with the level-up's rewards
             Tap("CheatResourcesAndItems");
 
             Assert.True(resources.GetResource(ResourceType.Gold, out int cheated));
-            Assert.Equal(gold + 1000 + 10000, cheated);
+            Assert.Equal(levelled + 10000, cheated);
             Assert.Equal(10, Player.PlayerLevel);
             Assert.True(TimeManager.GetCurrentTime() >= now.AddDays(1));
             Assert.Contains(IslandTheme.Autumn, Player.OwnedIslandThemes);
@@ -302,6 +313,103 @@ namespace SiegeCastles.Tests
             BootToKingdom(data);
             Assert.Equal("Lancelot", Player.PlayerName);
             Assert.Equal("Lancelot" + digits, GenericManager<PlayFabManager>.Instance.UserNameFull);
+        }
+
+        /// <summary>Presses a key once the scene is ready, then runs a frame.</summary>
+        private static void Key(string key)
+        {
+            bool pressed = false;
+            Assert.True(Engine.RunUntil(() => pressed = pressed || GameHost.Key(key), 300), "pressed " + key);
+            Engine.Run(2);
+        }
+
+        [Fact]
+        public void EscapeInTheKingdomAsksToExitAndExitQuits()
+        {
+            BootToKingdom(NewReturningPlayer());
+            GameObject exit = GenericManager<PopupManager>.Instance.ExitConfirmationPopup.gameObject;
+            Assert.False(exit.activeSelf);
+
+            Key("Escape");
+            Assert.True(exit.activeSelf);
+            Tap("ExitPressed");
+            Assert.True(Engine.QuitRequested);
+        }
+
+        [Fact]
+        public void LinksOpenTheirAddresses()
+        {
+            BootToKingdom(NewReturningPlayer());
+            var opened = new System.Collections.Generic.List<string>();
+            Application.LogCallback log = (text, stack, type) => { if (text.StartsWith("Application.OpenURL: ")) opened.Add(text.Substring(21)); };
+            Application.logMessageReceived += log;
+            OpenOptions(3);
+            Tap("OpenURL(Discord)");
+            Tap("OpenURL(Feedback)");
+            Application.logMessageReceived -= log;
+
+            Assert.Equal("https://discord.gg/DISCORD_INVITE_CODE", opened[0]);
+            Assert.EndsWith("entry.FEEDBACK_ENTRY_ID=" + GenericManager<PlayFabManager>.Instance.PlayFabId, opened[1]);
+        }
+
+        [Fact]
+        public void DeepLinkIsActedOnWhenTheKingdomBegins()
+        {
+            string data = NewReturningPlayer();
+            BootToKingdom(data);
+            Player.PlayerLevel = 4; // the gauntlet is shown from level 4 while an event runs it
+            Engine.SetApplicationFocus(false);
+            PlayFab.PlayFabStandInServer.SetTitleData("Event", "{\"Events\":[{\"Id\":\"Halloween2026\",\"EventID\":\"Halloween\",\"DeeplinkID\":\"halloween\"," +
+                "\"MinimumClientVersion\":\"1.7.0\",\"EventActive\":true,\"GauntletActive\":true,\"EventPopupSettings\":{\"ShowPopup\":true,\"PopupFrequencyHours\":24," +
+                "\"HideIfOwnedAnyItemIDs\":[]},\"StartTimestamp\":\"2026-10-24T00:00:00\",\"EndTimestamp\":\"2099-12-31T00:00:00\",\"StaticProductID\":\"\",\"StoreEventCategoryRules\":[]}]}");
+            try
+            {
+                Application.absoluteURL = "siegecastles://open"; // no id: no link
+                BootToKingdom(data);
+                Assert.Equal("NULL", GenericManager<DeepLinkManager>.Instance.DeepLinkID);
+
+                Application.absoluteURL = "siegecastles://open?gauntlet";
+                BootToKingdom(data);
+                Engine.Run(2);
+                Assert.True(((GauntletPopupController)GameHost.Get(KingdomStateManager.Instance.KingdomController.KingdomCanvasController, "_gauntletPopupController")).gameObject.activeSelf);
+                Assert.Equal("NULL", GenericManager<DeepLinkManager>.Instance.DeepLinkID); // acted on once
+            }
+            finally
+            {
+                Application.absoluteURL = "";
+            }
+        }
+
+        /// <summary>The player visits the store and comes back: the Kingdom begins again.</summary>
+        private static void BackFromTheStore()
+        {
+            Tap("GoToStore");
+            Tap("BackToKingdom");
+            Assert.True(Engine.RunUntil(() => GameHost.CurrentState == GameState.Kingdom, 600), "back in the Kingdom");
+            Engine.Run(2);
+        }
+
+        [Fact]
+        public void ReviewRequestShowsWhenItsConditionsHoldAndRecordsTheAnswer()
+        {
+            BootToKingdom(NewReturningPlayer());
+            BehaviourData behaviour = GenericManager<SaveLoadManager>.Instance.CurrentBehaviourData;
+            GameObject review = GenericManager<PopupManager>.Instance.ReviewRequestPopup.gameObject;
+            Player.PlayerLevel = 4; // the backup Review.Request feature: level 4, a win streak of 1, a battle this session
+            Player.WinStreak = 1;
+            BackFromTheStore();
+            Assert.False(review.activeSelf, "no battle this session");
+
+            behaviour.HasBattledInThisSession = true; // as a battle sets it
+            BackFromTheStore();
+            Assert.True(review.activeSelf);
+            Tap("RatingPressed");
+            Assert.True(behaviour.HasGivenRating);
+            Assert.Contains("\\\"HasGivenRating\\\":true", File.ReadAllText(Path.Combine(Engine.DataFolder, "SaveData")));
+
+            review.SetActive(false);
+            BackFromTheStore();
+            Assert.False(review.activeSelf, "not again within the interval");
         }
     }
 }

@@ -1,5 +1,6 @@
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace SiegeCastles.Host
 {
@@ -34,6 +35,13 @@ namespace SiegeCastles.Host
             repeat.SetActive(false);
             GameHost.Set(manager, "_rebeatButton", repeat);
 
+            // The boosted-battle ad: its button starts the next battle boosted (PlayAdOnBoostedBattle keeps it hidden as written).
+            GameObject boostedAdObject = GameHost.Make("BoostedBattleAd", end, ui: true);
+            PlayAdOnBoostedBattle boostedAd = boostedAdObject.AddComponent<PlayAdOnBoostedBattle>();
+            Button boostedAdButton = GameHost.MakeButton("PlayAdOnBoostedBattle", boostedAdObject.transform, boostedAd.OnButtonClicked);
+            GameHost.Set(boostedAd, "_boostedBattleActivationButton", boostedAdButton.gameObject);
+            GameHost.Set(boostedAd, "_autoBattleManager", manager);
+
             GameObject boosted = GameHost.Make("RewardContentRight", parts.RewardContent.transform, ui: true);
             boosted.SetActive(false);
             GameHost.Set(manager, "_RewardContentRight", boosted);
@@ -41,6 +49,7 @@ namespace SiegeCastles.Host
             GameHost.Set(manager, "_moonstoneRewardText", Text("MoonstoneRewardText", boosted.transform));
             GameHost.Set(manager, "_scrapRewardText", Text("ScrapRewardText", boosted.transform));
             GameHost.Set(manager, "_debriLayers", (LayerMask)LayerMask.GetMask("Debris"));
+            BuildFirstTimeAutoBattle(manager, parts);
 
             root.SetActive(true);
         }
@@ -50,6 +59,22 @@ namespace SiegeCastles.Host
             PlayerBattleAvatarController avatar = GameHost.Make(name, parent, ui: true).AddComponent<PlayerBattleAvatarController>();
             GameHost.Fill(avatar);
             return avatar;
+        }
+    
+        /// <summary>
+        /// What the AFK reward popup's prefab holds beyond placeholders: the gold's animation points, the double-reward ad's
+        /// multiplier (2), and its Animator on the popup, whose "Accept" plays the closing animation that ends in ClosePopup.
+        /// </summary>
+        public static void FillAfkMatchRewardPopup(AFKMatchRewardPopup popup)
+        {
+            GameHost.Set(popup, "map", new ResourceAnimator.ResourceAnimatorMap(ResourceType.Gold, Point("GoldStart", popup.transform), Point("GoldEnd", popup.transform)));
+            GameHost.Set(popup.PlayAdOnDoubleAfkReward, "_rewardMultiplier", 2);
+            Animator animator = popup.GetComponent<Animator>() ?? popup.gameObject.AddComponent<Animator>();
+            animator.AddState("Shown", 1f, "Shown");
+            animator.AddState("Accepted", 0.5f, "Accepted");
+            animator.AddTransition("Accept", "Accepted");
+            animator.AddTriggerEvent("Accept", 0.5f, "ClosePopup");
+            GameHost.Set(popup, "_animator", animator);
         }
     }
 }

@@ -74,6 +74,7 @@ namespace SiegeCastles.Host
                 environmentReferences.WaterPlaneAnimator = IslandAnimator("WaterPlane", environment.transform);
                 GameHost.AddPrefab(environment);
             }
+            TroopPrefabs.Register();
         }
 
         private static void LinkCastleAssets(Castle castle) => GameHost.AfterLoad(() =>
@@ -198,6 +199,5 @@ namespace SiegeCastles.Host
             return controller;
         }
 
-        private static TextMeshProUGUI Text(string name, Transform parent) => GameHost.Make(name, parent, ui: true).AddComponent<TextMeshProUGUI>();
     }
 }

@@ -66,10 +66,6 @@ namespace SiegeCastles.Host
                 GameHost.Set(group, "_RoomInterior", troops);
             }
             GameHost.AddPrefab(interiorSettings);
-            foreach (RoomInterior troops in new[] { RoomInterior.Footmen, RoomInterior.Pikemen, RoomInterior.Archers })
-            {
-                GameHost.AddPrefab(BuildGarrison(troops + "Garrison"));
-            }
             GameHost.AddPrefab(BuildWorkshopItem(Engine.CreatePrefab(WorkshopItemPrefab, typeof(RectTransform))));
             GameHost.Prefab(WorkshopItemPrefab).AddComponent<HostName>(); // the list's weapons are named after their item
         }
@@ -121,33 +117,6 @@ namespace SiegeCastles.Host
             GameHost.Set(cell, "_statusSprite", Enum.GetNames(typeof(GridStatus)).Select(status => (Sprite)AssetLoader.BlankArt(typeof(Sprite), "GridCell" + status)).ToArray());
             prefab.AddComponent<HostName>();
             GameHost.AfterLoad(() => GameHost.Set(cell, "_ordersInLayer", GameHost.Assets.Get<OrdersInLayer>("OrdersInLayer")));
-            return prefab;
-        }
-
-        /// <summary>
-        /// A garrison interior (PrefabList's FootmenGarrison, PikemenGarrison, ArchersGarrison, one for every tier): the Garrison
-        /// with its animators and its battle frame bar, and the troop standing in the room.
-        /// </summary>
-        private static GameObject BuildGarrison(string name)
-        {
-            GameObject prefab = Engine.CreatePrefab(name);
-            Animator animator = prefab.AddComponent<Animator>();
-            animator.AddState("Idle", 1f, "Idle");
-            Garrison garrison = prefab.AddComponent<Garrison>();
-            garrison.Animator = animator;
-            garrison.CharacterRootNodeLocations = new List<float>();
-            GameObject troop = GameHost.Make("Troop", prefab.transform);
-            troop.AddComponent<SpriteRenderer>();
-            Animator troopAnimator = troop.AddComponent<Animator>();
-            troopAnimator.AddState("Idle", 1f, "Idle");
-            GameHost.Set(garrison, "_characterRootNode", troop.transform);
-            GameHost.Set(garrison, "_characterAnimator", troopAnimator);
-            Animator cooldown = GameHost.Make("Cooldown", prefab.transform).AddComponent<Animator>();
-            cooldown.AddState("Idle", 1f, "Idle");
-            GameHost.Set(garrison, "_cooldownAnimator", cooldown);
-            GameObject frameBar = GameHost.Make("FrameBar", prefab.transform);
-            frameBar.SetActive(false);
-            GameHost.Set(garrison, "_sC_BattleInterior_FrameBar", frameBar);
             return prefab;
         }
 
@@ -236,7 +205,6 @@ namespace SiegeCastles.Host
             GameHost.Set(inventory, "_mergeButton", TabButton("MergeButtonPressed", panel, inventory.MergeButtonPressed));
             GameHost.Set(inventory, "_workshopButton", TabButton("WorkshopButtonPressed", panel, inventory.WorkshopButtonPressed).gameObject);
             GameHost.Set(inventory, "_challengeButton", TabButton("ChallengeButtonPressed", panel, inventory.ChallengeButtonPressed).gameObject);
-            GameHost.Set(inventory, "_workshopPopup", workshop);
             GameHost.Set(inventory, "_groupButton", OwnButton<InventoryGroupButton>("InventoryGroupButton", panel));
             GameHost.Set(inventory, "_scrapButton", OwnButton<InventoryScrapButton>("InventoryScrapButton", panel));
             OwnButton<InventorySortingButton>("InventorySortingButton", panel);
@@ -290,6 +258,11 @@ namespace SiegeCastles.Host
             inventoryObject.SetActive(true); // InventoryController.Awake (when the scene wakes): builds the cells, then hides the panel
 
             BuildWorkshop(workshop);
+            // The building mode's own workshop popup (the kingdom's canvas is hidden while building).
+            Workshop buildingWorkshop = GameHost.Make("Workshop", canvas.transform, ui: true).AddComponent<Workshop>();
+            buildingWorkshop.gameObject.SetActive(false);
+            BuildWorkshop(buildingWorkshop);
+            GameHost.Set(inventory, "_workshopPopup", buildingWorkshop);
 
             // The canvas is awake with the scene (the inventory registers itself and hides), then hidden until BeginState shows it.
             canvas.gameObject.AddComponent<BuildCanvasAnimation>().Panel = inventoryObject;
@@ -353,14 +326,13 @@ namespace SiegeCastles.Host
         }
 
         /// <summary>
-        /// The Workshop panel on a canvas of its own (shown from the kingdom and from the building mode): the weapon to
+        /// A Workshop panel (the kingdom's, and the building mode's own): the weapon to
         /// upgrade, the archetype toggles, the weapon to consume, the results with their price, the weapon list popup and
         /// the result popup. Its buttons: WorkshopUpgrade.ShowPopup, WorkshopConsume.ShowPopup, WorkshopResults.ShowPopup,
         /// CloseWorkshop; the list's weapons are named Workshop_ + the item (Workshop_CatapultT1).
         /// </summary>
         private static void BuildWorkshop(Workshop workshop)
         {
-            workshop.transform.SetParent(UiRoot("WorkshopCanvas").transform, false);
             Transform panel = workshop.transform;
 
             WorkshopItemPopup list = GameHost.Make("WorkshopItemPopup", panel, ui: true).AddComponent<WorkshopItemPopup>();
@@ -428,6 +400,7 @@ namespace SiegeCastles.Host
         }
 
         // ------------------------------------------------------------------ helpers
+
 
         /// <summary>A button whose image is its target graphic (the inventory tints its tabs).</summary>
         private static Button TabButton(string name, Transform parent, UnityEngine.Events.UnityAction onClick)
