@@ -301,13 +301,16 @@ namespace SiegeCastles.Tests
             Assert.Equal(GenericManager<ProductManager>.Instance.HasUnseenSoftCurrencyOffer(), canvas.StoreButtonNotificationIcon.activeSelf);
             Assert.Equal("1/1", Workers);
 
-            // The Workshop's button shows once the Workshop is built, and opens it.
+            // The Workshop's button shows once the Workshop is built, and opens it; it closes again.
             Assert.Null(GameObject.Find("WorkshopButtonPressed"));
             BuildingController workshop = KingdomStateManager.Instance.KingdomController.GetBuilding(BuildingType.Workshop);
             workshop.BuildingData.Tier = 1;
             workshop.UpdateBuildingView();
             Tap("WorkshopButtonPressed");
-            Assert.NotNull(GameObject.Find("KingdomCanvas/Workshop"));
+            GameObject workshopView = Object.FindObjectsOfType<Workshop>(true).Single().gameObject;
+            Assert.True(workshopView.activeInHierarchy);
+            Tap("CloseWorkshop");
+            Assert.False(workshopView.activeInHierarchy);
         }
 
         [Fact]
