@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using SiegeCastles.Host;
 using TMPro;
 using UnityEngine;
@@ -98,6 +99,11 @@ namespace SiegeCastles.Tests
             Tap("AcceptRewards");
             Assert.False(chest.Opened);
             Assert.True(InventoryCount() + Resource(ResourceType.Gold) + Resource(ResourceType.Scrap) > inventoryAndResources);
+            // The chest's analytics event (a PlayFab player event) tells the free pick, the ad and the gems apart.
+            JToken chestEvent = JObject.Parse(File.ReadAllText(PlayFab.PlayFabStandInServer.StateFilePath)).SelectTokens("Accounts.*.Events[*]")
+                .Concat(Saves.CurrentBehaviourData.UnsentEvents.Select(JToken.FromObject)).Last(e => (string)e["EventName"] == "chest");
+            Assert.Equal(new[] { ChestRewardClaimType.Free, ChestRewardClaimType.Ad, ChestRewardClaimType.HardCurrency },
+                chestEvent["Body"]["ChestRewards"].Select(r => (ChestRewardClaimType)(int)r["ClaimType"]));
 
             // The next chest (the last 50 points) is rerolled up to the title data's count (2), then no more.
             Engine.Run(120);

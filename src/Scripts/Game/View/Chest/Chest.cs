@@ -126,7 +126,7 @@ namespace SiegeCastles
 					PopupManager.Instance.PaymentConfirmationPopup,
 					PopupManager.Instance.ErrorMessagePopup,
 					ResourceManager.Instance.HardCurrencyCostForChestRewardUnlock(itemReward),
-					() => SelectSlot(slot),
+					() => { ChestData.Rewards[slot.SlotIndex].HCReward = true; SelectSlot(slot); },
 					_ => { },
 					buttonKey,
 					itemReward.GetNameKey());
