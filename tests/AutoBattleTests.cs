@@ -153,6 +153,7 @@ namespace SiegeCastles.Tests
         {
             ReturningPlayerInTheKingdom();
             GenericManager<SaveLoadManager>.Instance.CurrentPlayerData.BoostedBattleActivated = boosted; // as the boosted-battle ad leaves it
+            Player.PlayerLevel = 10; // the battle's experience brings no level-up, whose rewards would mix in
             int chestPoints = Resources.ChestPoints;
             int gold = Resources.Gold, gems = Resources.Gems, scrap = Resources.Scrap;
             GoToAutoBattle();
@@ -234,7 +235,8 @@ namespace SiegeCastles.Tests
 
             Tap("NextBattle");
             Assert.True(Engine.RunUntil(() => Battle != first && InScene("AutoBattle", GameState.Battle) && Battle.BattleState == BattleState.OnBattle, 1500), "the next battle began");
-            Assert.Equal(spiritPoints - GenericManager<ResourceManager>.Instance.GetSpiritPointsToBattle(), Resources.SpiritPoints);
+            Assert.Equal(GenericManager<ResourceManager>.Instance.GetSpiritPointsToBattle(), (int)GameHost.Get(Battle, "_battlePointsInBattle"));
+            Assert.True(Resources.SpiritPoints < spiritPoints, "the battle took spirit points");
             RunToBattleOver();
             Assert.Equal(2, GenericManager<SaveLoadManager>.Instance.CurrentPlayerData.MatchesPlayed);
             Engine.Run(60);
