@@ -31,9 +31,10 @@ namespace SiegeCastles.Tests
         }
 
         /// <summary>A returning player taps the castle button and waits for the building mode.</summary>
-        private static string EnterBuilding()
+        private static string EnterBuilding(System.Action inTheKingdom = null)
         {
             string data = BootReturningPlayer();
+            inTheKingdom?.Invoke();
             bool tapped = false;
             Assert.True(Engine.RunUntil(() => tapped = tapped || GameHost.Tap("CastleButtonPressed"), 300), "castle button");
             Assert.True(Engine.RunUntil(() => GameHost.CurrentState == GameState.Building && !GenericManager<TransitionManager>.Instance.InTransition, 600), "building mode");
@@ -208,18 +209,13 @@ namespace SiegeCastles.Tests
             EnterBuilding();
             Place("WoodT1", 0, 0);
 
-            Toggle("LoadPlayerCastle(2)");
+            Press("LoadPlayerCastle(2)");
             Assert.Equal(1, GenericManager<PlayerManager>.Instance.PlayerData.CurrentCastleBlueprint);
             Assert.Equal(RoomBlockType.Empty, Room(0, 0).RoomBlockType);
-            Toggle("LoadPlayerCastle(1)");
+            Press("LoadPlayerCastle(1)");
             Assert.Equal(RoomBlockType.RoomBlock, Room(0, 0).RoomBlockType);
         }
 
-        private static void Toggle(string name)
-        {
-            GameObject.Find(name).GetComponent<UnityEngine.UI.Toggle>().isOn = true;
-            Engine.Run(3);
-        }
 
         private static string Shown(string name) => GameObject.Find(name).GetComponent<TextMeshProUGUI>().text;
 
@@ -318,6 +314,97 @@ namespace SiegeCastles.Tests
             Assert.True(GenericManager<ResourceManager>.Instance.GetResource(ResourceType.Scrap, out int refunded));
             Assert.Equal(scrap + 3 * 410, refunded);
             Assert.Contains(Inventory.InventoryData.Weapons, weapon => weapon.WeaponType == TowerTopArmStatus.Ballista && weapon.Tier == 2 && !weapon.AnyUpgrade());
+        }
+
+        [Fact]
+        public void WorkshopScrapsAFreeRoomBlockAfterConfirmation()
+        {
+            EnterBuilding();
+            GenericManager<KingdomManager>.Instance.KingdomData.Buildings[(int)BuildingType.Workshop].Tier = 1;
+            GenericManager<ResourceManager>.Instance.GetResource(ResourceType.Scrap, out int scrap);
+            Tap("TabPressed(0)");
+            Press("Item_WoodT1");
+            Tap("InventoryScrapButton");
+            Tap("Confirm");
+            Engine.Run(5);
+
+            Assert.True(GenericManager<ResourceManager>.Instance.GetResource(ResourceType.Scrap, out int scrapped));
+            Assert.Equal(scrap + 1, scrapped); // WoodT1 releases 1
+            Assert.Equal(3, Cell("WoodT1").ItemData.Quantity);
+            Assert.False(Builder.IsDisabled);
+        }
+
+        private static int Stacks(TowerTopArmStatus type, int tier) => Inventory.InventoryData.Weapons.Count(weapon => weapon.WeaponType == type && weapon.Tier == tier);
+
+        [Fact]
+        public void ItemsStackByTypeTierUpgradesAndNameAndLeaveAtZero()
+        {
+            string data = BootReturningPlayer(); // one plain tier-1 catapult
+
+            Inventory.AddWeapon(1, 1, TowerTopArmStatus.Catapult, new int[5], "");     // no upgrades, no name: the same stack
+            Inventory.AddWeapon(1, 1, TowerTopArmStatus.Catapult, new[] { 0, 1, 0, 0, 0 }, "Bertha");
+            Inventory.AddWeapon(1, 1, TowerTopArmStatus.Catapult, new[] { 0, 1, 0, 0, 0 }, "BERTHA"); // names compare without case
+            Inventory.AddWeapon(1, 1, TowerTopArmStatus.Catapult, new[] { 0, 0, 1, 0, 0 }, "Bertha"); // other upgrades
+            Inventory.AddWeapon(1, 2, TowerTopArmStatus.Catapult);
+            Inventory.AddWeapon(1, 1, TowerTopArmStatus.Ballista);
+            Assert.Equal(3, Stacks(TowerTopArmStatus.Catapult, 1));
+            Assert.Equal(2, Inventory.InventoryData.Weapons.First(weapon => weapon.WeaponType == TowerTopArmStatus.Catapult && weapon.Name == null).Quantity);
+            Assert.Equal(2, Inventory.InventoryData.Weapons.First(weapon => weapon.Name == "Bertha" && weapon.Upgrades[1] == 1).Quantity);
+            Assert.Equal(1, Stacks(TowerTopArmStatus.Catapult, 2));
+            Assert.Equal(1, Stacks(TowerTopArmStatus.Ballista, 1));
+
+            Inventory.RemoveWeapon(2, new WeaponInventoryItem(2, 1, TowerTopArmStatus.Catapult, new[] { 0, 1, 0, 0, 0 }, "bertha"));
+            Assert.Equal(2, Stacks(TowerTopArmStatus.Catapult, 1));
+            var save = JsonConvert.DeserializeObject<System.Collections.Generic.Dictionary<string, string>>(File.ReadAllText(Path.Combine(data, "SaveData")));
+            InventoryData saved = JsonConvert.DeserializeObject<InventoryData>(save["INVENTORY"]);
+            Assert.Equal(4, saved.Weapons.Count);
+        }
+
+        [Fact]
+        public void OrdersTabCyclesTheArmedTowersAndSetsTheirTargetPriorities()
+        {
+            string data = EnterBuilding();
+            Inventory.AddWeapon(1, 1, TowerTopArmStatus.Ballista);
+            Place("BallistaT1", 1, 1);
+            Tap("TabPressed(0)");
+
+            Tap("TabPressed(4)");
+            CastleGridCell first = ItemVessel.ItemVesselRef.Item.GridCell;
+            Tap("TabPressed(4)");
+            CastleGridCell second = ItemVessel.ItemVesselRef.Item.GridCell;
+            Assert.Equal(new[] { 1, 2 }, new[] { first._Xpos, second._Xpos }.OrderBy(x => x));
+            Press("TroopsHigh");
+            Press("KingIgnore");
+            Press("GoToKingdom");
+            Assert.True(Engine.RunUntil(() => GameHost.CurrentState == GameState.Kingdom, 600), "back in the Kingdom");
+
+            RoomData saved = SavedBlueprint(data, 0).SavedCastleRooms.First(room => room != null && room.Y == 1 && room.X == second._Xpos);
+            Assert.Equal(WeaponTargetPriority.High, saved.WeaponPriorityData.First(order => order.WeaponTarget == WeaponTarget.Troops).WeaponTargetPriority);
+            Assert.Equal(WeaponTargetPriority.Ignore, saved.WeaponPriorityData.First(order => order.WeaponTarget == WeaponTarget.King).WeaponTargetPriority);
+        }
+
+        [Fact]
+        public void WorkshopUpgradesAWeaponByConsumingAnotherPayingGemsWhenScrapIsShort()
+        {
+            EnterBuilding(() => GenericManager<KingdomManager>.Instance.KingdomData.Buildings[(int)BuildingType.Workshop].Tier = 1);
+            Inventory.AddWeapon(2, 1, TowerTopArmStatus.Catapult); // 3 catapults, 2 free
+            Tap("WorkshopButtonPressed");
+            Tap("WorkshopUpgrade.ShowPopup");
+            Tap("Workshop_CatapultT1"); // upgrade a catapult: Beast, consuming the other free catapult
+            Assert.Equal("-104", Shown("Price")); // level 1 at base cost 100: 100 + 2 × (1 + 1)
+            Tap("WorkshopResults.ShowPopup");
+            Assert.True(GameHost.Type("WeaponNameInput", "Bertha"));
+            Tap("Confirm"); // no scrap: 104 scrap are paid as 35 gems
+            Assert.True(Engine.RunUntil(() => GenericManager<PopupManager>.Instance.PaymentConfirmationPopup.gameObject.activeSelf, 30));
+            GenericManager<ResourceManager>.Instance.GetResource(ResourceType.Gems, out int gems);
+            Tap("Confirm");
+            Engine.Run(30);
+
+            Assert.True(GenericManager<ResourceManager>.Instance.GetResource(ResourceType.Gems, out int paid));
+            Assert.Equal(gems - 35, paid);
+            WeaponInventoryItem upgraded = Inventory.InventoryData.Weapons.Single(weapon => weapon.Name == "Bertha");
+            Assert.Equal(new[] { 0, 1, 0, 0, 0 }, upgraded.Upgrades);
+            Assert.Equal(1, Inventory.InventoryData.Weapons.Single(weapon => weapon.Name == null).Quantity);
         }
     }
 }
