@@ -2,7 +2,7 @@
 // through the PlayFab CloudScript function "MatchMakingCall". It keeps the posted castles, players,
 // match results, player timers, AFK rewards and leaderboard standing in the PlayFab stand-in's state
 // file and answers {status_code, message, data} with data the JSON text the game's DTOs read. A fresh server
-// holds the castles of a few other players (Data/MatchmakingPlayers.json).
+// holds the castles of a few other players (Data/MatchmakingPlayers.json) from its first opponents request.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -106,24 +106,22 @@ namespace PlayFab
             ("player", new[] { "GET" }, GetPlayer),
         };
 
-        private static MatchmakingState State
+        private static MatchmakingState State => PlayFabStandInServer.State.Matchmaking;
+
+        /// <summary>A fresh server already holds the castles a few other players posted (seeded at its first opponents request).</summary>
+        private static void SeedPlayers()
         {
-            get
+            if (State.Seeded)
             {
-                var state = PlayFabStandInServer.State.Matchmaking;
-                if (!state.Seeded)
-                {
-                    // A fresh server already holds the castles a few other players posted.
-                    state.Seeded = true;
-                    foreach (var seeded in PlayFabStandInServer.Seed.MatchmakingPlayers)
-                    {
-                        var player = JsonConvert.DeserializeObject<MatchmakingPlayer>(JsonConvert.SerializeObject(seeded));
-                        player.PlayerId = state.NextPlayerId++;
-                        player.CastleUpdated = DateTime.UtcNow;
-                        state.Players[player.PlayerIdentifier] = player;
-                    }
-                }
-                return state;
+                return;
+            }
+            State.Seeded = true;
+            foreach (var seeded in PlayFabStandInServer.Seed.MatchmakingPlayers)
+            {
+                var player = JsonConvert.DeserializeObject<MatchmakingPlayer>(JsonConvert.SerializeObject(seeded));
+                player.PlayerId = State.NextPlayerId++;
+                player.CastleUpdated = DateTime.UtcNow;
+                State.Players[player.PlayerIdentifier] = player;
             }
         }
 
@@ -289,6 +287,7 @@ namespace PlayFab
         /// <summary>CastleOpponentsURL, POST PlayerCastleDTO → MatchmakingResponseDTO {opponents[{Castle, Player}]}; empty when no other castle is held.</summary>
         private static MatchmakingResponse GetOpponents(MatchmakingPlayer caller, string method, JObject body)
         {
+            SeedPlayers();
             var powerScore = (int?)body["castle"]?["power_score"] ?? 0;
             if (powerScore <= 0)
             {
