@@ -14,6 +14,7 @@ namespace SiegeCastles.Host
             Engine.RegisterScene("Tutorial", BuildTutorial);
             Engine.RegisterScene("Kingdom", BuildKingdom);
             Engine.RegisterScene("AutoBattle", BuildAutoBattle);
+            RegisterOtherBattles();
         }
 
         /// <summary>A text on a new UI object.</summary>

@@ -1,0 +1,46 @@
+using TMPro;
+using UnityEngine;
+using UnityEngine.StandIn;
+
+namespace SiegeCastles.Host
+{
+    /// <summary>
+    /// The other battle scenes on the shared battle parts (<see cref="BuildBattleScene"/>): "PvEBattle" (the Kingdom's quest
+    /// battle), "GauntletBattle", "Battle" (the manual battle, castle A played by the HumanPlayerAgent) and "DebugBattleNewAI".
+    /// </summary>
+    public static partial class Scenes
+    {
+        public static void RegisterOtherBattles()
+        {
+            Engine.RegisterScene("PvEBattle", BuildPvEBattle);
+        }
+
+        /// <summary>The human player agent the battle managers read (BattleManagerBase._humanPlayerAgent).</summary>
+        private static HumanPlayerAgent HumanPlayerAgent(BattleManagerBase manager)
+        {
+            HumanPlayerAgent human = GameHost.Make("HumanPlayerAgent").AddComponent<HumanPlayerAgent>();
+            GameHost.Set(manager, "_humanPlayerAgent", human);
+            return human;
+        }
+
+        /// <summary>
+        /// The "PvEBattle" scene (the quest detail panel's GoToPvEBattle): the PvEBattleManager with both AI profiles and its
+        /// end canvas text, and the ToNextBattleButton (MoveToNextBattle) with its text.
+        /// </summary>
+        private static void BuildPvEBattle()
+        {
+            GameObject root = GameHost.Make("PvEBattleManager");
+            root.SetActive(false);
+            PvEBattleManager manager = root.AddComponent<PvEBattleManager>();
+            BattleSceneParts parts = BuildBattleScene(manager);
+            HumanPlayerAgent(manager);
+            GameHost.Set(manager, "_playerAIProfile", GameHost.Assets.Get<AiAgentProfile>("AiProfile_Player"));
+            GameHost.Set(manager, "_enemyAIProfile", GameHost.Assets.Get<AiAgentProfile>("AiProfile_Tier1"));
+            GameHost.Set(manager, "BattleEndText", Text("BattleEndText", parts.EndCanvas.transform));
+            GameObject next = GameHost.MakeButton("MoveToNextBattle", parts.EndCanvas.transform, manager.MoveToNextBattle).gameObject;
+            GameHost.Set(manager, "ToNextBattleButton", next);
+            GameHost.Set(manager, "ToNextBattleButtonText", Text("ToNextBattleButtonText", next.transform));
+            root.SetActive(true);
+        }
+    }
+}
