@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -9,6 +10,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityUtilities;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace SiegeCastles.Tests
 {
@@ -27,12 +29,19 @@ namespace SiegeCastles.Tests
         private static PlayerResourceData Resources => GenericManager<PlayerManager>.Instance.PlayerResourceData;
 
         /// <summary>A returning player (first-time experience ended, saved) boots again in the folder and reaches the Kingdom.</summary>
-        private static string ReturningPlayerInTheKingdom()
+        private static string ReturningPlayerInTheKingdom(Action<JObject> whileAway = null)
         {
             string data = NewDataFolder();
             BootTests.BootNewPlayerToTutorial(data);
             GenericManager<TutorialManager>.Instance.EndFirstTimeExperience();
             Engine.SetApplicationFocus(false);
+            if (whileAway != null)
+            {
+                // What the matchmaking server came to hold while the player was away.
+                JObject state = JObject.Parse(File.ReadAllText(PlayFabStandInServer.StateFilePath));
+                whileAway((JObject)state["Matchmaking"]);
+                File.WriteAllText(PlayFabStandInServer.StateFilePath, state.ToString());
+            }
             GameHost.Boot(data);
             Assert.True(Engine.RunUntil(() => InScene("Kingdom", GameState.Kingdom), 3000), "reached the Kingdom");
             return data;
@@ -169,6 +178,164 @@ namespace SiegeCastles.Tests
             float share = expected == BattleResultState.Victory ? 1f : expected == BattleResultState.Draw ? 0.1f : 0.05f;
             Assert.InRange(gained, victory * share - 1f, victory * share + 1f);
             Assert.Equal(expected == BattleResultState.Victory ? 3 : 0, Player.WinStreak);
+        }
+    
+        [Fact]
+        public void RematchForGemsReplaysTheSameOpponentAndReportsItsResult()
+        {
+            ReturningPlayerInTheKingdom();
+            GoToAutoBattle();
+            HoldFire();
+            string opponentCastle = JsonOf(Battle.Castles[1]);
+            DestroyThrone(Battle.Castles[0]);
+            RunToBattleOver();
+            Assert.Equal(BattleResultState.Defeat, Battle.BattleResultState);
+            int gems = Resources.Gems;
+            int chestPoints = Resources.ChestPoints;
+
+            Tap("RematchBattle");
+            Tap("Confirm");
+            Assert.True(Engine.RunUntil(() => Battle.BattleState == BattleState.OnBattle, 1500), "the rematch began");
+
+            Assert.Equal(gems - 3, Resources.Gems);
+            Assert.Equal(chestPoints - GenericManager<ResourceManager>.Instance.ChestPointsGainedFromBattle(BattleResultState.Defeat, 6), Resources.ChestPoints);
+            Assert.Equal(opponentCastle, JsonOf(Battle.Castles[1]));
+            Assert.False(Battle.Castles[0].ThroneRoom.Destroyed);
+            Assert.Equal(Battle.Castles[0].Rooms.Count, GenericManager<SaveLoadManager>.Instance.CurrentPlayerCastles.PlayerCastlesData[0].SavedCastleRooms.Length);
+            RunToBattleOver();
+            Engine.Run(60);
+            JArray matches = ReportedMatches();
+            Assert.Equal(2, matches.Count);
+            Assert.Equal((int)Battle.BattleResultState, (int)matches[1]["Result"]);
+        }
+
+        private static string JsonOf(Castle castle) =>
+            string.Join(";", castle.Rooms.Where(room => room != null).Select(room => $"{room.RoomData.Y},{room.RoomData.X},{room.RoomData.RoomBlockType},{room.RoomData.ArmStatus}").OrderBy(room => room));
+
+        [Fact]
+        public void NextBattleLoadsANewAutoBattleThatTakesSpiritPointsAndFightsToAResult()
+        {
+            ReturningPlayerInTheKingdom();
+            GoToAutoBattle();
+            RunToBattleOver();
+            AutoBattleManager first = Battle;
+            int spiritPoints = Resources.SpiritPoints;
+
+            Tap("NextBattle");
+            Assert.True(Engine.RunUntil(() => Battle != first && InScene("AutoBattle", GameState.Battle) && Battle.BattleState == BattleState.OnBattle, 1500), "the next battle began");
+            Assert.Equal(spiritPoints - GenericManager<ResourceManager>.Instance.GetSpiritPointsToBattle(), Resources.SpiritPoints);
+            RunToBattleOver();
+            Assert.Equal(2, GenericManager<SaveLoadManager>.Instance.CurrentPlayerData.MatchesPlayed);
+            Engine.Run(60);
+            Assert.Equal(2, ReportedMatches().Count(match => (int)match["Result"] != 0));
+        }
+    
+        private static MatchmakingOpponent Opponent => (MatchmakingOpponent)GameHost.Get(Battle, "_opponent");
+
+        private static JObject MatchmakingState() => (JObject)JObject.Parse(File.ReadAllText(PlayFabStandInServer.StateFilePath))["Matchmaking"];
+
+        /// <summary>
+        /// The opponent is the castle on the server closest to the win-streak-adjusted power score (the first castle's 50 at a
+        /// streak of 8 looks for 60: "Edda of the Vale", 70, rather than "Tomas the Elder", 40); the match is reported against
+        /// that player, whose castle earns an AFK win when the attacker loses. With no castles on the server the opponent is a
+        /// bot: the shipped castle closest to the score (at a streak of 0, 40: Castle_Bot_tier1_A) with a generated name.
+        /// </summary>
+        [Fact]
+        public void MatchmakingChoosesTheClosestServerCastleElseABot()
+        {
+            string data = ReturningPlayerInTheKingdom();
+            Player.WinStreak = 8;
+            GoToAutoBattle();
+            Assert.Equal("Edda of the Vale", Opponent.OpponentName);
+            Assert.Equal(BattleOpponentType.PvP, Opponent.OpponentType);
+            Assert.Equal(70, Battle.Castles[1].GetPowerScore());
+            HoldFire();
+            DestroyThrone(Battle.Castles[0]);
+            RunToBattleOver();
+            Engine.Run(60);
+            JObject server = MatchmakingState();
+            JObject edda = (JObject)server["Players"]["SEEDED0000000002"];
+            Assert.Equal((int)edda["PlayerId"], (int)server["Matches"].Single()["OpponentId"]);
+            Assert.Equal((int)BattleResultState.Defeat, (int)server["Matches"].Single()["Result"]);
+            Assert.Equal(1, (int)edda["UnclaimedAfkWins"]);
+
+            // A server that holds no other castles: a bot.
+            Engine.SetApplicationFocus(false);
+            foreach (JProperty player in ((JObject)server["Players"]).Properties().Where(player => player.Name.StartsWith("SEEDED")).ToList())
+            {
+                player.Remove();
+            }
+            JObject state = JObject.Parse(File.ReadAllText(PlayFabStandInServer.StateFilePath));
+            state["Matchmaking"] = server;
+            File.WriteAllText(PlayFabStandInServer.StateFilePath, state.ToString());
+            GameHost.Boot(data);
+            Assert.True(Engine.RunUntil(() => InScene("Kingdom", GameState.Kingdom), 3000), "reached the Kingdom");
+            GoToAutoBattle();
+            Assert.Equal(BattleOpponentType.Bot, Opponent.OpponentType);
+            Assert.Equal("Castle_Bot_tier1_A", Opponent.OpponentIdentifier);
+            Assert.Equal(GameHost.Assets.Get<TextAsset>("Castle_Bot_tier1_A").text, Opponent.RawCastleData);
+            Assert.Equal(2, Opponent.OpponentName.Split(' ').Length);
+            Assert.Equal(0, (int)MatchmakingState()["Matches"].Last()["OpponentId"]);
+        }
+    
+        /// <summary>
+        /// Two defences of the player's castle won while away: the Kingdom shows the AFK reward popup; Accept claims them on
+        /// the server and gives log10(2^10 + 100) × (Town tier, at least 1) = 3 gold; the double-reward ad doubles the gold
+        /// and adds a gem per win (at most 3).
+        /// </summary>
+        [Theory]
+        [InlineData("Accept", 3, 0)]
+        [InlineData("PlayAdOnDoubleAFKReward", 6, 2)]
+        public void AfkWinsAreClaimedFromThePopupForGold(string button, int gold, int gems)
+        {
+            ReturningPlayerInTheKingdom(server =>
+            {
+                foreach (JObject player in ((JObject)server["Players"]).Properties().Select(player => player.Value).Where(player => !((string)player["PlayerIdentifier"]).StartsWith("SEEDED")))
+                {
+                    player["UnclaimedAfkWins"] = 2;
+                }
+            });
+            int goldBefore = Resources.Gold;
+            int gemsBefore = Resources.Gems;
+            AFKMatchRewardPopup popup = GenericManager<PopupManager>.Instance.AFKMatchRewardPopup;
+            Assert.True(Engine.RunUntil(() => popup.gameObject.activeInHierarchy, 600), "the AFK reward popup is shown");
+
+            Tap(button);
+            Assert.True(Engine.RunUntil(() => !popup.gameObject.activeInHierarchy, 300), "the popup closed");
+
+            Assert.Equal(goldBefore + gold, Resources.Gold);
+            Assert.Equal(gemsBefore + gems, Resources.Gems);
+            Engine.Run(30);
+            Assert.Equal(0, (int)MatchmakingState()["Players"][GenericManager<PlayFabManager>.Instance.PlayFabId]["UnclaimedAfkWins"]);
+        }
+    
+        /// <summary>
+        /// A castle out of weapons sends its garrison's footmen at once: they walk to the enemy throne room and besiege it
+        /// (2.5 HP a second each, growing 1% a second) until it falls, and the castle whose troops took it wins.
+        /// </summary>
+        [Fact]
+        public void GarrisonTroopsWalkToTheEnemyThroneAndBesiegeItToVictory()
+        {
+            ReturningPlayerInTheKingdom();
+            RoomData garrisonRoom = GenericManager<SaveLoadManager>.Instance.CurrentPlayerCastles.PlayerCastlesData[0].SavedCastleRooms.Single(room => room != null && room.Y == 0 && room.X == 1);
+            garrisonRoom.RoomInterior = RoomInterior.Footmen;
+            garrisonRoom.InteriorTier = 1;
+            GoToAutoBattle();
+            Object.FindObjectsOfType<AIPlayerAgentBeta>().Single(agent => agent.Castle == Battle.Castles[1]).Active = false;
+            Castle player = Battle.Castles[0], opponent = Battle.Castles[1];
+            CastleRoomBase throne = opponent.Rooms.Single(room => room.RoomData.RoomInterior == RoomInterior.KingsRoom);
+            DestroyWeapons(player);
+
+            bool besieged = false;
+            Assert.True(Engine.RunUntil(() =>
+            {
+                besieged |= player.AttackingTrooper.Any(troop => troop != null && troop.UnitState == UnitState.SiegeFight) && throne.RoomHP < 100f;
+                return Battle.BattleState == BattleState.BattleOver;
+            }, 9000), "the battle ended");
+
+            Assert.True(besieged, "troops besieged the throne");
+            Assert.True(opponent.ThroneRoom.Destroyed);
+            Assert.Equal(BattleResultState.Victory, Battle.BattleResultState);
         }
     }
 }
