@@ -132,5 +132,96 @@ namespace SiegeCastles.Tests
             Assert.Equal(gold, goldAfter);
             Assert.Equal(0, Quests.GetQuestProgressionOrDefault(QuestIdentifier.StarCallerUnlock).CurrentStageIndex);
         }
+
+        private static int Resource(ResourceType type)
+        {
+            GenericManager<ResourceManager>.Instance.GetResource(type, out int amount);
+            return amount;
+        }
+
+        /// <summary>The gauntlet popup's start (rewarded: Play; else Practice): StartGauntletChallenge and GoToGauntletBattle; runs until the fight is on.</summary>
+        private static GauntletBattleManager GoToGauntletBattle(bool rewarded)
+        {
+            GenericManager<PlayerManager>.Instance.StartGauntletChallenge(rewarded);
+            KingdomStateManager.Instance.GoToGauntletBattle();
+            Assert.True(Engine.RunUntil(() => InScene("GauntletBattle", GameState.Battle) && BattleManagerBase.Instance.BattleState == BattleState.OnBattle, 1500), "the fight began");
+            HoldFire();
+            return (GauntletBattleManager)BattleManagerBase.Instance;
+        }
+
+        /// <summary>The opponent's throne falls: the round is won; returns the round-won text.</summary>
+        private static string WinRound(GauntletBattleManager battle)
+        {
+            DestroyThrone(battle.Castles[1]);
+            var roundWon = (GameObject)GameHost.Get(battle, "_roundWonCanvas");
+            Assert.True(Engine.RunUntil(() => roundWon.activeSelf, 300), "the round is won");
+            return GameObject.Find("CastlesDefeated").GetComponent<TextMeshProUGUI>().text;
+        }
+
+        /// <summary>
+        /// A rewarded gauntlet: each won round pays its castle's reward (50 gold, 5 gems, 10 scrap) and shows the rounds won;
+        /// the next castle comes 3 s later; after the last, the end canvas with the rewards earned.
+        /// </summary>
+        [Fact]
+        public void GauntletRoundsPayTheirRewardsAndTheEndCanvasFollowsTheLastCastle()
+        {
+            ReturningPlayerInTheKingdom();
+            int gold = Resource(ResourceType.Gold), gems = Resource(ResourceType.Gems), scrap = Resource(ResourceType.Scrap);
+            GauntletBattleManager battle = GoToGauntletBattle(rewarded: true);
+            GauntletConfiguration configuration = GameHost.Assets.Get<GauntletConfiguration>("GauntletConfiguration");
+
+            Assert.EndsWith("1\n+50  <sprite=30>", WinRound(battle));
+            Assert.Equal(gold + 50, Resource(ResourceType.Gold));
+            Castle first = battle.Castles[1];
+            Engine.Run(75); // 2.5 s: still the first castle
+            Assert.Same(first, battle.Castles[1]);
+            Assert.True(Engine.RunUntil(() => battle.Castles[1] != first, 30), "the next castle came after 3 s");
+            Assert.Equal(GenericManager<CastleSaveLoader>.Instance.GetPowerScore(configuration.GetGauntletCastle(1)), battle.Castles[1].GetPowerScore());
+            Assert.True(Engine.RunUntil(() => !((GameObject)GameHost.Get(battle, "_roundWonCanvas")).activeSelf, 300));
+            HoldFire();
+
+            Assert.EndsWith("2\n+5  <sprite=31>", WinRound(battle));
+            Assert.True(Engine.RunUntil(() => Resource(ResourceType.Gems) == gems + 5, 90), "the gems reached the player (through the server)");
+            Castle second = battle.Castles[1];
+            Assert.True(Engine.RunUntil(() => battle.Castles[1] != second, 300), "the last castle came");
+            Assert.True(Engine.RunUntil(() => !((GameObject)GameHost.Get(battle, "_roundWonCanvas")).activeSelf, 300));
+            HoldFire();
+            WinRound(battle);
+            Assert.Equal(scrap + 10, Resource(ResourceType.Scrap));
+            Assert.True(Engine.RunUntil(() => GameObject.Find("BattleEndCanvas") != null, 300), "the end canvas after the last castle");
+        }
+
+        /// <summary>
+        /// A practice gauntlet (not rewarded) pays nothing for a won round; a lost round ends the run with the end canvas; the
+        /// continue button's rewarded ad (RewardedAdContinue) rebuilds the player's castle and replays the castle that won.
+        /// </summary>
+        [Fact]
+        public void GauntletLostRoundEndsTheRunAndTheAdContinueReplaysTheCurrentCastle()
+        {
+            ReturningPlayerInTheKingdom();
+            int gold = Resource(ResourceType.Gold);
+            GauntletBattleManager battle = GoToGauntletBattle(rewarded: false);
+            Assert.EndsWith("Rounds Won 1", WinRound(battle));
+            Assert.Equal(gold, Resource(ResourceType.Gold));
+            Castle first = battle.Castles[1];
+            Assert.True(Engine.RunUntil(() => battle.Castles[1] != first && battle.BattleState == BattleState.OnBattle && !((GameObject)GameHost.Get(battle, "_roundWonCanvas")).activeSelf, 300), "the second castle");
+            HoldFire();
+
+            Castle player = battle.Castles[0], second = battle.Castles[1];
+            DestroyThrone(player);
+            Assert.True(Engine.RunUntil(() => battle.BattleState == BattleState.BattleOverExit, 300), "the round is lost");
+            Assert.Equal(BattleResultState.Defeat, battle.BattleResultState);
+            Assert.True(GameObject.Find("BattleEndCanvas") != null, "the end canvas");
+            Assert.EndsWith("Rounds Won 1", battle._winStreakText.text);
+
+            bool tapped = false;
+            Assert.True(Engine.RunUntil(() => tapped = tapped || GameHost.Tap("OnButtonClicked_PlayAdOnGauntletContinue"), 30), "continue tapped");
+            Assert.True(Engine.RunUntil(() => battle.Castles[0] != player && battle.BattleState == BattleState.OnBattle, 600), "the round is replayed");
+            Assert.True(GameObject.Find("BattleEndCanvas") == null, "the end canvas is gone");
+            Assert.NotSame(second, battle.Castles[1]);
+            Assert.Equal(second.GetPowerScore(), battle.Castles[1].GetPowerScore());
+            HoldFire();
+            Assert.EndsWith("Rounds Won 2", WinRound(battle));
+        }
     }
 }

@@ -13,6 +13,7 @@ namespace SiegeCastles.Host
         public static void RegisterOtherBattles()
         {
             Engine.RegisterScene("PvEBattle", BuildPvEBattle);
+            Engine.RegisterScene("GauntletBattle", BuildGauntletBattle);
         }
 
         /// <summary>The human player agent the battle managers read (BattleManagerBase._humanPlayerAgent).</summary>
@@ -40,6 +41,36 @@ namespace SiegeCastles.Host
             GameObject next = GameHost.MakeButton("MoveToNextBattle", parts.EndCanvas.transform, manager.MoveToNextBattle).gameObject;
             GameHost.Set(manager, "ToNextBattleButton", next);
             GameHost.Set(manager, "ToNextBattleButtonText", Text("ToNextBattleButtonText", next.transform));
+            root.SetActive(true);
+        }
+
+        /// <summary>
+        /// The "GauntletBattle" scene (the gauntlet popup's GoToGauntletBattle): the GauntletBattleManager with both AI profiles,
+        /// the GauntletConfiguration, the round-won canvas with its castles-defeated text, the castle destruction particles, and
+        /// on the battle end canvas the continue button that plays a rewarded ad (PlayAdOnGauntletContinue).
+        /// </summary>
+        private static void BuildGauntletBattle()
+        {
+            GameObject root = GameHost.Make("GauntletBattleManager");
+            root.SetActive(false);
+            GauntletBattleManager manager = root.AddComponent<GauntletBattleManager>();
+            BattleSceneParts parts = BuildBattleScene(manager);
+            HumanPlayerAgent(manager);
+            GameHost.Set(manager, "_playerAIProfile", GameHost.Assets.Get<AiAgentProfile>("AiProfile_Player"));
+            GameHost.Set(manager, "_enemyAIProfile", GameHost.Assets.Get<AiAgentProfile>("AiProfile_Tier1"));
+            GameHost.Set(manager, "_gauntletConfig", GameHost.Assets.Get<GauntletConfiguration>("GauntletConfiguration"));
+            GameObject roundWon = UiRoot("RoundWonCanvas").gameObject;
+            roundWon.SetActive(false);
+            GameHost.Set(manager, "_roundWonCanvas", roundWon);
+            GameHost.Set(manager, "_castlesDefeated", Text("CastlesDefeated", roundWon.transform));
+            GameHost.Set(manager, "_castleDestructionParticles", GameHost.Make("CastleDestructionParticles").AddComponent<ParticleSystem>());
+
+            GameObject continueObject = GameHost.Make("PlayAdOnGauntletContinue", parts.EndCanvas.transform, ui: true);
+            PlayAdOnGauntletContinue playAd = continueObject.AddComponent<PlayAdOnGauntletContinue>();
+            GameHost.Set(playAd, "_rewardedAdSource", RewardedAdSource.GauntletContinue);
+            GameHost.Set(playAd, "_battleManager", manager);
+            GameHost.MakeButton("OnButtonClicked_PlayAdOnGauntletContinue", continueObject.transform, playAd.OnButtonClicked);
+            GameHost.Set(manager, "_continueByWatchingAdButton", continueObject);
             root.SetActive(true);
         }
     }
