@@ -223,5 +223,41 @@ namespace SiegeCastles.Tests
             HoldFire();
             Assert.EndsWith("Rounds Won 2", WinRound(battle));
         }
+
+        /// <summary>
+        /// The manual battle from the Kingdom's GoToBattle: the opponent is the castle asset closest to the player's power; the
+        /// player drags from the fire button and the catapult throws; the battle ends with a result, its rewards and RestartBattle.
+        /// </summary>
+        [Fact]
+        public void ManualBattleFiresOnTheDragFromTheFireButtonAndEndsWithAResult()
+        {
+            ReturningPlayerInTheKingdom();
+            int chestPoints = Resource(ResourceType.ChestPoints);
+            bool tapped = false;
+            Assert.True(Engine.RunUntil(() => tapped = tapped || GameHost.Tap("GoToBattle"), 300), "GoToBattle tapped");
+            Assert.True(Engine.RunUntil(() => InScene("Battle", GameState.Battle) && BattleManagerBase.Instance.BattleState == BattleState.OnBattle, 1500), "the fight began");
+            BattleManager battle = (BattleManager)BattleManagerBase.Instance;
+            Castle player = battle.Castles[0], opponent = battle.Castles[1];
+            TextAsset expected = GenericManager<CastleSaveLoader>.Instance.GetClosestCastle(player.GetPowerScore());
+            Assert.Equal(GenericManager<CastleSaveLoader>.Instance.GetPowerScore(expected), opponent.GetPowerScore());
+
+            // Press the fire button, drag back and down, release: the catapult throws.
+            Assert.True(Engine.RunUntil(() => player.WeaponInputState == WeaponInputState.Ready, 300), "the catapult is ready");
+            Assert.True(GameHost.Drag("FireButton", "AimLow"));
+            Assert.True(Engine.RunUntil(() => player.FlyingCatapultProjectiles.Count > 0, 60), "the catapult threw");
+            Assert.Equal(WeaponInputState.Idle, player.WeaponInputState);
+
+            // The opponent's throne falls: a victory after the 5 s leniency, with its rewards.
+            HoldFire();
+            DestroyThrone(opponent);
+            Assert.True(Engine.RunUntil(() => battle.BattleState == BattleState.BattleOverExit, 400), "the battle is over");
+            Assert.Equal(BattleResultState.Victory, battle.BattleResultState);
+            Assert.True(Resource(ResourceType.ChestPoints) > chestPoints);
+            Assert.Equal(1, Player.WinStreak);
+
+            tapped = false;
+            Assert.True(Engine.RunUntil(() => tapped = tapped || GameHost.Tap("RestartBattle"), 30), "RestartBattle tapped");
+            Assert.True(Engine.RunUntil(() => BattleManagerBase.Instance != battle && BattleManagerBase.Instance != null && BattleManagerBase.Instance.BattleState == BattleState.OnBattle, 1500), "a new battle began");
+        }
     }
 }

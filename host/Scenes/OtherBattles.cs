@@ -1,6 +1,8 @@
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.StandIn;
+using UnityEngine.UI;
 
 namespace SiegeCastles.Host
 {
@@ -14,6 +16,7 @@ namespace SiegeCastles.Host
         {
             Engine.RegisterScene("PvEBattle", BuildPvEBattle);
             Engine.RegisterScene("GauntletBattle", BuildGauntletBattle);
+            Engine.RegisterScene("Battle", BuildManualBattle);
         }
 
         /// <summary>The human player agent the battle managers read (BattleManagerBase._humanPlayerAgent).</summary>
@@ -71,6 +74,36 @@ namespace SiegeCastles.Host
             GameHost.Set(playAd, "_battleManager", manager);
             GameHost.MakeButton("OnButtonClicked_PlayAdOnGauntletContinue", continueObject.transform, playAd.OnButtonClicked);
             GameHost.Set(manager, "_continueByWatchingAdButton", continueObject);
+            root.SetActive(true);
+        }
+
+        /// <summary>
+        /// The "Battle" scene (the Kingdom's GoToBattle): the manual BattleManager, castle A played by the HumanPlayerAgent. The
+        /// control canvas holds the InputSwitchWeapon button and the fire button, whose pointer-down (InputShootButtonPressed)
+        /// starts the aim from its position (BattleManagerBase.FireButtonTransform); releasing the pointer fires. AimLow, below
+        /// and behind the fire button, is a point to drag to. The end canvas holds RestartBattle.
+        /// </summary>
+        private static void BuildManualBattle()
+        {
+            GameObject root = GameHost.Make("BattleManager");
+            root.SetActive(false);
+            BattleManager manager = root.AddComponent<BattleManager>();
+            BattleSceneParts parts = BuildBattleScene(manager);
+            HumanPlayerAgent human = HumanPlayerAgent(manager);
+            Transform controls = parts.ControlCanvas.transform;
+
+            GameHost.MakeButton("InputSwitchWeapon", controls, human.InputSwitchWeapon);
+            GameObject fire = GameHost.Make("FireButton", controls, ui: true);
+            fire.AddComponent<Image>();
+            fire.transform.position = new Vector3(Screen.width * 0.85f, Screen.height * 0.2f, 0f);
+            var entry = new EventTrigger.Entry { eventID = EventTriggerType.PointerDown };
+            entry.callback.AddListener(_ => human.InputShootButtonPressed());
+            fire.AddComponent<EventTrigger>().triggers.Add(entry);
+            manager.FireButtonTransform = fire.transform;
+            GameObject aim = GameHost.Make("AimLow", controls, ui: true);
+            aim.transform.position = fire.transform.position - new Vector3(Screen.width * 0.15f, Screen.width * 0.1f, 0f);
+
+            GameHost.MakeButton("RestartBattle", parts.EndCanvas.transform, manager.RestartBattle);
             root.SetActive(true);
         }
     }

@@ -54,21 +54,40 @@ namespace SiegeCastles
             SwitchWeapon();
         }
         
+        protected void Update()
+        {
+            if (Castle != null && Castle.WeaponInputState == WeaponInputState.Idle && Castle.CurrentWeapon != null && Castle.CurrentWeapon.ReadyToFire())
+            {
+                Castle.WeaponInputState = WeaponInputState.Ready;
+            }
+        }
+
         public void FireWeaponByTouchRelease()
         {
             if (Castle.CurrentWeapon != null)
             {
+                // The drag from the fire button: a catapult's or trebuchet's arm throws at its own angle, as hard as the drag
+                // is long; a ballista or cannon aims along the drag at full power.
+                Vector2 drag = InputManager.DragDirection();
+                float power = Mathf.Clamp01(drag.magnitude / UnityUtilities.GenericManager<InputManager>.Instance.InputValues.MaxDragDistance);
                 switch (Castle.CurrentWeapon.WeaponType)
                 {
                     case TowerTopArmStatus.Catapult:
                         break;
                     case TowerTopArmStatus.Ballista:
+                        Castle.CurrentWeapon.LaunchAngle.right = drag.normalized;
+                        power = 1f;
                         break;
                     case TowerTopArmStatus.Cannon:
+                        Castle.CurrentWeapon.LaunchAngle.right = drag.normalized;
+                        power = 1f;
                         break;
                     case TowerTopArmStatus.Trebutchet:
                         break;
                 }
+                Castle.WeaponInputState = WeaponInputState.Launch;
+                Castle.CurrentWeapon.Shoot(power);
+                Castle.Launched();
             }
         }
 

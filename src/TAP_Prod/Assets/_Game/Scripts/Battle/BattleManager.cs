@@ -73,6 +73,10 @@ namespace SiegeCastles
             AiAgentProfile botProfile = StateManager.Instance.ConfigurationPreset.BotProfileAssets.GetRandomSpecificTierAI(_castleBTextAsset);
             _aiPlayerAgentB.AssignCastle(castle2, castle1);
             _aiPlayerAgentB.AssignProfile(botProfile);
+            _aiPlayerAgentA.AssignCastle(castle1, castle2);
+            _aiPlayerAgentA.AssignProfile(botProfile);
+            _aiPlayerAgentA.gameObject.SetActive(false);
+            _humanPlayerAgent.AssignCastle(castle1, castle2);
 
             CastleSaveLoader.LoadCastleFromTextAsset(_castleBTextAsset, Castles[1]);
             Castles[1].transform.parent = _rightCastleSpawnPoint.transform;
@@ -85,16 +89,19 @@ namespace SiegeCastles
 
         public override void TrackEndConditions()
         {
+            if (_battleResultResolutionCoroutine is not null)
+                return;
+
             foreach (Castle castle in Castles)
             {
                 BattleResultState result = castle == Castles[0] ? BattleResultState.Defeat : BattleResultState.Victory;
                 if (castle.ThroneRoom.Destroyed)
                 {
-                    StartCoroutine(SetBattleResult(5.0f, result));
+                    _battleResultResolutionCoroutine = StartCoroutine(SetBattleResult(5.0f, result));
                 }
                 else if (!castle.HasOffence)
                 {
-                    StartCoroutine(SetBattleResult(5.0f, result));
+                    _battleResultResolutionCoroutine = StartCoroutine(SetBattleResult(5.0f, result));
                 }
             }
         }
