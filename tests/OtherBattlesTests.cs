@@ -259,5 +259,21 @@ namespace SiegeCastles.Tests
             Assert.True(Engine.RunUntil(() => tapped = tapped || GameHost.Tap("RestartBattle"), 30), "RestartBattle tapped");
             Assert.True(Engine.RunUntil(() => BattleManagerBase.Instance != battle && BattleManagerBase.Instance != null && BattleManagerBase.Instance.BattleState == BattleState.OnBattle, 1500), "a new battle began");
         }
+
+        /// <summary>The debug battle from the developer options (StartDebugBattle): the player's blueprint against the first castle asset, AI against AI, to a result.</summary>
+        [Fact]
+        public void DebugBattleFightsTheBlueprintAgainstTheFirstCastleAssetToAResult()
+        {
+            ReturningPlayerInTheKingdom();
+            Object.FindObjectOfType<DeveloperTools>(true).StartDebugBattle();
+            Assert.True(Engine.RunUntil(() => InScene("DebugBattleNewAI", GameState.Battle) && BattleManagerBase.Instance.BattleState == BattleState.OnBattle, 1500), "the fight began");
+            BattleManagerBase battle = BattleManagerBase.Instance;
+            TextAsset first = GameHost.Assets.Get<CastleTextAssets>("CastleTextAssets").CastleAssets[0];
+            Assert.Equal(GenericManager<CastleSaveLoader>.Instance.GetPowerScore(first), battle.Castles[1].GetPowerScore());
+
+            Assert.True(Engine.RunUntil(() => battle.BattleState == BattleState.BattleOverExit, 9000), "the battle ended");
+            Assert.Contains(battle.BattleResultState, new[] { BattleResultState.Victory, BattleResultState.Defeat, BattleResultState.Draw });
+            Assert.True(battle.Castles[0].IsDestroyed || battle.Castles[1].IsDestroyed);
+        }
     }
 }

@@ -17,6 +17,7 @@ namespace SiegeCastles.Host
             Engine.RegisterScene("PvEBattle", BuildPvEBattle);
             Engine.RegisterScene("GauntletBattle", BuildGauntletBattle);
             Engine.RegisterScene("Battle", BuildManualBattle);
+            Engine.RegisterScene("DebugBattleNewAI", BuildDebugBattle);
         }
 
         /// <summary>The human player agent the battle managers read (BattleManagerBase._humanPlayerAgent).</summary>
@@ -103,6 +104,29 @@ namespace SiegeCastles.Host
             GameObject aim = GameHost.Make("AimLow", controls, ui: true);
             aim.transform.position = fire.transform.position - new Vector3(Screen.width * 0.15f, Screen.width * 0.1f, 0f);
 
+            GameHost.MakeButton("RestartBattle", parts.EndCanvas.transform, manager.RestartBattle);
+            root.SetActive(true);
+        }
+
+        /// <summary>
+        /// The "DebugBattleNewAI" scene (the developer options' StartDebugBattle): the DebugBattleManager set up as a bot battle,
+        /// the player's blueprint (AI profile AiProfile_Player) against the first castle asset (AiProfile_Tier1), with both
+        /// avatar panels and RestartBattle on the end canvas.
+        /// </summary>
+        private static void BuildDebugBattle()
+        {
+            GameObject root = GameHost.Make("DebugBattleManager");
+            root.SetActive(false);
+            DebugBattleManager manager = root.AddComponent<DebugBattleManager>();
+            BattleSceneParts parts = BuildBattleScene(manager);
+            HumanPlayerAgent(manager);
+            GameHost.Set(manager, "_playerAIProfile", GameHost.Assets.Get<AiAgentProfile>("AiProfile_Player"));
+            GameHost.Set(manager, "_enemyAIProfile", GameHost.Assets.Get<AiAgentProfile>("AiProfile_Tier1"));
+            GameHost.Set(manager, "_playerAvatar", AvatarPanel("PlayerAvatar", parts.ControlCanvas.transform));
+            GameHost.Set(manager, "_opponentAvatar", AvatarPanel("OpponentAvatar", parts.ControlCanvas.transform));
+            GameHost.Set(manager, "_botBattle", true);
+            GameHost.Set(manager, "_useLocalCastleForPlayer", true);
+            GameHost.Set(manager, "_enemyCastleIndex", 0);
             GameHost.MakeButton("RestartBattle", parts.EndCanvas.transform, manager.RestartBattle);
             root.SetActive(true);
         }
