@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using SiegeCastles.Host;
 using TMPro;
@@ -301,13 +300,16 @@ namespace SiegeCastles.Tests
             Assert.Equal(GenericManager<ProductManager>.Instance.HasUnseenSoftCurrencyOffer(), canvas.StoreButtonNotificationIcon.activeSelf);
             Assert.Equal("1/1", Workers);
 
-            // The Workshop's button shows once the Workshop is built, and opens it.
+            // The Workshop's button shows once the Workshop is built, and opens it; it closes again.
             Assert.Null(GameObject.Find("WorkshopButtonPressed"));
             BuildingController workshop = KingdomStateManager.Instance.KingdomController.GetBuilding(BuildingType.Workshop);
             workshop.BuildingData.Tier = 1;
             workshop.UpdateBuildingView();
             Tap("WorkshopButtonPressed");
-            Assert.NotNull(GameObject.Find("KingdomCanvas/Workshop"));
+            GameObject workshopView = Object.FindObjectsOfType<Workshop>(true).Single().gameObject;
+            Assert.True(workshopView.activeInHierarchy);
+            Tap("CloseWorkshop");
+            Assert.False(workshopView.activeInHierarchy);
         }
 
         [Fact]
