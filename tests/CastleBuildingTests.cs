@@ -431,7 +431,7 @@ namespace SiegeCastles.Tests
         }
 
         [Fact]
-        public void WorkshopPricesGrowWithTheLevelAndMergesRefundEightyPercent()
+        public void WorkshopPricesGrowWithTheLevelUpToTenAndMergesRefundEightyPercent()
         {
             // Level L at base cost B: round(B·L² + 2^L·((B/100)^L + 1)).
             Assert.Equal(104, UpgradeFormulas.GetScrapPrice(100, 1));
@@ -444,6 +444,9 @@ namespace SiegeCastles.Tests
             // Scrap short by n costs ceil(n / 3) gems, at least 1.
             Assert.Equal(35, UpgradeFormulas.ScrapToGems(104));
             Assert.Equal(1, UpgradeFormulas.ScrapToGems(0));
+            // Each archetype goes up to 10; a weapon with all four at 10 is locked in the workshop.
+            Assert.False(new WeaponInventoryItem(1, 1, TowerTopArmStatus.Ballista, new[] { 0, 10, 10, 10, 10 }, null).CanUpgrade());
+            Assert.True(new WeaponInventoryItem(1, 1, TowerTopArmStatus.Ballista, new[] { 0, 10, 10, 9, 10 }, null).CanUpgrade());
             // Each upgrade adds a fifth of the weapon's power.
             Assert.Equal(24, UpgradeFormulas.GetPowerScore(20, new[] { 0, 1, 0, 0, 0 }));
             Assert.Equal(36, UpgradeFormulas.GetPowerScore(20, new[] { 0, 2, 1, 1, 0 }));

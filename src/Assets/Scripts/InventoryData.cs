@@ -423,9 +423,9 @@ namespace SiegeCastles
                 return true;
             }
 
-            foreach (int number in Upgrades)
+            for (int type = (int)ArcheType.Beast; type < Upgrades.Length; type++)
             {
-                if (number < 10)
+                if (Upgrades[type] < 10)
                 {
                     return true;
                 }
