@@ -39,7 +39,7 @@ namespace SiegeCastles
             
             foreach (var interior in Castle.Interiors)
             {
-                if (interior.InteriorIsActive)
+                if (interior.InteriorIsActive && interior is ActiveInteriorBase)
                 {
                     if(((ActiveInteriorBase)interior).InteriorTouched())
                     {
