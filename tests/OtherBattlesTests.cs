@@ -24,10 +24,11 @@ namespace SiegeCastles.Tests
         /// A returning player (first-time experience ended, saved) boots again in the folder and reaches the Kingdom; with
         /// <paramref name="questStarted"/>, the player (level 2, with its three fragments) has started the StarCallerUnlock quest.
         /// </summary>
-        private static string ReturningPlayerInTheKingdom(bool questStarted = false)
+        private static string ReturningPlayerInTheKingdom(bool questStarted = false, System.Action<CastleData> castle = null)
         {
             string data = BootTests.NewDataFolder();
             BootTests.BootNewPlayerToTutorial(data);
+            castle?.Invoke(GenericManager<SaveLoadManager>.Instance.CurrentPlayerCastles.PlayerCastlesData[0]);
             if (questStarted)
             {
                 Player.PlayerLevel = 2;
@@ -231,7 +232,13 @@ namespace SiegeCastles.Tests
         [Fact]
         public void ManualBattleFiresOnTheDragFromTheFireButtonAndEndsWithAResult()
         {
-            ReturningPlayerInTheKingdom();
+            // The player's castle has a pikemen garrison beside the throne.
+            ReturningPlayerInTheKingdom(castle: blueprint =>
+            {
+                RoomData room = blueprint.SavedCastleRooms.Single(r => r != null && r.Y == 0 && r.X == 1);
+                room.RoomInterior = RoomInterior.Pikemen;
+                room.InteriorTier = 1;
+            });
             int chestPoints = Resource(ResourceType.ChestPoints);
             bool tapped = false;
             Assert.True(Engine.RunUntil(() => tapped = tapped || GameHost.Tap("GoToBattle"), 300), "GoToBattle tapped");
@@ -246,6 +253,11 @@ namespace SiegeCastles.Tests
             Assert.True(GameHost.Drag("FireButton", "AimLow"));
             Assert.True(Engine.RunUntil(() => player.FlyingCatapultProjectiles.Count > 0, 60), "the catapult threw");
             Assert.Equal(WeaponInputState.Idle, player.WeaponInputState);
+
+            // Ready again, a press on the garrison sends its pikemen.
+            Assert.True(Engine.RunUntil(() => player.WeaponInputState == WeaponInputState.Ready, 300), "the catapult is ready again");
+            Assert.True(GameHost.Press("Garrison_Pikemen_T1(Clone)"));
+            Assert.True(Engine.RunUntil(() => player.AttackingTrooper.Count > 0, 10), "the pikemen march");
 
             // The opponent's throne falls: a victory after the 5 s leniency, with its rewards.
             HoldFire();
