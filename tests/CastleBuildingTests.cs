@@ -164,7 +164,7 @@ namespace SiegeCastles.Tests
         }
 
         [Fact]
-        public void DemolishRemovesTheInteriorOrWeaponThenTheRoomButNeverTheKingsRoom()
+        public void DemolishRemovesDecorationInteriorOrWeaponThenTheRoomButNeverTheKingsRoom()
         {
             EnterBuilding();
             Inventory.AddInterior(1, 1, RoomInterior.Footmen);
@@ -172,12 +172,18 @@ namespace SiegeCastles.Tests
             Assert.Equal(RoomInterior.KingsRoom, Room(0, 2).RoomInterior);
             Place("FootmenT1", 0, 3);
             Assert.Equal(RoomInterior.Footmen, Room(0, 3).RoomInterior);
+            Inventory.AddDecoration(1, 1, Decoration.BannerAlpha);
+            Place("BannerAlphaT1", 0, 3);
+            Assert.Equal(Decoration.BannerAlpha, Room(0, 3).Decoration);
             Tap("DemolishButtonPressed");
 
             Press("Cell_1_2");
             Assert.Equal(RoomBlockType.TowerTop, Room(1, 2).RoomBlockType);
             Assert.Equal(TowerTopArmStatus.NotArmed, Room(1, 2).ArmStatus);
             Assert.Equal(1, Free("CatapultT1"));
+            Press("Cell_0_3");
+            Assert.Equal(Decoration.Empty, Room(0, 3).Decoration);
+            Assert.Equal(RoomInterior.Footmen, Room(0, 3).RoomInterior);
             Press("Cell_0_3");
             Assert.Equal(RoomInterior.Empty, Room(0, 3).RoomInterior);
             Assert.Equal(RoomBlockType.RoomBlock, Room(0, 3).RoomBlockType);

@@ -68,6 +68,7 @@ namespace SiegeCastles.Host
             GameHost.AddPrefab(interiorSettings);
             // The footmen's and pikemen's garrisons, which fight in battle, are TroopPrefabs'.
             GameHost.AddPrefab(BuildGarrison(RoomInterior.Archers + "Garrison"));
+            GameHost.AddPrefab(Engine.CreatePrefab("Decoration_Banner", typeof(SpriteRenderer))); // the banners' DecorationPrefab, on a room's wall
             GameHost.AddPrefab(BuildWorkshopItem(Engine.CreatePrefab(WorkshopItemPrefab, typeof(RectTransform))));
             GameHost.Prefab(WorkshopItemPrefab).AddComponent<HostName>(); // the list's weapons are named after their item
         }
