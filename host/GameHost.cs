@@ -72,12 +72,12 @@ namespace SiegeCastles.Host
         public static GameObject Prefab(string name) => s_prefabs[name];
 
         /// <summary>
-        /// Presses the active, interactable button of that name; false if there is none now, or while the
-        /// black transition screen covers the scene (it catches the touches, as in the game).
+        /// Presses the active, interactable button of that name; false if there is none now, while the
+        /// black transition screen covers the scene (it catches the touches, as in the game), or while a press or drag runs.
         /// </summary>
         public static bool Tap(string buttonName)
         {
-            if (Covered())
+            if (!Ready())
             {
                 return false;
             }
@@ -137,7 +137,7 @@ namespace SiegeCastles.Host
         /// <summary>Types text into the active TMP_InputField of that name: its text is set and its editing ends.</summary>
         public static bool Type(string fieldName, string text)
         {
-            TMP_InputField field = Covered() ? null : Object.FindObjectsOfType<TMP_InputField>()
+            TMP_InputField field = !Ready() ? null : Object.FindObjectsOfType<TMP_InputField>()
                 .FirstOrDefault(f => f.name == fieldName && f.interactable && f.isActiveAndEnabled);
             if (field == null)
             {
