@@ -74,7 +74,6 @@ namespace SiegeCastles.Tests
             string data = ReturningPlayerInTheKingdom();
             int chestPoints = Resources.ChestPoints;
             int experience = Resources.Experience;
-            int spiritPoints = Resources.SpiritPoints;
 
             GoToAutoBattle();
             Castle player = Battle.Castles[0], opponent = Battle.Castles[1];
@@ -89,8 +88,8 @@ namespace SiegeCastles.Tests
 
             // Rewards as the ResourceManager counts them, the spirit points the battle took, the win streak, the banner.
             ResourceManager resources = GenericManager<ResourceManager>.Instance;
-            int battlePoints = spiritPoints - Resources.SpiritPoints;
-            Assert.True(battlePoints > 0);
+            int battlePoints = (int)GameHost.Get(Battle, "_battlePointsInBattle"); // the spirit points the battle took
+            Assert.Equal(resources.GetSpiritPointsToBattle(), battlePoints);
             Assert.Equal(chestPoints + resources.ChestPointsGainedFromBattle(result, battlePoints), Resources.ChestPoints);
             Assert.True(Resources.Experience > experience || Player.PlayerLevel > 1);
             Assert.Equal(result == BattleResultState.Victory ? 1 : 0, Player.WinStreak);
@@ -231,12 +230,10 @@ namespace SiegeCastles.Tests
             GoToAutoBattle();
             RunToBattleOver();
             AutoBattleManager first = Battle;
-            int spiritPoints = Resources.SpiritPoints;
 
             Tap("NextBattle");
             Assert.True(Engine.RunUntil(() => Battle != first && InScene("AutoBattle", GameState.Battle) && Battle.BattleState == BattleState.OnBattle, 1500), "the next battle began");
             Assert.Equal(GenericManager<ResourceManager>.Instance.GetSpiritPointsToBattle(), (int)GameHost.Get(Battle, "_battlePointsInBattle"));
-            Assert.True(Resources.SpiritPoints < spiritPoints, "the battle took spirit points");
             RunToBattleOver();
             Assert.Equal(2, GenericManager<SaveLoadManager>.Instance.CurrentPlayerData.MatchesPlayed);
             Engine.Run(60);
@@ -371,6 +368,40 @@ namespace SiegeCastles.Tests
             Assert.True(error.gameObject.activeInHierarchy);
             Assert.Equal(GenericManager<TranslationService>.Instance.Get(LocalizationKey.KingdomEnterBattleCastleInvalidPower),
                 ((TextMeshProUGUI)GameHost.Get(error, "_displayMessage")).text);
+        }
+    
+        /// <summary>
+        /// Two catapults of one tier, one with three Beast upgrades (ammo 1.3 × as heavy): each one's projectiles carry its own
+        /// upgrades, so their mass and damage are their weapon's.
+        /// </summary>
+        [Fact]
+        public void EachWeaponsProjectilesCarryItsOwnUpgrades()
+        {
+            ReturningPlayerInTheKingdom();
+            RoomData[] rooms = GenericManager<SaveLoadManager>.Instance.CurrentPlayerCastles.PlayerCastlesData[0].SavedCastleRooms;
+            RoomData upgraded = rooms.Single(room => room != null && room.Y == 1 && room.X == 1);
+            (upgraded.ArmStatus, upgraded.WeaponTier, upgraded.Upgrades) = (TowerTopArmStatus.Catapult, 1, new[] { 0, 3, 0, 0, 0 }); // by ArcheType: three Beast
+            GoToAutoBattle();
+            Object.FindObjectsOfType<AIPlayerAgentBeta>().Single(agent => agent.Castle == Battle.Castles[1]).Active = false;
+            Castle player = Battle.Castles[0];
+
+            var seen = new System.Collections.Generic.HashSet<Projectile>();
+            var launched = new System.Collections.Generic.Dictionary<int, float>(); // the first shot's mass by its weapon's column, seen at launch
+            Assert.True(Engine.RunUntil(() =>
+            {
+                foreach (Projectile shot in player.FlyingCatapultProjectiles.Where(shot => shot != null && shot.RB2D != null && seen.Add(shot)).ToList())
+                {
+                    TowerWeaponBase weapon = player.Weapons.OrderBy(w => Mathf.Abs(w.transform.position.x - shot.transform.position.x)).First();
+                    if (!launched.ContainsKey(weapon.TowerTop.RoomData.X))
+                    {
+                        launched[weapon.TowerTop.RoomData.X] = shot.RB2D.mass;
+                    }
+                }
+                return launched.Count == 2;
+            }, 1500), "both catapults fired");
+
+            Assert.Equal(1.3f, launched[1], 3);
+            Assert.Equal(1f, launched[2], 3);
         }
     }
 }

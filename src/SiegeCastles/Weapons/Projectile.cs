@@ -101,7 +101,7 @@ namespace SiegeCastles
 			ElementalModifier = elemental.GetModifier();
 			ElementalModifier.Reset();
 			ElementalModifier.AssignElementalConfig(itemData.GetElementalConfigOrDefault(ElementalModifier.Type));
-			Upgrades = Castle.GetWeapon(WeaponItemData.Type, WeaponItemData.Tier).TowerTop.RoomData.Upgrades;
+			Upgrades = Castle.Weapons.Find(weapon => weapon != null && weapon.LoadedAmmo == gameObject).TowerTop.RoomData.Upgrades;
 			UpdateElementalDisplay();
 		}
 
