@@ -102,7 +102,8 @@ namespace SiegeCastles.Tests
             Assert.Equal(1, Quests.GetQuestProgressionOrDefault(QuestIdentifier.StarCallerUnlock).CurrentStageIndex);
 
             // MoveToNextBattle: the second stage's castle and its start dialogue.
-            Assert.True(GameHost.Tap("LoadReward"));
+            bool loaded = false;
+            Assert.True(Engine.RunUntil(() => loaded = loaded || GameHost.Tap("LoadReward"), 10), "LoadReward tapped"); // once the last press is up
             bool tapped = false;
             Assert.True(Engine.RunUntil(() => tapped = tapped || GameHost.Tap("MoveToNextBattle"), 300), "MoveToNextBattle tapped");
             Assert.True(Engine.RunUntil(() => BattleManagerBase.Instance != battle && BattleManagerBase.Instance != null && dialogue.DialogueRunning, 1500), "the next stage began");
