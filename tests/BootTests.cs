@@ -57,6 +57,16 @@ namespace SiegeCastles.Tests
             return gold;
         }
 
+        /// <summary>A returning player (first-time experience ended) boots again and reaches the Kingdom; returns the data folder.</summary>
+        internal static string BootReturningPlayerToKingdom()
+        {
+            string data = NewDataFolder();
+            PlayThroughFirstTimeExperience(data);
+            GameHost.Boot(data);
+            Assert.True(Engine.RunUntil(() => InScene("Kingdom", GameState.Kingdom), 3000), "reached the Kingdom");
+            return data;
+        }
+
         [Fact]
         public void ReturningPlayerLoadsTheSaveAndReachesTheKingdom()
         {

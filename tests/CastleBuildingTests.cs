@@ -19,16 +19,7 @@ namespace SiegeCastles.Tests
         private static InventoryController Panel => InventoryController.InvController;
 
         /// <summary>A returning player (first-time experience ended) in the Kingdom.</summary>
-        private static string BootReturningPlayer()
-        {
-            string data = Path.Combine(Path.GetTempPath(), "sc-test-" + Path.GetRandomFileName());
-            BootTests.BootNewPlayerToTutorial(data);
-            GenericManager<TutorialManager>.Instance.EndFirstTimeExperience();
-            Engine.SetApplicationFocus(false);
-            GameHost.Boot(data);
-            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Kingdom" && GameHost.CurrentState == GameState.Kingdom, 3000), "reached the Kingdom");
-            return data;
-        }
+        private static string BootReturningPlayer() => BootTests.BootReturningPlayerToKingdom();
 
         /// <summary>A returning player taps the castle button and waits for the building mode.</summary>
         private static string EnterBuilding(System.Action inTheKingdom = null)

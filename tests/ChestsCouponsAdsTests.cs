@@ -21,16 +21,7 @@ namespace SiegeCastles.Tests
         private static FeatureManager Features => GenericManager<FeatureManager>.Instance;
 
         /// <summary>A player who has ended the first-time experience comes back and reaches the Kingdom.</summary>
-        private static string BootReturningPlayerToKingdom()
-        {
-            string data = Path.Combine(Path.GetTempPath(), "sc-test-" + Path.GetRandomFileName());
-            BootTests.BootNewPlayerToTutorial(data);
-            GenericManager<TutorialManager>.Instance.EndFirstTimeExperience();
-            Engine.SetApplicationFocus(false);
-            GameHost.Boot(data);
-            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Kingdom" && GameHost.CurrentState == GameState.Kingdom, 3000), "reached the Kingdom");
-            return data;
-        }
+        private static string BootReturningPlayerToKingdom() => BootTests.BootReturningPlayerToKingdom();
 
         /// <summary>Taps the button as soon as it is shown, then runs a few frames.</summary>
         private static void Tap(string button, int maxFrames = 300)

@@ -10,10 +10,7 @@ namespace SiegeCastles.Tests
         [Fact]
         public void PressingABuiltBuildingOnTheIslandOpensItsTaskList()
         {
-            string data = BootTests.NewDataFolder();
-            BootTests.PlayThroughFirstTimeExperience(data);
-            GameHost.Boot(data);
-            Assert.True(Engine.RunUntil(() => BootTests.InScene("Kingdom", GameState.Kingdom), 3000), "reached the Kingdom");
+            BootTests.BootReturningPlayerToKingdom();
             KingdomController kingdom = KingdomStateManager.Instance.KingdomController;
             kingdom.GetBuilding(BuildingType.Farm).BuildingData.Tier = 1; // a player whose farm is built
             kingdom.UpdateKingdomView();
