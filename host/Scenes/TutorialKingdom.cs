@@ -316,11 +316,14 @@ namespace SiegeCastles.Host
             GameHost.Set(tutorial, "_storeHCButton", storeHC.gameObject);
             GameHost.Set(tutorial, "_profilePanel", toOptions.gameObject);
             GameHost.Set(tutorial, "_chestReturnToKingdomButton", chestReturn.gameObject);
-            Button selectWalls = GameHost.MakeButton("TapHereToSelectWalls", buildingInventoryCanvas.transform, () => { });
-            GameHost.Set(tutorial, "_TapHereToSelectWalls", selectWalls);
-            GameHost.Set(tutorial, "_TapHereToSelectMerge", Point("TapHereToSelectMerge", buildingInventoryCanvas.transform));
-            GameHost.Set(tutorial, "_TapHereToStartMerge", Point("TapHereToStartMerge", buildingInventoryCanvas.transform));
-            GameHost.Set(tutorial, "_TapHereToCloseMerge", GameHost.MakeButton("TapHereToCloseMerge", buildingInventoryCanvas.transform, () => { }));
+            // Tutorial 2 points at the inventory's walls tab and merge button and at the merge popup's Merge and Close buttons.
+            // Its finger's clicks find them through the build canvas's raycaster (EventSystem.RaycastAll).
+            InventoryController inventoryController = buildingInventoryCanvas.GetComponentInChildren<InventoryController>(true);
+            buildingInventoryCanvas.gameObject.AddComponent<GraphicRaycaster>();
+            GameHost.Set(tutorial, "_TapHereToSelectWalls", GameHost.Get(inventoryController, "_exteriorButton"));
+            GameHost.Set(tutorial, "_TapHereToSelectMerge", ((Button)GameHost.Get(inventoryController, "_mergeButton")).transform);
+            GameHost.Set(tutorial, "_TapHereToStartMerge", inventoryController.MergePopup.transform.Find("Merge"));
+            GameHost.Set(tutorial, "_TapHereToCloseMerge", inventoryController.MergePopup.transform.Find("Close").GetComponent<Button>());
 
             BuildKingdomPanels(panelMaster, buildingsList, taskList, toKingdomList, credits, creditsCanvas.gameObject);
             BuildQuestsEventsAndLeaderboard(kingdomCanvas, leaderboard);

@@ -83,6 +83,13 @@ namespace UnityEngine.UI
             if (!IsActive() || !IsInteractable()) return;
             m_OnClick.Invoke();
         }
+
+        // Unity's Button reaches its click through Press (a SendMessage("Press") clicks it as a submit does).
+        private void Press()
+        {
+            if (!IsActive() || !IsInteractable()) return;
+            m_OnClick.Invoke();
+        }
     }
 
     public class Toggle : Selectable
