@@ -42,7 +42,7 @@ namespace SiegeCastles.Tests
                 whileAway((JObject)state["Matchmaking"]);
                 File.WriteAllText(PlayFabStandInServer.StateFilePath, state.ToString());
             }
-            GameHost.Boot(data);
+            BootTests.Boot(data);
             Assert.True(Engine.RunUntil(() => InScene("Kingdom", GameState.Kingdom), 3000), "reached the Kingdom");
             return data;
         }
@@ -105,7 +105,7 @@ namespace SiegeCastles.Tests
             int savedChestPoints = Resources.ChestPoints;
             Assert.StartsWith(savedChestPoints + "/", GameObject.Find("Resource_ChestPoints").GetComponentInChildren<TextMeshProUGUI>().text);
             Engine.SetApplicationFocus(false);
-            GameHost.Boot(data);
+            BootTests.Boot(data);
             Assert.True(Engine.RunUntil(() => InScene("Kingdom", GameState.Kingdom), 3000), "reached the Kingdom again");
             Assert.Equal(savedChestPoints, Resources.ChestPoints);
             Assert.Equal(1, GenericManager<SaveLoadManager>.Instance.CurrentPlayerData.MatchesPlayed);
@@ -278,7 +278,7 @@ namespace SiegeCastles.Tests
             JObject state = JObject.Parse(File.ReadAllText(PlayFabStandInServer.StateFilePath));
             state["Matchmaking"] = server;
             File.WriteAllText(PlayFabStandInServer.StateFilePath, state.ToString());
-            GameHost.Boot(data);
+            BootTests.Boot(data);
             Assert.True(Engine.RunUntil(() => InScene("Kingdom", GameState.Kingdom), 3000), "reached the Kingdom");
             GoToAutoBattle();
             Assert.Equal(BattleOpponentType.Bot, Opponent.OpponentType);

@@ -16,13 +16,20 @@ namespace SiegeCastles.Tests
     {
         internal static string NewDataFolder() => Path.Combine(Path.GetTempPath(), "sc-test-" + Path.GetRandomFileName());
 
+        /// <summary>Boots the host and fixes the draws (Unity's player seeds Random anew at each launch), so a test's run does not vary.</summary>
+        internal static void Boot(string data)
+        {
+            GameHost.Boot(data);
+            UnityEngine.Random.InitState(12345);
+        }
+
         internal static bool InScene(string scene, GameState state) =>
             SceneManager.GetActiveScene().name == scene && GameHost.CurrentState == state;
 
         /// <summary>Boots a new player in the folder, accepts the privacy policy and runs to the Tutorial.</summary>
         internal static void BootNewPlayerToTutorial(string data)
         {
-            GameHost.Boot(data);
+            Boot(data);
             bool accepted = false;
             Assert.True(Engine.RunUntil(() => accepted = accepted || GameHost.Tap("AcceptPrivacyPolicy"), 1000), "privacy policy shown");
             Assert.True(Engine.RunUntil(() => InScene("Tutorial", GameState.Tutorial), 3000), "reached the Tutorial");
@@ -62,7 +69,7 @@ namespace SiegeCastles.Tests
         {
             string data = NewDataFolder();
             PlayThroughFirstTimeExperience(data);
-            GameHost.Boot(data);
+            Boot(data);
             Assert.True(Engine.RunUntil(() => InScene("Kingdom", GameState.Kingdom), 3000), "reached the Kingdom");
             return data;
         }
@@ -73,7 +80,7 @@ namespace SiegeCastles.Tests
             string data = NewDataFolder();
             int gold = PlayThroughFirstTimeExperience(data);
 
-            GameHost.Boot(data);
+            Boot(data);
 
             Assert.True(Engine.RunUntil(() => InScene("Kingdom", GameState.Kingdom), 3000), "reached the Kingdom");
             Assert.Equal(gold.ToString(), GameObject.Find("Resource_Gold").GetComponentInChildren<TextMeshProUGUI>().text);
@@ -91,7 +98,7 @@ namespace SiegeCastles.Tests
             File.Delete(Path.Combine(data, "SaveData"));
             File.Delete(Path.Combine(data, "SaveData-backup"));
 
-            GameHost.Boot(data);
+            Boot(data);
 
             bool accepted = false;
             Assert.True(Engine.RunUntil(() => accepted = accepted || GameHost.Tap("AcceptPrivacyPolicy"), 1000), "privacy policy shown");

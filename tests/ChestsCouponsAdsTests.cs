@@ -257,7 +257,7 @@ namespace SiegeCastles.Tests
 
                 // The player comes back later: the rerolled offer is not rerolled again.
                 Engine.SetApplicationFocus(false);
-                GameHost.Boot(data);
+                BootTests.Boot(data);
                 Assert.True(Engine.RunUntil(() => GameHost.CurrentState == GameState.Kingdom, 3000), "reached the Kingdom");
                 OpenStore();
                 Assert.False(RerollShown());

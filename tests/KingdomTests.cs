@@ -23,7 +23,7 @@ namespace SiegeCastles.Tests
         {
             string data = BootTests.NewDataFolder();
             BootTests.PlayThroughFirstTimeExperience(data);
-            GameHost.Boot(data);
+            BootTests.Boot(data);
             Assert.True(Engine.RunUntil(InKingdom, 3000), "reached the Kingdom");
             Engine.Run(30);
             if (GenericManager<PopupManager>.Instance.BundleOfferPopup.gameObject.activeSelf)

@@ -41,7 +41,7 @@ namespace SiegeCastles.Tests
         /// <summary>Starts the game in the folder and runs to the Kingdom.</summary>
         private static void BootToKingdom(string data)
         {
-            GameHost.Boot(data);
+            BootTests.Boot(data);
             Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Kingdom" && GameHost.CurrentState == GameState.Kingdom, 3000), "reached the Kingdom");
         }
 
@@ -231,7 +231,7 @@ namespace SiegeCastles.Tests
 
             string second = NewDataFolder();
             CopyAccount(first, second);
-            GameHost.Boot(second);
+            BootTests.Boot(second);
             Tap("AcceptPrivacyPolicy");
             Assert.True(Engine.RunUntil(() => GameHost.CurrentState == GameState.Kingdom, 3000), "reached the Kingdom");
             Assert.Equal(AvatarType.King, Player.CurrentAvatarType);
@@ -269,7 +269,7 @@ namespace SiegeCastles.Tests
         [Fact]
         public void TranslationsFallBackToEnglishAndKeepTheirParametersAcrossALanguageChange()
         {
-            GameHost.Boot(NewDataFolder());
+            BootTests.Boot(NewDataFolder());
             Assert.True(Engine.RunUntil(() => GenericManager<TranslationService>.Instance != null, 200), "translations loaded");
             TranslationService translations = GenericManager<TranslationService>.Instance;
             GameObject go = new GameObject("Cost", typeof(RectTransform));

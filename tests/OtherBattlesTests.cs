@@ -38,7 +38,7 @@ namespace SiegeCastles.Tests
             }
             GenericManager<TutorialManager>.Instance.EndFirstTimeExperience();
             Engine.SetApplicationFocus(false);
-            GameHost.Boot(data);
+            BootTests.Boot(data);
             Assert.True(Engine.RunUntil(() => InScene("Kingdom", GameState.Kingdom), 3000), "reached the Kingdom");
             return data;
         }

@@ -34,7 +34,7 @@ namespace SiegeCastles.Tests
             {
                 SetGauntletTimer(data, DateTime.UtcNow.AddHours(-gauntletHoursAgo.Value));
             }
-            GameHost.Boot(data);
+            BootTests.Boot(data);
             Assert.True(Engine.RunUntil(() => BootTests.InScene("Kingdom", GameState.Kingdom), 3000), "reached the Kingdom");
             return data;
         }
@@ -449,7 +449,7 @@ namespace SiegeCastles.Tests
 
             // The next start is a returning player's.
             Engine.SetApplicationFocus(false);
-            GameHost.Boot(data);
+            BootTests.Boot(data);
             Assert.True(Engine.RunUntil(() => BootTests.InScene("Kingdom", GameState.Kingdom), 3000), "reached the Kingdom");
             Assert.Equal(0, GenericManager<PlayerManager>.Instance.PlayerData.ActivateFirstTutorial);
         }
@@ -463,7 +463,7 @@ namespace SiegeCastles.Tests
             Assert.Equal(1, GenericManager<PlayerManager>.Instance.PlayerData.ActivateFirstTutorial);
             Assert.True(Engine.RunUntil(() => GenericManager<DialogueManager>.Instance.DialogueRunning, 100), "KingdomTutorialDialogue1");
 
-            GameHost.Boot(BootTests.NewDataFolder());
+            BootTests.Boot(BootTests.NewDataFolder());
             PlayFab.PlayFabStandInServer.SetTitleData("Skip.Story", "{\"Status\":\"Enabled\",\"Data\":{\"DataSource\":\"Global\",\"SkipStory\":false}}");
             bool accepted = false;
             Assert.True(Engine.RunUntil(() => accepted = accepted || GameHost.Tap("AcceptPrivacyPolicy"), 1000), "privacy policy shown");

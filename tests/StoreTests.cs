@@ -46,7 +46,7 @@ namespace SiegeCastles.Tests
             }
             File.WriteAllText(state, json.ToString());
             TimeManager.CheatedHours = 0;
-            GameHost.Boot(data);
+            BootTests.Boot(data);
             Assert.True(Engine.RunUntil(() => GameHost.CurrentState == GameState.Kingdom && Products.Initialized, 3000), "reached the Kingdom");
         }
 

@@ -55,7 +55,7 @@ namespace SiegeCastles.Tests
             Assert.Equal(TutorialState.None, tutorial.TutorialState);
             Assert.False(GenericManager<PlayerManager>.Instance.PlayerData.Tutorial2Completed);
             Engine.SetApplicationFocus(false);
-            GameHost.Boot(data);
+            BootTests.Boot(data);
             Assert.True(Engine.RunUntil(() => BootTests.InScene("Kingdom", GameState.Kingdom), 3000), "reached the Kingdom");
             Do("CastleButtonPressed", 300);
             Assert.True(Engine.RunUntil(() => GenericManager<PlayerManager>.Instance.PlayerData.Tutorial2Completed, 100), "Tutorial2Completed");

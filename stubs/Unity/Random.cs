@@ -1,9 +1,9 @@
-// Stand-in for UnityEngine.Random: one seeded generator for the whole game (exclusive int upper bound, inclusive float range).
+// Stand-in for UnityEngine.Random: one generator for the whole game, seeded anew at each launch as Unity's player does (exclusive int upper bound, inclusive float range).
 namespace UnityEngine
 {
     public static partial class Random
     {
-        private static System.Random _random = new System.Random(12345);
+        private static System.Random _random = new System.Random();
 
         public static void InitState(int seed) => _random = new System.Random(seed);
 

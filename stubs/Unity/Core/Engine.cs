@@ -89,7 +89,7 @@ namespace UnityEngine.StandIn
 
         // ---- public API ----
 
-        /// <summary>Destroys every object, clears the scenes' objects, puts time back to 0 and reseeds Random. The scene builders stay registered.</summary>
+        /// <summary>Destroys every object, clears the scenes' objects, puts time back to 0. The scene builders stay registered.</summary>
         public static void Reset()
         {
             foreach (var go in s_GameObjects.ToArray())
@@ -109,7 +109,6 @@ namespace UnityEngine.StandIn
             s_TimeScale = 1f;
             QuitRequested = false;
             Pointer.Reset();
-            Random.InitState(12345); // a new start draws the same numbers, whatever ran before
             Scenes.Reset();
             PlayerPrefs.Unload();
         }
