@@ -13,7 +13,7 @@ namespace SiegeCastles.Host
     {
         private readonly HashSet<Projectile> _shots = new HashSet<Projectile>();
         private readonly Dictionary<BaseTrooper, UnitState> _troops = new Dictionary<BaseTrooper, UnitState>();
-        private readonly Dictionary<CastleRoomBase, float> _roomHP = new Dictionary<CastleRoomBase, float>();
+        private readonly Dictionary<CastleRoomBase, (float HP, string Name)> _rooms = new Dictionary<CastleRoomBase, (float HP, string Name)>();
         private readonly Dictionary<Castle, int> _weapons = new Dictionary<Castle, int>();
         private BattleState _battleState = BattleState.Countdown;
         private BattleResultState _result = BattleResultState.NotDefined;
@@ -127,21 +127,28 @@ namespace SiegeCastles.Host
                     }
                     _troops[troop] = troop.UnitState;
                 }
-                foreach (CastleRoomBase room in castle.Rooms.ToArray())
+                // A destroyed room leaves Castle.Rooms, its RoomData cleared, in the frame it is destroyed (DestroyRoomInBattle):
+                // the rooms seen before and no longer there are logged destroyed under the name they had, and forgotten.
+                foreach (CastleRoomBase room in castle.Rooms.Concat(_rooms.Keys.Where(known => known != null && known.Castle == castle)).Distinct().ToArray())
                 {
                     if (room == null || room.RoomData == null)
                     {
                         continue;
                     }
                     float hp = room.RoomHP;
-                    if (_roomHP.TryGetValue(room, out float before) && before - hp >= 1f)
+                    bool destroyed = !castle.Rooms.Contains(room);
+                    if (_rooms.TryGetValue(room, out (float HP, string Name) before) && (before.HP - hp >= 1f || destroyed))
+                    {
+                        Debug.Log($"[battle] {side} {before.Name} HP {before.HP:0} -> {hp:0}{(destroyed ? " destroyed" : "")}");
+                    }
+                    if (destroyed)
+                    {
+                        _rooms.Remove(room);
+                    }
+                    else if (before.Name == null || before.HP - hp >= 1f)
                     {
                         string what = room.RoomData.RoomInterior == RoomInterior.KingsRoom ? "throne room" : room.RoomData.RoomBlockType.ToString();
-                        Debug.Log($"[battle] {side} {what} ({room.RoomData.Y},{room.RoomData.X}) HP {before:0} -> {hp:0}{(hp <= 0f ? " destroyed" : "")}");
-                    }
-                    if (!_roomHP.ContainsKey(room) || before - hp >= 1f)
-                    {
-                        _roomHP[room] = hp;
+                        _rooms[room] = (hp, $"{what} ({room.RoomData.Y},{room.RoomData.X})");
                     }
                 }
                 if (_weapons.TryGetValue(castle, out int weapons) && castle.RemainingWeapons < weapons)
