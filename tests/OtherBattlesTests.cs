@@ -228,10 +228,11 @@ namespace SiegeCastles.Tests
 
         /// <summary>
         /// The manual battle from the Kingdom's GoToBattle: the opponent is the castle asset closest to the player's power; the
-        /// player drags from the fire button and the catapult throws; the battle ends with a result, its rewards and RestartBattle.
+        /// player drags from the fire button and the catapult's throw hits castle B; the battle ends with a result, its rewards
+        /// and RestartBattle.
         /// </summary>
         [Fact]
-        public void ManualBattleFiresOnTheDragFromTheFireButtonAndEndsWithAResult()
+        public void ManualBattleDragFromTheFireButtonHitsCastleBAndEndsWithAResult()
         {
             // The player's castle has a pikemen garrison beside the throne.
             ReturningPlayerInTheKingdom(castle: blueprint =>
@@ -249,11 +250,15 @@ namespace SiegeCastles.Tests
             TextAsset expected = GenericManager<CastleSaveLoader>.Instance.GetClosestCastle(player.GetPowerScore());
             Assert.Equal(GenericManager<CastleSaveLoader>.Instance.GetPowerScore(expected), opponent.GetPowerScore());
 
-            // Press the fire button, drag back and down, release: the catapult throws.
+            // Press the fire button, drag back, release: the catapult throws as hard as the drag is long, onto castle B (whose
+            // AI holds its fire, so that no shot of its own meets the throw).
+            HoldFire();
             Assert.True(Engine.RunUntil(() => player.WeaponInputState == WeaponInputState.Ready, 300), "the catapult is ready");
+            float opponentHP = opponent.Rooms.Sum(room => room.RoomHP);
             Assert.True(GameHost.Drag("FireButton", "AimLow"));
             Assert.True(Engine.RunUntil(() => player.FlyingCatapultProjectiles.Count > 0, 60), "the catapult threw");
             Assert.Equal(WeaponInputState.Idle, player.WeaponInputState);
+            Assert.True(Engine.RunUntil(() => opponent.Rooms.Sum(room => room.RoomHP) < opponentHP, 150), "castle B took the throw");
 
             // Ready again, a press on the garrison sends its pikemen.
             Assert.True(Engine.RunUntil(() => player.WeaponInputState == WeaponInputState.Ready, 300), "the catapult is ready again");
@@ -261,7 +266,6 @@ namespace SiegeCastles.Tests
             Assert.True(Engine.RunUntil(() => player.AttackingTrooper.Count > 0, 10), "the pikemen march");
 
             // The opponent's throne falls: a victory after the 5 s leniency, with its rewards.
-            HoldFire();
             DestroyThrone(opponent);
             Assert.True(Engine.RunUntil(() => battle.BattleState == BattleState.BattleOverExit, 400), "the battle is over");
             Assert.Equal(BattleResultState.Victory, battle.BattleResultState);

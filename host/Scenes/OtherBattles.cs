@@ -81,8 +81,9 @@ namespace SiegeCastles.Host
         /// <summary>
         /// The "Battle" scene (the Kingdom's GoToBattle): the manual BattleManager, castle A played by the HumanPlayerAgent. The
         /// control canvas holds the InputSwitchWeapon button and the fire button, whose pointer-down (InputShootButtonPressed)
-        /// starts the aim from its position (BattleManagerBase.FireButtonTransform); releasing the pointer fires. AimLow, below
-        /// and behind the fire button, is a point to drag to. The end canvas holds RestartBattle.
+        /// starts the aim from its position (BattleManagerBase.FireButtonTransform); releasing the pointer fires. AimLow, behind
+        /// the fire button and a little below (4°), 60% of the longest drag (InputManager's MaxDragDistance, 0.1875 of the
+        /// screen width) away, is a point to drag to. The end canvas holds RestartBattle.
         /// </summary>
         private static void BuildManualBattle()
         {
@@ -102,7 +103,7 @@ namespace SiegeCastles.Host
             fire.AddComponent<EventTrigger>().triggers.Add(entry);
             manager.FireButtonTransform = fire.transform;
             GameObject aim = GameHost.Make("AimLow", controls, ui: true);
-            aim.transform.position = fire.transform.position - new Vector3(Screen.width * 0.15f, Screen.width * 0.1f, 0f);
+            aim.transform.position = fire.transform.position - new Vector3(Screen.width * 0.112f, Screen.width * 0.008f, 0f);
 
             GameHost.MakeButton("RestartBattle", parts.EndCanvas.transform, manager.RestartBattle);
             root.SetActive(true);

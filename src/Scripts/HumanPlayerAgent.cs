@@ -67,12 +67,14 @@ namespace SiegeCastles
             if (Castle.CurrentWeapon != null)
             {
                 // The drag from the fire button: a catapult's or trebuchet's arm throws at its own angle, as hard as the drag
-                // is long; a ballista or cannon aims along the drag at full power.
+                // is long, up to the 1.5 × projectile start speed the AI's throws reach (BetaWeaponModule); a ballista or
+                // cannon shoots along the drag at its own start speed (LaunchPower).
                 Vector2 drag = InputManager.DragDirection();
                 float power = Mathf.Clamp01(drag.magnitude / UnityUtilities.GenericManager<InputManager>.Instance.InputValues.MaxDragDistance);
                 switch (Castle.CurrentWeapon.WeaponType)
                 {
                     case TowerTopArmStatus.Catapult:
+                        power *= Castle.CurrentWeapon.WeaponItemData.GetProjectileStartSpeed(Castle.CurrentWeapon.TowerTop.RoomData.Upgrades) * 1.5f;
                         break;
                     case TowerTopArmStatus.Ballista:
                         Castle.CurrentWeapon.LaunchAngle.right = drag.normalized;
@@ -83,6 +85,7 @@ namespace SiegeCastles
                         power = 1f;
                         break;
                     case TowerTopArmStatus.Trebutchet:
+                        power *= Castle.CurrentWeapon.WeaponItemData.GetProjectileStartSpeed(Castle.CurrentWeapon.TowerTop.RoomData.Upgrades) * 1.5f;
                         break;
                 }
                 Castle.WeaponInputState = WeaponInputState.Launch;
