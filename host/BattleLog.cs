@@ -21,7 +21,7 @@ namespace SiegeCastles.Host
         private float _wind;
         private int[] _progress;
 
-        /// <summary>The battle end screen's result and win streak texts, and what the battle gave the player.</summary>
+        /// <summary>The battle end screen's result and win streak texts, if shown, and what the battle gave the player.</summary>
         private void LogBattleEndScreen()
         {
             if (_shown)
@@ -33,7 +33,7 @@ namespace SiegeCastles.Host
             foreach (string name in new[] { "BattleResultText", "WinStreakText" })
             {
                 Transform text = end != null ? end.transform.Find(name) ?? end.transform.Find("RewardContent/" + name) : null;
-                if (text != null)
+                if (text != null && text.gameObject.activeInHierarchy)
                 {
                     Debug.Log($"[battle] {name}: {text.GetComponent<TMPro.TextMeshProUGUI>().text}");
                 }

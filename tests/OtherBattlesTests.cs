@@ -215,6 +215,7 @@ namespace SiegeCastles.Tests
             Assert.Equal(BattleResultState.Defeat, battle.BattleResultState);
             Assert.True(GameObject.Find("BattleEndCanvas") != null, "the end canvas");
             Assert.EndsWith("Rounds Won 1", battle._winStreakText.text);
+            Assert.True(battle._winStreakText.gameObject.activeInHierarchy, "the end canvas shows the rounds won");
 
             bool tapped = false;
             Assert.True(Engine.RunUntil(() => tapped = tapped || GameHost.Tap("OnButtonClicked_PlayAdOnGauntletContinue"), 30), "continue tapped");

@@ -51,7 +51,8 @@ namespace SiegeCastles.Host
         /// <summary>
         /// The "GauntletBattle" scene (the gauntlet popup's GoToGauntletBattle): the GauntletBattleManager with both AI profiles,
         /// the GauntletConfiguration, the round-won canvas with its castles-defeated text, the castle destruction particles, and
-        /// on the battle end canvas the continue button that plays a rewarded ad (PlayAdOnGauntletContinue).
+        /// on the battle end canvas the win streak text (the run's summary) and the continue button that plays a rewarded ad
+        /// (PlayAdOnGauntletContinue).
         /// </summary>
         private static void BuildGauntletBattle()
         {
@@ -68,6 +69,9 @@ namespace SiegeCastles.Host
             GameHost.Set(manager, "_roundWonCanvas", roundWon);
             GameHost.Set(manager, "_castlesDefeated", Text("CastlesDefeated", roundWon.transform));
             GameHost.Set(manager, "_castleDestructionParticles", GameHost.Make("CastleDestructionParticles").AddComponent<ParticleSystem>());
+            // The gauntlet's end writes its summary (rewards earned, rounds won) into the win streak text and never shows the
+            // reward content (BeginBattleOver hides it): the text stands on the end canvas itself.
+            manager._winStreakText.transform.SetParent(parts.EndCanvas.transform, false);
 
             GameObject continueObject = GameHost.Make("PlayAdOnGauntletContinue", parts.EndCanvas.transform, ui: true);
             PlayAdOnGauntletContinue playAd = continueObject.AddComponent<PlayAdOnGauntletContinue>();
