@@ -19,7 +19,7 @@ namespace SiegeCastles.Tests
         private static PlayerData Player => GenericManager<PlayerManager>.Instance.PlayerData;
 
         /// <summary>A new player ends the first-time experience and leaves the app; with the PlayFab tag Developer if asked.</summary>
-        private static string NewReturningPlayer(bool developer = false)
+        internal static string NewReturningPlayer(bool developer = false)
         {
             string data = NewDataFolder();
             BootTests.BootNewPlayerToTutorial(data);
@@ -39,21 +39,21 @@ namespace SiegeCastles.Tests
         }
 
         /// <summary>Starts the game in the folder and runs to the Kingdom.</summary>
-        private static void BootToKingdom(string data)
+        internal static void BootToKingdom(string data)
         {
             BootTests.Boot(data);
             Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Kingdom" && GameHost.CurrentState == GameState.Kingdom, 3000), "reached the Kingdom");
         }
 
         /// <summary>Taps the button once it is shown, then runs a frame.</summary>
-        private static void Tap(string button)
+        internal static void Tap(string button)
         {
             bool tapped = false;
             Assert.True(Engine.RunUntil(() => tapped = tapped || GameHost.Tap(button), 300), "tapped " + button);
             Engine.Step();
         }
 
-        private static void OpenOptions(int tab)
+        internal static void OpenOptions(int tab)
         {
             Tap("ToggleOptionsPanel");
             Tap($"OpenTab({tab})");

@@ -62,11 +62,12 @@ namespace SiegeCastles.Tests
             Assert.True(Engine.RunUntil(() => { GameHost.Press(); return !dialogue.DialogueRunning; }, 600), "dialogue ended");
         }
 
-        /// <summary>The quest detail panel's battle: StartQuestBattle and the Kingdom's GoToPvEBattle; runs to the start dialogue.</summary>
+        /// <summary>The quest tracker's row, then its detail panel's battle button (OnAdvanceQuestPressed); runs to the start dialogue.</summary>
         private static PvEBattleManager GoToQuestBattle()
         {
-            GenericManager<PlayerManager>.Instance.StartQuestBattle(QuestIdentifier.StarCallerUnlock);
-            KingdomStateManager.Instance.GoToPvEBattle();
+            QuestsEventsTests.Do("OnToggleQuestSummary");
+            QuestsEventsTests.Do("OnQuestSummaryRowTapped");
+            QuestsEventsTests.Do("OnAdvanceQuestPressed");
             DialogueManager dialogue = GenericManager<DialogueManager>.Instance;
             Assert.True(Engine.RunUntil(() => InScene("PvEBattle", GameState.Battle) && dialogue.DialogueRunning, 1500), "the start dialogue began");
             return (PvEBattleManager)BattleManagerBase.Instance;
@@ -141,11 +142,15 @@ namespace SiegeCastles.Tests
             return amount;
         }
 
-        /// <summary>The gauntlet popup's start (rewarded: Play; else Practice): StartGauntletChallenge and GoToGauntletBattle; runs until the fight is on.</summary>
+        /// <summary>
+        /// A returning player (level 4, during the gauntlet event) starts the gauntlet from its popup: Play when rewarded, else
+        /// Practice (the gauntlet timer 23 h old); runs until the fight is on.
+        /// </summary>
         private static GauntletBattleManager GoToGauntletBattle(bool rewarded)
         {
-            GenericManager<PlayerManager>.Instance.StartGauntletChallenge(rewarded);
-            KingdomStateManager.Instance.GoToGauntletBattle();
+            QuestsEventsTests.ReturningPlayerInKingdom(QuestsEventsTests.LevelFourAndEventPopupSeen, QuestsEventsTests.Event(), gauntletHoursAgo: rewarded ? null : 23);
+            QuestsEventsTests.Do("GauntletButtonPressed");
+            QuestsEventsTests.Do("StartButtonPressed");
             Assert.True(Engine.RunUntil(() => InScene("GauntletBattle", GameState.Battle) && BattleManagerBase.Instance.BattleState == BattleState.OnBattle, 1500), "the fight began");
             HoldFire();
             return (GauntletBattleManager)BattleManagerBase.Instance;
@@ -167,9 +172,8 @@ namespace SiegeCastles.Tests
         [Fact]
         public void GauntletRoundsPayTheirRewardsAndTheEndCanvasFollowsTheLastCastle()
         {
-            ReturningPlayerInTheKingdom();
-            int gold = Resource(ResourceType.Gold), gems = Resource(ResourceType.Gems), scrap = Resource(ResourceType.Scrap);
             GauntletBattleManager battle = GoToGauntletBattle(rewarded: true);
+            int gold = Resource(ResourceType.Gold), gems = Resource(ResourceType.Gems), scrap = Resource(ResourceType.Scrap);
             GauntletConfiguration configuration = GameHost.Assets.Get<GauntletConfiguration>("GauntletConfiguration");
 
             Assert.EndsWith("1\n+50  <sprite=30>", WinRound(battle));
@@ -200,9 +204,8 @@ namespace SiegeCastles.Tests
         [Fact]
         public void GauntletLostRoundEndsTheRunAndTheAdContinueReplaysTheCurrentCastle()
         {
-            ReturningPlayerInTheKingdom();
-            int gold = Resource(ResourceType.Gold);
             GauntletBattleManager battle = GoToGauntletBattle(rewarded: false);
+            int gold = Resource(ResourceType.Gold);
             Assert.EndsWith("Rounds Won 1", WinRound(battle));
             Assert.Equal(gold, Resource(ResourceType.Gold));
             Castle first = battle.Castles[1];
@@ -278,12 +281,17 @@ namespace SiegeCastles.Tests
             Assert.True(Engine.RunUntil(() => BattleManagerBase.Instance != battle && BattleManagerBase.Instance != null && BattleManagerBase.Instance.BattleState == BattleState.OnBattle, 1500), "a new battle began");
         }
 
-        /// <summary>The debug battle from the developer options (StartDebugBattle): the player's blueprint against the first castle asset, AI against AI, to a result.</summary>
+        /// <summary>
+        /// The debug battle from the developer options' tools (a player with the PlayFab tag Developer: StartDebugBattle): the
+        /// player's blueprint against the first castle asset, AI against AI, to a result.
+        /// </summary>
         [Fact]
         public void DebugBattleFightsTheBlueprintAgainstTheFirstCastleAssetToAResult()
         {
-            ReturningPlayerInTheKingdom();
-            Object.FindObjectOfType<DeveloperTools>(true).StartDebugBattle();
+            OptionsTests.BootToKingdom(OptionsTests.NewReturningPlayer(developer: true));
+            OptionsTests.OpenOptions(3);
+            OptionsTests.Tap("ToggleDevButtons");
+            OptionsTests.Tap("StartDebugBattle");
             Assert.True(Engine.RunUntil(() => InScene("DebugBattleNewAI", GameState.Battle) && BattleManagerBase.Instance.BattleState == BattleState.OnBattle, 1500), "the fight began");
             BattleManagerBase battle = BattleManagerBase.Instance;
             TextAsset first = GameHost.Assets.Get<CastleTextAssets>("CastleTextAssets").CastleAssets[0];

@@ -15,7 +15,7 @@ namespace SiegeCastles.Tests
     public class QuestsEventsTests
     {
         /// <summary>A returning player (first-time experience ended, player data edited before the save) in the Kingdom.</summary>
-        private static string ReturningPlayerInKingdom(Action<PlayerData> edit = null, string eventJson = null, bool rival = false, double? gauntletHoursAgo = null)
+        internal static string ReturningPlayerInKingdom(Action<PlayerData> edit = null, string eventJson = null, bool rival = false, double? gauntletHoursAgo = null)
         {
             string data = BootTests.NewDataFolder();
             BootTests.BootNewPlayerToTutorial(data);
@@ -70,12 +70,12 @@ namespace SiegeCastles.Tests
         }
 
         /// <summary>The title data "Event" holding the shipped Halloween event with these changes.</summary>
-        private static string Event(string start = "2026-10-24T00:00:00", string end = "2099-12-31T00:00:00", string minimumVersion = "1.7.0") =>
+        internal static string Event(string start = "2026-10-24T00:00:00", string end = "2099-12-31T00:00:00", string minimumVersion = "1.7.0") =>
             "{\"Events\":[{\"Id\":\"Halloween2026\",\"EventID\":\"Halloween\",\"MinimumClientVersion\":\"" + minimumVersion + "\",\"EventActive\":true,\"GauntletActive\":true," +
             "\"EventPopupSettings\":{\"ShowPopup\":true,\"PopupFrequencyHours\":24,\"HideIfOwnedAnyItemIDs\":[]},\"StartTimestamp\":\"" + start + "\",\"EndTimestamp\":\"" + end + "\"," +
             "\"StaticProductID\":\"\",\"StoreEventCategoryRules\":[]}]}";
 
-        private static void Do(string line, int frames = 200)
+        internal static void Do(string line, int frames = 200)
         {
             bool done = false;
             Assert.True(Engine.RunUntil(() => done = done || GameHost.Do(line), frames), line);
@@ -320,7 +320,7 @@ namespace SiegeCastles.Tests
     
         // ------------------------------------------------------------------ gauntlet
 
-        private static void LevelFourAndEventPopupSeen(PlayerData player)
+        internal static void LevelFourAndEventPopupSeen(PlayerData player)
         {
             player.PlayerLevel = 4;
             player.LastTimeShowedEventPopup = DateTime.UtcNow;

@@ -175,8 +175,6 @@ namespace SiegeCastles.Host
             Button toLeaderboard = GameHost.MakeButton("GoToLeaderboard", group, () => kingdom.GoToLeaderboard());
             GameHost.MakeButton("GoToCredits", group, () => kingdom.GoToCredits());
             GameHost.MakeButton("GoToBattle", group, () => kingdom.GoToBattle());
-            GameHost.MakeButton("GoToPvEBattle", group, () => kingdom.GoToPvEBattle());
-            GameHost.MakeButton("GoToGauntletBattle", group, () => kingdom.GoToGauntletBattle());
             Button toOptions = GameHost.MakeButton("GoToOptions", group, () => kingdom.GoToOptions());
             Button toCastle = GameHost.MakeButton("CastleButtonPressed", group, kingdomCanvas.CastleButtonPressed);
             GameHost.MakeButton("BattleButtonPressed", group, kingdomCanvas.BattleButtonPressed);
