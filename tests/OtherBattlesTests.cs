@@ -62,11 +62,12 @@ namespace SiegeCastles.Tests
             Assert.True(Engine.RunUntil(() => { GameHost.Press(); return !dialogue.DialogueRunning; }, 600), "dialogue ended");
         }
 
-        /// <summary>The quest detail panel's battle: StartQuestBattle and the Kingdom's GoToPvEBattle; runs to the start dialogue.</summary>
+        /// <summary>The quest tracker's row, then its detail panel's battle button (OnAdvanceQuestPressed); runs to the start dialogue.</summary>
         private static PvEBattleManager GoToQuestBattle()
         {
-            GenericManager<PlayerManager>.Instance.StartQuestBattle(QuestIdentifier.StarCallerUnlock);
-            KingdomStateManager.Instance.GoToPvEBattle();
+            QuestsEventsTests.Do("OnToggleQuestSummary");
+            QuestsEventsTests.Do("OnQuestSummaryRowTapped");
+            QuestsEventsTests.Do("OnAdvanceQuestPressed");
             DialogueManager dialogue = GenericManager<DialogueManager>.Instance;
             Assert.True(Engine.RunUntil(() => InScene("PvEBattle", GameState.Battle) && dialogue.DialogueRunning, 1500), "the start dialogue began");
             return (PvEBattleManager)BattleManagerBase.Instance;
@@ -141,11 +142,15 @@ namespace SiegeCastles.Tests
             return amount;
         }
 
-        /// <summary>The gauntlet popup's start (rewarded: Play; else Practice): StartGauntletChallenge and GoToGauntletBattle; runs until the fight is on.</summary>
+        /// <summary>
+        /// A returning player (level 4, during the gauntlet event) starts the gauntlet from its popup: Play when rewarded, else
+        /// Practice (the gauntlet timer 23 h old); runs until the fight is on.
+        /// </summary>
         private static GauntletBattleManager GoToGauntletBattle(bool rewarded)
         {
-            GenericManager<PlayerManager>.Instance.StartGauntletChallenge(rewarded);
-            KingdomStateManager.Instance.GoToGauntletBattle();
+            QuestsEventsTests.ReturningPlayerInKingdom(QuestsEventsTests.LevelFourAndEventPopupSeen, QuestsEventsTests.Event(), gauntletHoursAgo: rewarded ? null : 23);
+            QuestsEventsTests.Do("GauntletButtonPressed");
+            QuestsEventsTests.Do("StartButtonPressed");
             Assert.True(Engine.RunUntil(() => InScene("GauntletBattle", GameState.Battle) && BattleManagerBase.Instance.BattleState == BattleState.OnBattle, 1500), "the fight began");
             HoldFire();
             return (GauntletBattleManager)BattleManagerBase.Instance;
@@ -167,9 +172,8 @@ namespace SiegeCastles.Tests
         [Fact]
         public void GauntletRoundsPayTheirRewardsAndTheEndCanvasFollowsTheLastCastle()
         {
-            ReturningPlayerInTheKingdom();
-            int gold = Resource(ResourceType.Gold), gems = Resource(ResourceType.Gems), scrap = Resource(ResourceType.Scrap);
             GauntletBattleManager battle = GoToGauntletBattle(rewarded: true);
+            int gold = Resource(ResourceType.Gold), gems = Resource(ResourceType.Gems), scrap = Resource(ResourceType.Scrap);
             GauntletConfiguration configuration = GameHost.Assets.Get<GauntletConfiguration>("GauntletConfiguration");
 
             Assert.EndsWith("1\n+50  <sprite=30>", WinRound(battle));
@@ -200,9 +204,8 @@ namespace SiegeCastles.Tests
         [Fact]
         public void GauntletLostRoundEndsTheRunAndTheAdContinueReplaysTheCurrentCastle()
         {
-            ReturningPlayerInTheKingdom();
-            int gold = Resource(ResourceType.Gold);
             GauntletBattleManager battle = GoToGauntletBattle(rewarded: false);
+            int gold = Resource(ResourceType.Gold);
             Assert.EndsWith("Rounds Won 1", WinRound(battle));
             Assert.Equal(gold, Resource(ResourceType.Gold));
             Castle first = battle.Castles[1];
@@ -215,6 +218,7 @@ namespace SiegeCastles.Tests
             Assert.Equal(BattleResultState.Defeat, battle.BattleResultState);
             Assert.True(GameObject.Find("BattleEndCanvas") != null, "the end canvas");
             Assert.EndsWith("Rounds Won 1", battle._winStreakText.text);
+            Assert.True(battle._winStreakText.gameObject.activeInHierarchy, "the end canvas shows the rounds won");
 
             bool tapped = false;
             Assert.True(Engine.RunUntil(() => tapped = tapped || GameHost.Tap("OnButtonClicked_PlayAdOnGauntletContinue"), 30), "continue tapped");
@@ -228,10 +232,11 @@ namespace SiegeCastles.Tests
 
         /// <summary>
         /// The manual battle from the Kingdom's GoToBattle: the opponent is the castle asset closest to the player's power; the
-        /// player drags from the fire button and the catapult throws; the battle ends with a result, its rewards and RestartBattle.
+        /// player drags from the fire button and the catapult's throw hits castle B; the battle ends with a result, its rewards
+        /// and RestartBattle.
         /// </summary>
         [Fact]
-        public void ManualBattleFiresOnTheDragFromTheFireButtonAndEndsWithAResult()
+        public void ManualBattleDragFromTheFireButtonHitsCastleBAndEndsWithAResult()
         {
             // The player's castle has a pikemen garrison beside the throne.
             ReturningPlayerInTheKingdom(castle: blueprint =>
@@ -249,11 +254,15 @@ namespace SiegeCastles.Tests
             TextAsset expected = GenericManager<CastleSaveLoader>.Instance.GetClosestCastle(player.GetPowerScore());
             Assert.Equal(GenericManager<CastleSaveLoader>.Instance.GetPowerScore(expected), opponent.GetPowerScore());
 
-            // Press the fire button, drag back and down, release: the catapult throws.
+            // Press the fire button, drag back, release: the catapult throws as hard as the drag is long, onto castle B (whose
+            // AI holds its fire, so that no shot of its own meets the throw).
+            HoldFire();
             Assert.True(Engine.RunUntil(() => player.WeaponInputState == WeaponInputState.Ready, 300), "the catapult is ready");
+            float opponentHP = opponent.Rooms.Sum(room => room.RoomHP);
             Assert.True(GameHost.Drag("FireButton", "AimLow"));
             Assert.True(Engine.RunUntil(() => player.FlyingCatapultProjectiles.Count > 0, 60), "the catapult threw");
             Assert.Equal(WeaponInputState.Idle, player.WeaponInputState);
+            Assert.True(Engine.RunUntil(() => opponent.Rooms.Sum(room => room.RoomHP) < opponentHP, 150), "castle B took the throw");
 
             // Ready again, a press on the garrison sends its pikemen.
             Assert.True(Engine.RunUntil(() => player.WeaponInputState == WeaponInputState.Ready, 300), "the catapult is ready again");
@@ -261,7 +270,6 @@ namespace SiegeCastles.Tests
             Assert.True(Engine.RunUntil(() => player.AttackingTrooper.Count > 0, 10), "the pikemen march");
 
             // The opponent's throne falls: a victory after the 5 s leniency, with its rewards.
-            HoldFire();
             DestroyThrone(opponent);
             Assert.True(Engine.RunUntil(() => battle.BattleState == BattleState.BattleOverExit, 400), "the battle is over");
             Assert.Equal(BattleResultState.Victory, battle.BattleResultState);
@@ -273,12 +281,17 @@ namespace SiegeCastles.Tests
             Assert.True(Engine.RunUntil(() => BattleManagerBase.Instance != battle && BattleManagerBase.Instance != null && BattleManagerBase.Instance.BattleState == BattleState.OnBattle, 1500), "a new battle began");
         }
 
-        /// <summary>The debug battle from the developer options (StartDebugBattle): the player's blueprint against the first castle asset, AI against AI, to a result.</summary>
+        /// <summary>
+        /// The debug battle from the developer options' tools (a player with the PlayFab tag Developer: StartDebugBattle): the
+        /// player's blueprint against the first castle asset, AI against AI, to a result.
+        /// </summary>
         [Fact]
         public void DebugBattleFightsTheBlueprintAgainstTheFirstCastleAssetToAResult()
         {
-            ReturningPlayerInTheKingdom();
-            Object.FindObjectOfType<DeveloperTools>(true).StartDebugBattle();
+            OptionsTests.BootToKingdom(OptionsTests.NewReturningPlayer(developer: true));
+            OptionsTests.OpenOptions(3);
+            OptionsTests.Tap("ToggleDevButtons");
+            OptionsTests.Tap("StartDebugBattle");
             Assert.True(Engine.RunUntil(() => InScene("DebugBattleNewAI", GameState.Battle) && BattleManagerBase.Instance.BattleState == BattleState.OnBattle, 1500), "the fight began");
             BattleManagerBase battle = BattleManagerBase.Instance;
             TextAsset first = GameHost.Assets.Get<CastleTextAssets>("CastleTextAssets").CastleAssets[0];

@@ -51,7 +51,8 @@ namespace SiegeCastles.Host
         /// <summary>
         /// The "GauntletBattle" scene (the gauntlet popup's GoToGauntletBattle): the GauntletBattleManager with both AI profiles,
         /// the GauntletConfiguration, the round-won canvas with its castles-defeated text, the castle destruction particles, and
-        /// on the battle end canvas the continue button that plays a rewarded ad (PlayAdOnGauntletContinue).
+        /// on the battle end canvas the win streak text (the run's summary) and the continue button that plays a rewarded ad
+        /// (PlayAdOnGauntletContinue).
         /// </summary>
         private static void BuildGauntletBattle()
         {
@@ -68,6 +69,9 @@ namespace SiegeCastles.Host
             GameHost.Set(manager, "_roundWonCanvas", roundWon);
             GameHost.Set(manager, "_castlesDefeated", Text("CastlesDefeated", roundWon.transform));
             GameHost.Set(manager, "_castleDestructionParticles", GameHost.Make("CastleDestructionParticles").AddComponent<ParticleSystem>());
+            // The gauntlet's end writes its summary (rewards earned, rounds won) into the win streak text and never shows the
+            // reward content (BeginBattleOver hides it): the text stands on the end canvas itself.
+            manager._winStreakText.transform.SetParent(parts.EndCanvas.transform, false);
 
             GameObject continueObject = GameHost.Make("PlayAdOnGauntletContinue", parts.EndCanvas.transform, ui: true);
             PlayAdOnGauntletContinue playAd = continueObject.AddComponent<PlayAdOnGauntletContinue>();
@@ -81,8 +85,9 @@ namespace SiegeCastles.Host
         /// <summary>
         /// The "Battle" scene (the Kingdom's GoToBattle): the manual BattleManager, castle A played by the HumanPlayerAgent. The
         /// control canvas holds the InputSwitchWeapon button and the fire button, whose pointer-down (InputShootButtonPressed)
-        /// starts the aim from its position (BattleManagerBase.FireButtonTransform); releasing the pointer fires. AimLow, below
-        /// and behind the fire button, is a point to drag to. The end canvas holds RestartBattle.
+        /// starts the aim from its position (BattleManagerBase.FireButtonTransform); releasing the pointer fires. AimLow, behind
+        /// the fire button and a little below (4°), 60% of the longest drag (InputManager's MaxDragDistance, 0.1875 of the
+        /// screen width) away, is a point to drag to. The end canvas holds RestartBattle.
         /// </summary>
         private static void BuildManualBattle()
         {
@@ -102,7 +107,7 @@ namespace SiegeCastles.Host
             fire.AddComponent<EventTrigger>().triggers.Add(entry);
             manager.FireButtonTransform = fire.transform;
             GameObject aim = GameHost.Make("AimLow", controls, ui: true);
-            aim.transform.position = fire.transform.position - new Vector3(Screen.width * 0.15f, Screen.width * 0.1f, 0f);
+            aim.transform.position = fire.transform.position - new Vector3(Screen.width * 0.112f, Screen.width * 0.008f, 0f);
 
             GameHost.MakeButton("RestartBattle", parts.EndCanvas.transform, manager.RestartBattle);
             root.SetActive(true);
