@@ -183,6 +183,8 @@ namespace UnityEngine.StandIn
 
             ProcessDestroys();
             Scenes.ProcessPendingLoad();
+            // The app runs with the focus: Unity's player tells the first scene's scripts once they are awake.
+            if (s_FrameCount == 1) Application.SetFocus(true);
             Compact();
         }
 

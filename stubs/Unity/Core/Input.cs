@@ -35,7 +35,7 @@ namespace UnityEngine
         public static bool multiTouchEnabled { get; set; } = true;
 
         public static bool GetKeyDown(KeyCode key) => key == s_Key && s_KeyFrame == Time.frameCount;
-        public static bool GetKeyDown(string name) => Enum.TryParse(name, true, out KeyCode key) && GetKeyDown(key);
+        public static bool GetKeyDown(string name) => GetKeyDown(StandIn.Pointer.KeyNamed(name));
         public static bool GetMouseButton(int button) => button == 0 && s_Held;
         public static bool GetMouseButtonDown(int button) => button == 0 && s_DownFrame == Time.frameCount;
         public static bool GetMouseButtonUp(int button) => button == 0 && s_UpFrame == Time.frameCount;
@@ -54,12 +54,32 @@ namespace UnityEngine
     {
         None = 0,
         Escape = 27,
+        Alpha0 = 48,
+        Alpha1 = 49,
+        Alpha2 = 50,
+        Alpha3 = 51,
+        Alpha4 = 52,
+        Alpha5 = 53,
+        Alpha6 = 54,
+        Alpha7 = 55,
+        Alpha8 = 56,
+        Alpha9 = 57,
         A = 97,
         B = 98,
+        C = 99,
+        D = 100,
+        E = 101,
         F = 102,
+        I = 105,
         M = 109,
+        O = 111,
+        P = 112,
+        Q = 113,
         R = 114,
         S = 115,
+        T = 116,
+        U = 117,
+        V = 118,
     }
 }
 
@@ -112,6 +132,19 @@ namespace UnityEngine.StandIn
         /// <summary>The key goes down on the next frame (Input.GetKeyDown answers true during it).</summary>
         public static void PressKey(KeyCode key) => s_Steps.Enqueue(new Step { Kind = Kind.Key, Key = key });
 
+        /// <summary>PressKey of the key of that name (see KeyNamed); false if there is none.</summary>
+        public static bool PressKey(string name)
+        {
+            KeyCode key = KeyNamed(name);
+            if (key != KeyCode.None) PressKey(key);
+            return key != KeyCode.None;
+        }
+
+        /// <summary>The key of a name as Input.GetKeyDown(string) takes it ("p", "1", "escape") or of a KeyCode name; None if there is none.</summary>
+        internal static KeyCode KeyNamed(string name) =>
+            name.Length == 1 && char.IsDigit(name[0]) ? KeyCode.Alpha0 + (name[0] - '0')
+            : name.Length > 0 && char.IsLetter(name[0]) && Enum.TryParse(name, true, out KeyCode key) ? key : KeyCode.None;
+
         internal static void Reset()
         {
             s_Steps.Clear();
@@ -143,26 +176,33 @@ namespace UnityEngine.StandIn
                     s_PressedWorld = WorldObjectUnder(step.Screen);
                     s_PressedUi = step.UiTarget != null ? step.UiTarget : UiObjectUnder(data);
                     if (s_PressedWorld != null) PhysicsWorld2D.SendTo(s_PressedWorld, "OnMouseDown", null);
-                    Trigger(s_PressedUi)?.OnPointerDown(data);
+                    Execute(() => Trigger(s_PressedUi)?.OnPointerDown(data));
                     break;
                 case Kind.Move:
-                    Trigger(s_PressedUi)?.OnDrag(data);
+                    Execute(() => Trigger(s_PressedUi)?.OnDrag(data));
                     break;
                 case Kind.Up:
                     Input.s_Held = false;
                     Input.s_UpFrame = Time.frameCount;
                     if (s_PressedWorld != null) PhysicsWorld2D.SendTo(s_PressedWorld, "OnMouseUp", null);
                     EventTrigger trigger = Trigger(s_PressedUi);
-                    trigger?.OnPointerUp(data);
+                    Execute(() => trigger?.OnPointerUp(data));
                     if (s_PressedUi != null && s_PressedUi.activeInHierarchy && step.Screen == s_DownScreen)
                     {
-                        trigger?.OnPointerClick(data);
+                        Execute(() => trigger?.OnPointerClick(data));
                         Button button = s_PressedUi.GetComponentInParent<Button>();
-                        if (button != null && button.interactable && button.isActiveAndEnabled) button.onClick.Invoke();
+                        if (button != null && button.interactable && button.isActiveAndEnabled) Execute(button.onClick.Invoke);
                     }
                     s_PressedUi = s_PressedWorld = null;
                     break;
             }
+        }
+
+        // As Unity's EventSystem runs each handler: an exception is logged and the frame goes on.
+        private static void Execute(Action handler)
+        {
+            try { handler(); }
+            catch (Exception e) { Lifecycle.LogException(e); }
         }
 
         private static EventTrigger Trigger(GameObject ui) => ui != null ? ui.GetComponentInParent<EventTrigger>() : null;
