@@ -72,24 +72,58 @@ namespace SiegeCastles.Host
         public static GameObject Prefab(string name) => s_prefabs[name];
 
         /// <summary>
-        /// Presses the active, interactable button of that name; false if there is none now, while the
-        /// black transition screen covers the scene (it catches the touches, as in the game), or while a press or drag runs.
+        /// Presses the active, interactable button of that name (`NAME TEXT`: the one of that name showing TEXT); false if
+        /// there is none now, while the black transition screen covers the scene (it catches the touches, as in the game), or
+        /// while a press or drag runs. One shown but not interactable is given up after the wait of `show`.
         /// </summary>
         public static bool Tap(string buttonName)
         {
-            if (!Ready())
-            {
-                return false;
-            }
-            Button button = Object.FindObjectsOfType<Button>()
-                .FirstOrDefault(b => b.name == buttonName && b.interactable && b.isActiveAndEnabled);
+            Button button = Interactable<Button>(buttonName, "tap " + buttonName, out bool givenUp);
             if (button == null)
             {
-                return false;
+                return givenUp;
             }
             Debug.Log($"[host] tap {buttonName}");
-            button.onClick.Invoke();
+            Run(button.onClick.Invoke);
             return true;
+        }
+
+        /// <summary>
+        /// The shown, interactable T of that name, or null while there is none; with one shown but not interactable past
+        /// the wait of `show`, the line is logged as not done and given up.
+        /// </summary>
+        private static T Interactable<T>(string name, string line, out bool givenUp) where T : Selectable
+        {
+            T[] shown = !Ready() ? new T[0] : Object.FindObjectsOfType<T>().Where(s => Names(s.gameObject, name) && s.isActiveAndEnabled).ToArray();
+            T found = shown.FirstOrDefault(s => s.interactable);
+            givenUp = found == null && shown.Length > 0 && s_showWaits++ >= ShowWaitFrames;
+            if (found != null || givenUp)
+            {
+                s_showWaits = 0;
+            }
+            if (givenUp)
+            {
+                Debug.Log($"[host] {line}: not done, not interactable");
+            }
+            return found;
+        }
+
+        /// <summary>The object's name, or its name, a space and a text shown on it (or on its children): `OnClick Town`.</summary>
+        private static bool Names(GameObject target, string line) =>
+            target.name == line || line.StartsWith(target.name + " ") && target.GetComponentsInChildren<TMP_Text>()
+                .Any(text => text.text != null && text.text.Contains(line.Substring(target.name.Length + 1)));
+
+        /// <summary>Runs a game callback as Unity's player does: an exception is logged and the frame goes on.</summary>
+        private static void Run(Action callback)
+        {
+            try
+            {
+                callback();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
         }
 
         /// <summary>
@@ -137,31 +171,32 @@ namespace SiegeCastles.Host
         /// <summary>Types text into the active TMP_InputField of that name: its text is set and its editing ends.</summary>
         public static bool Type(string fieldName, string text)
         {
-            TMP_InputField field = !Ready() ? null : Object.FindObjectsOfType<TMP_InputField>()
-                .FirstOrDefault(f => f.name == fieldName && f.interactable && f.isActiveAndEnabled);
+            TMP_InputField field = Interactable<TMP_InputField>(fieldName, $"type {fieldName} {text}", out bool givenUp);
             if (field == null)
             {
-                return false;
+                return givenUp;
             }
             Debug.Log($"[host] type {fieldName} {text}");
-            field.text = text;
-            field.onEndEdit.Invoke(text);
+            Run(() =>
+            {
+                field.text = text;
+                field.onEndEdit.Invoke(text);
+            });
             return true;
         }
 
-        /// <summary>Presses a key (a KeyCode name, e.g. Escape) for one frame.</summary>
+        /// <summary>Presses a key (a KeyCode name, e.g. Escape, or a key name the game reads, e.g. p or 1) for one frame; an unknown name is logged.</summary>
         public static bool Key(string keyName)
         {
             if (!Ready())
             {
                 return false;
             }
-            Debug.Log($"[host] key {keyName}");
-            Pointer.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), keyName, true));
+            Debug.Log($"[host] key {keyName}" + (Pointer.PressKey(keyName) ? "" : ": no such key"));
             return true;
         }
 
-        /// <summary>Runs one host line: `press [NAME]`, `drag FROM TO`, `type FIELD TEXT`, `key NAME`, `show NAME`, else a tap on the button of that name.</summary>
+        /// <summary>Runs one host line: `press [NAME]`, `drag FROM TO`, `type FIELD [TEXT]`, `key NAME`, `show NAME`, else a tap on the button of that name.</summary>
         public static bool Do(string line)
         {
             string[] words = line.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
@@ -169,7 +204,7 @@ namespace SiegeCastles.Host
             {
                 case "press": return words.Length == 1 ? Press() : Press(line.Substring(6).Trim());
                 case "drag" when words.Length == 3: return Drag(words[1], words[2]);
-                case "type" when words.Length == 3: return Type(words[1], words[2]);
+                case "type" when words.Length > 1: return Type(words[1], words.Length == 3 ? words[2] : "");
                 case "key" when words.Length == 2: return Key(words[1]);
                 case "show" when words.Length > 1: return Show(line.Substring(5).Trim());
                 default: return Tap(line);
@@ -186,8 +221,8 @@ namespace SiegeCastles.Host
                 return false;
             }
             s_showWaits = 0;
-            string texts = target == null ? "" : string.Join(" | ", target.GetComponentsInChildren<TMP_Text>()
-                .Where(text => !string.IsNullOrEmpty(text.text)).Select(text => text.text));
+            string texts = target == null ? "" : string.Join(" | ", target.GetComponentsInChildren<Component>()
+                .Select(shown => shown is TMP_Text text ? text.text : (shown as TMP_InputField)?.text).Where(text => !string.IsNullOrEmpty(text)));
             Debug.Log($"[host] show {objectName}: " + (target == null ? "not shown" : "shown " + texts));
             return true;
         }
