@@ -23,6 +23,14 @@ namespace SiegeCastles.Tests
             UnityEngine.Random.InitState(12345);
         }
 
+        /// <summary>Carries out a host line (waiting up to frames for it), then runs a few frames.</summary>
+        internal static void Do(string line, int frames = 200)
+        {
+            bool done = false;
+            Assert.True(Engine.RunUntil(() => done = done || GameHost.Do(line), frames), line);
+            Engine.Run(3);
+        }
+
         internal static bool InScene(string scene, GameState state) =>
             SceneManager.GetActiveScene().name == scene && GameHost.CurrentState == state;
 

@@ -8,6 +8,7 @@ using UnityEngine.StandIn;
 using UnityUtilities;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using static SiegeCastles.Tests.BootTests;
 
 namespace SiegeCastles.Tests
 {
@@ -74,13 +75,6 @@ namespace SiegeCastles.Tests
             "{\"Events\":[{\"Id\":\"Halloween2026\",\"EventID\":\"Halloween\",\"MinimumClientVersion\":\"" + minimumVersion + "\",\"EventActive\":true,\"GauntletActive\":true," +
             "\"EventPopupSettings\":{\"ShowPopup\":true,\"PopupFrequencyHours\":24,\"HideIfOwnedAnyItemIDs\":[]},\"StartTimestamp\":\"" + start + "\",\"EndTimestamp\":\"" + end + "\"," +
             "\"StaticProductID\":\"\",\"StoreEventCategoryRules\":[]}]}";
-
-        private static void Do(string line, int frames = 200)
-        {
-            bool done = false;
-            Assert.True(Engine.RunUntil(() => done = done || GameHost.Do(line), frames), line);
-            Engine.Run(3);
-        }
 
         private static string Text(Component owner, string field) => ((TMP_Text)GameHost.Get(owner, field)).text;
 

@@ -3,19 +3,13 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using UnityUtilities;
 using Xunit;
+using static SiegeCastles.Tests.BootTests;
 
 namespace SiegeCastles.Tests
 {
     /// <summary>Tutorial 2 of TutorialKingdomManagerFirstTime (the Forge and a guided merge), through the host.</summary>
     public class Tutorial2Tests
     {
-        private static void Do(string line, int frames = 200)
-        {
-            bool done = false;
-            Assert.True(Engine.RunUntil(() => done = done || GameHost.Do(line), frames), line);
-            Engine.Run(3);
-        }
-
         [Fact]
         public void AtPower200TheForgeIsBuiltAndTheFingerLeadsThroughAMergeToTheEndOfTutorial2()
         {
