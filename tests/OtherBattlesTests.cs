@@ -65,9 +65,9 @@ namespace SiegeCastles.Tests
         /// <summary>The quest tracker's row, then its detail panel's battle button (OnAdvanceQuestPressed); runs to the start dialogue.</summary>
         private static PvEBattleManager GoToQuestBattle()
         {
-            QuestsEventsTests.Do("OnToggleQuestSummary");
-            QuestsEventsTests.Do("OnQuestSummaryRowTapped");
-            QuestsEventsTests.Do("OnAdvanceQuestPressed");
+            BootTests.Do("OnToggleQuestSummary");
+            BootTests.Do("OnQuestSummaryRowTapped");
+            BootTests.Do("OnAdvanceQuestPressed");
             DialogueManager dialogue = GenericManager<DialogueManager>.Instance;
             Assert.True(Engine.RunUntil(() => InScene("PvEBattle", GameState.Battle) && dialogue.DialogueRunning, 1500), "the start dialogue began");
             return (PvEBattleManager)BattleManagerBase.Instance;
@@ -149,8 +149,8 @@ namespace SiegeCastles.Tests
         private static GauntletBattleManager GoToGauntletBattle(bool rewarded)
         {
             QuestsEventsTests.ReturningPlayerInKingdom(QuestsEventsTests.LevelFourAndEventPopupSeen, QuestsEventsTests.Event(), gauntletHoursAgo: rewarded ? null : 23);
-            QuestsEventsTests.Do("GauntletButtonPressed");
-            QuestsEventsTests.Do("StartButtonPressed");
+            BootTests.Do("GauntletButtonPressed");
+            BootTests.Do("StartButtonPressed");
             Assert.True(Engine.RunUntil(() => InScene("GauntletBattle", GameState.Battle) && BattleManagerBase.Instance.BattleState == BattleState.OnBattle, 1500), "the fight began");
             HoldFire();
             return (GauntletBattleManager)BattleManagerBase.Instance;
