@@ -324,12 +324,20 @@ namespace SiegeCastles.Tests
         }
 
         [Fact]
-        public void EscapeInTheKingdomAsksToExitAndExitQuits()
+        public void EscapeClosesTheOpenPanelElseInTheKingdomAsksToExitAndExitQuits()
         {
             BootToKingdom(NewReturningPlayer());
             GameObject exit = GenericManager<PopupManager>.Instance.ExitConfirmationPopup.gameObject;
-            Assert.False(exit.activeSelf);
+            Tap("ToggleOptionsPanel");
+            GameObject options = GameObject.Find("OptionsMasterPanel");
 
+            Key("Escape");
+            Assert.False(options.activeSelf);
+            Assert.False(exit.activeSelf);
+            Key("Escape");
+            Assert.True(exit.activeSelf);
+            Key("Escape");
+            Assert.False(exit.activeSelf);
             Key("Escape");
             Assert.True(exit.activeSelf);
             Tap("ExitPressed");

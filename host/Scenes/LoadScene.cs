@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityEngine.Video;
 
@@ -75,6 +76,12 @@ namespace SiegeCastles.Host
                 GameHost.Fill(component);
             }
             BuildPaymentConfirmationPopup(created.OfType<PopupManager>().Single());
+
+            // Escape acts on the last shown EscapeButton with a persistent call (the exit confirmation's closes it); with none
+            // shown, in the Kingdom, this one asks to exit. Made first, it is the first to see the key in a frame.
+            PopupManager popups = created.OfType<PopupManager>().Single();
+            GameHost.Make("EscapeButton", popups.transform).AddComponent<EscapeButton>()._onPressed = new UnityEvent();
+            EscapeCloses(popups.ExitConfirmationPopup.gameObject, popups.ExitConfirmationPopup.gameObject.SetActive);
         }
 
         /// <summary>The transition canvas with its black screen, and the main camera with PinchZoom.</summary>

@@ -1,5 +1,6 @@
 using System;
 using TMPro;
+using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.EventSystems;
@@ -11,7 +12,7 @@ namespace SiegeCastles.Host
     /// <summary>
     /// The Kingdom's options: the options canvas with its master panel (PlayerProfileAndSettingsPanelController and its
     /// profile and settings tabs: profile, name, avatar, island theme, language, volume and mute, links, restore and
-    /// redeem, credits, the developer cheats) and the Escape handler. Buttons that call a method with an argument are named "Method(argument)".
+    /// redeem, credits, the developer cheats), which Escape closes. Buttons that call a method with an argument are named "Method(argument)".
     /// </summary>
     public static partial class Scenes
     {
@@ -32,14 +33,22 @@ namespace SiegeCastles.Host
             GameHost.Set(options, "_playerProfilePanel", BuildProfileAndSettings(optionsMaster.transform));
             GameObject appleRestore = GameHost.MakeButton("RestoreAppleTransactions", optionsMaster.transform, options.RestoreAppleTransactions).gameObject;
             GameHost.Set(options, "_appleRestoreTransactionsButton", appleRestore);
+            EscapeCloses(optionsMaster, options.ToggleOptionsPanel);
 
             // The scene's EventSystem, which the name field's edit button selects the field through.
             GameHost.Make("EventSystem").AddComponent<EventSystem>();
-
-            // Escape acts on the top registered EscapeButton, or in the Kingdom opens the exit confirmation.
-            EscapeButton escape = GameHost.Make("EscapeButton", optionsCanvas.transform).AddComponent<EscapeButton>();
-            escape._onPressed = new UnityEvent();
             return options;
+        }
+
+        /// <summary>
+        /// The panel's EscapeButton as its prefab holds it: a persistent call of close(false), so that Escape closes the panel
+        /// while it is the last shown one with such a call (EscapeButton registers only those).
+        /// </summary>
+        private static void EscapeCloses(GameObject panel, UnityAction<bool> close)
+        {
+            EscapeButton escape = panel.AddComponent<EscapeButton>();
+            escape._onPressed = new UnityEvent();
+            UnityEventTools.AddBoolPersistentListener(escape._onPressed, close, false);
         }
 
         /// <summary>The master panel's tabs: 0 = profile, 1 = achievements, 2 = records (not mapped by the game), 3 = settings.</summary>

@@ -219,6 +219,8 @@ namespace UnityEngine.StandIn
             if (value is UnityEventBase ev)
             {
                 var copy = (UnityEventBase)CreateInstance(t);
+                // Persistent calls are serialized, so every clone keeps them.
+                foreach (var (call, arguments) in ev.m_PersistentCalls) copy.m_PersistentCalls.Add((RepointDelegate(call, map), arguments));
                 if (s_CopyListeners)
                     foreach (var d in ev.Listeners) copy.Listeners.Add(RepointDelegate(d, map));
                 return copy;

@@ -264,9 +264,10 @@ namespace UnityEngine.StandIn
             }
         }
 
+        // Those enabled when the pass begins: one enabled during it joins from the next pass, as in Unity's behaviour lists.
         private static void RunMessage(Func<MessageTable, System.Reflection.MethodInfo> pick)
         {
-            foreach (var mb in s_Behaviours.ToArray())
+            foreach (var mb in s_Behaviours.FindAll(mb => mb.m_Started && mb.m_EnableCalled))
             {
                 if (!mb.m_Started || mb.m_Destroyed || !mb.enabled || !mb.m_EnableCalled) continue;
                 var m = pick(Lifecycle.Messages(mb));

@@ -1,6 +1,9 @@
-// Stand-in for UnityEngine.Events: UnityEvent (0-4 arguments) with runtime listeners, and the UnityAction delegates.
+// Stand-in for UnityEngine.Events: UnityEvent (0-4 arguments) with persistent and runtime listeners, and the UnityAction
+// delegates; and for the editor's UnityEditor.Events.UnityEventTools, which adds a persistent listener (as a prefab holds it).
 using System;
 using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
 
 namespace UnityEngine.Events
 {
@@ -17,10 +20,12 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         internal readonly List<Delegate> m_Listeners = new List<Delegate>();
+        // The persistent calls, each with its stored arguments (null: the event's own); Instantiate's clones keep them.
+        internal readonly List<(Delegate call, object[] arguments)> m_PersistentCalls = new List<(Delegate, object[])>();
 
-        public int GetPersistentEventCount() => 0;
-        public string GetPersistentMethodName(int index) => "";
-        public Object GetPersistentTarget(int index) => null;
+        public int GetPersistentEventCount() => m_PersistentCalls.Count;
+        public string GetPersistentMethodName(int index) => m_PersistentCalls[index].call.Method.Name;
+        public Object GetPersistentTarget(int index) => m_PersistentCalls[index].call.Target as Object;
         public void SetPersistentListenerState(int index, UnityEventCallState state) { }
 
         public void RemoveAllListeners() => m_Listeners.Clear();
@@ -34,7 +39,17 @@ namespace UnityEngine.Events
                 if (m_Listeners[i].Equals(d)) { m_Listeners.RemoveAt(i); return; }
         }
 
-        internal Delegate[] Snapshot() => m_Listeners.ToArray();
+        /// <summary>Runs the persistent calls (with args unless they hold their own), then answers the runtime listeners to call, as Unity calls them.</summary>
+        internal Delegate[] Calls(params object[] args)
+        {
+            Delegate[] listeners = m_Listeners.ToArray();
+            foreach (var (call, arguments) in m_PersistentCalls.ToArray())
+            {
+                try { call.DynamicInvoke(arguments ?? args); }
+                catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
+            }
+            return listeners;
+        }
 
         /// <summary>Listener list for the stand-in's Instantiate (clones keep listeners, re-pointed to the clone's objects).</summary>
         internal List<Delegate> Listeners => m_Listeners;
@@ -50,7 +65,7 @@ namespace UnityEngine.Events
         public void RemoveListener(UnityAction call) => RemoveDelegate(call);
         public void Invoke()
         {
-            foreach (UnityAction a in Snapshot()) a();
+            foreach (UnityAction a in Calls()) a();
         }
     }
 
@@ -62,7 +77,7 @@ namespace UnityEngine.Events
         public void RemoveListener(UnityAction<T0> call) => RemoveDelegate(call);
         public void Invoke(T0 arg0)
         {
-            foreach (UnityAction<T0> a in Snapshot()) a(arg0);
+            foreach (UnityAction<T0> a in Calls(arg0)) a(arg0);
         }
     }
 
@@ -74,7 +89,7 @@ namespace UnityEngine.Events
         public void RemoveListener(UnityAction<T0, T1> call) => RemoveDelegate(call);
         public void Invoke(T0 arg0, T1 arg1)
         {
-            foreach (UnityAction<T0, T1> a in Snapshot()) a(arg0, arg1);
+            foreach (UnityAction<T0, T1> a in Calls(arg0, arg1)) a(arg0, arg1);
         }
     }
 
@@ -86,7 +101,7 @@ namespace UnityEngine.Events
         public void RemoveListener(UnityAction<T0, T1, T2> call) => RemoveDelegate(call);
         public void Invoke(T0 arg0, T1 arg1, T2 arg2)
         {
-            foreach (UnityAction<T0, T1, T2> a in Snapshot()) a(arg0, arg1, arg2);
+            foreach (UnityAction<T0, T1, T2> a in Calls(arg0, arg1, arg2)) a(arg0, arg1, arg2);
         }
     }
 
@@ -98,7 +113,19 @@ namespace UnityEngine.Events
         public void RemoveListener(UnityAction<T0, T1, T2, T3> call) => RemoveDelegate(call);
         public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3)
         {
-            foreach (UnityAction<T0, T1, T2, T3> a in Snapshot()) a(arg0, arg1, arg2, arg3);
+            foreach (UnityAction<T0, T1, T2, T3> a in Calls(arg0, arg1, arg2, arg3)) a(arg0, arg1, arg2, arg3);
         }
+    }
+}
+
+namespace UnityEditor.Events
+{
+    using UnityEngine.Events;
+
+    /// <summary>The editor's tools for a serialized event: a listener added here is persistent, as one set in the inspector.</summary>
+    public static class UnityEventTools
+    {
+        public static void AddBoolPersistentListener(UnityEventBase unityEvent, UnityAction<bool> call, bool argument) =>
+            unityEvent.m_PersistentCalls.Add((call, new object[] { argument }));
     }
 }
