@@ -153,9 +153,9 @@ namespace SiegeCastles.Tests
             Assert.Equal(1f, Music("KingdomMusicWinter").volume, 2);
 
             OpenOptions(3);
-            UnityEngine.UI.Slider slider = GameObject.Find("MusicSlider").GetComponent<UnityEngine.UI.Slider>();
-            slider.value = 0.5f; // dragged
-            slider.GetComponent<UnityEngine.EventSystems.EventTrigger>().OnPointerUp(null);
+            bool pressed = false;
+            Assert.True(Engine.RunUntil(() => pressed = pressed || GameHost.Press("MusicSlider"), 30), "pressed the music slider"); // at its middle
+            Engine.Run(3);
             Assert.True(audio.MusicAudioMixer.GetFloat("MusicVolume", out float decibels));
             Assert.Equal(-6.02f, decibels, 2);
             Tap("ToggleMute");

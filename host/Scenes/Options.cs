@@ -227,10 +227,22 @@ namespace SiegeCastles.Host
             return panel;
         }
 
+        /// <summary>
+        /// A volume slider as Unity's default slider holds it (160 × 20): its handle (NAME + "Handle") stands at the value in
+        /// the handle slide area, which a press or drag maps to a value from 0 (left end) to 1 (right end); letting go saves.
+        /// </summary>
         private static Slider VolumeSlider(string name, Transform parent, UnityAction onValueChanged, UnityAction onDragEnd)
         {
             GameObject go = GameHost.Make(name, parent, ui: true);
+            ((RectTransform)go.transform).sizeDelta = new Vector2(160f, 20f);
+            RectTransform area = (RectTransform)GameHost.Make("HandleSlideArea", go.transform, ui: true).transform;
+            area.anchorMin = Vector2.zero;
+            area.anchorMax = Vector2.one;
+            area.sizeDelta = new Vector2(-20f, 0f);
+            Image handle = GameHost.Make(name + "Handle", area, ui: true).AddComponent<Image>();
+            handle.rectTransform.sizeDelta = new Vector2(20f, 20f);
             Slider slider = go.AddComponent<Slider>();
+            slider.handleRect = handle.rectTransform;
             slider.value = 1f;
             slider.onValueChanged.AddListener(_ => onValueChanged());
             EventTrigger.Entry release = new EventTrigger.Entry { eventID = EventTriggerType.PointerUp };

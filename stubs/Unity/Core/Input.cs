@@ -69,8 +69,8 @@ namespace UnityEngine.StandIn
     /// What the host presses, one step a frame: the pointer goes down, moves and comes up at screen points, as the
     /// game then reads it through Input; OnMouseDown/OnMouseUp reach the collider under the pointer (through
     /// Camera.main), and the EventTrigger of the UI object pressed (the one named, else the topmost graphic under the
-    /// pointer) gets PointerDown, Drag while the pointer moves, PointerUp, and PointerClick (with its Button's onClick)
-    /// when the pointer comes up where it went down.
+    /// pointer) gets PointerDown, Drag while the pointer moves (as its Slider does), PointerUp, and PointerClick (with its
+    /// Button's onClick) when the pointer comes up where it went down.
     /// </summary>
     public static class Pointer
     {
@@ -144,9 +144,11 @@ namespace UnityEngine.StandIn
                     s_PressedUi = step.UiTarget != null ? step.UiTarget : UiObjectUnder(data);
                     if (s_PressedWorld != null) PhysicsWorld2D.SendTo(s_PressedWorld, "OnMouseDown", null);
                     Trigger(s_PressedUi)?.OnPointerDown(data);
+                    s_PressedUi?.GetComponentInParent<Slider>()?.OnPointerDown(data);
                     break;
                 case Kind.Move:
                     Trigger(s_PressedUi)?.OnDrag(data);
+                    s_PressedUi?.GetComponentInParent<Slider>()?.OnDrag(data);
                     break;
                 case Kind.Up:
                     Input.s_Held = false;

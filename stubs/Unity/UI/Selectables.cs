@@ -1,5 +1,6 @@
 // Stands in for UnityEngine.UI's selectables (Selectable, Button, Toggle, ToggleGroup, Slider) and ColorBlock:
-// they hold their state and raise their events as Unity's do; a pointer click reaches them through OnPointerClick.
+// they hold their state and raise their events as Unity's do; a pointer click reaches them through OnPointerClick, a press
+// or drag a slider through OnPointerDown/OnDrag.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -182,6 +183,7 @@ namespace UnityEngine.UI
         float m_MaxValue = 1f;
         bool m_WholeNumbers;
         protected float m_Value;
+        RectTransform m_HandleRect;
 
         public SliderEvent onValueChanged = new SliderEvent();
 
@@ -195,7 +197,27 @@ namespace UnityEngine.UI
             set => Set(value, true);
         }
 
+        /// <summary>The handle, which stands at the value along its parent: the area a press or drag maps to a value (left to right).</summary>
+        public RectTransform handleRect { get => m_HandleRect; set { m_HandleRect = value; UpdateVisuals(); } }
+
+        float normalizedValue => Mathf.Approximately(m_MinValue, m_MaxValue) ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, value);
+
         public void SetValueWithoutNotify(float input) => Set(input, false);
+
+        public virtual void OnPointerDown(PointerEventData eventData) => UpdateDrag(eventData);
+
+        public virtual void OnDrag(PointerEventData eventData) => UpdateDrag(eventData);
+
+        // The value at the pointer's place along the handle's area (through the canvas camera, if any).
+        void UpdateDrag(PointerEventData eventData)
+        {
+            RectTransform area = m_HandleRect != null ? m_HandleRect.parent as RectTransform : null;
+            if (eventData.button != PointerEventData.InputButton.Left || !IsActive() || !IsInteractable() || area == null || area.rect.width <= 0f) return;
+            Canvas canvas = GetComponentInParent<Canvas>();
+            Vector3 world = canvas != null && canvas.worldCamera != null ? canvas.worldCamera.ScreenToWorldPoint(eventData.position) : (Vector3)eventData.position;
+            float along = area.InverseTransformPoint(world).x - area.rect.x;
+            value = Mathf.Lerp(m_MinValue, m_MaxValue, Mathf.Clamp01(along / area.rect.width));
+        }
 
         void Set(float input, bool sendCallback)
         {
@@ -203,7 +225,18 @@ namespace UnityEngine.UI
             if (m_WholeNumbers) newValue = Mathf.Round(newValue);
             if (m_Value == newValue) return;
             m_Value = newValue;
+            UpdateVisuals();
             if (sendCallback) onValueChanged.Invoke(newValue);
+        }
+
+        // The handle's anchors move to the value, its anchored position kept (as Unity's RectTransform keeps it).
+        void UpdateVisuals()
+        {
+            if (m_HandleRect == null) return;
+            Vector2 position = m_HandleRect.anchoredPosition;
+            m_HandleRect.anchorMin = new Vector2(normalizedValue, m_HandleRect.anchorMin.y);
+            m_HandleRect.anchorMax = new Vector2(normalizedValue, m_HandleRect.anchorMax.y);
+            m_HandleRect.anchoredPosition = position;
         }
     }
 }
