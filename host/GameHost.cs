@@ -72,8 +72,8 @@ namespace SiegeCastles.Host
         public static GameObject Prefab(string name) => s_prefabs[name];
 
         /// <summary>
-        /// Presses the active, interactable button of that name; false if there is none now, while the
-        /// black transition screen covers the scene (it catches the touches, as in the game), or while a press or drag runs.
+        /// Presses the active, interactable button of that name; false if there is none now, while a shown blocker covers it
+        /// or the black transition screen covers the scene (they catch the touches, as in the game), or while a press or drag runs.
         /// </summary>
         public static bool Tap(string buttonName)
         {
@@ -83,7 +83,7 @@ namespace SiegeCastles.Host
             }
             Button button = Object.FindObjectsOfType<Button>()
                 .FirstOrDefault(b => b.name == buttonName && b.interactable && b.isActiveAndEnabled);
-            if (button == null)
+            if (button == null || Blockers.Over(button.gameObject) != null)
             {
                 return false;
             }
@@ -95,6 +95,7 @@ namespace SiegeCastles.Host
         /// <summary>
         /// Presses the pointer over the active scene object of that name (down for one frame, up the next); false if
         /// there is none now, while the transition screen covers the scene, or while an earlier press still runs.
+        /// A shown blocker over a UI object catches the press (the game still reads the pointer through Input).
         /// </summary>
         public static bool Press(string objectName)
         {
@@ -103,8 +104,9 @@ namespace SiegeCastles.Host
             {
                 return false;
             }
-            Debug.Log($"[host] press {objectName}");
-            Pointer.Press(ScreenPoint(target), IsUi(target) ? target : null);
+            GameObject pressed = Pressed(target);
+            Debug.Log($"[host] press {objectName}" + (pressed != null && pressed != target ? $" (caught by {pressed.name})" : ""));
+            Pointer.Press(ScreenPoint(target), pressed);
             return true;
         }
 
@@ -130,7 +132,7 @@ namespace SiegeCastles.Host
                 return false;
             }
             Debug.Log($"[host] drag {fromName} {toName}");
-            Pointer.Drag(ScreenPoint(from), ScreenPoint(to), IsUi(from) ? from : null);
+            Pointer.Drag(ScreenPoint(from), ScreenPoint(to), Pressed(from));
             return true;
         }
 
@@ -204,6 +206,9 @@ namespace SiegeCastles.Host
         private static bool Ready() => !Covered() && !Pointer.Busy;
 
         private static bool IsUi(GameObject target) => target.transform is RectTransform;
+
+        /// <summary>The UI object a press over the target reaches: the target, or a shown blocker over it; null for a scene object.</summary>
+        private static GameObject Pressed(GameObject target) => !IsUi(target) ? null : Blockers.Over(target) ?? target;
 
         /// <summary>
         /// Where the object is on the screen: a UI object at its position on the canvas (through the canvas camera if it

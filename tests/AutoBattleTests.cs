@@ -206,6 +206,9 @@ namespace SiegeCastles.Tests
 
             Tap("RematchBattle");
             Tap("Confirm");
+            // The loading popup covers the screen while the gems are taken: it catches a tap on the end screen's NextBattle.
+            Assert.True(Engine.RunUntil(() => GameObject.Find("VisualElements") != null, 10), "loading");
+            Assert.False(GameHost.Tap("NextBattle"));
             Assert.True(Engine.RunUntil(() => Battle.BattleState == BattleState.OnBattle, 1500), "the rematch began");
 
             Assert.Equal(gems - 3, Resources.Gems);

@@ -24,6 +24,7 @@ namespace SiegeCastles.Tests
             Assert.Equal(TutorialState.Tutorial2State0, tutorial.TutorialState);
             GenericManager<PlayerManager>.Instance.PlayerData.PlayerLevel = 10; // the power limit grows with the level (100 at level 1)
             GenericManager<InventoryManager>.Instance.AddRoomBlock(2, BlockMaterial.IronT4);
+            GenericManager<InventoryManager>.Instance.AddRoomBlock(3, BlockMaterial.StoneT1);
 
             // Power 50 + 2 × 140: the Forge is built and Tutorial2Dialogue1 starts.
             Do("CastleButtonPressed", 300);
@@ -36,15 +37,18 @@ namespace SiegeCastles.Tests
                 Do("press");
             }
 
-            // The finger points at the wood blocks (3 added), the merge button, then the popup's Close after the merge.
+            // The finger points at the wood blocks (3 added), the merge button, then the popup's Close after the merge. The raycast
+            // blocker catches the presses: the stone cell is not selected, and the tutorial's own raycast under it finds the wood
+            // cell it waits for (the host's cells share one place on the screen).
             Assert.True(Engine.RunUntil(() => tutorial.TutorialState == TutorialState.None, 60), "finger on a WoodT1 cell");
-            Do("press Item_WoodT1");
+            Do("press Item_StoneT1");
             Do("press MergeButtonPressed");
             Assert.Equal(TutorialState.Tutorial2State5, tutorial.TutorialState);
             Do("Merge");
             Assert.True(Engine.RunUntil(() => tutorial.TutorialState == TutorialState.None, 200), "merge ready");
             Do("press Close");
             Assert.NotNull(GameObject.Find("Item_WoodT2"));
+            Assert.Null(GameObject.Find("Item_StoneT2"));
 
             // Tutorial2Dialogue2; the next start in the builder marks tutorial 2 completed.
             Assert.Equal(TutorialState.Tutorial2State8, tutorial.TutorialState);

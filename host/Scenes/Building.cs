@@ -169,6 +169,7 @@ namespace SiegeCastles.Host
             PointerRelay relay = prefab.AddComponent<PointerRelay>();
             trigger.triggers.Add(TriggerEntry(EventTriggerType.PointerDown, relay.Down));
             trigger.triggers.Add(TriggerEntry(EventTriggerType.PointerUp, relay.Up));
+            trigger.triggers.Add(TriggerEntry(EventTriggerType.PointerClick, relay.Click));
             prefab.AddComponent<HostName>();
             return prefab;
         }
@@ -495,13 +496,20 @@ namespace SiegeCastles.Host
 
     /// <summary>
     /// The inventory cell prefab's EventTrigger entries as the editor stores them (persistent calls of
-    /// InventoryCellController.PointerDown/PointerUp on the same object, kept by each instantiated cell).
+    /// InventoryCellController.PointerDown/PointerUp on the same object, kept by each instantiated cell). A click calls
+    /// both, so that a click sent to the cell (tutorial 2's, past its raycast blocker) selects it as a tap does.
     /// </summary>
     public class PointerRelay : MonoBehaviour
     {
         public void Down(BaseEventData eventData) => GetComponent<InventoryCellController>().PointerDown();
 
         public void Up(BaseEventData eventData) => GetComponent<InventoryCellController>().PointerUp();
+
+        public void Click(BaseEventData eventData)
+        {
+            Down(eventData);
+            Up(eventData);
+        }
     }
 
     /// <summary>

@@ -68,6 +68,7 @@ namespace SiegeCastles.Host
                 new TranslationAssetMapping { LanguageType = SystemLanguage.German, Asset = GameHost.Assets.Get<TextAsset>("German") },
             });
 
+            BuildScreenBlockingLoadingPopup(created.OfType<PopupManager>().Single());
             BuildStorePopups(created.OfType<PopupManager>().Single());
             BuildLevelUpPopup(created.OfType<PopupManager>().Single());
 
@@ -82,6 +83,31 @@ namespace SiegeCastles.Host
             PopupManager popups = created.OfType<PopupManager>().Single();
             GameHost.Make("EscapeButton", popups.transform).AddComponent<EscapeButton>()._onPressed = new UnityEvent();
             EscapeCloses(popups.ExitConfirmationPopup.gameObject, popups.ExitConfirmationPopup.gameObject.SetActive);
+        }
+
+        /// <summary>
+        /// PopupManager's popup canvas (over the scenes' canvases, the screen's size, with its raycaster) and on it the
+        /// ScreenBlockingLoadingPopup as the prefab holds it: its visual elements, shown while it loads, are a raycast-target
+        /// image over the whole screen (which catches the touches) with the text.
+        /// </summary>
+        private static void BuildScreenBlockingLoadingPopup(PopupManager popups)
+        {
+            Canvas canvas = GameHost.Make("popupCanvas", popups.transform, ui: true).AddComponent<Canvas>();
+            canvas.sortingOrder = 100;
+            canvas.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+            ((RectTransform)canvas.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
+            canvas.gameObject.AddComponent<GraphicRaycaster>();
+            GameHost.Set(popups, "_popupCanvas", canvas);
+
+            ScreenBlockingLoadingPopup popup = GameHost.Make("ScreenBlockingLoadingPopup", canvas.transform, ui: true).AddComponent<ScreenBlockingLoadingPopup>();
+            Stretch((RectTransform)popup.transform);
+            GameObject visuals = GameHost.Make("VisualElements", popup.transform, ui: true);
+            Stretch(visuals.AddComponent<Image>().rectTransform);
+            visuals.SetActive(false);
+            GameHost.Set(popup, "_visualElements", visuals);
+            GameHost.Set(popup, "_text", GameHost.Make("Text", visuals.transform, ui: true).AddComponent<TextMeshProUGUI>());
+            GameHost.Fill(popup);
+            GameHost.Set(popups, "_screenBlockingLoadingPopup", popup);
         }
 
         /// <summary>The transition canvas with its black screen, and the main camera with PinchZoom.</summary>

@@ -270,6 +270,8 @@ namespace SiegeCastles.Host
 
             Canvas fingerCanvas = UiRoot("TutorialFingerCanvas");
             ((RectTransform)fingerCanvas.transform).sizeDelta = new Vector2(1920f, 1080f);
+            fingerCanvas.sortingOrder = 50; // over the scene's canvases
+            fingerCanvas.gameObject.AddComponent<GraphicRaycaster>();
             RectTransform finger = (RectTransform)GameHost.Make("TutorialFinger", fingerCanvas.transform, ui: true).transform;
             finger.gameObject.SetActive(false);
             Animator fingerAnimator = fingerCanvas.gameObject.AddComponent<Animator>();
@@ -278,7 +280,9 @@ namespace SiegeCastles.Host
             fingerAnimator.AddState("Drag", 1f, "Drag");
             fingerAnimator.AddTransition(AnimationParameters.ActivateTap.ToString(), "Tap", true);
             fingerAnimator.AddTransition(AnimationParameters.ActivateDrag.ToString(), "Drag", true);
+            // The raycast blocker: a raycast-target image over the whole canvas, which catches presses while the tutorial guides them.
             GameObject raycastBlocker = GameHost.Make("TutorialRaycastBlocker", fingerCanvas.transform, ui: true);
+            Stretch(raycastBlocker.AddComponent<Image>().rectTransform);
             raycastBlocker.SetActive(false);
 
             TutorialKingdomManagerFirstTime tutorial = GameHost.Make("TutorialKingdomManagerFirstTime").AddComponent<TutorialKingdomManagerFirstTime>();
@@ -368,6 +372,14 @@ namespace SiegeCastles.Host
             dot.AddComponent<Image>();
             dot.SetActive(false);
             return dot;
+        }
+
+        /// <summary>Stretches the rectangle over its parent's.</summary>
+        private static void Stretch(RectTransform rect)
+        {
+            rect.anchorMin = Vector2.zero;
+            rect.anchorMax = Vector2.one;
+            rect.sizeDelta = Vector2.zero;
         }
 
         private static RectTransform Point(string name, Transform parent) => (RectTransform)GameHost.Make(name, parent, ui: true).transform;

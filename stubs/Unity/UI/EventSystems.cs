@@ -1,4 +1,5 @@
-// Stands in for UnityEngine.EventSystems: the event system (selection, UI raycasts), pointer event data and EventTrigger.
+// Stands in for UnityEngine.EventSystems: the event system (selection, UI raycasts), pointer event data and EventTrigger;
+// and tells the host what shown graphic covering the screen catches a press meant for a UI object (UnityEngine.StandIn.Blockers).
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -67,7 +68,9 @@ namespace UnityEngine.EventSystems
         }
 
         // Every graphic under the screen point, on canvases whose GraphicRaycaster is enabled, topmost first.
-        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
+        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults) => Raycast(eventData, raycastResults);
+
+        internal static void Raycast(PointerEventData eventData, List<RaycastResult> raycastResults)
         {
             raycastResults.Clear();
             foreach (GraphicRaycaster raycaster in FindObjectsOfType<GraphicRaycaster>())
@@ -123,5 +126,32 @@ namespace UnityEngine.EventSystems
         public virtual void OnPointerDown(PointerEventData eventData) => Execute(EventTriggerType.PointerDown, eventData);
         public virtual void OnPointerUp(PointerEventData eventData) => Execute(EventTriggerType.PointerUp, eventData);
         public virtual void OnDrag(PointerEventData eventData) => Execute(EventTriggerType.Drag, eventData);
+    }
+}
+
+namespace UnityEngine.StandIn
+{
+    using UnityEngine.EventSystems;
+
+    /// <summary>For the host: what catches a press before it reaches a UI object, as Unity's raycast finds it.</summary>
+    public static class Blockers
+    {
+        /// <summary>
+        /// The topmost shown raycast-target graphic that covers the whole screen (a screen-blocking popup, a tutorial's raycast
+        /// blocker) on a canvas sorted above the object's, and does not hold it: Unity's raycast finds it first, so it catches
+        /// a press meant for the object. Null if there is none.
+        /// </summary>
+        public static GameObject Over(GameObject target)
+        {
+            Canvas canvas = target.GetComponentInParent<Canvas>();
+            int order = canvas != null ? canvas.sortingOrder : 0;
+            var corner = new List<RaycastResult>();
+            var farCorner = new List<RaycastResult>();
+            EventSystem.Raycast(new PointerEventData(null) { position = Vector2.zero }, corner);
+            EventSystem.Raycast(new PointerEventData(null) { position = new Vector2(Screen.width, Screen.height) }, farCorner);
+            RaycastResult blocker = corner.Find(hit => hit.sortingOrder > order && !target.transform.IsChildOf(hit.gameObject.transform)
+                && farCorner.Exists(other => other.gameObject == hit.gameObject));
+            return blocker.gameObject;
+        }
     }
 }
