@@ -73,15 +73,16 @@ namespace SiegeCastles.Host
 
         /// <summary>
         /// Presses the active, interactable button of that name (`NAME TEXT`: the one of that name showing TEXT); false if
-        /// there is none now, while the black transition screen covers the scene (it catches the touches, as in the game), or
-        /// while a press or drag runs. One shown but not interactable is given up after the wait of `show`.
+        /// there is none now, while a shown blocker covers it or the black transition screen covers the scene (they catch
+        /// the touches, as in the game), or while a press or drag runs. One shown but not interactable is given up after
+        /// the wait of `show`.
         /// </summary>
         public static bool Tap(string buttonName)
         {
             Button button = Interactable<Button>(buttonName, "tap " + buttonName, out bool givenUp);
-            if (button == null)
+            if (button == null || Blockers.Over(button.gameObject) != null)
             {
-                return givenUp;
+                return button == null && givenUp;
             }
             Debug.Log($"[host] tap {buttonName}");
             Run(button.onClick.Invoke);
@@ -129,6 +130,7 @@ namespace SiegeCastles.Host
         /// <summary>
         /// Presses the pointer over the active scene object of that name (down for one frame, up the next); false if
         /// there is none now, while the transition screen covers the scene, or while an earlier press still runs.
+        /// A shown blocker over a UI object catches the press (the game still reads the pointer through Input).
         /// </summary>
         public static bool Press(string objectName)
         {
@@ -137,8 +139,9 @@ namespace SiegeCastles.Host
             {
                 return false;
             }
-            Debug.Log($"[host] press {objectName}");
-            Pointer.Press(ScreenPoint(target), IsUi(target) ? target : null);
+            GameObject pressed = Pressed(target);
+            Debug.Log($"[host] press {objectName}" + (pressed != null && pressed != target ? $" (caught by {pressed.name})" : ""));
+            Pointer.Press(ScreenPoint(target), pressed);
             return true;
         }
 
@@ -164,7 +167,7 @@ namespace SiegeCastles.Host
                 return false;
             }
             Debug.Log($"[host] drag {fromName} {toName}");
-            Pointer.Drag(ScreenPoint(from), ScreenPoint(to), IsUi(from) ? from : null);
+            Pointer.Drag(ScreenPoint(from), ScreenPoint(to), Pressed(from));
             return true;
         }
 
@@ -239,6 +242,9 @@ namespace SiegeCastles.Host
         private static bool Ready() => !Covered() && !Pointer.Busy;
 
         private static bool IsUi(GameObject target) => target.transform is RectTransform;
+
+        /// <summary>The UI object a press over the target reaches: the target, or a shown blocker over it; null for a scene object.</summary>
+        private static GameObject Pressed(GameObject target) => !IsUi(target) ? null : Blockers.Over(target) ?? target;
 
         /// <summary>
         /// Where the object is on the screen: a UI object at its position on the canvas (through the canvas camera if it

@@ -153,9 +153,9 @@ namespace SiegeCastles.Tests
             Assert.Equal(1f, Music("KingdomMusicWinter").volume, 2);
 
             OpenOptions(3);
-            UnityEngine.UI.Slider slider = GameObject.Find("MusicSlider").GetComponent<UnityEngine.UI.Slider>();
-            slider.value = 0.5f; // dragged
-            slider.GetComponent<UnityEngine.EventSystems.EventTrigger>().OnPointerUp(null);
+            bool pressed = false;
+            Assert.True(Engine.RunUntil(() => pressed = pressed || GameHost.Press("MusicSlider"), 30), "pressed the music slider"); // at its middle
+            Engine.Run(3);
             Assert.True(audio.MusicAudioMixer.GetFloat("MusicVolume", out float decibels));
             Assert.Equal(-6.02f, decibels, 2);
             Tap("ToggleMute");
@@ -324,12 +324,20 @@ namespace SiegeCastles.Tests
         }
 
         [Fact]
-        public void EscapeInTheKingdomAsksToExitAndExitQuits()
+        public void EscapeClosesTheOpenPanelElseInTheKingdomAsksToExitAndExitQuits()
         {
             BootToKingdom(NewReturningPlayer());
             GameObject exit = GenericManager<PopupManager>.Instance.ExitConfirmationPopup.gameObject;
-            Assert.False(exit.activeSelf);
+            Tap("ToggleOptionsPanel");
+            GameObject options = GameObject.Find("OptionsMasterPanel");
 
+            Key("Escape");
+            Assert.False(options.activeSelf);
+            Assert.False(exit.activeSelf);
+            Key("Escape");
+            Assert.True(exit.activeSelf);
+            Key("Escape");
+            Assert.False(exit.activeSelf);
             Key("Escape");
             Assert.True(exit.activeSelf);
             Tap("ExitPressed");

@@ -1,5 +1,6 @@
 using System;
 using TMPro;
+using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.EventSystems;
@@ -11,7 +12,7 @@ namespace SiegeCastles.Host
     /// <summary>
     /// The Kingdom's options: the options canvas with its master panel (PlayerProfileAndSettingsPanelController and its
     /// profile and settings tabs: profile, name, avatar, island theme, language, volume and mute, links, restore and
-    /// redeem, credits, the developer cheats) and the Escape handler. Buttons that call a method with an argument are named "Method(argument)".
+    /// redeem, credits, the developer cheats), which Escape closes. Buttons that call a method with an argument are named "Method(argument)".
     /// </summary>
     public static partial class Scenes
     {
@@ -32,14 +33,22 @@ namespace SiegeCastles.Host
             GameHost.Set(options, "_playerProfilePanel", BuildProfileAndSettings(optionsMaster.transform));
             GameObject appleRestore = GameHost.MakeButton("RestoreAppleTransactions", optionsMaster.transform, options.RestoreAppleTransactions).gameObject;
             GameHost.Set(options, "_appleRestoreTransactionsButton", appleRestore);
+            EscapeCloses(optionsMaster, options.ToggleOptionsPanel);
 
             // The scene's EventSystem, which the name field's edit button selects the field through.
             GameHost.Make("EventSystem").AddComponent<EventSystem>();
-
-            // Escape acts on the top registered EscapeButton, or in the Kingdom opens the exit confirmation.
-            EscapeButton escape = GameHost.Make("EscapeButton", optionsCanvas.transform).AddComponent<EscapeButton>();
-            escape._onPressed = new UnityEvent();
             return options;
+        }
+
+        /// <summary>
+        /// The panel's EscapeButton as its prefab holds it: a persistent call of close(false), so that Escape closes the panel
+        /// while it is the last shown one with such a call (EscapeButton registers only those).
+        /// </summary>
+        private static void EscapeCloses(GameObject panel, UnityAction<bool> close)
+        {
+            EscapeButton escape = panel.AddComponent<EscapeButton>();
+            escape._onPressed = new UnityEvent();
+            UnityEventTools.AddBoolPersistentListener(escape._onPressed, close, false);
         }
 
         /// <summary>The master panel's tabs: 0 = profile, 1 = achievements, 2 = records (not mapped by the game), 3 = settings.</summary>
@@ -218,10 +227,22 @@ namespace SiegeCastles.Host
             return panel;
         }
 
+        /// <summary>
+        /// A volume slider as Unity's default slider holds it (160 × 20): its handle (NAME + "Handle") stands at the value in
+        /// the handle slide area, which a press or drag maps to a value from 0 (left end) to 1 (right end); letting go saves.
+        /// </summary>
         private static Slider VolumeSlider(string name, Transform parent, UnityAction onValueChanged, UnityAction onDragEnd)
         {
             GameObject go = GameHost.Make(name, parent, ui: true);
+            ((RectTransform)go.transform).sizeDelta = new Vector2(160f, 20f);
+            RectTransform area = (RectTransform)GameHost.Make("HandleSlideArea", go.transform, ui: true).transform;
+            area.anchorMin = Vector2.zero;
+            area.anchorMax = Vector2.one;
+            area.sizeDelta = new Vector2(-20f, 0f);
+            Image handle = GameHost.Make(name + "Handle", area, ui: true).AddComponent<Image>();
+            handle.rectTransform.sizeDelta = new Vector2(20f, 20f);
             Slider slider = go.AddComponent<Slider>();
+            slider.handleRect = handle.rectTransform;
             slider.value = 1f;
             slider.onValueChanged.AddListener(_ => onValueChanged());
             EventTrigger.Entry release = new EventTrigger.Entry { eventID = EventTriggerType.PointerUp };
