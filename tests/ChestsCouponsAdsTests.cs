@@ -110,6 +110,19 @@ namespace SiegeCastles.Tests
         }
 
         [Fact]
+        public void TheChestOpenedIsTheHighestThePointsAffordAndGivesItemsOfItsRank()
+        {
+            BootReturningPlayerToKingdom();
+            Saves.CurrentPlayerResources.ChestPoints = 400; // as a bigger treasury holds
+            Tap("GoToChest");
+            Tap("OpenChest");
+            ChestData chest = Saves.CurrentChestData;
+            Assert.Equal((3, 0), (chest.Rarity, Resource(ResourceType.ChestPoints))); // the 400-point chest
+            Assert.All(chest.Rewards, r => Assert.Contains(r.Tier, new[] { 0, 3, 4 })); // tier 4 (interiors' highest is 3), or resources
+            Assert.Contains(chest.Rewards, r => r.Tier > 0);
+        }
+
+        [Fact]
         public void TheChestButtonPulsesOnceEveryTwoSecondsWhileAChestCanBeOpened()
         {
             BootReturningPlayerToKingdom();
