@@ -121,7 +121,7 @@ namespace SiegeCastles
 
 			_currentTaskText.gameObject.SetActive(!canCompleteQuest);
 
-			LocalizationKey currentTaskLocalizationKey = (questStarted ? LocalizationKey.QuestDetailMultistageBattleTask : LocalizationKey.QuestDetailFragmentRequirementTask);
+			LocalizationKey currentTaskLocalizationKey = (questStarted ? LocalizationKey.QuestDetailCurrentTaskSubmitFragments : LocalizationKey.QuestDetailFragmentsOwnedPrefix);
 			GenericManager<TranslationService>.Instance.Set(_currentTaskText, currentTaskLocalizationKey);
 
 			_stageProgressDisplay.SetActive(questStarted);
