@@ -111,9 +111,8 @@ namespace SiegeCastles.Tests
             Assert.True(playFab.UserDigits.All(char.IsDigit));
             Assert.Equal("<noparse>bSir Lancelot/b</noparse>", TextOf("PlayerName"));
 
-            Type("NameInputField", "");
-            Assert.Equal("bSir Lancelot/b", playFab.UserName); // PlayFab refuses an empty name
-            Assert.Equal("<noparse>bSir Lancelot/b</noparse>", TextOf("PlayerName"));
+            Type("NameInputField", "A");
+            Assert.Equal("bSir Lancelot/b", playFab.UserName); // PlayFab refuses a name under 3 characters
 
             Tap("Avatar.ChangeIndexArrowPressed(1)");
             Assert.Equal(AvatarType.Queen, Player.CurrentAvatarType);

@@ -403,10 +403,10 @@ namespace PlayFab
         {
             var caller = Caller;
             var name = request.DisplayName?.Trim();
-            if (string.IsNullOrEmpty(name) || name.Length > 21)
+            if (name == null || name.Length < 3 || name.Length > 21)
             {
                 throw new StandInServerException(PlayFabErrorCode.InvalidParams,
-                    "Invalid input parameters: DisplayName must be between 1 and 21 characters (a 4-digit tag is added)");
+                    "Invalid input parameters: DisplayName must be between 3 and 25 characters (the 4-digit tag added takes 4)");
             }
 
             // The player keeps the 4-digit tag they have, unless another player holds that name with it.
