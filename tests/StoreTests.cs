@@ -149,6 +149,16 @@ namespace SiegeCastles.Tests
             Assert.Equal(PurchaseProcessingResult.Complete, Products.ProcessPurchase(purchase));
             Engine.Run(30);
             Assert.Equal(gems, Gems);
+
+            // Bought again while owned: the store refuses the duplicate and uses up the paid flag, so the next player
+            // on this machine doesn't get the avatar unpaid.
+            BillingStandIn.SetNextPurchasePaid("sc_avatar_halloween_1");
+            Products.Purchase(Products.PurchaseHandler.GetStoreProductByIdOrDefault("AvatarHalloween1"));
+            Engine.Run(30);
+            BootReturningPlayerToKingdom();
+            OpenStore();
+            BuyFromBilling("OnButtonClicked_AvatarHalloween1", "sc_avatar_halloween_1", paid: false);
+            Assert.DoesNotContain(AvatarType.Halloween1, Player.OwnedAvatars);
         }
 
         [Fact]

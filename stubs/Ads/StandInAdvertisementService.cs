@@ -25,11 +25,11 @@ namespace SiegeCastles
         public bool InterstitialAvailable { get; private set; }
 
         public event Action<(AdvertisementType Type, string PlacementId)> AdReady;
-#pragma warning disable CS0067 // the stand-in's ads never fail to load and are never clicked
-        public event Action<(AdvertisementType Type, string PlacementId)> AdLoadFailed;
         public event Action<(AdvertisementType Type, string PlacementId)> AdShowStartSuccess;
         public event Action<(AdvertisementType Type, string PlacementId)> AdRewardSuccess;
         public event Action<(AdvertisementType Type, string PlacementId, string ErrorText)> AdShowStartFail;
+#pragma warning disable CS0067 // the stand-in's ads never fail to load and are never clicked
+        public event Action<(AdvertisementType Type, string PlacementId)> AdLoadFailed;
         public event Action<(AdvertisementType Type, string PlacementId)> AdClicked;
 #pragma warning restore CS0067
         public event Action<(AdvertisementType Type, string PlacementId)> AdClosed;

@@ -1,8 +1,9 @@
 // Stand-in for the app store behind Unity IAP (Google Play / App Store billing). It answers unpaid: a purchase
 // fails with PaymentDeclined unless a test's own call has set the next purchase of that product paid.
-// A paid purchase gets a signed receipt {"Store","TransactionID","Payload"} that only this stand-in issues,
-// and the store remembers (per data folder, i.e. per player account on this machine) the non-consumables owned
-// and the purchases not yet confirmed, which it hands to the game again at the next initialisation.
+// A paid purchase gets a signed receipt {"Store","TransactionID","Payload"} that only this stand-in issues.
+// While the program runs (in memory only, as is the signing key), the store remembers per data folder, i.e. per
+// player account, the non-consumables owned and the purchases not yet confirmed, which it hands to the game again
+// at the next initialisation.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -234,6 +235,7 @@ namespace UnityEngine.Purchasing
 
             public void InitiatePurchase(Product product)
             {
+                bool paid = ConsumePaidFlag(product);
                 if (_purchaseInProgress)
                 {
                     Debug.LogWarning("[Billing] a purchase is already in progress");
@@ -254,7 +256,7 @@ namespace UnityEngine.Purchasing
                         return;
                     }
 
-                    if (!ConsumePaidFlag(product))
+                    if (!paid)
                     {
                         Debug.Log($"[Billing] purchase of {product.definition.id} not paid");
                         _listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
