@@ -38,7 +38,7 @@ namespace SiegeCastles.Host
         private static readonly ChestProduct[] s_chestProducts = { ChestProduct.Class1, ChestProduct.Class2, ChestProduct.Class3, ChestProduct.Class4 };
 
         /// <summary>The store panel (closed until the store opens) with its product groups and views.</summary>
-        private static StoreUIController BuildStore(Transform canvas, StoreManager storeManager, Chest chest)
+        private static StoreUIController BuildStore(Transform canvas, StoreManager storeManager)
         {
             GameObject root = GameHost.Make("StoreUI", canvas, ui: true);
             root.SetActive(false);
@@ -79,7 +79,6 @@ namespace SiegeCastles.Host
             Transform chests = GameHost.Make("StoreItemGroupChests", root.transform, ui: true).transform;
             GameHost.Set(store, "_HardCurrencyChestProducts", s_chestProducts.Select(product => ChestView(product, chests, withGems: true)).ToList());
             ChestOfferView(chests);
-            ChestRewardSlots(chest);
             return store;
         }
 
@@ -189,32 +188,6 @@ namespace SiegeCastles.Host
             GameHost.Set(offer, "_adsLimit", Text("AdsLimit", view.transform));
             GameHost.Set(offer, "_hardCurrencyChestProduct", chest);
             GameHost.Set(offer, "_purchaseButton", GameHost.MakeButton("Purchase", view.transform, offer.Purchase));
-        }
-
-        /// <summary>
-        /// The three reward slots of the Chest view, which a chest bought in the store fills (Chest.Purchase), unless the
-        /// Chest view has them already: an Image and Button with the reward name text, lock image, ad and gem unlock buttons.
-        /// </summary>
-        private static void ChestRewardSlots(Chest chest)
-        {
-            if (chest.RewardSlots != null && chest.RewardSlots.Count > 0)
-            {
-                return;
-            }
-            chest.RewardSlots = Enumerable.Range(0, 3).Select(index =>
-            {
-                GameObject go = GameHost.Make("RewardSlot" + index, chest.transform, ui: true);
-                go.AddComponent<Image>();
-                go.AddComponent<Button>();
-                RewardSlot slot = go.AddComponent<RewardSlot>();
-                slot.SlotIndex = index;
-                slot._rewardNameText = Text("RewardName", go.transform).gameObject;
-                GameHost.Set(slot, "_lockImage", GameHost.Make("Lock", go.transform, ui: true).AddComponent<Image>());
-                slot.AdButton = GameHost.Make("PlayAdOnChestRewardSlot", go.transform, ui: true);
-                slot.HCButton = GameHost.Make("HardCurrencyUnlock", go.transform, ui: true);
-                GameHost.Set(slot, "_hardCurrencySpendingComponent", GemSpending(slot.HCButton, "Pressed"));
-                return slot;
-            }).ToList();
         }
 
         /// <summary>The content prefab of bundle views and the offer popup: picture, texts, and a gem and a gold buy button.</summary>

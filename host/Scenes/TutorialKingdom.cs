@@ -258,7 +258,7 @@ namespace SiegeCastles.Host
             // Store (GameState.BeginStore/Store/ExitStore).
             Canvas storeCanvas = UiRoot("StoreCanvas");
             StoreManager store = GameHost.Make("StoreManager").AddComponent<StoreManager>();
-            store.StoreUiController = BuildStore(storeCanvas.transform, store, chest);
+            store.StoreUiController = BuildStore(storeCanvas.transform, store);
             GameHost.Set(store, "_kingdomManager", kingdomRoot);
 
             // The building mode's return button and the tutorial finger canvas, used by the first-time tutorial.

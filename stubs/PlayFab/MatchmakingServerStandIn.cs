@@ -65,19 +65,6 @@ namespace PlayFab
     {
         public const string DefaultDisplayName = "Unknown Ruler";
 
-        /// <summary>The URLs this server answers; the game's ServerConfiguration should hold these (any host: routing looks at the path's end).</summary>
-        public const string BaseUrl = "http://localhost/siege-castles/";
-        public const string CastleSaveURL = BaseUrl + "castles/save";
-        public const string CastleOpponentsURL = BaseUrl + "castles/opponents";
-        public const string CastleOpponentURL = BaseUrl + "castles/opponent";
-        public const string GetCastleDataURL = BaseUrl + "castles/data";
-        public const string LeaderboardURL = BaseUrl + "leaderboard";
-        public const string GetAFKRewardsURL = BaseUrl + "afk-rewards";
-        public const string ClaimAFKRewardsURL = BaseUrl + "afk-rewards/claim";
-        public const string ReportMatchResultURL = BaseUrl + "match-results";
-        public const string PlayerTimersURL = BaseUrl + "player/timers";
-        public const string PlayerURL = BaseUrl + "player";
-
         private const int MaxOpponents = 10;
         private const int MaxLeaderboardEntries = 100;
         private const int PowerScoreBracket = 300;

@@ -1,4 +1,4 @@
-// Stand-in for the AppsFlyer SDK (AppsFlyerSDK): records each in-app event in AppsFlyer.Events and logs it.
+// Stand-in for the AppsFlyer SDK (AppsFlyerSDK): logs each in-app event.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -21,14 +21,10 @@ namespace AppsFlyerSDK
 
     public class AppsFlyer
     {
-        /// <summary>Every event sent, as "name(key=value, ...)".</summary>
-        public static readonly List<string> Events = new List<string>();
-
         public static void sendEvent(string eventName, Dictionary<string, string> eventValues)
         {
             string values = eventValues == null ? "" : string.Join(", ", eventValues.Select(p => p.Key + "=" + p.Value));
             string afEvent = eventName + "(" + values + ")";
-            Events.Add(afEvent);
             Debug.Log("[AppsFlyer] " + afEvent);
         }
     }

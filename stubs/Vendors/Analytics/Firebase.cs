@@ -1,5 +1,4 @@
-// Stand-in for Firebase Analytics (Firebase.Analytics): records each event in FirebaseAnalytics.Events and logs it.
-using System.Collections.Generic;
+// Stand-in for Firebase Analytics (Firebase.Analytics): logs each event.
 using System.Linq;
 using UnityEngine;
 
@@ -21,13 +20,9 @@ namespace Firebase.Analytics
 
     public static class FirebaseAnalytics
     {
-        /// <summary>Every event logged, as "name(param=value, ...)".</summary>
-        public static readonly List<string> Events = new List<string>();
-
         public static void LogEvent(string name, params Parameter[] parameters)
         {
             string firebaseEvent = name + "(" + string.Join(", ", (parameters ?? new Parameter[0]).Select(p => p.ToString())) + ")";
-            Events.Add(firebaseEvent);
             Debug.Log("[Firebase] " + firebaseEvent);
         }
     }

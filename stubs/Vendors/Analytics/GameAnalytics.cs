@@ -1,5 +1,4 @@
-// Stand-in for the GameAnalytics SDK (GameAnalyticsSDK): records each event in GameAnalytics.Events and logs it.
-using System.Collections.Generic;
+// Stand-in for the GameAnalytics SDK (GameAnalyticsSDK): logs each event.
 using UnityEngine;
 
 namespace GameAnalyticsSDK
@@ -16,9 +15,6 @@ namespace GameAnalyticsSDK
 
     public class GameAnalytics
     {
-        /// <summary>Every event sent, as "Kind:field:field...".</summary>
-        public static readonly List<string> Events = new List<string>();
-
         public static bool Initialized { get; private set; }
         public static string CustomDimension01 { get; private set; }
 
@@ -66,7 +62,6 @@ namespace GameAnalyticsSDK
 
         static void Record(string gaEvent)
         {
-            Events.Add(gaEvent);
             Debug.Log("[GameAnalytics] " + gaEvent);
         }
     }

@@ -1,4 +1,4 @@
-// Stand-in for Unity Analytics (UnityEngine.Analytics): records each event in Analytics.Events and logs it.
+// Stand-in for Unity Analytics (UnityEngine.Analytics): logs each event.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -18,9 +18,6 @@ namespace UnityEngine.Analytics
 
     public static class Analytics
     {
-        /// <summary>Every event sent, as "name(key=value, ...)".</summary>
-        public static readonly List<string> Events = new List<string>();
-
         public static bool initializeOnStartup { get; set; } = true;
 
         public static bool Initialized { get; private set; }
@@ -36,7 +33,6 @@ namespace UnityEngine.Analytics
         {
             string values = eventData == null ? "" : string.Join(", ", eventData.Select(p => p.Key + "=" + p.Value));
             string unityEvent = name + "(" + values + ")";
-            Events.Add(unityEvent);
             Debug.Log("[UnityAnalytics] " + unityEvent);
             return AnalyticsResult.Ok;
         }

@@ -39,23 +39,6 @@ namespace UnityEngine.Purchasing
         AppNotKnown
     }
 
-    /// <summary>Store-specific ids of one product (id per store name).</summary>
-    public class IDs : IEnumerable<KeyValuePair<string, string>>
-    {
-        readonly Dictionary<string, string> _ids = new Dictionary<string, string>();
-
-        public void Add(string id, params string[] stores)
-        {
-            foreach (string store in stores)
-            {
-                _ids[store] = id;
-            }
-        }
-
-        public IEnumerator<KeyValuePair<string, string>> GetEnumerator() => _ids.GetEnumerator();
-        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => _ids.GetEnumerator();
-    }
-
     public class ProductDefinition
     {
         public ProductDefinition(string id, string storeSpecificId, ProductType type)
@@ -120,8 +103,6 @@ namespace UnityEngine.Purchasing
 
         public Product[] all => _products;
 
-        public HashSet<Product> set => new HashSet<Product>(_products);
-
         public Product WithID(string id) => _products.FirstOrDefault(p => p.definition.id == id);
 
         public Product WithStoreSpecificID(string id) => _products.FirstOrDefault(p => p.definition.storeSpecificId == id);
@@ -182,26 +163,14 @@ namespace UnityEngine.Purchasing
     {
         readonly List<ProductDefinition> _products = new List<ProductDefinition>();
 
-        ConfigurationBuilder(IPurchasingModule module)
-        {
-            Module = module;
-        }
-
-        public IPurchasingModule Module { get; private set; }
-
-        public HashSet<ProductDefinition> products => new HashSet<ProductDefinition>(_products);
+        ConfigurationBuilder() { }
 
         public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest)
         {
-            return new ConfigurationBuilder(first);
+            return new ConfigurationBuilder();
         }
 
         public ConfigurationBuilder AddProduct(string id, ProductType type)
-        {
-            return AddProduct(id, type, null);
-        }
-
-        public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
         {
             // The stand-in store is one store: the product's store id is its id.
             if (!_products.Any(p => p.id == id))
