@@ -10,6 +10,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityUtilities;
 using Xunit;
+using static SiegeCastles.Tests.BootTests;
 using Object = UnityEngine.Object;
 
 namespace SiegeCastles.Tests
@@ -17,35 +18,15 @@ namespace SiegeCastles.Tests
     /// <summary>The auto battle, through the host: from the Kingdom's battle button to a result, its rewards and back.</summary>
     public class AutoBattleTests
     {
-        private static string NewDataFolder() => Path.Combine(Path.GetTempPath(), "sc-test-" + Path.GetRandomFileName());
-
-        private static bool InScene(string scene, GameState state) =>
-            SceneManager.GetActiveScene().name == scene && GameHost.CurrentState == state;
-
         private static AutoBattleManager Battle => (AutoBattleManager)BattleManagerBase.Instance;
 
         private static PlayerData Player => GenericManager<PlayerManager>.Instance.PlayerData;
 
         private static PlayerResourceData Resources => GenericManager<PlayerManager>.Instance.PlayerResourceData;
 
-        /// <summary>A returning player (first-time experience ended, saved) boots again in the folder and reaches the Kingdom.</summary>
-        private static string ReturningPlayerInTheKingdom(Action<JObject> whileAway = null)
-        {
-            string data = NewDataFolder();
-            BootTests.BootNewPlayerToTutorial(data);
-            GenericManager<TutorialManager>.Instance.EndFirstTimeExperience();
-            Engine.SetApplicationFocus(false);
-            if (whileAway != null)
-            {
-                // What the matchmaking server came to hold while the player was away.
-                JObject state = JObject.Parse(File.ReadAllText(PlayFabStandInServer.StateFilePath));
-                whileAway((JObject)state["Matchmaking"]);
-                File.WriteAllText(PlayFabStandInServer.StateFilePath, state.ToString());
-            }
-            BootTests.Boot(data);
-            Assert.True(Engine.RunUntil(() => InScene("Kingdom", GameState.Kingdom), 3000), "reached the Kingdom");
-            return data;
-        }
+        /// <summary>A returning player in the Kingdom; whileAway changes what the matchmaking server came to hold while the player was away.</summary>
+        private static string ReturningPlayerInTheKingdom(Action<JObject> whileAway = null) =>
+            BootReturningPlayerToKingdom(whileAway: whileAway == null ? null : state => whileAway((JObject)state["Matchmaking"]));
 
         /// <summary>Taps the named button as soon as it is shown.</summary>
         private static void Tap(string button, int maxFrames = 1000)
@@ -105,24 +86,11 @@ namespace SiegeCastles.Tests
             int savedChestPoints = Resources.ChestPoints;
             Assert.StartsWith(savedChestPoints + "/", GameObject.Find("Resource_ChestPoints").GetComponentInChildren<TextMeshProUGUI>().text);
             Engine.SetApplicationFocus(false);
-            BootTests.Boot(data);
-            Assert.True(Engine.RunUntil(() => InScene("Kingdom", GameState.Kingdom), 3000), "reached the Kingdom again");
+            BootToKingdom(data);
             Assert.Equal(savedChestPoints, Resources.ChestPoints);
             Assert.Equal(1, GenericManager<SaveLoadManager>.Instance.CurrentPlayerData.MatchesPlayed);
             Assert.Equal(result == BattleResultState.Victory ? 1 : 0, Player.WinStreak);
         }
-
-        /// <summary>Stops both AIs, so that only the test's blow decides the battle.</summary>
-        private static void HoldFire()
-        {
-            foreach (AIPlayerAgentBeta agent in Object.FindObjectsOfType<AIPlayerAgentBeta>())
-            {
-                agent.Active = false;
-            }
-        }
-
-        private static void DestroyThrone(Castle castle) =>
-            castle.Rooms.Single(room => room.RoomData.RoomInterior == RoomInterior.KingsRoom).RoomHP = 0f;
 
         private static void DestroyWeapons(Castle castle)
         {
@@ -278,11 +246,8 @@ namespace SiegeCastles.Tests
             {
                 player.Remove();
             }
-            JObject state = JObject.Parse(File.ReadAllText(PlayFabStandInServer.StateFilePath));
-            state["Matchmaking"] = server;
-            File.WriteAllText(PlayFabStandInServer.StateFilePath, state.ToString());
-            BootTests.Boot(data);
-            Assert.True(Engine.RunUntil(() => InScene("Kingdom", GameState.Kingdom), 3000), "reached the Kingdom");
+            EditServerState(data, state => state["Matchmaking"] = server);
+            BootToKingdom(data);
             GoToAutoBattle();
             Assert.Equal(BattleOpponentType.Bot, Opponent.OpponentType);
             Assert.Equal("Castle_Bot_tier1_A", Opponent.OpponentIdentifier);

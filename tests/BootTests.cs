@@ -1,4 +1,7 @@
+using System;
 using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
 using SiegeCastles.Host;
 using TMPro;
 using UnityEngine;
@@ -6,6 +9,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityUtilities;
 using Xunit;
+using Object = UnityEngine.Object;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -63,24 +67,59 @@ namespace SiegeCastles.Tests
         }
 
         /// <summary>A new player ends the first-time experience and leaves the app (which saves); returns the gold.</summary>
-        internal static int PlayThroughFirstTimeExperience(string data)
+        internal static int PlayThroughFirstTimeExperience(string data, Action beforeLeaving = null)
         {
             BootNewPlayerToTutorial(data);
             GenericManager<TutorialManager>.Instance.EndFirstTimeExperience();
+            beforeLeaving?.Invoke();
             Engine.SetApplicationFocus(false);
             GenericManager<ResourceManager>.Instance.GetResource(ResourceType.Gold, out int gold);
             return gold;
         }
 
-        /// <summary>A returning player (first-time experience ended) boots again and reaches the Kingdom; returns the data folder.</summary>
-        internal static string BootReturningPlayerToKingdom()
+        /// <summary>Starts the game in the folder and runs to the Kingdom.</summary>
+        internal static void BootToKingdom(string data)
         {
-            string data = NewDataFolder();
-            PlayThroughFirstTimeExperience(data);
             Boot(data);
             Assert.True(Engine.RunUntil(() => InScene("Kingdom", GameState.Kingdom), 3000), "reached the Kingdom");
+        }
+
+        /// <summary>
+        /// A returning player (first-time experience ended) boots again and reaches the Kingdom; returns the data folder.
+        /// beforeLeaving changes the game before the player leaves (and it saves); whileAway, the servers' state before the next start.
+        /// </summary>
+        internal static string BootReturningPlayerToKingdom(Action beforeLeaving = null, Action<JObject> whileAway = null)
+        {
+            string data = NewDataFolder();
+            PlayThroughFirstTimeExperience(data, beforeLeaving);
+            if (whileAway != null)
+            {
+                EditServerState(data, whileAway);
+            }
+            BootToKingdom(data);
             return data;
         }
+
+        /// <summary>Changes the PlayFab stand-in's state file in the folder (accounts, title data, the matchmaking server).</summary>
+        internal static void EditServerState(string data, Action<JObject> edit)
+        {
+            string path = Path.Combine(data, "playfab-state.json");
+            JObject state = JObject.Parse(File.ReadAllText(path));
+            edit(state);
+            File.WriteAllText(path, state.ToString());
+        }
+
+        /// <summary>Stops both AIs, so that only the test's blow decides the battle.</summary>
+        internal static void HoldFire()
+        {
+            foreach (AIPlayerAgentBeta agent in Object.FindObjectsOfType<AIPlayerAgentBeta>())
+            {
+                agent.Active = false;
+            }
+        }
+
+        internal static void DestroyThrone(Castle castle) =>
+            castle.Rooms.Single(room => room.RoomData.RoomInterior == RoomInterior.KingsRoom).RoomHP = 0f;
 
         [Fact]
         public void ReturningPlayerLoadsTheSaveAndReachesTheKingdom()

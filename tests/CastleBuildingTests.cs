@@ -8,6 +8,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityUtilities;
 using Xunit;
+using static SiegeCastles.Tests.BootTests;
 
 namespace SiegeCastles.Tests
 {
@@ -18,13 +19,10 @@ namespace SiegeCastles.Tests
         private static CastleBuildManager Builder => GenericManager<CastleBuildManager>.Instance;
         private static InventoryController Panel => InventoryController.InvController;
 
-        /// <summary>A returning player (first-time experience ended) in the Kingdom.</summary>
-        private static string BootReturningPlayer() => BootTests.BootReturningPlayerToKingdom();
-
         /// <summary>A returning player taps the castle button and waits for the building mode.</summary>
         private static string EnterBuilding(System.Action inTheKingdom = null)
         {
-            string data = BootReturningPlayer();
+            string data = BootReturningPlayerToKingdom();
             inTheKingdom?.Invoke();
             bool tapped = false;
             Assert.True(Engine.RunUntil(() => tapped = tapped || GameHost.Tap("CastleButtonPressed"), 300), "castle button");
@@ -344,7 +342,7 @@ namespace SiegeCastles.Tests
         [Fact]
         public void ItemsStackByTypeTierUpgradesAndNameAndLeaveAtZero()
         {
-            string data = BootReturningPlayer(); // one plain tier-1 catapult
+            string data = BootReturningPlayerToKingdom(); // one plain tier-1 catapult
 
             Inventory.AddWeapon(1, 1, TowerTopArmStatus.Catapult, new int[5], "");     // no upgrades, no name: the same stack
             Inventory.AddWeapon(1, 1, TowerTopArmStatus.Catapult, new[] { 0, 1, 0, 0, 0 }, "Bertha");

@@ -9,6 +9,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityUtilities;
 using Xunit;
+using static SiegeCastles.Tests.BootTests;
 using Object = UnityEngine.Object;
 
 namespace SiegeCastles.Tests
@@ -19,9 +20,6 @@ namespace SiegeCastles.Tests
         private static ResourceManager Resources => GenericManager<ResourceManager>.Instance;
         private static SaveLoadManager Saves => GenericManager<SaveLoadManager>.Instance;
         private static FeatureManager Features => GenericManager<FeatureManager>.Instance;
-
-        /// <summary>A player who has ended the first-time experience comes back and reaches the Kingdom.</summary>
-        private static string BootReturningPlayerToKingdom() => BootTests.BootReturningPlayerToKingdom();
 
         /// <summary>Taps the button as soon as it is shown, then runs a few frames.</summary>
         private static void Tap(string button, int maxFrames = 300)
@@ -270,8 +268,7 @@ namespace SiegeCastles.Tests
 
                 // The player comes back later: the rerolled offer is not rerolled again.
                 Engine.SetApplicationFocus(false);
-                BootTests.Boot(data);
-                Assert.True(Engine.RunUntil(() => GameHost.CurrentState == GameState.Kingdom, 3000), "reached the Kingdom");
+                BootToKingdom(data);
                 OpenStore();
                 Assert.False(RerollShown());
             }

@@ -6,6 +6,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityUtilities;
 using Xunit;
+using static SiegeCastles.Tests.BootTests;
 
 namespace SiegeCastles.Tests
 {
@@ -16,15 +17,12 @@ namespace SiegeCastles.Tests
         private static ResourceManager Resources => GenericManager<ResourceManager>.Instance;
         private static BuildingController Farm => KingdomStateManager.Instance.KingdomController.GetBuilding(BuildingType.Farm);
 
-        private static bool InKingdom() => SceneManager.GetActiveScene().name == "Kingdom" && GameHost.CurrentState == GameState.Kingdom;
+        private static bool InKingdom() => InScene("Kingdom", GameState.Kingdom);
 
         /// <summary>A player who ended the first-time experience comes back and reaches the Kingdom.</summary>
         private static void ReturningPlayerInTheKingdom()
         {
-            string data = BootTests.NewDataFolder();
-            BootTests.PlayThroughFirstTimeExperience(data);
-            BootTests.Boot(data);
-            Assert.True(Engine.RunUntil(InKingdom, 3000), "reached the Kingdom");
+            BootReturningPlayerToKingdom();
             Engine.Run(30);
             if (GenericManager<PopupManager>.Instance.BundleOfferPopup.gameObject.activeSelf)
             {

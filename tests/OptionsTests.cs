@@ -8,41 +8,31 @@ using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityUtilities;
 using Xunit;
+using static SiegeCastles.Tests.BootTests;
 
 namespace SiegeCastles.Tests
 {
     /// <summary>The options and the rest of the core, through the host: a returning player in the Kingdom opens the options.</summary>
     public class OptionsTests
     {
-        private static string NewDataFolder() => Path.Combine(Path.GetTempPath(), "sc-test-" + Path.GetRandomFileName());
-
         private static PlayerData Player => GenericManager<PlayerManager>.Instance.PlayerData;
 
         /// <summary>A new player ends the first-time experience and leaves the app; with the PlayFab tag Developer if asked.</summary>
         internal static string NewReturningPlayer(bool developer = false)
         {
             string data = NewDataFolder();
-            BootTests.BootNewPlayerToTutorial(data);
-            GenericManager<TutorialManager>.Instance.EndFirstTimeExperience();
-            Engine.SetApplicationFocus(false);
+            PlayThroughFirstTimeExperience(data);
             if (developer)
             {
-                string state = Path.Combine(data, "playfab-state.json");
-                JObject json = JObject.Parse(File.ReadAllText(state));
-                foreach (JProperty account in ((JObject)json["Accounts"]).Properties())
+                EditServerState(data, state =>
                 {
-                    ((JArray)account.Value["Tags"]).Add("Developer");
-                }
-                File.WriteAllText(state, json.ToString());
+                    foreach (JProperty account in ((JObject)state["Accounts"]).Properties())
+                    {
+                        ((JArray)account.Value["Tags"]).Add("Developer");
+                    }
+                });
             }
             return data;
-        }
-
-        /// <summary>Starts the game in the folder and runs to the Kingdom.</summary>
-        internal static void BootToKingdom(string data)
-        {
-            BootTests.Boot(data);
-            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Kingdom" && GameHost.CurrentState == GameState.Kingdom, 3000), "reached the Kingdom");
         }
 
         /// <summary>Taps the button once it is shown, then runs a frame.</summary>
@@ -168,7 +158,7 @@ namespace SiegeCastles.Tests
             Assert.Equal(-6.02f, decibels, 2);
 
             Tap("GoToAutoBattle");
-            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "AutoBattle" && GameHost.CurrentState == GameState.Battle, 1500), "in the battle");
+            Assert.True(Engine.RunUntil(() => InScene("AutoBattle", GameState.Battle), 1500), "in the battle");
             Engine.Run(160); // the battle music fades in over 5 s
             Assert.Equal(1f, Music("BattleMusicWinter").volume, 2);
         }
@@ -230,7 +220,7 @@ namespace SiegeCastles.Tests
 
             string second = NewDataFolder();
             CopyAccount(first, second);
-            BootTests.Boot(second);
+            Boot(second);
             Tap("AcceptPrivacyPolicy");
             Assert.True(Engine.RunUntil(() => GameHost.CurrentState == GameState.Kingdom, 3000), "reached the Kingdom");
             Assert.Equal(AvatarType.King, Player.CurrentAvatarType);
@@ -268,7 +258,7 @@ namespace SiegeCastles.Tests
         [Fact]
         public void TranslationsFallBackToEnglishAndKeepTheirParametersAcrossALanguageChange()
         {
-            BootTests.Boot(NewDataFolder());
+            Boot(NewDataFolder());
             Assert.True(Engine.RunUntil(() => GenericManager<TranslationService>.Instance != null, 200), "translations loaded");
             TranslationService translations = GenericManager<TranslationService>.Instance;
             GameObject go = new GameObject("Cost", typeof(RectTransform));

@@ -7,15 +7,13 @@ using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityUtilities;
 using Xunit;
+using static SiegeCastles.Tests.BootTests;
 
 namespace SiegeCastles.Tests
 {
     /// <summary>The quest (PvE), gauntlet, manual and debug battles, through the host: from the Kingdom to a result.</summary>
     public class OtherBattlesTests
     {
-        private static bool InScene(string scene, GameState state) =>
-            SceneManager.GetActiveScene().name == scene && GameHost.CurrentState == state;
-
         private static PlayerData Player => GenericManager<PlayerManager>.Instance.PlayerData;
 
         private static QuestManager Quests => GenericManager<QuestManager>.Instance;
@@ -24,36 +22,18 @@ namespace SiegeCastles.Tests
         /// A returning player (first-time experience ended, saved) boots again in the folder and reaches the Kingdom; with
         /// <paramref name="questStarted"/>, the player (level 2, with its three fragments) has started the StarCallerUnlock quest.
         /// </summary>
-        private static string ReturningPlayerInTheKingdom(bool questStarted = false, System.Action<CastleData> castle = null)
-        {
-            string data = BootTests.NewDataFolder();
-            BootTests.BootNewPlayerToTutorial(data);
-            castle?.Invoke(GenericManager<SaveLoadManager>.Instance.CurrentPlayerCastles.PlayerCastlesData[0]);
-            if (questStarted)
+        private static string ReturningPlayerInTheKingdom(bool questStarted = false, System.Action<CastleData> castle = null) =>
+            BootReturningPlayerToKingdom(() =>
             {
-                Player.PlayerLevel = 2;
-                Quests.UpdateFragments(QuestFragmentType.StarCallerUnlock, 3);
-                Quests.AdvanceQuest(QuestIdentifier.StarCallerUnlock);
-                Assert.Equal(QuestStatus.Started, Quests.GetQuestStatus(QuestIdentifier.StarCallerUnlock));
-            }
-            GenericManager<TutorialManager>.Instance.EndFirstTimeExperience();
-            Engine.SetApplicationFocus(false);
-            BootTests.Boot(data);
-            Assert.True(Engine.RunUntil(() => InScene("Kingdom", GameState.Kingdom), 3000), "reached the Kingdom");
-            return data;
-        }
-
-        /// <summary>Stops both AIs, so that only the test's blow decides the battle.</summary>
-        private static void HoldFire()
-        {
-            foreach (AIPlayerAgentBeta agent in Object.FindObjectsOfType<AIPlayerAgentBeta>())
-            {
-                agent.Active = false;
-            }
-        }
-
-        private static void DestroyThrone(Castle castle) =>
-            castle.Rooms.Single(room => room.RoomData.RoomInterior == RoomInterior.KingsRoom).RoomHP = 0f;
+                castle?.Invoke(GenericManager<SaveLoadManager>.Instance.CurrentPlayerCastles.PlayerCastlesData[0]);
+                if (questStarted)
+                {
+                    Player.PlayerLevel = 2;
+                    Quests.UpdateFragments(QuestFragmentType.StarCallerUnlock, 3);
+                    Quests.AdvanceQuest(QuestIdentifier.StarCallerUnlock);
+                    Assert.Equal(QuestStatus.Started, Quests.GetQuestStatus(QuestIdentifier.StarCallerUnlock));
+                }
+            });
 
         /// <summary>Presses anywhere until the running dialogue has ended.</summary>
         private static void PressThroughDialogue()
@@ -65,9 +45,9 @@ namespace SiegeCastles.Tests
         /// <summary>The quest tracker's row, then its detail panel's battle button (OnAdvanceQuestPressed); runs to the start dialogue.</summary>
         private static PvEBattleManager GoToQuestBattle()
         {
-            BootTests.Do("OnToggleQuestSummary");
-            BootTests.Do("OnQuestSummaryRowTapped");
-            BootTests.Do("OnAdvanceQuestPressed");
+            Do("OnToggleQuestSummary");
+            Do("OnQuestSummaryRowTapped");
+            Do("OnAdvanceQuestPressed");
             DialogueManager dialogue = GenericManager<DialogueManager>.Instance;
             Assert.True(Engine.RunUntil(() => InScene("PvEBattle", GameState.Battle) && dialogue.DialogueRunning, 1500), "the start dialogue began");
             return (PvEBattleManager)BattleManagerBase.Instance;
@@ -149,8 +129,8 @@ namespace SiegeCastles.Tests
         private static GauntletBattleManager GoToGauntletBattle(bool rewarded)
         {
             QuestsEventsTests.ReturningPlayerInKingdom(QuestsEventsTests.LevelFourAndEventPopupSeen, QuestsEventsTests.Event(), gauntletHoursAgo: rewarded ? null : 23);
-            BootTests.Do("GauntletButtonPressed");
-            BootTests.Do("StartButtonPressed");
+            Do("GauntletButtonPressed");
+            Do("StartButtonPressed");
             Assert.True(Engine.RunUntil(() => InScene("GauntletBattle", GameState.Battle) && BattleManagerBase.Instance.BattleState == BattleState.OnBattle, 1500), "the fight began");
             HoldFire();
             return (GauntletBattleManager)BattleManagerBase.Instance;
@@ -288,7 +268,7 @@ namespace SiegeCastles.Tests
         [Fact]
         public void DebugBattleFightsTheBlueprintAgainstTheFirstCastleAssetToAResult()
         {
-            OptionsTests.BootToKingdom(OptionsTests.NewReturningPlayer(developer: true));
+            BootToKingdom(OptionsTests.NewReturningPlayer(developer: true));
             OptionsTests.OpenOptions(3);
             OptionsTests.Tap("ToggleDevButtons");
             OptionsTests.Tap("StartDebugBattle");

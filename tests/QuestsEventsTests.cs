@@ -15,36 +15,34 @@ namespace SiegeCastles.Tests
     /// <summary>Dialogues, quests, events, the gauntlet popup, the leaderboard and challenges, through the host.</summary>
     public class QuestsEventsTests
     {
-        /// <summary>A returning player (first-time experience ended, player data edited before the save) in the Kingdom.</summary>
-        internal static string ReturningPlayerInKingdom(Action<PlayerData> edit = null, string eventJson = null, bool rival = false, double? gauntletHoursAgo = null)
-        {
-            string data = BootTests.NewDataFolder();
-            BootTests.BootNewPlayerToTutorial(data);
-            GenericManager<TutorialManager>.Instance.EndFirstTimeExperience();
-            edit?.Invoke(GenericManager<PlayerManager>.Instance.PlayerData);
-            Engine.SetApplicationFocus(false);
-            if (eventJson != null)
+        /// <summary>
+        /// A returning player (first-time experience ended, player data edited and the title data's event set before the save) in
+        /// the Kingdom; with <paramref name="rival"/> another player on the servers, with <paramref name="gauntletHoursAgo"/> the
+        /// player's gauntlet timer.
+        /// </summary>
+        internal static string ReturningPlayerInKingdom(Action<PlayerData> edit = null, string eventJson = null, bool rival = false, double? gauntletHoursAgo = null) =>
+            BootReturningPlayerToKingdom(() =>
             {
-                PlayFab.PlayFabStandInServer.SetTitleData("Event", eventJson);
-            }
-            if (rival)
+                edit?.Invoke(GenericManager<PlayerManager>.Instance.PlayerData);
+                if (eventJson != null)
+                {
+                    PlayFab.PlayFabStandInServer.SetTitleData("Event", eventJson);
+                }
+            }, state =>
             {
-                AddRival(data);
-            }
-            if (gauntletHoursAgo.HasValue)
-            {
-                SetGauntletTimer(data, DateTime.UtcNow.AddHours(-gauntletHoursAgo.Value));
-            }
-            BootTests.Boot(data);
-            Assert.True(Engine.RunUntil(() => BootTests.InScene("Kingdom", GameState.Kingdom), 3000), "reached the Kingdom");
-            return data;
-        }
+                if (rival)
+                {
+                    AddRival(state);
+                }
+                if (gauntletHoursAgo.HasValue)
+                {
+                    SetGauntletTimer(state, DateTime.UtcNow.AddHours(-gauntletHoursAgo.Value));
+                }
+            });
 
         /// <summary>Another player on the servers: an account named Rival4321 whose castle (a copy of the player's) is in the leaderboard.</summary>
-        private static void AddRival(string data)
+        private static void AddRival(JObject state)
         {
-            string path = System.IO.Path.Combine(data, "playfab-state.json");
-            JObject state = JObject.Parse(System.IO.File.ReadAllText(path));
             const string id = "5EC0ND0000000001";
             state["Accounts"][id] = new JObject { ["PlayFabId"] = id, ["Created"] = "2026-12-01T00:00:00Z", ["CustomId"] = "rival", ["DisplayName"] = "Rival4321" };
             JObject matchmaking = (JObject)state["Matchmaking"];
@@ -56,18 +54,14 @@ namespace SiegeCastles.Tests
             rival["WinStreak"] = 4;
             matchmaking["Players"][id] = rival;
             matchmaking["NextPlayerId"] = (int)matchmaking["NextPlayerId"] + 1;
-            System.IO.File.WriteAllText(path, state.ToString());
         }
 
         /// <summary>The player's gauntlet timer (PlayerServerTimers.Gauntlet) on the matchmaking server, as a Play at that time set it.</summary>
-        private static void SetGauntletTimer(string data, DateTime started)
+        private static void SetGauntletTimer(JObject state, DateTime started)
         {
-            string path = System.IO.Path.Combine(data, "playfab-state.json");
-            JObject state = JObject.Parse(System.IO.File.ReadAllText(path));
             string playFabId = ((JProperty)state["Accounts"].First).Name; // the player's own account, the only one
             JObject player = (JObject)state["Matchmaking"]["Players"][playFabId];
             player["Timers"] = new JObject { [((int)PlayerServerTimers.Gauntlet).ToString()] = started };
-            System.IO.File.WriteAllText(path, state.ToString());
         }
 
         /// <summary>The title data "Event" holding the shipped Halloween event with these changes.</summary>
@@ -289,7 +283,7 @@ namespace SiegeCastles.Tests
 
             // The auto battle against that castle ends, and the player goes back to the Kingdom.
             Do("BackToKingdom", 5000);
-            Assert.True(Engine.RunUntil(() => BootTests.InScene("Kingdom", GameState.Kingdom), 500), "back in the Kingdom");
+            Assert.True(Engine.RunUntil(() => InScene("Kingdom", GameState.Kingdom), 500), "back in the Kingdom");
         }
 
         [Fact]
@@ -367,8 +361,8 @@ namespace SiegeCastles.Tests
         [Fact]
         public void ANewPlayerIsLedThroughTheFirstTimeExperienceToItsEndAndThenReturnsToTheKingdom()
         {
-            string data = BootTests.NewDataFolder();
-            BootTests.BootNewPlayerToTutorial(data);
+            string data = NewDataFolder();
+            BootNewPlayerToTutorial(data);
             TutorialManager tutorial = GenericManager<TutorialManager>.Instance;
 
             Do("ContinueToKingdom", 300);
@@ -443,25 +437,24 @@ namespace SiegeCastles.Tests
 
             // The next start is a returning player's.
             Engine.SetApplicationFocus(false);
-            BootTests.Boot(data);
-            Assert.True(Engine.RunUntil(() => BootTests.InScene("Kingdom", GameState.Kingdom), 3000), "reached the Kingdom");
+            BootToKingdom(data);
             Assert.Equal(0, GenericManager<PlayerManager>.Instance.PlayerData.ActivateFirstTutorial);
         }
     
         [Fact]
         public void SkipStoryShowsWhenTheSkipStoryFeatureIsOnAndLeadsToTheKingdomTutorial()
         {
-            BootTests.BootNewPlayerToTutorial(BootTests.NewDataFolder());
+            BootNewPlayerToTutorial(NewDataFolder());
             Do("SkipStory");
-            Assert.True(Engine.RunUntil(() => BootTests.InScene("Kingdom", GameState.Kingdom), 600), "the Kingdom");
+            Assert.True(Engine.RunUntil(() => InScene("Kingdom", GameState.Kingdom), 600), "the Kingdom");
             Assert.Equal(1, GenericManager<PlayerManager>.Instance.PlayerData.ActivateFirstTutorial);
             Assert.True(Engine.RunUntil(() => GenericManager<DialogueManager>.Instance.DialogueRunning, 100), "KingdomTutorialDialogue1");
 
-            BootTests.Boot(BootTests.NewDataFolder());
+            Boot(NewDataFolder());
             PlayFab.PlayFabStandInServer.SetTitleData("Skip.Story", "{\"Status\":\"Enabled\",\"Data\":{\"DataSource\":\"Global\",\"SkipStory\":false}}");
             bool accepted = false;
             Assert.True(Engine.RunUntil(() => accepted = accepted || GameHost.Tap("AcceptPrivacyPolicy"), 1000), "privacy policy shown");
-            Assert.True(Engine.RunUntil(() => BootTests.InScene("Tutorial", GameState.Tutorial), 3000), "reached the Tutorial");
+            Assert.True(Engine.RunUntil(() => InScene("Tutorial", GameState.Tutorial), 3000), "reached the Tutorial");
             Assert.False(GameHost.Tap("SkipStory"));
         }
     }

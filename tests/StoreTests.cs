@@ -34,20 +34,15 @@ namespace SiegeCastles.Tests
         /// </summary>
         private static void BootReturningPlayerToKingdom(params string[] ownedItems)
         {
-            string data = Path.Combine(Path.GetTempPath(), "sc-test-" + Path.GetRandomFileName());
-            BootTests.BootNewPlayerToTutorial(data);
-            GenericManager<TutorialManager>.Instance.EndFirstTimeExperience();
-            Engine.SetApplicationFocus(false);
-            string state = Path.Combine(data, "playfab-state.json");
-            var json = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(state));
-            foreach (string item in ownedItems)
-            {
-                ((Newtonsoft.Json.Linq.JArray)json["Accounts"].First.First["Inventory"]).Add(new Newtonsoft.Json.Linq.JObject { ["ItemId"] = item, ["ItemInstanceId"] = item });
-            }
-            File.WriteAllText(state, json.ToString());
             TimeManager.CheatedHours = 0;
-            BootTests.Boot(data);
-            Assert.True(Engine.RunUntil(() => GameHost.CurrentState == GameState.Kingdom && Products.Initialized, 3000), "reached the Kingdom");
+            BootTests.BootReturningPlayerToKingdom(whileAway: state =>
+            {
+                foreach (string item in ownedItems)
+                {
+                    ((Newtonsoft.Json.Linq.JArray)state["Accounts"].First.First["Inventory"]).Add(new Newtonsoft.Json.Linq.JObject { ["ItemId"] = item, ["ItemInstanceId"] = item });
+                }
+            });
+            Assert.True(Engine.RunUntil(() => Products.Initialized, 3000), "the store initialised");
         }
 
         private static void Press(string button)

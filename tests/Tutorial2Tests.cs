@@ -53,8 +53,7 @@ namespace SiegeCastles.Tests
             Assert.Equal(TutorialState.None, tutorial.TutorialState);
             Assert.False(GenericManager<PlayerManager>.Instance.PlayerData.Tutorial2Completed);
             Engine.SetApplicationFocus(false);
-            BootTests.Boot(data);
-            Assert.True(Engine.RunUntil(() => BootTests.InScene("Kingdom", GameState.Kingdom), 3000), "reached the Kingdom");
+            BootToKingdom(data);
             Do("CastleButtonPressed", 300);
             Assert.True(Engine.RunUntil(() => GenericManager<PlayerManager>.Instance.PlayerData.Tutorial2Completed, 100), "Tutorial2Completed");
             Assert.Equal(TutorialState.None, GenericManager<TutorialManager>.Instance.TutorialState);
