@@ -1,9 +1,10 @@
 // Stands in for UnityEngine.Animator, AnimatorStateInfo, AnimatorClipInfo, AnimationClip and
 // RuntimeAnimatorController: parameters, and a plain state model the builder of the object sets up
 // (states with a length and a tag, transitions on parameters, "after t seconds go to state N"), plus
-// animation events: "on trigger T, after t seconds, send message M [with argument]" to the Animator's
-// GameObject. It ticks in Engine.UpdateHooks (after Update, before LateUpdate), scaled by speed, and only
-// while enabled in an active object, as Unity's Animator does.
+// animation events to the Animator's GameObject: "on trigger T, after t seconds, send message M [with argument]",
+// and a clip's own events, "at t seconds into state S (on each loop), send message M". It ticks in
+// Engine.UpdateHooks (after Update, before LateUpdate), scaled by speed, and only while enabled in an
+// active object, as Unity's Animator does.
 using System;
 using System.Collections.Generic;
 using UnityEngine.StandIn;
@@ -76,6 +77,13 @@ namespace UnityEngine
             public object Argument;
         }
 
+        private sealed class StateEvent
+        {
+            public string State;
+            public float Time;
+            public string Message;
+        }
+
         private sealed class PendingEvent
         {
             public float Remaining;
@@ -92,6 +100,7 @@ namespace UnityEngine
         private Dictionary<string, State> m_States = new Dictionary<string, State>();
         private List<Transition> m_Transitions = new List<Transition>();
         private List<TriggerEvent> m_TriggerEvents = new List<TriggerEvent>();
+        private List<StateEvent> m_StateEvents = new List<StateEvent>();
         private Dictionary<string, bool> m_Bools = new Dictionary<string, bool>();
         private Dictionary<string, int> m_Ints = new Dictionary<string, int>();
         private Dictionary<string, float> m_Floats = new Dictionary<string, float>();
@@ -131,6 +140,12 @@ namespace UnityEngine
         public void AddTriggerEvent(string trigger, float delay, string message, object argument = null)
         {
             m_TriggerEvents.Add(new TriggerEvent { Trigger = trigger, Delay = delay, Message = message, Argument = argument });
+        }
+
+        /// <summary>Animation event on a state's clip: at time seconds (of animation time, above 0) into the state, and again on each loop, send message.</summary>
+        public void AddStateEvent(string state, float time, string message)
+        {
+            m_StateEvents.Add(new StateEvent { State = state, Time = time, Message = message });
         }
 
         /// <summary>Name of the state being played.</summary>
@@ -266,7 +281,19 @@ namespace UnityEngine
 
             // Clip time; a finished clip with a next state moves on.
             var state = CurrentState();
+            float before = m_StateTime;
             m_StateTime += adt;
+            foreach (var e in m_StateEvents)
+            {
+                if (e.State != state.Name) continue;
+                float length = state.Clip.length;
+                bool loops = state.Next == null && length > 0f;
+                for (float t = e.Time + (loops ? Mathf.Floor(before / length) * length : 0f); t <= m_StateTime; t += length)
+                {
+                    if (t > before) m_Pending.Add(new PendingEvent { Remaining = 0f, Message = e.Message });
+                    if (!loops) break;
+                }
+            }
             for (int guard = 0; guard < 8 && state.Next != null && state.Clip.length > 0f && m_StateTime >= state.Clip.length; guard++)
             {
                 float over = m_StateTime - state.Clip.length;
@@ -313,6 +340,7 @@ namespace UnityEngine
             m_States = new Dictionary<string, State>(m_States);
             m_Transitions = new List<Transition>(m_Transitions);
             m_TriggerEvents = new List<TriggerEvent>(m_TriggerEvents);
+            m_StateEvents = new List<StateEvent>(m_StateEvents);
             m_Bools = new Dictionary<string, bool>(m_Bools);
             m_Ints = new Dictionary<string, int>(m_Ints);
             m_Floats = new Dictionary<string, float>(m_Floats);
