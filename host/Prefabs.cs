@@ -31,6 +31,7 @@ namespace SiegeCastles.Host
             Scenes.RegisterBuildingPrefabs();
             Scenes.RegisterQuestPrefabs();
             RoomPrefabs.Register();
+            InteriorPrefabs.Register();
             Scenes.RegisterBattlePrefabs();
             Scenes.RegisterGenericRewardPrefabs();
         }

@@ -249,12 +249,18 @@ namespace SiegeCastles.Host
             Projectile projectile = (Projectile)go.AddComponent(kind.Projectile);
             projectile.ProjectileType = kind.ProjectileType;
             projectile.enabled = false;
-            GameHost.Set(projectile, "_mainSprite", GameHost.Make("Sprite", go.transform).AddComponent<SpriteRenderer>());
-            GameHost.Set(projectile, "_elementalEffectRoot", GameHost.Make("ElementalEffectRoot", go.transform));
-            TrailRenderer trail = GameHost.Make("Trail", go.transform).AddComponent<TrailRenderer>();
+            ProjectileParts(projectile);
+            return go;
+        }
+
+        /// <summary>What every projectile shows: its sprite, the elemental effect root and its trail (off until launched).</summary>
+        internal static void ProjectileParts(Projectile projectile)
+        {
+            GameHost.Set(projectile, "_mainSprite", GameHost.Make("Sprite", projectile.transform).AddComponent<SpriteRenderer>());
+            GameHost.Set(projectile, "_elementalEffectRoot", GameHost.Make("ElementalEffectRoot", projectile.transform));
+            TrailRenderer trail = GameHost.Make("Trail", projectile.transform).AddComponent<TrailRenderer>();
             trail.enabled = false;
             projectile.TrailBasic = trail;
-            return go;
         }
 
         // ------------------------------------------------------------------ parts

@@ -5,8 +5,9 @@ namespace SiegeCastles.Host
 {
     /// <summary>
     /// The garrisons and their troops as the project's prefabs hold them (PrefabList._footmanGarrisons, _pikemanGarrisons,
-    /// _footmanPrefabs, _pikemanPrefabs by tier: "Garrison_Footmen_T1", "Footman_T1" …), what troops meet: the throne room's
-    /// "Throne" trigger and the projectiles' ProjectileInfantryHitter; and the project's physics layers for troops.
+    /// _footmanPrefabs, _pikemanPrefabs, _archerPrefabs by tier: "Garrison_Footmen_T1", "Footman_T1", "Archer_T1" …; the
+    /// archers shoot ArcherProjectile arrows), what troops meet: the throne room's "Throne" trigger and the projectiles'
+    /// ProjectileInfantryHitter; and the project's physics layers for troops.
     /// A troop stands with its feet at its position; its capsule is tagged "Trooper" on the layer "Troops", which walks
     /// through castle walls (as the troops walk along the castle floors) and stands on the ground; a trigger in front of it
     /// (HitBox2D) reports what it meets to Trooper.OnFighting.
@@ -15,6 +16,8 @@ namespace SiegeCastles.Host
     {
         public const string TroopsLayer = "Troops";
         private const int Tiers = 3;
+        private const float ShootingRange = 40f;    // an archer's range detector
+        private const float ShootingClip = 1.5f;    // an archer's shot: launch at 0.6 s, reload at 1 s
 
         public static void Register()
         {
@@ -32,6 +35,11 @@ namespace SiegeCastles.Host
                     GameHost.AddPrefab(BuildGarrison($"Garrison_{interior}_T{tier}"));
                     GameHost.AddPrefab(BuildTrooper($"{troop}_T{tier}"));
                 }
+            }
+            ArcherProjectile arrow = BuildArrow();
+            for (int tier = 1; tier <= Tiers; tier++)
+            {
+                GameHost.AddPrefab(BuildArcher($"Archer_T{tier}", arrow));
             }
 
             // The throne the troops besiege.
@@ -77,14 +85,56 @@ namespace SiegeCastles.Host
             GameHost.Set(garrison, "_characterRootNode", captain.transform);
             GameHost.Set(garrison, "_characterAnimator", captainAnimator);
             garrison.CharacterRootNodeLocations = new System.Collections.Generic.List<float>();
-            Animator cooldown = GameHost.Make("CooldownBar", go.transform).AddComponent<Animator>();
-            cooldown.AddState("SC_UIBI_FrameBar_Main_Idle_01", 1f);
-            cooldown.AddState("SC_UI_Powerbar_Main_Cooldown_01", 1f);
-            GameHost.Set(garrison, "_cooldownAnimator", cooldown);
-            GameObject frame = GameHost.Make("SC_BattleInterior_FrameBar", go.transform);
-            frame.SetActive(false);
-            GameHost.Set(garrison, "_sC_BattleInterior_FrameBar", frame);
+            InteriorPrefabs.Frame(garrison);
             return go;
+        }
+
+        /// <summary>
+        /// An archer: a troop whose launcher holds an arrow in front of it, whose range detector (a trigger around it) reports
+        /// enemy troops and the enemy throne to Trooper.OnShooting, and whose shooting clip's events launch the arrow, then
+        /// reload (state "Shooting" for UnitState Shooting and SiegeShoot).
+        /// </summary>
+        private static GameObject BuildArcher(string name, ArcherProjectile arrow)
+        {
+            GameObject go = BuildTrooper(name);
+            Trooper trooper = go.GetComponent<Trooper>();
+            Animator animator = go.GetComponent<Animator>();
+            animator.AddState("Shooting", ShootingClip, "Shooting");
+            animator.AddTransition("State", "Shooting", (int)UnitState.Shooting);
+            animator.AddTransition("State", "Shooting", (int)UnitState.SiegeShoot);
+            animator.AddStateEvent("Shooting", 0.6f, "LaunchProjectile");
+            animator.AddStateEvent("Shooting", 1.0f, "ReloadProjectile");
+            ProjectileLauncher launcher = go.AddComponent<ProjectileLauncher>();
+            launcher.Prefab = arrow;
+            launcher.Holder = GameHost.Make("Holder", go.transform).transform;
+            launcher.Holder.localPosition = new Vector3(0.7f, 1.3f, 0f);
+            GameHost.Set(trooper, "_projectileLauncher", launcher);
+
+            CircleCollider2D range = Detector<CircleCollider2D>("RangeDetector", go, trooper.OnShooting);
+            range.radius = ShootingRange;
+            range.offset = new Vector2(0f, 0.9f);
+            GameHost.Set(trooper, "_rangeAttackDetector", range);
+            return go;
+        }
+
+        /// <summary>An archer's arrow: body, collider, the ArcherProjectile (woken when launched), and its infantry hitter.</summary>
+        private static ArcherProjectile BuildArrow()
+        {
+            GameObject go = Engine.CreatePrefab("ArcherProjectile");
+            Rigidbody2D body = go.AddComponent<Rigidbody2D>();
+            go.AddComponent<CircleCollider2D>().radius = 0.15f;
+            ArcherProjectile arrow = go.AddComponent<ArcherProjectile>();
+            arrow.ProjectileType = ProjectileType.ArrowLike;
+            arrow.RB2D = body;
+            arrow.enabled = false;
+            RoomPrefabs.ProjectileParts(arrow);
+            GameObject hitterObject = GameHost.Make("InfantryHitter", go.transform);
+            CircleCollider2D trigger = hitterObject.AddComponent<CircleCollider2D>();
+            trigger.isTrigger = true;
+            trigger.radius = 0.3f;
+            hitterObject.AddComponent<ArcherInfantryHitter>()._projectile = arrow;
+            GameHost.AddPrefab(go);
+            return arrow;
         }
 
         /// <summary>A troop: body, capsule, the Trooper with its animator (states by "State"), and its melee hit box.</summary>
@@ -111,17 +161,23 @@ namespace SiegeCastles.Host
             GameHost.Set(trooper, "_animator", animator);
             trooper.GroundLayer = LayerMask.GetMask("Default");
 
-            GameObject hitBoxObject = GameHost.Make("HitBox", go.transform);
-            hitBoxObject.layer = go.layer;
-            BoxCollider2D hitBox = hitBoxObject.AddComponent<BoxCollider2D>();
-            hitBox.isTrigger = true;
+            BoxCollider2D hitBox = Detector<BoxCollider2D>("HitBox", go, trooper.OnFighting);
             hitBox.size = new Vector2(1.2f, 1.6f);
             hitBox.offset = new Vector2(0.8f, 0.9f);
-            HitBox2D hitBox2D = hitBoxObject.AddComponent<HitBox2D>();
-            var onTriggerEnter = new HitBox2D.OnTriggerEvent();
-            onTriggerEnter.AddListener(trooper.OnFighting);
-            GameHost.Set(hitBox2D, "_onTriggerEnter", onTriggerEnter);
             return go;
+        }
+
+        /// <summary>A trigger on the troop's layer whose HitBox2D reports what enters it to the trooper.</summary>
+        private static T Detector<T>(string name, GameObject troop, UnityEngine.Events.UnityAction<Collider2D> onEnter) where T : Collider2D
+        {
+            GameObject go = GameHost.Make(name, troop.transform);
+            go.layer = troop.layer;
+            T trigger = go.AddComponent<T>();
+            trigger.isTrigger = true;
+            var onTriggerEnter = new HitBox2D.OnTriggerEvent();
+            onTriggerEnter.AddListener(onEnter);
+            GameHost.Set(go.AddComponent<HitBox2D>(), "_onTriggerEnter", onTriggerEnter);
+            return trigger;
         }
     }
 }
