@@ -18,6 +18,7 @@ namespace SiegeCastles
         {
             base.Start();
             Launched = true;
+            ElementalModifier = ElementalModifier.Empty;
         }
 
         protected override void UpdateElementalDisplay()
