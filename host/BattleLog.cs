@@ -15,6 +15,10 @@ namespace SiegeCastles.Host
         private readonly Dictionary<BaseTrooper, UnitState> _troops = new Dictionary<BaseTrooper, UnitState>();
         private readonly Dictionary<CastleRoomBase, float> _roomHP = new Dictionary<CastleRoomBase, float>();
         private readonly Dictionary<Castle, int> _weapons = new Dictionary<Castle, int>();
+        private readonly HashSet<InteriorBase> _acting = new HashSet<InteriorBase>();      // shields up, black holes open, phantom rooms
+        private readonly HashSet<Projectile> _passed = new HashSet<Projectile>();           // through a no-clip room
+        private readonly Dictionary<Projectile, bool> _bursts = new Dictionary<Projectile, bool>();  // element shots: burst yet
+        private readonly Dictionary<ArcherProjectile, string> _arrows = new Dictionary<ArcherProjectile, string>();  // by archer
         private BattleState _battleState = BattleState.Countdown;
         private BattleResultState _result = BattleResultState.NotDefined;
         private bool _shown;
@@ -52,6 +56,91 @@ namespace SiegeCastles.Host
                 PlayerManager.Instance.PlayerData.WinStreak, SaveLoadManager.Instance.CurrentPlayerData.MatchesPlayed,
             };
         }
+
+        /// <summary>
+        /// What the castle's special rooms and archers do: a no-clip room turned phantom and the enemy projectiles passing
+        /// through it, a shield going up, a black hole opening, a star caller's meteors, an element's projectile bursting, an
+        /// archer's arrow striking.
+        /// </summary>
+        private void LogInteriors(BattleManagerBase battle, Castle castle, string side)
+        {
+            Castle enemy = battle.Castles[0] == castle ? battle.Castles[1] : battle.Castles[0];
+            foreach (InteriorBase interior in castle.Interiors.Where(interior => !interior.Destroyed).ToArray())
+            {
+                string name = $"{side} {interior.InteriorType} ({interior.CastleRoom.RoomData.Y},{interior.CastleRoom.RoomData.X})";
+                switch (interior)
+                {
+                    case ArcaneBubble shield when Rising(shield, (bool)GameHost.Get(shield, "_activated")):
+                        Debug.Log($"[battle] {name} up at {At(shield.transform)}");
+                        break;
+                    case BlackHole blackHole when Rising(blackHole, blackHole.IsActivated):
+                        Debug.Log($"[battle] {name} opens at {At(((Component)GameHost.Get(blackHole, "_activeEffect")).transform)}");
+                        break;
+                    case StarCaller _:
+                        int meteors = castle.FlyingStarCallerProjectiles.Count(meteor => meteor != null && _shots.Add(meteor));
+                        if (meteors > 0)
+                        {
+                            Debug.Log($"[battle] {name} calls {meteors} meteors");
+                        }
+                        break;
+                    case NoClip _:
+                        Collider2D walls = interior.CastleRoom.GetComponentInChildren<CastleBrick>().GetComponent<Collider2D>();
+                        if (Rising(interior, walls.gameObject.layer == LayerMask.NameToLayer("WallsNoClipProjectiles")))
+                        {
+                            Debug.Log($"[battle] {name} makes its room phantom");
+                        }
+                        foreach (Projectile shot in Shots(enemy).Where(shot => shot != null && walls.bounds.Contains((Vector2)shot.transform.position) && _passed.Add(shot)))
+                        {
+                            Debug.Log($"[battle] {Side(battle, enemy)} {shot.name} passes through {name}");
+                        }
+                        break;
+                }
+            }
+            foreach (Projectile shot in Shots(castle).Where(shot => shot != null && shot.ElementalModifier.Type != ElementType.Physical && !_bursts.ContainsKey(shot)).ToArray())
+            {
+                _bursts[shot] = false;
+            }
+            foreach (Projectile shot in _bursts.Keys.Where(shot => shot != null && !_bursts[shot] && shot.ElementalModifier.HasBeenTriggered).ToArray())
+            {
+                _bursts[shot] = true;
+                Debug.Log($"[battle] {side} {shot.ElementalModifier.Type} {shot.name} bursts at {At(shot.transform)}");
+            }
+            foreach (BaseTrooper archer in castle.AttackingTrooper.Where(troop => troop != null && troop.IsArcher))
+            {
+                var loaded = (ArcherProjectile)GameHost.Get(archer.GetComponent<ProjectileLauncher>(), "_projectile");
+                if (loaded != null)
+                {
+                    _arrows[loaded] = archer.name.Replace("(Clone)", "");
+                }
+            }
+            // A launched arrow that strikes is stuck to what it hit.
+            foreach (ArcherProjectile arrow in _arrows.Keys.Where(arrow => arrow != null && arrow.enabled && arrow.transform.parent != null).ToArray())
+            {
+                BaseTrooper troop = arrow.transform.parent.GetComponentInParent<BaseTrooper>();
+                CastleRoomBase room = arrow.transform.parent.GetComponentInParent<CastleRoomBase>();
+                string what = troop != null ? $"{Side(battle, troop.Castle)} {troop.name.Replace("(Clone)", "")}"
+                    : room == null ? "the ground"
+                    : $"{Side(battle, room.Castle)} {(room.RoomData.RoomInterior == RoomInterior.KingsRoom ? "throne room" : room.RoomData.RoomBlockType.ToString())} ({room.RoomData.Y},{room.RoomData.X})";
+                Debug.Log($"[battle] {side} {_arrows[arrow]}'s arrow hits {what}");
+                _arrows.Remove(arrow);
+            }
+        }
+
+        /// <summary>True when the interior starts acting (now, and not the frame before).</summary>
+        private bool Rising(InteriorBase interior, bool acting)
+        {
+            if (!acting)
+            {
+                _acting.Remove(interior);
+                return false;
+            }
+            return _acting.Add(interior);
+        }
+
+        private static string At(Transform transform) => $"x={transform.position.x:0.0}, y={transform.position.y:0.0}";
+
+        private static IEnumerable<Projectile> Shots(Castle castle) =>
+            castle.FlyingCatapultProjectiles.Concat(castle.FlyingBallistaProjectiles).Concat(castle.FlyingCannonProjectiles).Concat(castle.FlyingTrebuchetProjectiles);
 
         private static string Side(BattleManagerBase battle, Castle castle) => castle == battle.Castles[0] ? "A" : "B";
 
@@ -103,8 +192,7 @@ namespace SiegeCastles.Host
             foreach (Castle castle in battle.Castles)
             {
                 string side = Side(battle, castle);
-                foreach (Projectile shot in castle.FlyingCatapultProjectiles.Concat(castle.FlyingBallistaProjectiles)
-                             .Concat(castle.FlyingCannonProjectiles).Concat(castle.FlyingTrebuchetProjectiles))
+                foreach (Projectile shot in Shots(castle))
                 {
                     if (shot != null && _shots.Add(shot))
                     {
@@ -144,6 +232,7 @@ namespace SiegeCastles.Host
                         _roomHP[room] = hp;
                     }
                 }
+                LogInteriors(battle, castle, side);
                 if (_weapons.TryGetValue(castle, out int weapons) && castle.RemainingWeapons < weapons)
                 {
                     Debug.Log($"[battle] {side} lost a weapon, {castle.RemainingWeapons} left");
