@@ -403,5 +403,49 @@ namespace SiegeCastles.Tests
             Assert.Equal(1.3f, launched[1], 3);
             Assert.Equal(1f, launched[2], 3);
         }
+        /// <summary>
+        /// A castle holding every special room and archers (iron rooms, a catapult above each element room; the README's castle
+        /// building run places them) fights: the no-clip room turns phantom, the shield goes up against the opponent's shots, each element's
+        /// projectiles burst, the black hole opens, the archers (orders: all at once) go out; then, both sides holding fire, the
+        /// archers' arrows and the star caller's meteors fight on to the result. The host's battle log shows each act, and no
+        /// exception is logged.
+        /// </summary>
+        [Fact]
+        public void EverySpecialRoomAndTheArchersActInABattleFoughtToAResult()
+        {
+            ReturningPlayerInTheKingdom();
+            Player.PlayerLevel = 30; // the castle's power within the limit
+            RoomData Room(int y, int x, RoomInterior interior, bool armed = false) =>
+                new RoomData(y, x, interior == RoomInterior.Empty ? RoomBlockType.TowerTop : RoomBlockType.RoomBlock, BlockMaterial.IronT4)
+                {
+                    RoomInterior = interior, InteriorTier = interior > RoomInterior.KingsRoom ? 1 : 0,
+                    ArmStatus = armed ? TowerTopArmStatus.Catapult : TowerTopArmStatus.NotArmed, WeaponTier = armed ? 1 : 0,
+                };
+            RoomData archers = Room(0, 0, RoomInterior.Archers);
+            archers.InteriorUsageData = new InteriorUsageData { RoomInterior = RoomInterior.Archers, InteriorUsage = 200 };
+            GenericManager<SaveLoadManager>.Instance.CurrentPlayerCastles.PlayerCastlesData[0].SavedCastleRooms = new[]
+            {
+                archers, Room(0, 1, RoomInterior.ArcaneShield), Room(0, 2, RoomInterior.KingsRoom), Room(0, 3, RoomInterior.ElectricElement),
+                Room(0, 4, RoomInterior.NoClip), Room(1, 0, RoomInterior.StarCaller), Room(1, 1, RoomInterior.BlackHole),
+                Room(1, 2, RoomInterior.ArcaneElement), Room(2, 1, RoomInterior.FireElement), Room(1, 3, RoomInterior.Empty, true),
+                Room(1, 4, RoomInterior.Empty), Room(2, 0, RoomInterior.Empty), Room(2, 2, RoomInterior.Empty, true), Room(3, 1, RoomInterior.Empty, true),
+            };
+            var log = new System.Collections.Generic.List<string>();
+            Application.LogCallback record = (text, stack, type) => log.Add(type == LogType.Exception ? "exception " + text : text);
+            Application.logMessageReceived += record;
+            bool Logged(string line) => log.Any(text => text.StartsWith("[battle] " + line));
+
+            GoToAutoBattle();
+            string[] first = { "A NoClip (0,4) makes its room phantom", "A ArcaneShield (0,1) up", "A Fire ", "A Arcane ", "A Electric ", "A BlackHole (1,1) opens", "A sends Archer_T1" };
+            Assert.True(Engine.RunUntil(() => first.All(Logged), 1500), "not logged: " + string.Join(", ", first.Where(line => !Logged(line))));
+            HoldFire();
+            RunToBattleOver();
+            Application.logMessageReceived -= record;
+
+            Assert.Contains(Battle.BattleResultState, new[] { BattleResultState.Victory, BattleResultState.Defeat, BattleResultState.Draw });
+            Assert.True(Logged("A StarCaller (1,0) calls 8 meteors"), "meteors");
+            Assert.True(Logged("A Archer_T1's arrow hits B "), "an arrow hit");
+            Assert.DoesNotContain(log, text => text.StartsWith("exception"));
+        }
     }
 }
