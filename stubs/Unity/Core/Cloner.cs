@@ -155,8 +155,6 @@ namespace UnityEngine.StandIn
             return list.ToArray();
         });
 
-        private static bool IsCollection(Type t) => typeof(IList).IsAssignableFrom(t) || typeof(IDictionary).IsAssignableFrom(t);
-
         internal static bool IsSerializedField(FieldInfo f)
         {
             if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(System.NonSerializedAttribute), false)) return false;

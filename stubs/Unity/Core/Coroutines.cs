@@ -1,8 +1,7 @@
-// Stand-in for Unity's coroutine scheduler and yield instructions (Coroutine, WaitForSeconds, WaitForEndOfFrame, WaitUntil, ...) and for MonoBehaviour.Invoke.
+// Stand-in for Unity's coroutine scheduler and yield instructions (Coroutine, WaitForSeconds, WaitForEndOfFrame, WaitWhile, ...) and for MonoBehaviour.Invoke.
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine.StandIn;
 
 namespace UnityEngine
@@ -13,7 +12,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour m_Owner;
         internal IEnumerator m_Root;
-        internal string m_MethodName;
         internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
         internal Coroutines.WaitKind m_Kind;
         internal double m_WaitUntil;
@@ -66,13 +64,6 @@ namespace UnityEngine
         public override void Reset() { m_WaitUntilTime = -1f; }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> m_Predicate;
-        public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting => !m_Predicate();
-    }
-
     public sealed class WaitWhile : CustomYieldInstruction
     {
         private readonly Func<bool> m_Predicate;
@@ -86,15 +77,6 @@ namespace UnityEngine
         private Action<AsyncOperation> m_Completed;
 
         public virtual bool isDone => m_IsDone;
-        public virtual float progress => m_IsDone ? 1f : 0f;
-        public int priority { get; set; }
-        public bool allowSceneActivation { get; set; } = true;
-
-        public event Action<AsyncOperation> completed
-        {
-            add { if (m_IsDone) value?.Invoke(this); else m_Completed += value; }
-            remove { m_Completed -= value; }
-        }
 
         /// <summary>Marks the operation done and raises completed (engine side).</summary>
         internal void SetDone()
@@ -123,9 +105,9 @@ namespace UnityEngine.StandIn
             s_Active.Clear();
         }
 
-        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
-            var c = new Coroutine { m_Owner = owner, m_Root = routine, m_MethodName = methodName };
+            var c = new Coroutine { m_Owner = owner, m_Root = routine };
             c.m_Stack.Push(routine);
             owner.m_Coroutines.Add(c);
             s_Active.Add(c);
@@ -274,7 +256,6 @@ namespace UnityEngine.StandIn
             public MonoBehaviour Target;
             public string Method;
             public double Due;
-            public float Rate;
             public long Order;
             public bool Cancelled;
         }
@@ -284,23 +265,16 @@ namespace UnityEngine.StandIn
 
         internal static void Clear() => s_Entries.Clear();
 
-        internal static void Schedule(MonoBehaviour target, string method, float time, float rate)
+        internal static void Schedule(MonoBehaviour target, string method, float time)
         {
-            s_Entries.Add(new Entry { Target = target, Method = method, Due = Engine.s_Time + time, Rate = rate, Order = s_Order++ });
+            s_Entries.Add(new Entry { Target = target, Method = method, Due = Engine.s_Time + time, Order = s_Order++ });
         }
 
-        internal static void Cancel(MonoBehaviour target, string method)
+        internal static void CancelAll(MonoBehaviour target)
         {
             foreach (var e in s_Entries)
-                if (ReferenceEquals(e.Target, target) && (method == null || e.Method == method)) e.Cancelled = true;
+                if (ReferenceEquals(e.Target, target)) e.Cancelled = true;
             s_Entries.RemoveAll(e => e.Cancelled);
-        }
-
-        internal static bool IsInvoking(MonoBehaviour target, string method)
-        {
-            foreach (var e in s_Entries)
-                if (!e.Cancelled && ReferenceEquals(e.Target, target) && (method == null || e.Method == method)) return true;
-            return false;
         }
 
         internal static void RunDue()
@@ -314,8 +288,7 @@ namespace UnityEngine.StandIn
             {
                 if (e.Cancelled) continue;
                 if (e.Target.m_Destroyed) { e.Cancelled = true; continue; }
-                if (e.Rate > 0f) e.Due += e.Rate;
-                else e.Cancelled = true;
+                e.Cancelled = true;
                 var m = Lifecycle.FindMethod(e.Target.GetType(), e.Method, 0);
                 if (m == null)
                 {
@@ -327,7 +300,5 @@ namespace UnityEngine.StandIn
             }
             s_Entries.RemoveAll(e => e.Cancelled);
         }
-
-        internal static void CancelAll(MonoBehaviour target) => Cancel(target, null);
     }
 }

@@ -1,7 +1,6 @@
 // The stand-in engine's frame loop (plays the part of Unity's player loop): objects registry, fixed-step frames, Post, Destroy at end of frame, scene loads.
 using System;
 using System.Collections.Generic;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine.StandIn
 {
@@ -64,14 +63,6 @@ namespace UnityEngine.StandIn
         {
             foreach (var go in s_GameObjects.ToArray())
                 if (!go.m_Destroyed) yield return go;
-        }
-
-        internal static List<Transform> RootTransformsOf(int sceneHandle)
-        {
-            var list = new List<Transform>();
-            foreach (var go in s_GameObjects)
-                if (!go.m_Destroyed && go.m_Transform.m_Parent == null && go.m_SceneHandle == sceneHandle) list.Add(go.m_Transform);
-            return list;
         }
 
         internal static IEnumerable<Object> FindObjects(Type type, bool includeInactive)
@@ -241,9 +232,6 @@ namespace UnityEngine.StandIn
         /// <summary>The app losing or regaining focus: raises OnApplicationFocus(focus) and OnApplicationPause(!focus) on active behaviours.</summary>
         public static void SetApplicationFocus(bool focus) => Application.SetFocus(focus);
 
-        /// <summary>A deep link opening the app: sets Application.absoluteURL and raises Application.deepLinkActivated.</summary>
-        public static void OpenDeepLink(string url) => Application.ActivateDeepLink(url);
-
         // wakes every live object that is active but whose behaviours have not been woken yet
         private static void WakeAllPending()
         {
@@ -409,7 +397,5 @@ namespace UnityEngine.StandIn
             }
             Compact();
         }
-
-        internal static void WakeAfterSceneBuild() => WakeAllPending();
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Events: UnityEvent (0-4 arguments) with persistent and runtime listeners, and the UnityAction
+// Stand-in for UnityEngine.Events: UnityEvent (0 or 1 argument) with persistent and runtime listeners, and the UnityAction
 // delegates; and for the editor's UnityEditor.Events.UnityEventTools, which adds a persistent listener (as a prefab holds it).
 using System;
 using System.Collections.Generic;
@@ -9,12 +9,6 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-    public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
-
-    public enum PersistentListenerMode { EventDefined, Void, Object, Int, Float, String, Bool }
-    public enum UnityEventCallState { Off, EditorAndRuntime, RuntimeOnly }
 
     [Serializable]
     public abstract class UnityEventBase
@@ -24,11 +18,6 @@ namespace UnityEngine.Events
         internal readonly List<(Delegate call, object[] arguments)> m_PersistentCalls = new List<(Delegate, object[])>();
 
         public int GetPersistentEventCount() => m_PersistentCalls.Count;
-        public string GetPersistentMethodName(int index) => m_PersistentCalls[index].call.Method.Name;
-        public Object GetPersistentTarget(int index) => m_PersistentCalls[index].call.Target as Object;
-        public void SetPersistentListenerState(int index, UnityEventCallState state) { }
-
-        public void RemoveAllListeners() => m_Listeners.Clear();
 
         internal void AddDelegate(Delegate d) { if (d != null) m_Listeners.Add(d); }
 
@@ -78,42 +67,6 @@ namespace UnityEngine.Events
         public void Invoke(T0 arg0)
         {
             foreach (UnityAction<T0> a in Calls(arg0)) a(arg0);
-        }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1> : UnityEventBase
-    {
-        public UnityEvent() { }
-        public void AddListener(UnityAction<T0, T1> call) => AddDelegate(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => RemoveDelegate(call);
-        public void Invoke(T0 arg0, T1 arg1)
-        {
-            foreach (UnityAction<T0, T1> a in Calls(arg0, arg1)) a(arg0, arg1);
-        }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1, T2> : UnityEventBase
-    {
-        public UnityEvent() { }
-        public void AddListener(UnityAction<T0, T1, T2> call) => AddDelegate(call);
-        public void RemoveListener(UnityAction<T0, T1, T2> call) => RemoveDelegate(call);
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2)
-        {
-            foreach (UnityAction<T0, T1, T2> a in Calls(arg0, arg1, arg2)) a(arg0, arg1, arg2);
-        }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1, T2, T3> : UnityEventBase
-    {
-        public UnityEvent() { }
-        public void AddListener(UnityAction<T0, T1, T2, T3> call) => AddDelegate(call);
-        public void RemoveListener(UnityAction<T0, T1, T2, T3> call) => RemoveDelegate(call);
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3)
-        {
-            foreach (UnityAction<T0, T1, T2, T3> a in Calls(arg0, arg1, arg2, arg3)) a(arg0, arg1, arg2, arg3);
         }
     }
 }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
-using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
@@ -69,20 +68,6 @@ namespace UnityEngine
             TypeNameHandling = TypeNameHandling.None
         };
 
-        public static string ToJson(object obj) => ToJson(obj, false);
-
-        public static string ToJson(object obj, bool prettyPrint)
-        {
-            if (obj == null) return "";
-            var settings = new JsonSerializerSettings
-            {
-                ContractResolver = s_Settings.ContractResolver,
-                ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
-                Formatting = prettyPrint ? Formatting.Indented : Formatting.None
-            };
-            return JsonConvert.SerializeObject(obj, settings);
-        }
-
         public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
 
         public static object FromJson(string json, Type type)
@@ -92,13 +77,6 @@ namespace UnityEngine
             if (typeof(Object).IsAssignableFrom(type))
                 throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
             return JsonConvert.DeserializeObject(json, type, s_Settings);
-        }
-
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            if (string.IsNullOrEmpty(json)) return;
-            if (objectToOverwrite == null) throw new ArgumentNullException(nameof(objectToOverwrite));
-            JsonConvert.PopulateObject(json, objectToOverwrite, s_Settings);
         }
     }
 }

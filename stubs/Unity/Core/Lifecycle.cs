@@ -2,7 +2,6 @@
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
-using System.Collections.Generic;
 using System.Reflection;
 
 namespace UnityEngine.StandIn
@@ -68,7 +67,7 @@ namespace UnityEngine.StandIn
             {
                 object r = m.Invoke(mb, args);
                 if (r is IEnumerator e && !mb.m_Destroyed && mb.m_GameObject != null && mb.m_GameObject.activeInHierarchy)
-                    Coroutines.Start(mb, e, m.Name);
+                    Coroutines.Start(mb, e);
             }
             catch (Exception e)
             {

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.PlayerPrefs: typed key/value pairs kept in PlayerPrefs.json in Engine.DataFolder, written on each change and on Save.
+// Stand-in for UnityEngine.PlayerPrefs: typed key/value pairs kept in PlayerPrefs.json in Engine.DataFolder, written on each change.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -7,17 +7,11 @@ using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
-    public class PlayerPrefsException : Exception
-    {
-        public PlayerPrefsException(string error) : base(error) { }
-    }
-
     public static class PlayerPrefs
     {
         private sealed class Store
         {
             public Dictionary<string, int> ints = new Dictionary<string, int>();
-            public Dictionary<string, float> floats = new Dictionary<string, float>();
             public Dictionary<string, string> strings = new Dictionary<string, string>();
         }
 
@@ -48,7 +42,6 @@ namespace UnityEngine
                 }
                 s_Store ??= new Store();
                 s_Store.ints ??= new Dictionary<string, int>();
-                s_Store.floats ??= new Dictionary<string, float>();
                 s_Store.strings ??= new Dictionary<string, string>();
                 return s_Store;
             }
@@ -62,7 +55,6 @@ namespace UnityEngine
         private static void RemoveEverywhere(Store s, string key)
         {
             s.ints.Remove(key);
-            s.floats.Remove(key);
             s.strings.Remove(key);
         }
 
@@ -74,52 +66,14 @@ namespace UnityEngine
             Write();
         }
 
-        public static int GetInt(string key) => GetInt(key, 0);
         public static int GetInt(string key, int defaultValue) => Data.ints.TryGetValue(key, out var v) ? v : defaultValue;
 
-        public static void SetFloat(string key, float value)
-        {
-            var s = Data;
-            RemoveEverywhere(s, key);
-            s.floats[key] = value;
-            Write();
-        }
-
-        public static float GetFloat(string key) => GetFloat(key, 0f);
-        public static float GetFloat(string key, float defaultValue) => Data.floats.TryGetValue(key, out var v) ? v : defaultValue;
-
-        public static void SetString(string key, string value)
-        {
-            var s = Data;
-            RemoveEverywhere(s, key);
-            s.strings[key] = value ?? "";
-            Write();
-        }
-
-        public static string GetString(string key) => GetString(key, "");
         public static string GetString(string key, string defaultValue) => Data.strings.TryGetValue(key, out var v) ? v : defaultValue;
-
-        public static bool HasKey(string key)
-        {
-            var s = Data;
-            return s.ints.ContainsKey(key) || s.floats.ContainsKey(key) || s.strings.ContainsKey(key);
-        }
 
         public static void DeleteKey(string key)
         {
             RemoveEverywhere(Data, key);
             Write();
         }
-
-        public static void DeleteAll()
-        {
-            var s = Data;
-            s.ints.Clear();
-            s.floats.Clear();
-            s.strings.Clear();
-            Write();
-        }
-
-        public static void Save() => Write();
     }
 }

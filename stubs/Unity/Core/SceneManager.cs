@@ -11,24 +11,8 @@ namespace UnityEngine.SceneManagement
 
         internal Scene(int handle) { m_Handle = handle; }
 
-        public int handle => m_Handle;
         public string name => Scenes.NameOf(m_Handle);
-        public string path => name.Length == 0 ? "" : "Assets/Scenes/" + name + ".unity";
         public int buildIndex => Scenes.BuildIndexOf(m_Handle);
-        public bool isLoaded => Scenes.IsLoaded(m_Handle);
-        public int rootCount => Engine.RootTransformsOf(m_Handle).Count;
-        public bool IsValid() => Scenes.IsLoaded(m_Handle) || m_Handle == Scenes.DontDestroyOnLoadHandle;
-
-        public GameObject[] GetRootGameObjects()
-        {
-            var roots = Engine.RootTransformsOf(m_Handle);
-            var result = new GameObject[roots.Count];
-            for (int i = 0; i < roots.Count; i++) result[i] = roots[i].gameObject;
-            return result;
-        }
-
-        public static bool operator ==(Scene lhs, Scene rhs) => lhs.m_Handle == rhs.m_Handle;
-        public static bool operator !=(Scene lhs, Scene rhs) => lhs.m_Handle != rhs.m_Handle;
         public override bool Equals(object other) => other is Scene s && s.m_Handle == m_Handle;
         public bool Equals(Scene other) => other.m_Handle == m_Handle;
         public override int GetHashCode() => m_Handle;
@@ -46,71 +30,11 @@ namespace UnityEngine.SceneManagement
         public static event Action<Scene> sceneUnloaded;
         public static event Action<Scene, Scene> activeSceneChanged;
 
-        public static int sceneCount => Scenes.LoadedCount;
-        public static int sceneCountInBuildSettings => Scenes.RegisteredCount;
-
         public static Scene GetActiveScene() => new Scene(Scenes.ActiveHandle);
-
-        public static Scene GetSceneByName(string name) => new Scene(Scenes.LoadedHandleByName(name));
-
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (!scene.isLoaded) return false;
-            var old = GetActiveScene();
-            Scenes.ActiveHandle = scene.m_Handle;
-            RaiseActiveSceneChanged(old, scene);
-            return true;
-        }
 
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
 
-        public static void LoadScene(int sceneBuildIndex) => LoadScene(sceneBuildIndex, LoadSceneMode.Single);
-
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode)
-        {
-            string name = Scenes.NameAtBuildIndex(sceneBuildIndex);
-            if (name == null)
-            {
-                Debug.LogError("Cannot load scene: Invalid scene index " + sceneBuildIndex);
-                return;
-            }
-            LoadScene(name, mode);
-        }
-
         public static void LoadScene(string sceneName, LoadSceneMode mode) => Scenes.RequestLoad(sceneName, mode, null);
-
-        public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
-
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
-        {
-            var op = new AsyncOperation();
-            if (!Scenes.RequestLoad(sceneName, mode, op)) return null;
-            return op;
-        }
-
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single)
-        {
-            string name = Scenes.NameAtBuildIndex(sceneBuildIndex);
-            if (name == null)
-            {
-                Debug.LogError("Cannot load scene: Invalid scene index " + sceneBuildIndex);
-                return null;
-            }
-            return LoadSceneAsync(name, mode);
-        }
-
-        public static AsyncOperation UnloadSceneAsync(string sceneName)
-        {
-            var op = new AsyncOperation();
-            int h = Scenes.LoadedHandleByName(sceneName);
-            Engine.Post(() => { Scenes.Unload(h); op.SetDone(); });
-            return op;
-        }
-
-        public static void MoveGameObjectToScene(GameObject go, Scene scene)
-        {
-            if (go != null && go.transform.parent == null) go.SetSceneRecursive(scene.m_Handle);
-        }
 
         internal static void RaiseSceneLoaded(Scene s, LoadSceneMode m)
         {
@@ -170,8 +94,6 @@ namespace UnityEngine.StandIn
         }
 
         internal static int ActiveHandleForNewObjects => ActiveHandle;
-        internal static int LoadedCount => s_Loaded.Count;
-        internal static int RegisteredCount => s_Registered.Count;
 
         internal static void Register(string name, Action build)
         {
@@ -193,18 +115,6 @@ namespace UnityEngine.StandIn
             return -1;
         }
 
-        internal static bool IsLoaded(int handle) => s_Loaded.ContainsKey(handle);
-
-        internal static int LoadedHandleByName(string name)
-        {
-            foreach (var kv in s_Loaded) if (kv.Value == name) return kv.Key;
-            return 0;
-        }
-
-        internal static string NameAtBuildIndex(int index) => index >= 0 && index < s_Registered.Count ? s_Registered[index].Key : null;
-
-        internal static Scene SceneOfHandle(int handle) => new Scene(handle);
-
         internal static bool RequestLoad(string name, LoadSceneMode mode, AsyncOperation op)
         {
             if (FindBuilder(name) == null)
@@ -220,15 +130,6 @@ namespace UnityEngine.StandIn
         {
             foreach (var kv in s_Registered) if (kv.Key == name) return kv.Value;
             return null;
-        }
-
-        internal static void Unload(int handle)
-        {
-            if (!s_Loaded.ContainsKey(handle)) return;
-            foreach (var t in Engine.RootTransformsOf(handle)) Object.DestroyImmediate(t.gameObject);
-            string name = s_Loaded[handle];
-            s_Loaded.Remove(handle);
-            SceneManager.RaiseSceneUnloaded(new Scene(handle));
         }
 
         internal static void ProcessPendingLoad()

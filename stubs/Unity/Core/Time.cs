@@ -7,20 +7,11 @@ namespace UnityEngine
     {
         public static float deltaTime => Engine.s_InFixedStep ? fixedDeltaTime * Engine.s_TimeScale : Engine.FrameTime * Engine.s_TimeScale;
         public static float unscaledDeltaTime => Engine.FrameTime;
-        public static float smoothDeltaTime => deltaTime;
         public static float fixedDeltaTime { get => Engine.FrameTime; set { } }
-        public static float fixedUnscaledDeltaTime => Engine.FrameTime;
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
         public static float time => (float)Engine.s_Time;
-        public static double timeAsDouble => Engine.s_Time;
-        public static float fixedTime => (float)Engine.s_Time;
         public static float unscaledTime => (float)Engine.s_UnscaledTime;
-        public static double unscaledTimeAsDouble => Engine.s_UnscaledTime;
         public static float realtimeSinceStartup => (float)Engine.s_UnscaledTime;
-        public static double realtimeSinceStartupAsDouble => Engine.s_UnscaledTime;
-        public static float timeSinceLevelLoad => (float)Engine.s_Time;
         public static int frameCount => Engine.s_FrameCount;
-        public static bool inFixedTimeStep => Engine.s_InFixedStep;
 
         public static float timeScale
         {

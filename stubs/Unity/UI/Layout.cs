@@ -1,4 +1,4 @@
-// Stands in for UnityEngine.UI's layout (LayoutGroup, HorizontalLayoutGroup, VerticalLayoutGroup, ContentSizeFitter,
+// Stands in for UnityEngine.UI's layout (LayoutGroup, VerticalLayoutGroup, ContentSizeFitter,
 // LayoutRebuilder) and ScrollRect. A plain layout: groups line their active children up from the top-left corner,
 // fitters size their rectangle to what it holds (a group's children, or a text), ScrollRect moves its content.
 using System.Collections.Generic;
@@ -29,34 +29,6 @@ namespace UnityEngine.UI
 
         internal abstract Vector2 PreferredSize();
         internal abstract void Arrange();
-    }
-
-    public class HorizontalLayoutGroup : LayoutGroup
-    {
-        internal override Vector2 PreferredSize()
-        {
-            List<RectTransform> children = Children();
-            float width = 0f, height = 0f;
-            foreach (RectTransform child in children)
-            {
-                width += child.rect.width;
-                height = Mathf.Max(height, child.rect.height);
-            }
-            if (children.Count > 1) width += m_Spacing * (children.Count - 1);
-            return new Vector2(width, height);
-        }
-
-        internal override void Arrange()
-        {
-            Rect area = ((RectTransform)transform).rect;
-            float x = area.xMin;
-            foreach (RectTransform child in Children())
-            {
-                Rect r = child.rect;
-                child.localPosition = new Vector3(x + r.width * child.pivot.x, area.yMax - r.height * (1f - child.pivot.y), child.localPosition.z);
-                x += r.width + m_Spacing;
-            }
-        }
     }
 
     public class VerticalLayoutGroup : LayoutGroup
