@@ -162,7 +162,6 @@ namespace SiegeCastles.Host
             GameHost.MakeButton("BackToKingdom", end, manager.BackToKingdom);
 
             Camera rewardCamera = GameHost.Make("RewardCamera").AddComponent<Camera>();
-            rewardCamera.orthographic = true;
             GameHost.Set(manager, "_rewardCamera", rewardCamera);
 
             var maps = new List<ResourceAnimator.ResourceAnimatorMap>();

@@ -117,7 +117,6 @@ namespace SiegeCastles.Host
             GameObject cameraObject = GameHost.Make("Main Camera", transition.transform);
             cameraObject.tag = "MainCamera";
             transition.MainCamera = cameraObject.AddComponent<Camera>();
-            transition.MainCamera.orthographic = true;
             transition.MainCamera.orthographicSize = 5f;
             transition.PinchZoom = cameraObject.AddComponent<PinchZoom>();
             transition.TransitionCanvas = GameHost.Make("TransitionCanvas", transition.transform, ui: true).AddComponent<Canvas>();

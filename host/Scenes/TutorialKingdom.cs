@@ -263,7 +263,6 @@ namespace SiegeCastles.Host
             var (buildingInventoryCanvas, buildingReturn, buildingPanelBlocker, inventoryScroll) = BuildBuilding(castle, workshop);
 
             Camera rewardChestCamera = GameHost.Make("RewardChestCamera").AddComponent<Camera>();
-            rewardChestCamera.orthographic = true;
             rewardChestCamera.enabled = false;
 
             Canvas fingerCanvas = UiRoot("TutorialFingerCanvas");

@@ -14,15 +14,13 @@ namespace UnityEngine
     public class AnimationClip : Object
     {
         public float length { get; set; } = 1f;
-        public bool isLooping { get; set; }
 
         public AnimationClip() { }
 
-        public AnimationClip(string name, float length, bool loop = false)
+        public AnimationClip(string name, float length)
         {
             this.name = name;
             this.length = length;
-            isLooping = loop;
         }
     }
 
@@ -33,22 +31,14 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo
     {
-        internal string m_Name;
         internal string m_Tag;
 
-        public float normalizedTime { get; internal set; }
-        public float length { get; internal set; }
-        public float speed { get; internal set; }
-        public bool loop { get; internal set; }
-
-        public bool IsName(string name) => name == m_Name || (m_Name != null && name != null && name.EndsWith("." + m_Name, StringComparison.Ordinal));
         public bool IsTag(string tag) => tag == m_Tag;
     }
 
     public struct AnimatorClipInfo
     {
         public AnimationClip clip { get; internal set; }
-        public float weight { get; internal set; }
     }
 
     public class Animator : Behaviour
@@ -103,7 +93,6 @@ namespace UnityEngine
         private List<StateEvent> m_StateEvents = new List<StateEvent>();
         private Dictionary<string, bool> m_Bools = new Dictionary<string, bool>();
         private Dictionary<string, int> m_Ints = new Dictionary<string, int>();
-        private Dictionary<string, float> m_Floats = new Dictionary<string, float>();
         private HashSet<string> m_Triggers = new HashSet<string>();
         private List<PendingEvent> m_Pending = new List<PendingEvent>();
         private string m_DefaultState;
@@ -115,7 +104,7 @@ namespace UnityEngine
         /// <summary>Declares a state with its clip length and tag; when the clip ends it goes to next (null = loops).</summary>
         public void AddState(string name, float length = 1f, string tag = null, string next = null)
         {
-            m_States[name] = new State { Name = name, Tag = tag, Next = next, Clip = new AnimationClip(name, length, next == null) };
+            m_States[name] = new State { Name = name, Tag = tag, Next = next, Clip = new AnimationClip(name, length) };
             if (m_DefaultState == null) SetDefaultState(name);
         }
 
@@ -148,9 +137,6 @@ namespace UnityEngine
             m_StateEvents.Add(new StateEvent { State = state, Time = time, Message = message });
         }
 
-        /// <summary>Name of the state being played.</summary>
-        public string CurrentStateName => CurrentState().Name;
-
         // ---------------------------------------------------------------- parameters
 
         public void SetTrigger(string name)
@@ -166,13 +152,11 @@ namespace UnityEngine
             m_Triggers.Add(name);
         }
 
-        public void ResetTrigger(string name) => m_Triggers.Remove(name);
         public void SetBool(string name, bool value) => m_Bools[name] = value;
         public bool GetBool(string name) => m_Bools.TryGetValue(name, out var v) && v;
         public void SetInteger(string name, int value) => m_Ints[name] = value;
         public int GetInteger(string name) => m_Ints.TryGetValue(name, out var v) ? v : 0;
-        public void SetFloat(string name, float value) => m_Floats[name] = value;
-        public float GetFloat(string name) => m_Floats.TryGetValue(name, out var v) ? v : 0f;
+        public float GetFloat(string name) => 0f; // no float parameter is set here
 
         // ---------------------------------------------------------------- states
 
@@ -185,22 +169,12 @@ namespace UnityEngine
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            var s = CurrentState();
-            float length = s.Clip.length;
-            return new AnimatorStateInfo
-            {
-                m_Name = s.Name,
-                m_Tag = s.Tag,
-                length = length,
-                speed = speed,
-                loop = s.Next == null,
-                normalizedTime = length > 0f ? m_StateTime / length : 1f,
-            };
+            return new AnimatorStateInfo { m_Tag = CurrentState().Tag };
         }
 
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
         {
-            return new[] { new AnimatorClipInfo { clip = CurrentState().Clip, weight = 1f } };
+            return new[] { new AnimatorClipInfo { clip = CurrentState().Clip } };
         }
 
         private State CurrentState()
@@ -221,7 +195,7 @@ namespace UnityEngine
                         if (clip != null && clip.name == name) length = clip.length;
                     }
                 }
-                s = new State { Name = name, Clip = new AnimationClip(name, length, true) };
+                s = new State { Name = name, Clip = new AnimationClip(name, length) };
                 m_States[name] = s;
             }
             return s;
@@ -343,7 +317,6 @@ namespace UnityEngine
             m_StateEvents = new List<StateEvent>(m_StateEvents);
             m_Bools = new Dictionary<string, bool>(m_Bools);
             m_Ints = new Dictionary<string, int>(m_Ints);
-            m_Floats = new Dictionary<string, float>(m_Floats);
             m_Triggers = new HashSet<string>();
             m_Pending = new List<PendingEvent>();
             m_Current = m_DefaultState;

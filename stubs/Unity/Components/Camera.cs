@@ -8,9 +8,7 @@ namespace UnityEngine
     {
         private static readonly List<Camera> s_Cameras = new List<Camera>();
 
-        public bool orthographic = true;
         public float orthographicSize = 5f;
-        public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
 
         private float m_Aspect = -1f;
 

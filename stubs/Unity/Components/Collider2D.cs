@@ -2,8 +2,6 @@
 // simple world-space shapes (circles, and boxes as axis-aligned rectangles) for PhysicsWorld2D.
 namespace UnityEngine
 {
-    public enum CapsuleDirection2D { Vertical = 0, Horizontal = 1 }
-
     public abstract class Collider2D : Behaviour
     {
         public bool isTrigger;
@@ -24,8 +22,6 @@ namespace UnityEngine
                 return new Bounds(new Vector3(s.Center.x, s.Center.y, 0f), new Vector3(s.Half.x * 2f, s.Half.y * 2f, 0f));
             }
         }
-
-        public bool OverlapPoint(Vector2 point) => GetWorldShape().Contains(point);
 
         internal abstract Shape2D GetWorldShape();
 
@@ -68,7 +64,6 @@ namespace UnityEngine
     public class CapsuleCollider2D : Collider2D
     {
         public Vector2 size = new Vector2(0.5f, 1f);
-        public CapsuleDirection2D direction = CapsuleDirection2D.Vertical;
 
         internal override Shape2D GetWorldShape() => Shape2D.Box(WorldCenter, WorldHalfExtents(size));
     }
@@ -162,10 +157,9 @@ namespace UnityEngine
         }
 
         // Distance along a ray (normalized dir) to this shape; a ray starting inside hits at 0.
-        public bool Raycast(Vector2 origin, Vector2 dir, float maxDistance, out float distance, out Vector2 normal)
+        public bool Raycast(Vector2 origin, Vector2 dir, float maxDistance, out float distance)
         {
             distance = 0f;
-            normal = -dir;
             if (Contains(origin)) return true;
             if (IsCircle)
             {
@@ -179,12 +173,9 @@ namespace UnityEngine
                 if (t < 0f) t = 0f;
                 if (t > maxDistance) return false;
                 distance = t;
-                var hp = origin + dir * t;
-                normal = (hp - Center).normalized;
                 return true;
             }
             float tmin = 0f, tmax = maxDistance;
-            Vector2 n = Vector2.zero;
             for (int axis = 0; axis < 2; axis++)
             {
                 float o = axis == 0 ? origin.x : origin.y;
@@ -197,18 +188,12 @@ namespace UnityEngine
                     continue;
                 }
                 float t1 = (lo - o) / d, t2 = (hi - o) / d;
-                float sign = -1f;
-                if (t1 > t2) { float tmp = t1; t1 = t2; t2 = tmp; sign = 1f; }
-                if (t1 > tmin)
-                {
-                    tmin = t1;
-                    n = axis == 0 ? new Vector2(sign, 0f) : new Vector2(0f, sign);
-                }
+                if (t1 > t2) { float tmp = t1; t1 = t2; t2 = tmp; }
+                if (t1 > tmin) tmin = t1;
                 if (t2 < tmax) tmax = t2;
                 if (tmin > tmax) return false;
             }
             distance = tmin;
-            normal = n;
             return true;
         }
     }

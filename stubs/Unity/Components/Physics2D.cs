@@ -27,8 +27,6 @@ namespace UnityEngine
             }
         }
 
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => !PhysicsWorld2D.CollidesWithLayer(layer1, layer2);
-
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
             var hit = new RaycastHit2D();
@@ -37,13 +35,9 @@ namespace UnityEngine
             float best = float.PositiveInfinity;
             foreach (var (collider, shape) in PhysicsWorld2D.QueryColliders(layerMask))
             {
-                if (!shape.Raycast(origin, dir, distance, out var d, out var normal) || d >= best) continue;
+                if (!shape.Raycast(origin, dir, distance, out var d) || d >= best) continue;
                 best = d;
                 hit.collider = collider;
-                hit.distance = d;
-                hit.point = origin + dir * d;
-                hit.normal = normal;
-                hit.fraction = float.IsInfinity(distance) ? 0f : (distance > 0f ? d / distance : 0f);
             }
             return hit;
         }

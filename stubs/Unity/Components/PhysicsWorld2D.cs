@@ -593,18 +593,16 @@ namespace UnityEngine
         {
             var vA = Alive(bodyA) ? bodyA.velocity : Vector2.zero;
             var vB = Alive(bodyB) ? bodyB.velocity : Vector2.zero;
-            SendToSide(a, bodyA, message, MakeCollision(b, bodyB, a, bodyA, vB - vA));
-            SendToSide(b, bodyB, message, MakeCollision(a, bodyA, b, bodyB, vA - vB));
+            SendToSide(a, bodyA, message, MakeCollision(b, bodyB, vB - vA));
+            SendToSide(b, bodyB, message, MakeCollision(a, bodyA, vA - vB));
         }
 
-        private static Collision2D MakeCollision(Collider2D other, Rigidbody2D otherBody, Collider2D self, Rigidbody2D selfBody, Vector2 relativeVelocity)
+        private static Collision2D MakeCollision(Collider2D other, Rigidbody2D otherBody, Vector2 relativeVelocity)
         {
             return new Collision2D
             {
                 collider = other,
-                otherCollider = self,
                 rigidbody = Alive(otherBody) ? otherBody : null,
-                otherRigidbody = Alive(selfBody) ? selfBody : null,
                 relativeVelocity = relativeVelocity,
             };
         }

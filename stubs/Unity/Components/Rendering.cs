@@ -1,55 +1,12 @@
-// Stands in for Unity's rendering objects: Texture/Texture2D, Sprite, Shader, Material, Renderer,
+// Stands in for Unity's rendering objects: Sprite, Shader, Material, Renderer,
 // SpriteRenderer, MeshRenderer, TrailRenderer and UnityEngine.Rendering.SortingGroup. Nothing is drawn;
 // they are plain objects that hold their settings.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Texture : Object
-    {
-        public virtual int width { get; set; }
-        public virtual int height { get; set; }
-    }
-
-    public class Texture2D : Texture
-    {
-        public Texture2D(int width, int height)
-        {
-            this.width = width;
-            this.height = height;
-        }
-    }
-
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; } = 100f;
-
-        // Size in world units, centred on the pivot.
-        public Bounds bounds
-        {
-            get
-            {
-                var size = new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0f);
-                var center = new Vector3(size.x * 0.5f - pivot.x / pixelsPerUnit, size.y * 0.5f - pivot.y / pixelsPerUnit, 0f);
-                return new Bounds(center, size);
-            }
-        }
-
-        // pivot is given relative to the rect (0..1), as in Unity.
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
-        {
-            return new Sprite
-            {
-                texture = texture,
-                rect = rect,
-                pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height),
-                pixelsPerUnit = pixelsPerUnit > 0f ? pixelsPerUnit : 100f,
-                name = texture != null ? texture.name : "",
-            };
-        }
     }
 
     public sealed class Shader : Object
@@ -109,7 +66,6 @@ namespace UnityEngine
 
         public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
 
         // Like Unity, reading .material gives this renderer its own copy of the shared material.
         public Material material
@@ -129,38 +85,12 @@ namespace UnityEngine
                 m_Instance = null;
             }
         }
-
-        public Material sharedMaterial
-        {
-            get => m_Instance ?? m_SharedMaterial;
-            set
-            {
-                m_SharedMaterial = value;
-                m_Instance = null;
-            }
-        }
-
-        public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
     }
 
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
-
-        public override Bounds bounds
-        {
-            get
-            {
-                if (sprite == null) return new Bounds(transform.position, Vector3.zero);
-                var b = sprite.bounds;
-                var scale = transform.lossyScale;
-                var center = transform.TransformPoint(b.center);
-                return new Bounds(center, new Vector3(Mathf.Abs(b.size.x * scale.x), Mathf.Abs(b.size.y * scale.y), 0f));
-            }
-        }
     }
 
     public class MeshRenderer : Renderer
@@ -169,9 +99,6 @@ namespace UnityEngine
 
     public class TrailRenderer : Renderer
     {
-        public bool emitting { get; set; } = true;
-
-        public void Clear() { }
     }
 }
 
@@ -180,6 +107,5 @@ namespace UnityEngine.Rendering
     public class SortingGroup : Behaviour
     {
         public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
     }
 }

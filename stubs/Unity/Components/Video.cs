@@ -27,7 +27,6 @@ namespace UnityEngine.Video
         public event EventHandler loopPointReached;
 
         public VideoClip clip;
-        public string url;
         public bool playOnAwake = true;
         public bool isLooping;
 
@@ -38,20 +37,10 @@ namespace UnityEngine.Video
         private bool m_Prepared;
         private bool m_PlayRequested;
         private bool m_Playing;
-        private bool m_Paused;
         private int m_PrepareFrame;
         private double m_Time;
 
-        public bool isPrepared => m_Prepared;
-        public bool isPlaying => m_Playing && !m_Paused;
-        public bool isPaused => m_Paused;
         public double length => clip != null ? clip.length : 0.0;
-
-        public double time
-        {
-            get => m_Time;
-            set => m_Time = value < 0.0 ? 0.0 : value;
-        }
 
         public void Prepare()
         {
@@ -63,8 +52,7 @@ namespace UnityEngine.Video
         // Starts preparing if needed; playback begins once prepared.
         public void Play()
         {
-            if (m_Playing && !m_Paused) return;
-            m_Paused = false;
+            if (m_Playing) return;
             if (m_Prepared)
             {
                 StartPlaying();
@@ -72,21 +60,6 @@ namespace UnityEngine.Video
             }
             m_PlayRequested = true;
             Prepare();
-        }
-
-        public void Pause()
-        {
-            if (m_Playing) m_Paused = true;
-        }
-
-        public void Stop()
-        {
-            m_Playing = false;
-            m_Paused = false;
-            m_PlayRequested = false;
-            m_Preparing = false;
-            m_Prepared = false;
-            m_Time = 0.0;
         }
 
         private void StartPlaying()
@@ -106,7 +79,7 @@ namespace UnityEngine.Video
                 prepareCompleted?.Invoke(this);
                 return;
             }
-            if (!m_Playing || m_Paused) return;
+            if (!m_Playing) return;
 
             m_Time += dt;
             if (m_Time + 1e-6 < length) return;
@@ -132,7 +105,7 @@ namespace UnityEngine.Video
 
         internal override void OnStandInAdded()
         {
-            m_Preparing = m_Prepared = m_PlayRequested = m_Playing = m_Paused = false;
+            m_Preparing = m_Prepared = m_PlayRequested = m_Playing = false;
             m_Time = 0.0;
             s_Players.Add(this);
             if (!s_Hooked)

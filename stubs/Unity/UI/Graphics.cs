@@ -23,8 +23,6 @@ namespace UnityEngine.UI
         }
 
         public RectTransform rectTransform => transform as RectTransform;
-
-        public Canvas canvas => GetComponentInParent<Canvas>();
     }
 
     public abstract class MaskableGraphic : Graphic
@@ -55,13 +53,6 @@ namespace UnityEngine.UI
 
     public class Text : MaskableGraphic
     {
-        protected string m_Text = "";
-
-        public virtual string text
-        {
-            get => m_Text;
-            set => m_Text = value ?? "";
-        }
     }
 
     public class GraphicRaycaster : UIBehaviour

@@ -11,22 +11,12 @@ namespace UnityEngine.UI
     public struct ColorBlock
     {
         public Color normalColor;
-        public Color highlightedColor;
-        public Color pressedColor;
-        public Color selectedColor;
         public Color disabledColor;
-        public float colorMultiplier;
-        public float fadeDuration;
 
         public static ColorBlock defaultColorBlock => new ColorBlock
         {
             normalColor = new Color(1f, 1f, 1f, 1f),
-            highlightedColor = new Color(0.9607843f, 0.9607843f, 0.9607843f, 1f),
-            pressedColor = new Color(0.7843137f, 0.7843137f, 0.7843137f, 1f),
-            selectedColor = new Color(0.9607843f, 0.9607843f, 0.9607843f, 1f),
             disabledColor = new Color(0.7843137f, 0.7843137f, 0.7843137f, 0.5019608f),
-            colorMultiplier = 1f,
-            fadeDuration = 0.1f,
         };
     }
 
@@ -179,30 +169,27 @@ namespace UnityEngine.UI
         [Serializable]
         public class SliderEvent : UnityEvent<float> { }
 
-        float m_MinValue;
-        float m_MaxValue = 1f;
-        bool m_WholeNumbers;
         protected float m_Value;
         RectTransform m_HandleRect;
 
         public SliderEvent onValueChanged = new SliderEvent();
 
-        public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value, true); } }
-        public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value, true); } }
-        public bool wholeNumbers { get => m_WholeNumbers; set { m_WholeNumbers = value; Set(m_Value, true); } }
-
+        // Unity's default range, 0 to 1 (the game sets no other).
         public virtual float value
         {
-            get => m_WholeNumbers ? Mathf.Round(m_Value) : m_Value;
-            set => Set(value, true);
+            get => m_Value;
+            set
+            {
+                float newValue = Mathf.Clamp01(value);
+                if (m_Value == newValue) return;
+                m_Value = newValue;
+                UpdateVisuals();
+                onValueChanged.Invoke(newValue);
+            }
         }
 
         /// <summary>The handle, which stands at the value along its parent: the area a press or drag maps to a value (left to right).</summary>
         public RectTransform handleRect { get => m_HandleRect; set { m_HandleRect = value; UpdateVisuals(); } }
-
-        float normalizedValue => Mathf.Approximately(m_MinValue, m_MaxValue) ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, value);
-
-        public void SetValueWithoutNotify(float input) => Set(input, false);
 
         public virtual void OnPointerDown(PointerEventData eventData) => UpdateDrag(eventData);
 
@@ -216,17 +203,7 @@ namespace UnityEngine.UI
             Canvas canvas = GetComponentInParent<Canvas>();
             Vector3 world = canvas != null && canvas.worldCamera != null ? canvas.worldCamera.ScreenToWorldPoint(eventData.position) : (Vector3)eventData.position;
             float along = area.InverseTransformPoint(world).x - area.rect.x;
-            value = Mathf.Lerp(m_MinValue, m_MaxValue, Mathf.Clamp01(along / area.rect.width));
-        }
-
-        void Set(float input, bool sendCallback)
-        {
-            float newValue = Mathf.Clamp(input, Mathf.Min(m_MinValue, m_MaxValue), Mathf.Max(m_MinValue, m_MaxValue));
-            if (m_WholeNumbers) newValue = Mathf.Round(newValue);
-            if (m_Value == newValue) return;
-            m_Value = newValue;
-            UpdateVisuals();
-            if (sendCallback) onValueChanged.Invoke(newValue);
+            value = along / area.rect.width;
         }
 
         // The handle's anchors move to the value, its anchored position kept (as Unity's RectTransform keeps it).
@@ -234,8 +211,8 @@ namespace UnityEngine.UI
         {
             if (m_HandleRect == null) return;
             Vector2 position = m_HandleRect.anchoredPosition;
-            m_HandleRect.anchorMin = new Vector2(normalizedValue, m_HandleRect.anchorMin.y);
-            m_HandleRect.anchorMax = new Vector2(normalizedValue, m_HandleRect.anchorMax.y);
+            m_HandleRect.anchorMin = new Vector2(m_Value, m_HandleRect.anchorMin.y);
+            m_HandleRect.anchorMax = new Vector2(m_Value, m_HandleRect.anchorMax.y);
             m_HandleRect.anchoredPosition = position;
         }
     }

@@ -25,8 +25,6 @@ namespace UnityEngine.SocialPlatforms
 
     public interface ILocalUser : IUserProfile
     {
-        bool authenticated { get; }
-        void Authenticate(Action<bool> callback);
         void Authenticate(Action<bool, string> callback);
     }
 }
@@ -37,12 +35,6 @@ namespace UnityEngine.SocialPlatforms.Impl
     {
         public string userName => "Uninitialized";
         public string id => "0";
-        public bool authenticated => false;
-
-        public void Authenticate(Action<bool> callback)
-        {
-            Authenticate((ok, message) => callback?.Invoke(ok));
-        }
 
         public void Authenticate(Action<bool, string> callback)
         {

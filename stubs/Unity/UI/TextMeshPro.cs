@@ -12,8 +12,7 @@ namespace TMPro
     [Flags]
     public enum FontStyles
     {
-        Normal = 0x0, Bold = 0x1, Italic = 0x2, Underline = 0x4, LowerCase = 0x8, UpperCase = 0x10,
-        SmallCaps = 0x20, Strikethrough = 0x40, Superscript = 0x80, Subscript = 0x100, Highlight = 0x200,
+        Normal = 0x0, Strikethrough = 0x40
     }
 
     public class TMP_SpriteAsset : ScriptableObject
@@ -22,12 +21,8 @@ namespace TMPro
 
     public struct TMP_CharacterInfo
     {
-        public char character;
-        public int index;
-        public bool isVisible;
         public TMP_SpriteAsset spriteAsset;
         public int spriteIndex;
-        public int lineNumber;
         public Vector3 bottomLeft;
         public Vector3 topLeft;
         public Vector3 topRight;
@@ -36,15 +31,7 @@ namespace TMPro
 
     public class TMP_TextInfo
     {
-        public TMP_Text textComponent;
-        public int characterCount;
-        public int lineCount;
         public TMP_CharacterInfo[] characterInfo = new TMP_CharacterInfo[8];
-
-        public TMP_TextInfo(TMP_Text textComponent)
-        {
-            this.textComponent = textComponent;
-        }
     }
 
     public abstract class TMP_Text : MaskableGraphic
@@ -100,7 +87,7 @@ namespace TMPro
         // each glyph advances half the font size, a sprite the full font size; lines are 1.2 font sizes apart.
         TMP_TextInfo Layout(string source)
         {
-            var info = new TMP_TextInfo(this);
+            var info = new TMP_TextInfo();
             var chars = new List<TMP_CharacterInfo>();
             float lineHeight = m_fontSize * 1.2f;
             float left = 0f, top = 0f;
@@ -114,17 +101,13 @@ namespace TMPro
             float x = left;
             int line = 0;
 
-            void Add(char c, bool visible, TMP_SpriteAsset asset, int spriteIndex, float advance, int sourceIndex)
+            void Add(TMP_SpriteAsset asset, int spriteIndex, float advance)
             {
                 float y = top - line * lineHeight;
                 chars.Add(new TMP_CharacterInfo
                 {
-                    character = c,
-                    index = sourceIndex,
-                    isVisible = visible,
                     spriteAsset = asset,
                     spriteIndex = spriteIndex,
-                    lineNumber = line,
                     topLeft = new Vector3(x, y, 0f),
                     topRight = new Vector3(x + advance, y, 0f),
                     bottomLeft = new Vector3(x, y - m_fontSize, 0f),
@@ -152,7 +135,7 @@ namespace TMPro
                                     value = m.Groups[5].Captures[k].Value;
                             }
                             int.TryParse(value, out spriteIndex);
-                            Add('\uE000', true, spriteAsset, spriteIndex, m_fontSize, i);
+                            Add(spriteAsset, spriteIndex, m_fontSize);
                         }
                         i += m.Length;
                         continue;
@@ -160,34 +143,22 @@ namespace TMPro
                 }
                 if (c == '\n')
                 {
-                    Add(c, false, null, 0, 0f, i);
+                    Add(null, 0, 0f);
                     line++;
                     x = left;
                 }
                 else
                 {
-                    Add(c, !char.IsWhiteSpace(c), null, 0, m_fontSize * 0.5f, i);
+                    Add(null, 0, m_fontSize * 0.5f);
                 }
                 i++;
             }
 
-            info.characterCount = chars.Count;
-            info.lineCount = chars.Count == 0 ? 0 : line + 1;
             int capacity = 8;
             while (capacity < chars.Count) capacity *= 2;
             info.characterInfo = new TMP_CharacterInfo[capacity];
             chars.CopyTo(info.characterInfo);
             return info;
-        }
-
-        // Width and height the laid-out text takes (used by layout).
-        internal Vector2 GetPreferredSize()
-        {
-            TMP_TextInfo info = Layout(m_text);
-            float width = 0f;
-            for (int k = 0; k < info.characterCount; k++)
-                width = Mathf.Max(width, info.characterInfo[k].topRight.x - info.characterInfo[0].topLeft.x);
-            return new Vector2(width, info.lineCount * m_fontSize * 1.2f);
         }
     }
 
@@ -207,9 +178,6 @@ namespace TMPro
         OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         SubmitEvent m_OnEndEdit = new SubmitEvent();
 
-        int m_CaretPosition;
-        bool m_Focused;
-
         public OnChangeEvent onValueChanged
         {
             get => m_OnValueChanged;
@@ -225,44 +193,17 @@ namespace TMPro
         public string text
         {
             get => m_Text;
-            set => SetText(value, true);
+            set
+            {
+                value = value ?? "";
+                if (m_Text == value) return;
+                m_Text = value;
+                m_OnValueChanged.Invoke(m_Text);
+            }
         }
 
-        public void SetTextWithoutNotify(string input) => SetText(input, false);
+        public void ActivateInputField() { }
 
-        void SetText(string value, bool sendCallback)
-        {
-            value = value ?? "";
-            if (m_Text == value) return;
-            m_Text = value;
-            m_CaretPosition = Mathf.Min(m_CaretPosition, m_Text.Length);
-            if (sendCallback) m_OnValueChanged.Invoke(m_Text);
-        }
-
-        public bool isFocused => m_Focused;
-
-        public int caretPosition
-        {
-            get => m_CaretPosition;
-            set => m_CaretPosition = Mathf.Clamp(value, 0, m_Text.Length);
-        }
-
-        public void ActivateInputField()
-        {
-            if (!IsActive() || !IsInteractable()) return;
-            m_Focused = true;
-        }
-
-        public void DeactivateInputField()
-        {
-            if (!m_Focused) return;
-            m_Focused = false;
-            m_OnEndEdit.Invoke(m_Text);
-        }
-
-        public void MoveToEndOfLine(bool shift, bool ctrl)
-        {
-            m_CaretPosition = m_Text.Length;
-        }
+        public void MoveToEndOfLine(bool shift, bool ctrl) { }
     }
 }

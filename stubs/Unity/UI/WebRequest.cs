@@ -32,7 +32,6 @@ namespace UnityEngine.Networking
     {
         protected byte[] m_Data;
 
-        public byte[] data => m_Data;
         public string text => m_Data == null ? null : Encoding.UTF8.GetString(m_Data);
 
         internal void Receive(byte[] bytes) => m_Data = bytes;
@@ -49,17 +48,14 @@ namespace UnityEngine.Networking
     {
         internal UnityWebRequest request;
 
-        public UnityWebRequest webRequest => request;
         public override bool isDone => request.isDone;
     }
 
     public class UnityWebRequest : IDisposable
     {
-        public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
+        public enum Result { InProgress, Success, ConnectionError, ProtocolError }
 
         public const string kHttpVerbGET = "GET";
-        public const string kHttpVerbPOST = "POST";
-        public const string kHttpVerbPUT = "PUT";
 
         static readonly HttpClient s_Client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
 
@@ -75,7 +71,6 @@ namespace UnityEngine.Networking
 
         public bool isDone => m_IsDone;
         public Result result { get; private set; } = Result.InProgress;
-        public long responseCode { get; private set; }
         public string error { get; private set; }
         public bool isNetworkError => result == Result.ConnectionError;
         public bool isHttpError => result == Result.ProtocolError;
@@ -110,7 +105,7 @@ namespace UnityEngine.Networking
             }
             catch (Exception e)
             {
-                Finish(Result.ConnectionError, 0, e.Message, null);
+                Finish(Result.ConnectionError, e.Message, null);
                 return operation;
             }
             int timeoutSeconds = timeout;
@@ -147,18 +142,18 @@ namespace UnityEngine.Networking
                         byte[] body = await response.Content.ReadAsByteArrayAsync(cancel.Token).ConfigureAwait(false);
                         int code = (int)response.StatusCode;
                         if (code >= 400)
-                            Finish(Result.ProtocolError, code, "HTTP/1.1 " + code + " " + response.ReasonPhrase, body);
+                            Finish(Result.ProtocolError, "HTTP/1.1 " + code + " " + response.ReasonPhrase, body);
                         else
-                            Finish(Result.Success, code, null, body);
+                            Finish(Result.Success, null, body);
                     }
                 }
                 catch (OperationCanceledException)
                 {
-                    Finish(Result.ConnectionError, 0, "Request timeout", null);
+                    Finish(Result.ConnectionError, "Request timeout", null);
                 }
                 catch (Exception e)
                 {
-                    Finish(Result.ConnectionError, 0, e.InnerException != null ? e.InnerException.Message : e.Message, null);
+                    Finish(Result.ConnectionError, e.InnerException != null ? e.InnerException.Message : e.Message, null);
                 }
                 finally
                 {
@@ -167,9 +162,8 @@ namespace UnityEngine.Networking
             }
         }
 
-        void Finish(Result outcome, long code, string errorText, byte[] body)
+        void Finish(Result outcome, string errorText, byte[] body)
         {
-            responseCode = code;
             error = errorText;
             if (body != null && downloadHandler != null) downloadHandler.Receive(body);
             result = outcome;
