@@ -8,8 +8,6 @@ namespace UnityEngine
         public static float deltaTime => Engine.s_InFixedStep ? fixedDeltaTime * Engine.s_TimeScale : Engine.FrameTime * Engine.s_TimeScale;
         public static float unscaledDeltaTime => Engine.FrameTime;
         public static float fixedDeltaTime { get => Engine.FrameTime; set { } }
-        public static float time => (float)Engine.s_Time;
-        public static float unscaledTime => (float)Engine.s_UnscaledTime;
         public static float realtimeSinceStartup => (float)Engine.s_UnscaledTime;
         public static int frameCount => Engine.s_FrameCount;
 

@@ -210,8 +210,6 @@ namespace UnityEngine
 
         public RectTransform() { }
 
-        public enum Axis { Horizontal, Vertical }
-
         public Vector2 anchorMin { get => m_AnchorMin; set => m_AnchorMin = value; }
         public Vector2 anchorMax { get => m_AnchorMax; set => m_AnchorMax = value; }
         public Vector2 sizeDelta { get => m_SizeDelta; set => m_SizeDelta = value; }
@@ -243,16 +241,6 @@ namespace UnityEngine
                 float h = pr.height * (m_AnchorMax.y - m_AnchorMin.y) + m_SizeDelta.y;
                 return new Rect(-m_Pivot.x * w, -m_Pivot.y * h, w, h);
             }
-        }
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            var pr = ParentRect;
-            int i = (int)axis;
-            var s = m_SizeDelta;
-            float parentSize = i == 0 ? pr.width : pr.height;
-            s[i] = size - parentSize * (m_AnchorMax[i] - m_AnchorMin[i]);
-            m_SizeDelta = s;
         }
 
         public void GetLocalCorners(Vector3[] fourCornersArray)
