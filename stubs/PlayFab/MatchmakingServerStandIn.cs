@@ -46,8 +46,6 @@ namespace PlayFab
         public int MatchResultId;
         public int PlayerId;
         public int OpponentId;
-        public string PlayerCastleJson;
-        public string OpponentCastleJson;
         public int Result;
         public int MatchType;
         public DateTime Started;
@@ -398,8 +396,6 @@ namespace PlayFab
                     PlayerId = caller.PlayerId,
                     OpponentId = (int?)result["player_opponent_id"] ?? 0,
                     MatchType = (int?)result["match_type"] ?? 0,
-                    PlayerCastleJson = (string)body["player"]?["Castle"]?["json_data"],
-                    OpponentCastleJson = (string)body["opponent"]?["Castle"]?["json_data"],
                     Started = DateTime.UtcNow
                 };
                 State.Matches.Add(match);

@@ -16,52 +16,45 @@ namespace PlayFab
             return PlayFabSettings.staticPlayer.IsClientLoggedIn();
         }
 
-        public static void ForgetAllCredentials()
-        {
-            PlayFabSettings.staticPlayer.ForgetAllCredentials();
-        }
-
         // ---- login ----
 
         public static void LoginWithCustomID(LoginWithCustomIDRequest request, Action<LoginResult> resultCallback,
             Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            Login("/Client/LoginWithCustomID", request, customData, resultCallback, errorCallback,
+            Login("/Client/LoginWithCustomID", request, resultCallback, errorCallback,
                 () => PlayFabStandInServer.Login(PlayFabStandInServer.LoginKind.CustomId, request.CustomId, request.CreateAccount, request.InfoRequestParameters));
         }
 
         public static void LoginWithAndroidDeviceID(LoginWithAndroidDeviceIDRequest request, Action<LoginResult> resultCallback,
             Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            Login("/Client/LoginWithAndroidDeviceID", request, customData, resultCallback, errorCallback,
+            Login("/Client/LoginWithAndroidDeviceID", request, resultCallback, errorCallback,
                 () => PlayFabStandInServer.Login(PlayFabStandInServer.LoginKind.AndroidDevice, request.AndroidDeviceId, request.CreateAccount, request.InfoRequestParameters));
         }
 
         public static void LoginWithIOSDeviceID(LoginWithIOSDeviceIDRequest request, Action<LoginResult> resultCallback,
             Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            Login("/Client/LoginWithIOSDeviceID", request, customData, resultCallback, errorCallback,
+            Login("/Client/LoginWithIOSDeviceID", request, resultCallback, errorCallback,
                 () => PlayFabStandInServer.Login(PlayFabStandInServer.LoginKind.IosDevice, request.DeviceId, request.CreateAccount, request.InfoRequestParameters));
         }
 
         public static void LoginWithGoogleAccount(LoginWithGoogleAccountRequest request, Action<LoginResult> resultCallback,
             Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            Login("/Client/LoginWithGoogleAccount", request, customData, resultCallback, errorCallback,
+            Login("/Client/LoginWithGoogleAccount", request, resultCallback, errorCallback,
                 () => PlayFabStandInServer.Login(PlayFabStandInServer.LoginKind.Google, request.ServerAuthCode, request.CreateAccount, request.InfoRequestParameters));
         }
 
-        private static void Login(string endpoint, PlayFabRequestCommon request, object customData,
+        private static void Login(string endpoint, PlayFabRequestCommon request,
             Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback, Func<LoginResult> work)
         {
-            Send(endpoint, request, customData, work, result =>
+            Send(endpoint, request, work, result =>
             {
                 // The SDK keeps the session of the answer it received.
                 var player = PlayFabSettings.staticPlayer;
                 player.ClientSessionTicket = result.SessionTicket;
                 player.PlayFabId = result.PlayFabId;
-                player.EntityId = result.PlayFabId;
-                player.EntityType = "title_player_account";
                 resultCallback?.Invoke(result);
             }, errorCallback);
         }
@@ -71,7 +64,7 @@ namespace PlayFab
         public static void LinkAndroidDeviceID(LinkAndroidDeviceIDRequest request, Action<LinkAndroidDeviceIDResult> resultCallback,
             Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            Send("/Client/LinkAndroidDeviceID", request, customData, () =>
+            Send("/Client/LinkAndroidDeviceID", request, () =>
             {
                 PlayFabStandInServer.Link(PlayFabStandInServer.LoginKind.AndroidDevice, request.AndroidDeviceId, request.ForceLink);
                 return new LinkAndroidDeviceIDResult();
@@ -81,7 +74,7 @@ namespace PlayFab
         public static void LinkIOSDeviceID(LinkIOSDeviceIDRequest request, Action<LinkIOSDeviceIDResult> resultCallback,
             Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            Send("/Client/LinkIOSDeviceID", request, customData, () =>
+            Send("/Client/LinkIOSDeviceID", request, () =>
             {
                 PlayFabStandInServer.Link(PlayFabStandInServer.LoginKind.IosDevice, request.DeviceId, request.ForceLink);
                 return new LinkIOSDeviceIDResult();
@@ -91,7 +84,7 @@ namespace PlayFab
         public static void LinkCustomID(LinkCustomIDRequest request, Action<LinkCustomIDResult> resultCallback,
             Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            Send("/Client/LinkCustomID", request, customData, () =>
+            Send("/Client/LinkCustomID", request, () =>
             {
                 PlayFabStandInServer.Link(PlayFabStandInServer.LoginKind.CustomId, request.CustomId, request.ForceLink);
                 return new LinkCustomIDResult();
@@ -101,7 +94,7 @@ namespace PlayFab
         public static void LinkGoogleAccount(LinkGoogleAccountRequest request, Action<LinkGoogleAccountResult> resultCallback,
             Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            Send("/Client/LinkGoogleAccount", request, customData, () =>
+            Send("/Client/LinkGoogleAccount", request, () =>
             {
                 PlayFabStandInServer.Link(PlayFabStandInServer.LoginKind.Google, request.ServerAuthCode, request.ForceLink);
                 return new LinkGoogleAccountResult();
@@ -113,43 +106,43 @@ namespace PlayFab
         public static void GetAccountInfo(GetAccountInfoRequest request, Action<GetAccountInfoResult> resultCallback,
             Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            Send("/Client/GetAccountInfo", request, customData, () => PlayFabStandInServer.GetAccountInfo(request), resultCallback, errorCallback);
+            Send("/Client/GetAccountInfo", request, () => PlayFabStandInServer.GetAccountInfo(request), resultCallback, errorCallback);
         }
 
         public static void GetPlayerCombinedInfo(GetPlayerCombinedInfoRequest request, Action<GetPlayerCombinedInfoResult> resultCallback,
             Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            Send("/Client/GetPlayerCombinedInfo", request, customData, () => PlayFabStandInServer.GetPlayerCombinedInfo(request), resultCallback, errorCallback);
+            Send("/Client/GetPlayerCombinedInfo", request, () => PlayFabStandInServer.GetPlayerCombinedInfo(request), resultCallback, errorCallback);
         }
 
         public static void GetPlayerTags(GetPlayerTagsRequest request, Action<GetPlayerTagsResult> resultCallback,
             Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            Send("/Client/GetPlayerTags", request, customData, () => PlayFabStandInServer.GetPlayerTags(request), resultCallback, errorCallback);
+            Send("/Client/GetPlayerTags", request, () => PlayFabStandInServer.GetPlayerTags(request), resultCallback, errorCallback);
         }
 
         public static void GetPlayerSegments(GetPlayerSegmentsRequest request, Action<GetPlayerSegmentsResult> resultCallback,
             Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            Send("/Client/GetPlayerSegments", request, customData, PlayFabStandInServer.GetPlayerSegments, resultCallback, errorCallback);
+            Send("/Client/GetPlayerSegments", request, PlayFabStandInServer.GetPlayerSegments, resultCallback, errorCallback);
         }
 
         public static void UpdateUserTitleDisplayName(UpdateUserTitleDisplayNameRequest request, Action<UpdateUserTitleDisplayNameResult> resultCallback,
             Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            Send("/Client/UpdateUserTitleDisplayName", request, customData, () => PlayFabStandInServer.UpdateDisplayName(request), resultCallback, errorCallback);
+            Send("/Client/UpdateUserTitleDisplayName", request, () => PlayFabStandInServer.UpdateDisplayName(request), resultCallback, errorCallback);
         }
 
         public static void WritePlayerEvent(WriteClientPlayerEventRequest request, Action<WriteEventResponse> resultCallback,
             Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            Send("/Client/WritePlayerEvent", request, customData, () => PlayFabStandInServer.WritePlayerEvent(request), resultCallback, errorCallback);
+            Send("/Client/WritePlayerEvent", request, () => PlayFabStandInServer.WritePlayerEvent(request), resultCallback, errorCallback);
         }
 
         public static void GetTitleData(GetTitleDataRequest request, Action<GetTitleDataResult> resultCallback,
             Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            Send("/Client/GetTitleData", request, customData, () =>
+            Send("/Client/GetTitleData", request, () =>
             {
                 PlayFabStandInServer.RequireLogin();
                 return new GetTitleDataResult { Data = PlayFabStandInServer.GetTitleData(request.Keys) };
@@ -159,13 +152,13 @@ namespace PlayFab
         public static void GetUserData(GetUserDataRequest request, Action<GetUserDataResult> resultCallback,
             Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            Send("/Client/GetUserData", request, customData, () => PlayFabStandInServer.GetUserData(request), resultCallback, errorCallback);
+            Send("/Client/GetUserData", request, () => PlayFabStandInServer.GetUserData(request), resultCallback, errorCallback);
         }
 
         public static void UpdateUserData(UpdateUserDataRequest request, Action<UpdateUserDataResult> resultCallback,
             Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            Send("/Client/UpdateUserData", request, customData, () => PlayFabStandInServer.UpdateUserData(request), resultCallback, errorCallback);
+            Send("/Client/UpdateUserData", request, () => PlayFabStandInServer.UpdateUserData(request), resultCallback, errorCallback);
         }
 
         // ---- economy ----
@@ -173,50 +166,52 @@ namespace PlayFab
         public static void AddUserVirtualCurrency(AddUserVirtualCurrencyRequest request, Action<ModifyUserVirtualCurrencyResult> resultCallback,
             Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            Send("/Client/AddUserVirtualCurrency", request, customData,
+            Send("/Client/AddUserVirtualCurrency", request,
                 () => PlayFabStandInServer.ModifyVirtualCurrency(request.VirtualCurrency, request.Amount, false), resultCallback, errorCallback);
         }
 
         public static void SubtractUserVirtualCurrency(SubtractUserVirtualCurrencyRequest request, Action<ModifyUserVirtualCurrencyResult> resultCallback,
             Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            Send("/Client/SubtractUserVirtualCurrency", request, customData,
+            Send("/Client/SubtractUserVirtualCurrency", request,
                 () => PlayFabStandInServer.ModifyVirtualCurrency(request.VirtualCurrency, request.Amount, true, request.CustomTags), resultCallback, errorCallback);
         }
 
         public static void GetUserInventory(GetUserInventoryRequest request, Action<GetUserInventoryResult> resultCallback,
             Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            Send("/Client/GetUserInventory", request, customData, PlayFabStandInServer.GetUserInventory, resultCallback, errorCallback);
+            Send("/Client/GetUserInventory", request, PlayFabStandInServer.GetUserInventory, resultCallback, errorCallback);
         }
 
         public static void GetCatalogItems(GetCatalogItemsRequest request, Action<GetCatalogItemsResult> resultCallback,
             Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            Send("/Client/GetCatalogItems", request, customData, () => PlayFabStandInServer.GetCatalogItems(request), resultCallback, errorCallback);
+            Send("/Client/GetCatalogItems", request, () => PlayFabStandInServer.GetCatalogItems(request), resultCallback, errorCallback);
         }
 
         public static void RedeemCoupon(RedeemCouponRequest request, Action<RedeemCouponResult> resultCallback,
             Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            Send("/Client/RedeemCoupon", request, customData, () => PlayFabStandInServer.RedeemCoupon(request), resultCallback, errorCallback);
+            Send("/Client/RedeemCoupon", request, () => PlayFabStandInServer.RedeemCoupon(request), resultCallback, errorCallback);
         }
 
         public static void ValidateGooglePlayPurchase(ValidateGooglePlayPurchaseRequest request, Action<ValidateGooglePlayPurchaseResult> resultCallback,
             Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            Send("/Client/ValidateGooglePlayPurchase", request, customData, () => new ValidateGooglePlayPurchaseResult
+            Send("/Client/ValidateGooglePlayPurchase", request, () =>
             {
-                Fulfillments = PlayFabStandInServer.ValidateReceipt(request.ReceiptJson, request.CurrencyCode, request.PurchasePrice ?? 0)
+                PlayFabStandInServer.ValidateReceipt(request.ReceiptJson);
+                return new ValidateGooglePlayPurchaseResult();
             }, resultCallback, errorCallback);
         }
 
         public static void ValidateIOSReceipt(ValidateIOSReceiptRequest request, Action<ValidateIOSReceiptResult> resultCallback,
             Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            Send("/Client/ValidateIOSReceipt", request, customData, () => new ValidateIOSReceiptResult
+            Send("/Client/ValidateIOSReceipt", request, () =>
             {
-                Fulfillments = PlayFabStandInServer.ValidateReceipt(request.ReceiptData, request.CurrencyCode, (uint)Math.Max(0, request.PurchasePrice))
+                PlayFabStandInServer.ValidateReceipt(request.ReceiptData);
+                return new ValidateIOSReceiptResult();
             }, resultCallback, errorCallback);
         }
 
@@ -225,38 +220,36 @@ namespace PlayFab
         public static void ExecuteCloudScript(ExecuteCloudScriptRequest request, Action<ExecuteCloudScriptResult> resultCallback,
             Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            Send("/Client/ExecuteCloudScript", request, customData, () => PlayFabStandInServer.ExecuteCloudScript(request), resultCallback, errorCallback);
+            Send("/Client/ExecuteCloudScript", request, () => PlayFabStandInServer.ExecuteCloudScript(request), resultCallback, errorCallback);
         }
 
         // ---- transport ----
 
         /// <summary>Runs the call on the stand-in server now and delivers its answer or its error on the next frame.</summary>
-        private static void Send<TResult>(string endpoint, PlayFabRequestCommon request, object customData, Func<TResult> work,
+        private static void Send<TResult>(string endpoint, PlayFabRequestCommon request, Func<TResult> work,
             Action<TResult> resultCallback, Action<PlayFabError> errorCallback) where TResult : PlayFabResultCommon
         {
             TResult result = null;
             PlayFabError error = null;
             if (request == null)
             {
-                error = MakeError(endpoint, PlayFabErrorCode.InvalidParams, "Invalid input parameters: the request is null", 400, customData);
+                error = MakeError(endpoint, PlayFabErrorCode.InvalidParams, "Invalid input parameters: the request is null", 400);
             }
             else
             {
                 try
                 {
                     result = work();
-                    result.Request = request;
-                    result.CustomData = customData;
                 }
                 catch (StandInServerException e)
                 {
-                    error = MakeError(endpoint, e.Code, e.Message, e.HttpCode, customData);
+                    error = MakeError(endpoint, e.Code, e.Message, e.HttpCode);
                 }
                 catch (Exception e)
                 {
                     // A fault of the stand-in server reaches the game as a server error, and is logged.
                     UnityEngine.Debug.LogError($"PlayFab stand-in: {endpoint} failed: {e}");
-                    error = MakeError(endpoint, PlayFabErrorCode.Unknown, "Internal server error: " + e.Message, 500, customData);
+                    error = MakeError(endpoint, PlayFabErrorCode.Unknown, "Internal server error: " + e.Message, 500);
                 }
             }
 
@@ -273,7 +266,7 @@ namespace PlayFab
             });
         }
 
-        private static PlayFabError MakeError(string endpoint, PlayFabErrorCode code, string message, int httpCode, object customData)
+        private static PlayFabError MakeError(string endpoint, PlayFabErrorCode code, string message, int httpCode)
         {
             return new PlayFabError
             {
@@ -281,8 +274,7 @@ namespace PlayFab
                 Error = code,
                 ErrorMessage = message,
                 HttpCode = httpCode,
-                HttpStatus = httpCode == 401 ? "Unauthorized" : httpCode == 404 ? "NotFound" : httpCode == 500 ? "InternalServerError" : "BadRequest",
-                CustomData = customData
+                HttpStatus = httpCode == 401 ? "Unauthorized" : httpCode == 404 ? "NotFound" : httpCode == 500 ? "InternalServerError" : "BadRequest"
             };
         }
     }

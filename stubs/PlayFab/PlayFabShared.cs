@@ -1,46 +1,26 @@
 // Stands in for the PlayFab SDK's shared pieces: PlayFabSettings, the authentication context,
 // PlayFabError / PlayFabErrorCode, PlayFab.SharedModels, PlayFab.Json.JsonObject, and the
 // namespaces PlayFab.DataModels / PlayFab.EconomyModels (the game only names them in usings).
-using System;
 using System.Collections.Generic;
 using System.Text;
 using Newtonsoft.Json;
 
 namespace PlayFab
 {
-    /// <summary>The game's choice of PlayFab environment (PlayFabConfiguration).</summary>
-    public enum PlayFabEnv
-    {
-        Development,
-        Staging,
-        Production
-    }
-
     public class PlayFabAuthenticationContext
     {
         public string ClientSessionTicket;
         public string PlayFabId;
-        public string EntityId;
-        public string EntityType;
-        public string EntityToken;
 
         public bool IsClientLoggedIn()
         {
             return !string.IsNullOrEmpty(ClientSessionTicket);
         }
 
-        public bool IsEntityLoggedIn()
-        {
-            return !string.IsNullOrEmpty(EntityToken);
-        }
-
         public void ForgetAllCredentials()
         {
             ClientSessionTicket = null;
             PlayFabId = null;
-            EntityId = null;
-            EntityType = null;
-            EntityToken = null;
         }
     }
 
@@ -54,11 +34,8 @@ namespace PlayFab
     {
         Unknown = 1,
         ConnectionError = 2,
-        JsonParseError = 3,
-        Success = 0,
         InvalidParams = 1000,
         AccountNotFound = 1001,
-        InvalidTitleId = 1004,
         LinkedAccountAlreadyClaimed = 1012,
         ReceiptAlreadyUsed = 1020,
         InvalidReceipt = 1021,
@@ -86,8 +63,6 @@ namespace PlayFab
         public PlayFabErrorCode Error;
         public string ErrorMessage;
         public Dictionary<string, List<string>> ErrorDetails;
-        public object CustomData;
-        public uint? RetryAfterSeconds;
 
         public override string ToString()
         {
@@ -118,13 +93,10 @@ namespace PlayFab.SharedModels
 {
     public class PlayFabRequestCommon
     {
-        public PlayFabAuthenticationContext AuthenticationContext;
     }
 
     public class PlayFabResultCommon
     {
-        public PlayFabRequestCommon Request;
-        public object CustomData;
     }
 }
 
@@ -140,19 +112,13 @@ namespace PlayFab.Json
     }
 }
 
+// The game names these namespaces by a using only.
 namespace PlayFab.DataModels
 {
-    public class EntityKey
-    {
-        public string Id;
-        public string Type;
-    }
+    public class EntityKey { }
 }
 
 namespace PlayFab.EconomyModels
 {
-    public class GetItemsRequest : PlayFab.SharedModels.PlayFabRequestCommon
-    {
-        public List<string> Ids;
-    }
+    public class GetItemsRequest { }
 }

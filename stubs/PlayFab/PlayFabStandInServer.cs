@@ -32,7 +32,6 @@ namespace PlayFab
     {
         public const string StateFileName = "playfab-state.json";
         public const string ReceiptStore = "StandInBilling";
-        private const int MaxStoredEvents = 1000;
 
         private static StandInState _state;
         private static string _stateFolder;
@@ -232,19 +231,15 @@ namespace PlayFab
                 newlyCreated = true;
             }
 
-            var lastLogin = account.LastLogin;
-            account.LastLogin = DateTime.UtcNow;
             Save();
             UnityEngine.Debug.Log($"PlayFab stand-in: {(newlyCreated ? "new" : "existing")} account {account.PlayFabId} logged in by {kind} id");
 
             return new LoginResult
             {
                 PlayFabId = account.PlayFabId,
-                NewlyCreated = newlyCreated,
-                LastLoginTime = lastLogin,
                 SessionTicket = account.PlayFabId + "-" + NewHexId(16),
                 InfoResultPayload = BuildPayload(account, infoRequest),
-                TreatmentAssignment = new TreatmentAssignment { Variables = new List<Variable>(), Variants = new List<string>() }
+                TreatmentAssignment = new TreatmentAssignment { Variables = new List<Variable>() }
             };
         }
 
@@ -289,31 +284,10 @@ namespace PlayFab
             if (p.GetUserData)
             {
                 payload.UserData = CopyUserData(account, p.UserDataKeys, false);
-                payload.UserDataVersion = account.DataVersion;
-            }
-            if (p.GetUserReadOnlyData)
-            {
-                payload.UserReadOnlyData = new Dictionary<string, UserDataRecord>();
             }
             if (p.GetUserVirtualCurrency)
             {
                 payload.UserVirtualCurrency = new Dictionary<string, int>(account.VirtualCurrency);
-            }
-            if (p.GetUserInventory)
-            {
-                payload.UserInventory = CopyInventory(account);
-            }
-            if (p.GetCharacterInventories)
-            {
-                payload.CharacterInventories = new List<CharacterInventory>();
-            }
-            if (p.GetCharacterList)
-            {
-                payload.CharacterList = new List<CharacterResult>();
-            }
-            if (p.GetPlayerStatistics)
-            {
-                payload.PlayerStatistics = new List<StatisticValue>();
             }
             if (p.GetPlayerProfile)
             {
@@ -328,11 +302,7 @@ namespace PlayFab
             var c = constraints ?? new PlayerProfileViewConstraints { ShowDisplayName = true };
             return new PlayerProfileModel
             {
-                PlayerId = account.PlayFabId,
-                TitleId = PlayFabSettings.TitleId,
                 DisplayName = c.ShowDisplayName ? account.DisplayName : null,
-                Created = c.ShowCreated ? account.Created : (DateTime?)null,
-                LastLogin = c.ShowLastLogin ? account.LastLogin : null,
                 Tags = c.ShowTags ? account.Tags.Select(t => new TagModel { TagValue = FullTag(t) }).ToList() : null
             };
         }
@@ -349,17 +319,8 @@ namespace PlayFab
                 PlayFabId = account.PlayFabId,
                 Created = account.Created,
                 CustomIdInfo = account.CustomId == null ? null : new UserCustomIdInfo { CustomId = account.CustomId },
-                AndroidDeviceInfo = account.AndroidDeviceId == null ? null : new UserAndroidDeviceInfo { AndroidDeviceId = account.AndroidDeviceId },
-                IosDeviceInfo = account.IosDeviceId == null ? null : new UserIosDeviceInfo { IosDeviceId = account.IosDeviceId },
                 GoogleInfo = account.GoogleId == null ? null : new UserGoogleInfo { GoogleId = account.GoogleId },
-                TitleInfo = new UserTitleInfo
-                {
-                    Created = account.Created,
-                    DisplayName = account.DisplayName,
-                    FirstLogin = account.Created,
-                    LastLogin = account.LastLogin,
-                    isBanned = false
-                }
+                TitleInfo = new UserTitleInfo { DisplayName = account.DisplayName }
             };
         }
 
@@ -370,7 +331,6 @@ namespace PlayFab
                 ?? throw new StandInServerException(PlayFabErrorCode.AccountNotFound, "User not found");
             return new GetPlayerCombinedInfoResult
             {
-                PlayFabId = account.PlayFabId,
                 InfoResultPayload = BuildPayload(account, request.InfoRequestParameters ?? new GetPlayerCombinedInfoRequestParams())
             };
         }
@@ -451,49 +411,30 @@ namespace PlayFab
             var caller = Caller;
             var account = string.IsNullOrEmpty(request.PlayFabId) ? caller : FindAccount(request.PlayFabId)
                 ?? throw new StandInServerException(PlayFabErrorCode.AccountNotFound, "User not found");
-            return new GetPlayerTagsResult
-            {
-                PlayFabId = account.PlayFabId,
-                Tags = account.Tags.Select(FullTag).ToList()
-            };
+            return new GetPlayerTagsResult { Tags = account.Tags.Select(FullTag).ToList() };
         }
 
         internal static GetPlayerSegmentsResult GetPlayerSegments()
         {
             var caller = Caller;
-            var segments = new List<GetSegmentResult>
-            {
-                new GetSegmentResult { Id = "AllPlayers", Name = "All Players" }
-            };
+            // All Players, and New Players in the account's first day (the game reads no segment's fields).
+            var segments = new List<GetSegmentResult> { new GetSegmentResult() };
             if (caller.Created > DateTime.UtcNow.AddDays(-1))
             {
-                segments.Add(new GetSegmentResult { Id = "NewPlayers", Name = "New Players" });
+                segments.Add(new GetSegmentResult());
             }
             return new GetPlayerSegmentsResult { Segments = segments };
         }
 
         internal static WriteEventResponse WritePlayerEvent(WriteClientPlayerEventRequest request)
         {
-            var caller = Caller;
+            RequireLogin();
             if (string.IsNullOrEmpty(request.EventName))
             {
                 throw new StandInServerException(PlayFabErrorCode.InvalidParams, "Invalid input parameters: EventName is required");
             }
-            var playerEvent = new StandInPlayerEvent
-            {
-                EventId = NewHexId(32).ToLowerInvariant(),
-                EventName = request.EventName,
-                Timestamp = request.Timestamp ?? DateTime.UtcNow,
-                Body = request.Body == null ? null : new Dictionary<string, object>(request.Body)
-            };
-            caller.Events.Add(playerEvent);
-            if (caller.Events.Count > MaxStoredEvents)
-            {
-                caller.Events.RemoveRange(0, caller.Events.Count - MaxStoredEvents);
-            }
-            Save();
             UnityEngine.Debug.Log($"PlayFab player event {request.EventName} {JsonConvert.SerializeObject(request.Body)}");
-            return new WriteEventResponse { EventId = playerEvent.EventId };
+            return new WriteEventResponse();
         }
 
         // ------------------------------------------------------------------ data
@@ -527,13 +468,9 @@ namespace PlayFab
                 ?? throw new StandInServerException(PlayFabErrorCode.AccountNotFound, "User not found");
             if (request.IfChangedFromDataVersion.HasValue && request.IfChangedFromDataVersion.Value >= account.DataVersion)
             {
-                return new GetUserDataResult { Data = new Dictionary<string, UserDataRecord>(), DataVersion = account.DataVersion };
+                return new GetUserDataResult { Data = new Dictionary<string, UserDataRecord>() };
             }
-            return new GetUserDataResult
-            {
-                Data = CopyUserData(account, request.Keys, account != caller),
-                DataVersion = account.DataVersion
-            };
+            return new GetUserDataResult { Data = CopyUserData(account, request.Keys, account != caller) };
         }
 
         internal static UpdateUserDataResult UpdateUserData(UpdateUserDataRequest request)
@@ -567,7 +504,7 @@ namespace PlayFab
             caller.DataVersion++;
             Save();
             UnityEngine.Debug.Log($"PlayFab stand-in: stored user data {string.Join(", ", request.Data?.Keys.ToArray() ?? new string[0])} (version {caller.DataVersion})");
-            return new UpdateUserDataResult { DataVersion = caller.DataVersion };
+            return new UpdateUserDataResult();
         }
 
         // ------------------------------------------------------------------ economy
@@ -598,16 +535,14 @@ namespace PlayFab
             // The title's rule for purchases with virtual currency: the catalog item the subtraction is tagged with is granted.
             if (subtract && customTags != null && customTags.TryGetValue("PurchasedItemID", out var purchasedItemId))
             {
-                GrantItem(caller, purchasedItemId, "Purchased with " + code);
+                GrantItem(caller, purchasedItemId);
             }
             Save();
             UnityEngine.Debug.Log($"PlayFab stand-in: {code} {change:+#;-#;0} = {balance + change}");
             return new ModifyUserVirtualCurrencyResult
             {
-                PlayFabId = caller.PlayFabId,
                 VirtualCurrency = code,
-                Balance = balance + change,
-                BalanceChange = change
+                Balance = balance + change
             };
         }
 
@@ -624,11 +559,7 @@ namespace PlayFab
         internal static GetUserInventoryResult GetUserInventory()
         {
             var caller = Caller;
-            return new GetUserInventoryResult
-            {
-                Inventory = CopyInventory(caller),
-                VirtualCurrency = new Dictionary<string, int>(caller.VirtualCurrency)
-            };
+            return new GetUserInventoryResult { Inventory = CopyInventory(caller) };
         }
 
         private static void CheckCatalogVersion(string catalogVersion)
@@ -652,7 +583,7 @@ namespace PlayFab
         }
 
         /// <summary>Grants a catalog item (and what its bundle holds) to the account; returns the granted instances.</summary>
-        private static List<ItemInstance> GrantItem(StandInAccount account, string itemId, string annotation, int depth = 0)
+        private static List<ItemInstance> GrantItem(StandInAccount account, string itemId, int depth = 0)
         {
             var granted = new List<ItemInstance>();
             var catalogItem = Seed.Catalog.FirstOrDefault(i => i.ItemId == itemId);
@@ -666,7 +597,6 @@ namespace PlayFab
             if (existing != null && uses.HasValue)
             {
                 existing.RemainingUses = (existing.RemainingUses ?? 0) + (int)uses.Value;
-                existing.UsesIncrementedBy = (int)uses.Value;
                 granted.Add(CopyItem(existing));
             }
             else
@@ -674,14 +604,7 @@ namespace PlayFab
                 var instance = new ItemInstance
                 {
                     ItemId = catalogItem.ItemId,
-                    ItemInstanceId = NewHexId(16),
-                    ItemClass = catalogItem.ItemClass,
-                    DisplayName = catalogItem.DisplayName,
-                    CatalogVersion = Seed.CatalogVersion,
-                    PurchaseDate = DateTime.UtcNow,
-                    RemainingUses = uses.HasValue ? (int)uses.Value : (int?)null,
-                    UsesIncrementedBy = uses.HasValue ? (int)uses.Value : (int?)null,
-                    Annotation = annotation
+                    RemainingUses = uses.HasValue ? (int)uses.Value : (int?)null
                 };
                 account.Inventory.Add(instance);
                 granted.Add(CopyItem(instance));
@@ -701,7 +624,7 @@ namespace PlayFab
                 {
                     foreach (var bundled in catalogItem.Bundle.BundledItems)
                     {
-                        granted.AddRange(GrantItem(account, bundled, annotation, depth + 1));
+                        granted.AddRange(GrantItem(account, bundled, depth + 1));
                     }
                 }
             }
@@ -729,7 +652,7 @@ namespace PlayFab
             var granted = new List<ItemInstance>();
             foreach (var itemId in coupon.ItemIds)
             {
-                granted.AddRange(GrantItem(caller, itemId, "Redeemed coupon " + coupon.CouponCode));
+                granted.AddRange(GrantItem(caller, itemId));
             }
             Save();
             return new RedeemCouponResult { GrantedItems = granted };
@@ -742,7 +665,7 @@ namespace PlayFab
         /// whose "TransactionID" the billing stand-in registered; each such receipt once. Grants the catalog item named
         /// by the receipt's product id, as PlayFab grants the purchased item.
         /// </summary>
-        internal static List<PurchaseReceiptFulfillment> ValidateReceipt(string receipt, string currencyCode, uint price)
+        internal static void ValidateReceipt(string receipt)
         {
             var caller = Caller;
             var receiptObject = FindStandInReceipt(receipt, 0);
@@ -758,18 +681,8 @@ namespace PlayFab
             State.UsedReceipts[transactionId] = caller.PlayFabId;
 
             var productId = FindProductId(receiptObject, 0);
-            var granted = productId == null ? new List<ItemInstance>() : GrantItem(caller, productId, "Purchased via in-app store");
+            if (productId != null) GrantItem(caller, productId);
             Save();
-            return new List<PurchaseReceiptFulfillment>
-            {
-                new PurchaseReceiptFulfillment
-                {
-                    FulfilledItems = granted,
-                    RecordedPriceSource = "Request",
-                    RecordedTransactionCurrency = currencyCode,
-                    RecordedTransactionTotal = price
-                }
-            };
         }
 
         private static JObject ParseObject(string text)
@@ -843,9 +756,7 @@ namespace PlayFab
         internal static ExecuteCloudScriptResult ExecuteCloudScript(ExecuteCloudScriptRequest request)
         {
             var caller = Caller;
-            var started = DateTime.UtcNow;
             JsonObject functionResult;
-            var httpRequests = 0;
             switch (request.FunctionName)
             {
                 case "timeStamp":
@@ -871,21 +782,13 @@ namespace PlayFab
                             ["data"] = response.Data
                         }
                     };
-                    httpRequests = 1;
                     break;
                 default:
                     throw new StandInServerException(PlayFabErrorCode.CloudScriptNotFound,
                         $"No function named {request.FunctionName} was found to execute", 404);
             }
             UnityEngine.Debug.Log($"PlayFab stand-in: CloudScript {request.FunctionName} answered {functionResult}");
-            return new ExecuteCloudScriptResult
-            {
-                FunctionName = request.FunctionName,
-                FunctionResult = functionResult,
-                HttpRequestsIssued = httpRequests,
-                ExecutionTimeSeconds = (DateTime.UtcNow - started).TotalSeconds,
-                Logs = new List<LogStatement>()
-            };
+            return new ExecuteCloudScriptResult { FunctionResult = functionResult };
         }
     }
 }

@@ -1,5 +1,5 @@
 // Stands in for the data a PlayFab title keeps on its servers: player accounts (logins, user data,
-// virtual currency, inventory, display name, tags, events), redeemed coupons, receipts, and the
+// virtual currency, inventory, display name, tags), redeemed coupons, receipts, and the
 // matchmaking server's records, and title data values set by the title's admin (over the seed's). Kept as one JSON file in the engine's data folder; plus the seed
 // data (title data, catalog, coupons, virtual currencies) read from the PlayFabData folder beside the program.
 using System;
@@ -25,7 +25,6 @@ namespace PlayFab
     {
         public string PlayFabId;
         public DateTime Created;
-        public DateTime? LastLogin;
         public string CustomId;
         public string AndroidDeviceId;
         public string IosDeviceId;
@@ -36,15 +35,6 @@ namespace PlayFab
         public Dictionary<string, int> VirtualCurrency = new Dictionary<string, int>();
         public List<ItemInstance> Inventory = new List<ItemInstance>();
         public List<string> Tags = new List<string>();
-        public List<StandInPlayerEvent> Events = new List<StandInPlayerEvent>();
-    }
-
-    internal class StandInPlayerEvent
-    {
-        public string EventId;
-        public string EventName;
-        public DateTime Timestamp;
-        public Dictionary<string, object> Body;
     }
 
     internal class StandInCoupon
@@ -56,7 +46,6 @@ namespace PlayFab
     internal class StandInVirtualCurrency
     {
         public string CurrencyCode;
-        public string DisplayName;
         public int InitialDeposit;
     }
 
@@ -122,7 +111,7 @@ namespace PlayFab
             }
             if (!seed.VirtualCurrencies.Exists(c => c.CurrencyCode == "HC"))
             {
-                seed.VirtualCurrencies.Add(new StandInVirtualCurrency { CurrencyCode = "HC", DisplayName = "HC", InitialDeposit = 0 });
+                seed.VirtualCurrencies.Add(new StandInVirtualCurrency { CurrencyCode = "HC", InitialDeposit = 0 });
             }
 
             var players = ReadObject("MatchmakingPlayers.json");

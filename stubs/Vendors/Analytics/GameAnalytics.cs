@@ -3,30 +3,25 @@ using UnityEngine;
 
 namespace GameAnalyticsSDK
 {
-    public enum GAProgressionStatus { Undefined = 0, Start = 1, Complete = 2, Fail = 3 }
+    public enum GAProgressionStatus { Start = 1, Complete = 2 }
 
-    public enum GAResourceFlowType { Undefined = 0, Source = 1, Sink = 2 }
+    public enum GAResourceFlowType { Source = 1, Sink = 2 }
 
-    public enum GAErrorSeverity { Undefined = 0, Debug = 1, Info = 2, Warning = 3, Error = 4, Critical = 5 }
+    public enum GAErrorSeverity { Warning = 3 }
 
-    public enum GAAdAction { Undefined = 0, Clicked = 1, Show = 2, FailedShow = 3, RewardReceived = 4, Request = 5, Loaded = 6 }
+    public enum GAAdAction { Undefined = 0, Clicked = 1, Show = 2, FailedShow = 3, Request = 5 }
 
-    public enum GAAdType { Undefined = 0, Video = 1, RewardedVideo = 2, Playable = 3, Interstitial = 4, OfferWall = 5, Banner = 6 }
+    public enum GAAdType { RewardedVideo = 2, Interstitial = 4 }
 
     public class GameAnalytics
     {
-        public static bool Initialized { get; private set; }
-        public static string CustomDimension01 { get; private set; }
-
         public static void Initialize()
         {
-            Initialized = true;
             Debug.Log("[GameAnalytics] initialized");
         }
 
         public static void SetCustomDimension01(string customDimension)
         {
-            CustomDimension01 = customDimension;
             Debug.Log("[GameAnalytics] custom dimension 01 = " + customDimension);
         }
 

@@ -6,25 +6,15 @@ namespace UnityEngine.Analytics
 {
     public enum AnalyticsResult
     {
-        Ok,
-        NotInitialized,
-        AnalyticsDisabled,
-        TooManyItems,
-        SizeLimitReached,
-        TooManyRequests,
-        InvalidData,
-        UnsupportedPlatform
+        Ok
     }
 
     public static class Analytics
     {
         public static bool initializeOnStartup { get; set; } = true;
 
-        public static bool Initialized { get; private set; }
-
         public static AnalyticsResult ResumeInitialization()
         {
-            Initialized = true;
             Debug.Log("[UnityAnalytics] initialization resumed");
             return AnalyticsResult.Ok;
         }

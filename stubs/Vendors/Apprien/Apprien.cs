@@ -9,8 +9,7 @@ namespace Apprien
 {
     public enum ApprienIntegrationType
     {
-        GooglePlayStore,
-        AppleAppStore
+        GooglePlayStore
     }
 
     /// <summary>The Apprien connection settings asset (its OAuth token).</summary>
@@ -37,16 +36,7 @@ namespace Apprien
     {
         const string VariantSeparator = ".apprien_";
 
-        public ApprienManager(string gamePackageName, ApprienIntegrationType integrationType, string token)
-        {
-            GamePackageName = gamePackageName;
-            IntegrationType = integrationType;
-            Token = token;
-        }
-
-        public string GamePackageName { get; }
-        public ApprienIntegrationType IntegrationType { get; }
-        public string Token { get; }
+        public ApprienManager(string gamePackageName, ApprienIntegrationType integrationType, string token) { }
 
         /// <summary>Fetches the price variants; the stand-in has none, so every product keeps its base id.</summary>
         public IEnumerator FetchApprienPrices(ApprienProduct[] apprienProducts, Action callback = null)

@@ -13,14 +13,12 @@ namespace DG.Tweening
     public enum LoopType
     {
         Restart,
-        Yoyo,
-        Incremental
+        Yoyo
     }
 
     public enum Ease
     {
-        Unset, Linear,
-        InSine, OutSine, InOutSine,
+        Unset, InSine = 2, OutSine, InOutSine,
         InQuad, OutQuad, InOutQuad,
         InCubic, OutCubic, InOutCubic,
         InQuart, OutQuart, InOutQuart,
@@ -29,9 +27,7 @@ namespace DG.Tweening
         InCirc, OutCirc, InOutCirc,
         InElastic, OutElastic, InOutElastic,
         InBack, OutBack, InOutBack,
-        InBounce, OutBounce, InOutBounce,
-        Flash, InFlash, OutFlash, InOutFlash,
-        INTERNAL_Zero, INTERNAL_Custom
+        InBounce, OutBounce, InOutBounce
     }
 
     public abstract class Tween

@@ -10,7 +10,6 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using Newtonsoft.Json;
-using UnityEngine.Purchasing.Extension;
 using UnityEngine.StandIn;
 
 namespace UnityEngine.Purchasing

@@ -158,9 +158,7 @@ namespace Semver
 
         public static bool operator ==(SemVersion a, SemVersion b) => ReferenceEquals(a, null) ? ReferenceEquals(b, null) : a.Equals(b);
         public static bool operator !=(SemVersion a, SemVersion b) => !(a == b);
-        public static bool operator >(SemVersion a, SemVersion b) => Compare(a, b) > 0;
         public static bool operator >=(SemVersion a, SemVersion b) => Compare(a, b) >= 0;
-        public static bool operator <(SemVersion a, SemVersion b) => Compare(a, b) < 0;
         public static bool operator <=(SemVersion a, SemVersion b) => Compare(a, b) <= 0;
     }
 }
