@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.StandIn;
-using Object = UnityEngine.Object;
 
 namespace SiegeCastles.Host
 {
@@ -25,7 +23,6 @@ namespace SiegeCastles.Host
 
         private sealed class WeaponKind
         {
-            public TowerTopArmStatus Status;
             public string Name;            // TowerTop field for tier 1; Name + "T2" … for the others
             public Type Weapon;
             public Type Handler;           // WeaponAnimationEventHandlerBase, on the weapon's Animator object
@@ -36,10 +33,10 @@ namespace SiegeCastles.Host
 
         private static readonly WeaponKind[] s_weapons =
         {
-            new WeaponKind { Status = TowerTopArmStatus.Catapult, Name = "Catapult", Weapon = typeof(Catapult), Handler = typeof(CatapultAnimationEventHandler), Projectile = typeof(CatapultProjectile), ProjectileType = ProjectileType.BoulderLike },
-            new WeaponKind { Status = TowerTopArmStatus.Ballista, Name = "Ballista", Weapon = typeof(Ballista), Handler = typeof(BallistaAnimationEventHandler), Projectile = typeof(BallistaProjectile), ProjectileType = ProjectileType.ArrowLike },
-            new WeaponKind { Status = TowerTopArmStatus.Cannon, Name = "Cannon", Weapon = typeof(Cannon), Handler = typeof(CannonAnimationEventHandler), Projectile = typeof(CannonProjectile), ProjectileType = ProjectileType.BoulderLike },
-            new WeaponKind { Status = TowerTopArmStatus.Trebutchet, Name = "Trebuchet", Weapon = typeof(Trebuchet), Handler = typeof(TrebuchetAnimationEventHandler), Projectile = typeof(TrebuchetProjectile), ProjectileType = ProjectileType.BoulderLike },
+            new WeaponKind { Name = "Catapult", Weapon = typeof(Catapult), Handler = typeof(CatapultAnimationEventHandler), Projectile = typeof(CatapultProjectile), ProjectileType = ProjectileType.BoulderLike },
+            new WeaponKind { Name = "Ballista", Weapon = typeof(Ballista), Handler = typeof(BallistaAnimationEventHandler), Projectile = typeof(BallistaProjectile), ProjectileType = ProjectileType.ArrowLike },
+            new WeaponKind { Name = "Cannon", Weapon = typeof(Cannon), Handler = typeof(CannonAnimationEventHandler), Projectile = typeof(CannonProjectile), ProjectileType = ProjectileType.BoulderLike },
+            new WeaponKind { Name = "Trebuchet", Weapon = typeof(Trebuchet), Handler = typeof(TrebuchetAnimationEventHandler), Projectile = typeof(TrebuchetProjectile), ProjectileType = ProjectileType.BoulderLike },
         };
 
         private const int WeaponTiers = 4;

@@ -4,10 +4,8 @@ using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.Events;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
-using Object = UnityEngine.Object;
 
 namespace SiegeCastles.Host
 {
