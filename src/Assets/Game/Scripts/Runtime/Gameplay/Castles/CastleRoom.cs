@@ -222,7 +222,7 @@ namespace SiegeCastles
                     _roomFloor.SetActive(true);
                 }
             }
-            else
+            else if (_roomFloor != null)
             {
                 _roomFloor.SetActive(false);
             }
