@@ -20,7 +20,7 @@ namespace SiegeCastles
         private void OnEnable()
         {
             GenericManager<VisualEffects>.Instance.IconPulsing = false;
-            rectTransform.localScale = _originalLocalScale;
+            rectTransform.localScale = new Vector3(_originalLocalScale.x, _originalLocalScale.y, rectTransform.localScale.z);
         }
 
         private void Update()
