@@ -409,6 +409,7 @@ namespace SiegeCastles
             }
 
             Upgrades[number] = Upgrades[number] + value;
+            Identifier.Upgrades = Upgrades;
         }
 
         public bool CanUpgrade(ArcheType type)
