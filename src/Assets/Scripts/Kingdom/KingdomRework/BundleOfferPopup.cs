@@ -124,6 +124,7 @@ namespace SiegeCastles
                 _timedBundleInfo = store.GetActiveTimedBundle(_storeProduct.GetId());
                 if (_timedBundleInfo == null)
                 {
+                    this.Show(false);
                     return;
                 }
             }
@@ -133,6 +134,7 @@ namespace SiegeCastles
                 gameEvent = GenericManager<EventManager>.Instance.GetActiveEvent();
                 if (gameEvent == null)
                 {
+                    this.Show(false);
                     return;
                 }
             }
