@@ -70,7 +70,7 @@ namespace SiegeCastles
         }
 
         [JsonIgnore]
-        public bool HasTimeFromFirstLoginToOffer => !string.Equals(TimeFromFirstLoginToOffer, "00:00:00");
+        public bool HasTimeFromFirstLoginToOffer => !string.IsNullOrEmpty(TimeFromFirstLoginToOffer) && !string.Equals(TimeFromFirstLoginToOffer, "00:00:00");
 
         [JsonIgnore]
         public bool HasDuration => !string.Equals(Duration, "00:00:00");
@@ -162,7 +162,7 @@ namespace SiegeCastles
         }
 
         [JsonIgnore]
-        public bool IsBundle => !IsHCPack && (Resources?.Count + Items?.Count + IslandThemes?.Count + HardCurrencyProducts?.Count + SoftCurrencyProducts?.Count) > 0;
+        public bool IsBundle => !IsHCPack && (Resources?.Count + Items?.Count + IslandThemes?.Count + HardCurrencyProducts?.Count + SoftCurrencyProducts?.Count) > 1;
         
         [JsonIgnore]
         public bool IsItem => Items?.Count == 1;
