@@ -151,11 +151,11 @@ namespace SiegeCastles.Tests
             Assert.InRange(gained, victory * share - 1f, victory * share + 1f);
             Assert.Equal(expected == BattleResultState.Victory ? 3 : 0, Player.WinStreak);
 
-            // A boosted battle adds 3 × the Town's tier + 1 gold, 2 gems and log(5, opponent's power) × power / 30 scrap.
+            // A boosted battle adds 3 × the Town's tier + 1 gold, 2 gems and log base 5 of the opponent's power × power / 30 scrap.
             Engine.Run(30); // the gems reach the PlayFab balance on a later frame
             Assert.Equal(gold + (boosted ? 1 : 0), Resources.Gold);
             Assert.Equal(gems + (boosted ? 2 : 0), Resources.Gems);
-            Assert.Equal(scrap + (boosted ? Mathf.RoundToInt(Mathf.Log(5f, opponentPower) * opponentPower / 30f) : 0), Resources.Scrap);
+            Assert.Equal(scrap + (boosted ? Mathf.RoundToInt(Mathf.Log(opponentPower, 5f) * opponentPower / 30f) : 0), Resources.Scrap);
             Assert.False(GenericManager<SaveLoadManager>.Instance.CurrentPlayerData.BoostedBattleActivated);
         }
     

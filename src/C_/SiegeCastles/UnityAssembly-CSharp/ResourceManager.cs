@@ -765,7 +765,7 @@ namespace SiegeCastles
                 case ResourceType.Gems:
                     return 2;
                 case ResourceType.Scrap:
-                    return Mathf.RoundToInt(Mathf.Log(5f, opponentsPowerScore) * opponentsPowerScore / 30f);
+                    return Mathf.RoundToInt(Mathf.Log(Mathf.Max(1f, opponentsPowerScore), 5f) * opponentsPowerScore / 30f);
                 default:
                     return 0;
             }
