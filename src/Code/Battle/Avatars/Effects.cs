@@ -49,7 +49,7 @@ namespace SiegeCastles
 
         public void ResetEffects()
         {
-            _effectLookup = _effectLookup ?? new Dictionary<EffectType, Effect>();
+            _effectLookup = new Dictionary<EffectType, Effect>();
             for (int i = 0; i < _effectList.Count; i++)
             {
                 Effect effect = _effectList[i];
