@@ -94,6 +94,11 @@ namespace SiegeCastles
                     Touch touch1 = Input.GetTouch(1);
                     Vector2[] newZoomPositions = new Vector2[] { touch0.position, touch1.position };
 
+                    if (touch0.phase == TouchPhase.Ended || touch0.phase == TouchPhase.Canceled)
+                    {
+                        SetLastMovePosition(touch1.position);
+                    }
+
                     if (touch1.phase == TouchPhase.Began)
                     {
                         SetLastZoomPositions(newZoomPositions);

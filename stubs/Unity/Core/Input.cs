@@ -10,7 +10,9 @@ namespace UnityEngine
     public enum TouchPhase
     {
         Began,
-        Moved
+        Moved,
+        Ended,
+        Canceled
     }
 
     public struct Touch
