@@ -263,7 +263,11 @@ namespace SiegeCastles
 			{
 				if (result.Success)
 				{
-					SuccessResponse(callback);
+					SuccessResponse(result.Data, callback);
+				}
+				else
+				{
+					FailResponse(result.Error, callback);
 				}
 			}, false);
 		}
