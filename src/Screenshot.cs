@@ -12,7 +12,7 @@ public class Screenshot : MonoBehaviour
     public void TakeShot()
     {
         string path = Path.Combine(Application.persistentDataPath, _fileName);
-        ScreenCapture.CaptureScreenshot(path);
+        ScreenCapture.CaptureScreenshot(Application.isMobilePlatform ? _fileName : path);
         Debug.Log($"Screenshot saved to {path}");
     }
 }

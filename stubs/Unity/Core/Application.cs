@@ -46,6 +46,7 @@ namespace UnityEngine
         }
 
         public static string persistentDataPath => Engine.DataFolder;
+        public static bool isMobilePlatform => false;
 
         public static string version { get; set; } = "1.7.0";
         public static string identifier { get; set; } = "com.dalbetro.siegecastles";
