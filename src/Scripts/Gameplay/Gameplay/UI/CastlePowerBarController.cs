@@ -41,12 +41,18 @@ namespace SiegeCastles
             {
                 _currentPower = targetPercent;
                 UpdatePowerDisplay();
+                UpdatePowerValueTexts();
             }
             else
             {
                 if (gameObject.activeInHierarchy)
                 {
                     _currentAnimation = StartCoroutine(AnimatePower());
+                }
+                else
+                {
+                    _currentPower = targetPercent;
+                    UpdatePowerDisplay();
                 }
                 UpdatePowerValueTexts();
             }
