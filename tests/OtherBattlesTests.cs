@@ -179,7 +179,8 @@ namespace SiegeCastles.Tests
 
         /// <summary>
         /// A practice gauntlet (not rewarded) pays nothing for a won round; a lost round ends the run with the end canvas; the
-        /// continue button's rewarded ad (RewardedAdContinue) rebuilds the player's castle and replays the castle that won.
+        /// continue button's rewarded ad (RewardedAdContinue) rebuilds the player's castle and replays the castle that won, as
+        /// often as the feature's continue count allows (1).
         /// </summary>
         [Fact]
         public void GauntletLostRoundEndsTheRunAndTheAdContinueReplaysTheCurrentCastle()
@@ -208,6 +209,19 @@ namespace SiegeCastles.Tests
             Assert.Equal(second.GetPowerScore(), battle.Castles[1].GetPowerScore());
             HoldFire();
             Assert.EndsWith("Rounds Won 2", WinRound(battle));
+
+            // The feature's one continue is used: the third castle's lost round ends the run, whatever the ad.
+            Castle replayed = battle.Castles[1];
+            Assert.True(Engine.RunUntil(() => battle.Castles[1] != replayed && battle.BattleState == BattleState.OnBattle && !((GameObject)GameHost.Get(battle, "_roundWonCanvas")).activeSelf, 300), "the third castle");
+            HoldFire();
+            player = battle.Castles[0];
+            DestroyThrone(player);
+            Assert.True(Engine.RunUntil(() => battle.BattleState == BattleState.BattleOverExit, 300), "the round is lost");
+            tapped = false;
+            Assert.True(Engine.RunUntil(() => tapped = tapped || GameHost.Tap("OnButtonClicked_PlayAdOnGauntletContinue"), 30), "continue tapped again");
+            Engine.Run(300);
+            Assert.Same(player, battle.Castles[0]);
+            Assert.True(GameObject.Find("BattleEndCanvas") != null, "the run stays ended");
         }
 
         /// <summary>

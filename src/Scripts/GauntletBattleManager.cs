@@ -309,6 +309,7 @@ namespace SiegeCastles
 
         public void RewardedAdContinue()
         {
+            if (_adRetrysLeft <= 0) return;
             _reloadPlayerCastle = true;
             _enemyCastleIndex -= 1;
             RestartGauntletBattle();
