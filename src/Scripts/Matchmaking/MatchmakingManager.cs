@@ -199,40 +199,51 @@ namespace SiegeCastles
                 if (success)
                 {
                     // Handle success
-                    MatchmakingResponseDTO matchResponseDTO = JsonConvert.DeserializeObject<MatchmakingResponseDTO>(response);
-                    int maxThemeId = Enum.GetNames(typeof(IslandTheme)).Length - 2;
-                    int maxAvatarId = Enum.GetNames(typeof(AvatarType)).Length - 1;
-                    callback.Invoke(true,
-                        matchResponseDTO.opponents.Select(opponent =>
-                        {
-                            if (opponent.Player.theme_id < 0 || opponent.Player.theme_id > maxThemeId)
+                    List<MatchmakingOpponent> opponents;
+                    try
+                    {
+                        MatchmakingResponseDTO matchResponseDTO = JsonConvert.DeserializeObject<MatchmakingResponseDTO>(response);
+                        int maxThemeId = Enum.GetNames(typeof(IslandTheme)).Length - 2;
+                        int maxAvatarId = Enum.GetNames(typeof(AvatarType)).Length - 1;
+                        opponents =
+                            matchResponseDTO.opponents.Select(opponent =>
                             {
-                                opponent.Player.theme_id = 0;
-                            }
+                                if (opponent.Player.theme_id < 0 || opponent.Player.theme_id > maxThemeId)
+                                {
+                                    opponent.Player.theme_id = 0;
+                                }
 
-                            if (opponent.Player.avatar_id < 0 || opponent.Player.avatar_id > maxAvatarId)
-                            {
-                                opponent.Player.avatar_id = 0;
-                            }
+                                if (opponent.Player.avatar_id < 0 || opponent.Player.avatar_id > maxAvatarId)
+                                {
+                                    opponent.Player.avatar_id = 0;
+                                }
 
-                            if (IsDefaultName(opponent.Player.display_name) || opponent.Player.display_name == "Unknown Ruler")
-                            {
-                                opponent.Player.display_name = $"Player {opponent.Player.player_id}";
-                            }
+                                if (IsDefaultName(opponent.Player.display_name) || opponent.Player.display_name == "Unknown Ruler")
+                                {
+                                    opponent.Player.display_name = $"Player {opponent.Player.player_id}";
+                                }
 
-                            return new MatchmakingOpponent
-                            {
-                                PlayerId = opponent.Player.player_id,
-                                PlayerPlayFabId = opponent.Player.player_identifier,
-                                RawCastleData = opponent.Castle.json_data,
-                                ServerPowerScore = opponent.Castle.power_score,
-                                OpponentTheme = (IslandTheme)opponent.Player.theme_id,
-                                OpponentAvatar = (AvatarType)opponent.Player.avatar_id,
-                                OpponentLevel = opponent.Player.level,
-                                OpponentName = opponent.Player.display_name,
-                                OpponentType = BattleOpponentType.PvP
-                            };
-                        }).ToList());
+                                return new MatchmakingOpponent
+                                {
+                                    PlayerId = opponent.Player.player_id,
+                                    PlayerPlayFabId = opponent.Player.player_identifier,
+                                    RawCastleData = opponent.Castle.json_data,
+                                    ServerPowerScore = opponent.Castle.power_score,
+                                    OpponentTheme = (IslandTheme)opponent.Player.theme_id,
+                                    OpponentAvatar = (AvatarType)opponent.Player.avatar_id,
+                                    OpponentLevel = opponent.Player.level,
+                                    OpponentName = opponent.Player.display_name,
+                                    OpponentType = BattleOpponentType.PvP
+                                };
+                            }).ToList();
+                    }
+                    catch (Exception e)
+                    {
+                        Debug.Log($"Unable to parse opponents response: {e.Message}");
+                        callback.Invoke(false, null);
+                        return;
+                    }
+                    callback.Invoke(true, opponents);
                 }
                 else
                 {
