@@ -124,6 +124,7 @@ namespace SiegeCastles
 							{
 								PlayFabErrorCode errorCode = socialLinkResult.Error.Error;
 								if (IsAlreadyLinked(errorCode) && !forceLink) ResolveAccountConflict(callback, loginResult);
+								else HandleResponse(loginResult, null, callback);
 							}
 						}, forceLink);
 					}
