@@ -154,6 +154,10 @@ namespace SiegeCastles
             {
                 _storeProduct = storeData.GetStoreProduct(_staticProductId.ToString());
             }
+            else
+            {
+                _storeProduct = storeProduct;
+            }
             
             if (!_storeProduct.HasEventId)
             {
