@@ -219,7 +219,8 @@ namespace SiegeCastles.Tests
         /// The opponent is the castle on the server closest to the win-streak-adjusted power score (the first castle's 50 at a
         /// streak of 8 looks for 60: "Edda of the Vale", 70, rather than "Tomas the Elder", 40); the match is reported against
         /// that player, whose castle earns an AFK win when the attacker loses. With no castles on the server the opponent is a
-        /// bot: the shipped castle closest to the score (at a streak of 0, 40: Castle_Bot_tier1_A) with a generated name.
+        /// bot: the shipped castle closest to the score (at a streak of 0, 40: Castle_Bot_tier1_A) with a generated name; the
+        /// closest below or above any score.
         /// </summary>
         [Fact]
         public void MatchmakingChoosesTheClosestServerCastleElseABot()
@@ -254,6 +255,14 @@ namespace SiegeCastles.Tests
             Assert.Equal(GameHost.Assets.Get<TextAsset>("Castle_Bot_tier1_A").text, Opponent.RawCastleData);
             Assert.Equal(2, Opponent.OpponentName.Split(' ').Length);
             Assert.Equal(0, (int)MatchmakingState()["Matches"].Last()["OpponentId"]);
+
+            // The bot's castle is the shipped castle nearest to the score, whether it lies below or above it.
+            CastleSaveLoader castles = GenericManager<CastleSaveLoader>.Instance;
+            foreach (int score in Enumerable.Range(0, castles.PowerScores.Values.Max() + 2))
+            {
+                int nearest = castles.PowerScores.Values.Min(value => Math.Abs(value - score));
+                Assert.Equal(nearest, Math.Abs(castles.PowerScores[castles.GetClosestCastle(score)] - score));
+            }
         }
     
         /// <summary>

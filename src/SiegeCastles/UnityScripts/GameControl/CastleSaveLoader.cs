@@ -200,6 +200,11 @@ namespace SiegeCastles
             CastleData castleData = JsonConvert.DeserializeObject<CastleData>(json);
 
             // Clear existing rooms
+            foreach (var room in castle.Rooms)
+            {
+                Object.Destroy(room.gameObject);
+            }
+
             castle.Rooms.Clear();
 
             castle.ClearRoomData();
@@ -226,6 +231,11 @@ namespace SiegeCastles
         public static void LoadCastleFromCastleData(CastleData castleData, Castle castle)
         {
             // Clear existing rooms
+            foreach (var room in castle.Rooms)
+            {
+                Object.Destroy(room.gameObject);
+            }
+
             castle.Rooms.Clear();
 
             castle.ClearRoomData();
@@ -322,6 +332,11 @@ namespace SiegeCastles
                 {
                     break;
                 }
+            }
+
+            if (powerScore != PowerScores.ElementAt(mid).Value)
+            {
+                mid = start >= PowerScores.Count || (end >= 0 && powerScore - PowerScores.ElementAt(end).Value <= PowerScores.ElementAt(start).Value - powerScore) ? end : start;
             }
 
             return PowerScores.ElementAt(mid).Key;
