@@ -679,6 +679,7 @@ namespace SiegeCastles
 #endregion
 
 #region Building Room Deconstruct
+			_particles.Add(ParticleType.BuildingRoomDeconstructGarrisonA01, BuildingRoomDeconstructGarrisonA01Pool);
 			_particles.Add(ParticleType.BuildingRoomDeconstructPikemanA01, BuildingRoomDeconstructPikemanA01Pool);
 			_particles.Add(ParticleType.BuildingRoomDeconstructArcaneShieldA01, BuildingRoomDeconstructArcaneShieldA01Pool);
 #endregion

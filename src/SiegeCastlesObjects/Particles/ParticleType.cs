@@ -223,6 +223,7 @@ namespace SiegeCastles
         BuildingRoomConstructPikemanA01,
         BuildingRoomConstructPikemanA02,
         BuildingRoomConstructPikemanA03,
+        BuildingRoomDeconstructGarrisonA01,
         BuildingRoomDeconstructPikemanA01,
         BuildingRoomDeconstructArcaneShieldA01,
         BuildingTowerConstructCatapultA01,
