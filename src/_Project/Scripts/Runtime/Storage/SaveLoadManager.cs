@@ -425,6 +425,7 @@ namespace SiegeCastles
         public void ResetKeyValueStore()
         {
             _keyValueStoreSystem.RemoveAllData();
+            _keyValueStore.Clear();
         }
 
         public bool GetValue(string key, bool defaultValue)
