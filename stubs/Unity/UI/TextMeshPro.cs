@@ -127,14 +127,13 @@ namespace TMPro
                     {
                         if (m.Groups[1].Value.Length == 0 && m.Groups[2].Value.Equals("sprite", StringComparison.OrdinalIgnoreCase))
                         {
-                            int spriteIndex = 0;
                             string value = m.Groups[3].Success && m.Groups[3].Value.Length > 0 ? m.Groups[3].Value : null;
                             for (int k = 0; value == null && k < m.Groups[4].Captures.Count; k++)
                             {
                                 if (m.Groups[4].Captures[k].Value.Equals("index", StringComparison.OrdinalIgnoreCase))
                                     value = m.Groups[5].Captures[k].Value;
                             }
-                            int.TryParse(value, out spriteIndex);
+                            int.TryParse(value, out int spriteIndex);
                             Add(spriteAsset, spriteIndex, m_fontSize);
                         }
                         i += m.Length;
