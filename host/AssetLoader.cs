@@ -98,7 +98,7 @@ namespace SiegeCastles.Host
                 GameObject prefab = _prefabs(name);
                 if (prefab != null)
                 {
-                    return type == typeof(GameObject) ? (object)prefab : prefab.GetComponent(type);
+                    return type == typeof(GameObject) ? prefab : prefab.GetComponent(type);
                 }
             }
             else if (!typeof(ScriptableObject).IsAssignableFrom(type) && type != typeof(TextAsset))

@@ -604,7 +604,7 @@ namespace PlayFab
                 var instance = new ItemInstance
                 {
                     ItemId = catalogItem.ItemId,
-                    RemainingUses = uses.HasValue ? (int)uses.Value : (int?)null
+                    RemainingUses = uses.HasValue ? (int)uses.Value : null
                 };
                 account.Inventory.Add(instance);
                 granted.Add(CopyItem(instance));

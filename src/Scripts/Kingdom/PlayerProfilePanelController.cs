@@ -68,7 +68,7 @@ namespace SiegeCastles
 
 			int requiredXPForNextLvl = GenericManager<ResourceManager>.Instance.RequiredExperienceForNextLevel(playerDataRef.PlayerLevel);
 
-			float levelCompletionPercentage = Mathf.Clamp((float)currentXP / (float)requiredXPForNextLvl, 0, 1);
+			float levelCompletionPercentage = Mathf.Clamp(currentXP / (float)requiredXPForNextLvl, 0, 1);
 
 			_experienceMeter.fillAmount = levelCompletionPercentage;
 

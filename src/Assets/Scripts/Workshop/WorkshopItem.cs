@@ -40,7 +40,7 @@ namespace SiegeCastles
         {
             if (power > 0)
             {
-                _power.text = FloatStringCache.Get((float)power);
+                _power.text = FloatStringCache.Get(power);
                 _power.enabled = true;
             }
             else

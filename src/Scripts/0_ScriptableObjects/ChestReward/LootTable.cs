@@ -88,7 +88,7 @@ namespace SiegeCastles
             {
                 if (item.Item.RewardItem != null)
                 {
-                    var probability = (float)item.Item.Weight / (float)totalWeights;
+                    var probability = item.Item.Weight / (float)totalWeights;
                     var hardCurrencyValue = item.Item.RewardItem.GetChestHardCurrencyPrice();
                     expectedValue += hardCurrencyValue * probability;
                 }
@@ -130,7 +130,7 @@ namespace SiegeCastles
                 sumExpectedValue += chestTreasureValue;
             }
 
-            return sumExpectedValue / (float)chests;
+            return sumExpectedValue / chests;
         }
     }
 }

@@ -40,10 +40,10 @@ namespace SiegeCastles
             _agent = agent;
             _interceptTargets =
                 new List<(float threat, List<Projectile> targets)> {
-                    ((float)_agent.AgentProfile.BallistaProjectileThreatLevel,_agent.EnemyCastle.FlyingBallistaProjectiles),
-                    ((float)_agent.AgentProfile.CatapultProjectileThreatLevel,_agent.EnemyCastle.FlyingCatapultProjectiles),
-                    ((float)_agent.AgentProfile.CannonProjectileThreatLevel,_agent.EnemyCastle.FlyingCannonProjectiles),
-                    ((float)_agent.AgentProfile.TrebuchetProjectileThreatLevel,_agent.EnemyCastle.FlyingTrebuchetProjectiles)
+                    (_agent.AgentProfile.BallistaProjectileThreatLevel,_agent.EnemyCastle.FlyingBallistaProjectiles),
+                    (_agent.AgentProfile.CatapultProjectileThreatLevel,_agent.EnemyCastle.FlyingCatapultProjectiles),
+                    (_agent.AgentProfile.CannonProjectileThreatLevel,_agent.EnemyCastle.FlyingCannonProjectiles),
+                    (_agent.AgentProfile.TrebuchetProjectileThreatLevel,_agent.EnemyCastle.FlyingTrebuchetProjectiles)
                 };
 
             _weaponTargets =

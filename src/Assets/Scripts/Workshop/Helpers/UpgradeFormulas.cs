@@ -36,11 +36,11 @@ namespace SiegeCastles
         {
             if (upgrades != null)
             {
-                float baseStat = (float)powerScoreCost;
-                float bonusStat1 = upgrades.Length > 1 ? (float)upgrades[1] : (float)0;
-                float bonusStat2 = upgrades.Length > 2 ? (float)upgrades[2]: (float)0;
-                float bonusStat3 = upgrades.Length > 3 ? (float)upgrades[3] : (float)0;
-                float bonusStat4 = upgrades.Length > 4 ? (float)upgrades[4] : (float)0;
+                float baseStat = powerScoreCost;
+                float bonusStat1 = upgrades.Length > 1 ? upgrades[1] : 0;
+                float bonusStat2 = upgrades.Length > 2 ? upgrades[2] : 0;
+                float bonusStat3 = upgrades.Length > 3 ? upgrades[3] : 0;
+                float bonusStat4 = upgrades.Length > 4 ? upgrades[4] : 0;
                 
                 return Mathf.RoundToInt(baseStat + bonusStat1 * baseStat * 0.2f + bonusStat2 * baseStat * 0.2f + bonusStat3 * baseStat * 0.2f + bonusStat4 * baseStat * 0.2f);
             }
@@ -50,9 +50,9 @@ namespace SiegeCastles
         
         public static int GetScrapPrice(int baseUpgradeCost, int upgrade)
         {
-            float baseCost = (float)baseUpgradeCost;
-            float upgradeValue = (float)upgrade;
-            return Mathf.RoundToInt(baseCost * Mathf.Pow(upgradeValue, 2) + Mathf.Pow(2, upgradeValue) * (Mathf.Pow((float)(baseUpgradeCost / 100), upgradeValue) + 1));
+            float baseCost = baseUpgradeCost;
+            float upgradeValue = upgrade;
+            return Mathf.RoundToInt(baseCost * Mathf.Pow(upgradeValue, 2) + Mathf.Pow(2, upgradeValue) * (Mathf.Pow(baseUpgradeCost / 100, upgradeValue) + 1));
         }
         
         public static int GetTotalPrice(int baseUpgradeCost, int upgrade)
@@ -89,7 +89,7 @@ namespace SiegeCastles
 
         public static int ScrapToGems(int scrap)
         {
-            int gems = Mathf.CeilToInt((float)((float)scrap / 3f));
+            int gems = Mathf.CeilToInt(scrap / 3f);
             
             if (gems <= 0)
             {

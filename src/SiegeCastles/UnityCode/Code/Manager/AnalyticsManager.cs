@@ -672,7 +672,7 @@ namespace SiegeCastles
       Dictionary<string, object> parameters = new Dictionary<string, object>
       {
         {"CurrencyType", currencyType},
-        {"CurrencyAmount", (int) positiveCurrencyAmount},
+        {"CurrencyAmount", positiveCurrencyAmount},
         {"CurrencyOriginType", sourceType},
         {"CurrencyOriginId", sourceId}
       };
