@@ -203,7 +203,7 @@ namespace SiegeCastles {
 
     public void BuildForge() {
       if(Castle.GetPowerScore() >= 200) {
-        var forgeData = GenericManager<KingdomManager>.Instance.KingdomData.Buildings[3];
+        var forgeData = GenericManager<KingdomManager>.Instance.KingdomData.Buildings[(int)BuildingType.Forge];
         if(forgeData.Tier <= 0) {
           forgeData.Tier = 1;
           forgeData.UpgradeLevel = 1;

@@ -32,12 +32,12 @@ namespace SiegeCastles
             var resultMaxPoints = Constants.Reference.MaxSpiritPointsBase;
             if(GenericManager<KingdomManager>.Instance.KingdomData.Buildings.Count > 5)
             {
-                var tavernTier = GenericManager<KingdomManager>.Instance.KingdomData.Buildings[5].Tier;
-                var tavernSubtier = GenericManager<KingdomManager>.Instance.KingdomData.Buildings[5].UpgradeLevel;
-                var tavernMultiplier = 10;
-                if (tavernTier > 0)
+                var siloTier = GenericManager<KingdomManager>.Instance.KingdomData.Buildings[(int)BuildingType.Silo].Tier;
+                var siloSubtier = GenericManager<KingdomManager>.Instance.KingdomData.Buildings[(int)BuildingType.Silo].UpgradeLevel;
+                var siloMultiplier = 10;
+                if (siloTier > 0)
                 {
-                    resultMaxPoints += 10 * tavernTier * tavernMultiplier + tavernSubtier * tavernMultiplier - 100;
+                    resultMaxPoints += 10 * siloTier * siloMultiplier + siloSubtier * siloMultiplier - 100;
                 }
             }
 
@@ -49,8 +49,8 @@ namespace SiegeCastles
             var defaultBattlePoints = 1;
             var battlePointsPerTier = 5;
             var battlePointsPerSubtier = 1;
-            var battleBoosterTier = GenericManager<KingdomManager>.Instance.KingdomData.Buildings[2].Tier;
-            var battlePointsSubtier = GenericManager<KingdomManager>.Instance.KingdomData.Buildings[2].UpgradeLevel;
+            var battleBoosterTier = GenericManager<KingdomManager>.Instance.KingdomData.Buildings[(int)BuildingType.Farm].Tier;
+            var battlePointsSubtier = GenericManager<KingdomManager>.Instance.KingdomData.Buildings[(int)BuildingType.Farm].UpgradeLevel;
             return battleBoosterTier > 0 ? defaultBattlePoints + battleBoosterTier * battlePointsPerTier + battlePointsSubtier * battlePointsPerSubtier : 6;
         }
 
@@ -62,8 +62,8 @@ namespace SiegeCastles
             }
 
             var powerScore = 0;
-            var townTier = GenericManager<KingdomManager>.Instance.KingdomData.Buildings[7].Tier;
-            var buildingData = GenericManager<KingdomManager>.Instance.KingdomData.Buildings[7];
+            var townTier = GenericManager<KingdomManager>.Instance.KingdomData.Buildings[(int)BuildingType.Town].Tier;
+            var buildingData = GenericManager<KingdomManager>.Instance.KingdomData.Buildings[(int)BuildingType.Town];
             var townSubtier = buildingData.UpgradeLevel;
             var playerLevel = GenericManager<PlayerManager>.Instance.PlayerData.PlayerLevel;
             var playerLevelPointsMultiplier = 100;
@@ -120,8 +120,8 @@ namespace SiegeCastles
         {
             var resultMaxTreasurePoints = Constants.Reference.MaxTreasurePointsBase;
 
-            var treasuryTier = GenericManager<KingdomManager>.Instance.KingdomData.Buildings[9].Tier;
-            var buildingData = GenericManager<KingdomManager>.Instance.KingdomData.Buildings[9];
+            var treasuryTier = GenericManager<KingdomManager>.Instance.KingdomData.Buildings[(int)BuildingType.Treasury].Tier;
+            var buildingData = GenericManager<KingdomManager>.Instance.KingdomData.Buildings[(int)BuildingType.Treasury];
             var treasurySubtier = buildingData.UpgradeLevel;
 
             resultMaxTreasurePoints += GetTreasurePointsForTreasury(treasuryTier, treasurySubtier);
@@ -662,7 +662,7 @@ namespace SiegeCastles
         {
             float defaultGoldReward = 100f;
             float defaultGoldRewardLogarithmBase = 10f;
-            int coefficientByMoneyTownBuilding = Mathf.Max(1, GenericManager<KingdomManager>.Instance.KingdomData.Buildings[7].Tier);
+            int coefficientByMoneyTownBuilding = Mathf.Max(1, GenericManager<KingdomManager>.Instance.KingdomData.Buildings[(int)BuildingType.Town].Tier);
             return Mathf.RoundToInt(Mathf.Log10(Mathf.Pow(wins, defaultGoldRewardLogarithmBase) + defaultGoldReward) * coefficientByMoneyTownBuilding);
         }
         public int CountAFKMoonstoneReward(int wins)
@@ -729,7 +729,7 @@ namespace SiegeCastles
         public int ExperienceGainedFromTavern(float experience)
         {
             var tavernBonus = 0;
-            var buildingData = GenericManager<KingdomManager>.Instance.KingdomData.Buildings[6];
+            var buildingData = GenericManager<KingdomManager>.Instance.KingdomData.Buildings[(int)BuildingType.Tavern];
 
             if (buildingData.Tier > 0)
             {
@@ -755,7 +755,7 @@ namespace SiegeCastles
 
         public int GetBoostedBattleRewards(ResourceType resourceType, int opponentsPowerScore = 0)
         {
-            var townHallTargetIndex = 7;
+            var townHallTargetIndex = (int)BuildingType.Town;
             var townHallTier = GenericManager<KingdomManager>.Instance.KingdomData.Buildings[townHallTargetIndex].Tier;
             const int defaultRewardOffset = 3;
             switch (resourceType)

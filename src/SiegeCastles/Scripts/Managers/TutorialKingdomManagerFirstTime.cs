@@ -166,7 +166,7 @@ namespace SiegeCastles
             {
                 if (GenericManager<StateManager>.Instance.CurrentState == GameState.Building)
                 {
-                    var building = GenericManager<KingdomManager>.Instance.KingdomData.Buildings[3];
+                    var building = GenericManager<KingdomManager>.Instance.KingdomData.Buildings[(int)BuildingType.Forge];
                     if (building.Tier > 0)
                     {
                         GenericManager<PlayerManager>.Instance.PlayerData.Tutorial2Completed = true;
