@@ -200,12 +200,7 @@ namespace SiegeCastles
             CastleData castleData = JsonConvert.DeserializeObject<CastleData>(json);
 
             // Clear existing rooms
-            foreach (var room in castle.Rooms)
-            {
-                Object.Destroy(room.gameObject);
-            }
-
-            castle.Rooms.Clear();
+            castle.DestroyRooms();
 
             castle.ClearRoomData();
 
@@ -231,12 +226,7 @@ namespace SiegeCastles
         public static void LoadCastleFromCastleData(CastleData castleData, Castle castle)
         {
             // Clear existing rooms
-            foreach (var room in castle.Rooms)
-            {
-                Object.Destroy(room.gameObject);
-            }
-
-            castle.Rooms.Clear();
+            castle.DestroyRooms();
 
             castle.ClearRoomData();
 
