@@ -145,6 +145,10 @@ namespace SiegeCastles.Tests
             return GameObject.Find("CastlesDefeated").GetComponent<TextMeshProUGUI>().text;
         }
 
+        /// <summary>Runs until the castle after the one given fights and the round-won canvas is gone.</summary>
+        private static bool NextCastleFights(GauntletBattleManager battle, Castle previous) =>
+            Engine.RunUntil(() => battle.Castles[1] != previous && battle.BattleState == BattleState.OnBattle && !((GameObject)GameHost.Get(battle, "_roundWonCanvas")).activeSelf, 300);
+
         /// <summary>
         /// A rewarded gauntlet: each won round pays its castle's reward (50 gold, 5 gems, 10 scrap) and shows the rounds won;
         /// the next castle comes 3 s later; after the last, the end canvas with the rewards earned.
@@ -190,7 +194,7 @@ namespace SiegeCastles.Tests
             Assert.EndsWith("Rounds Won 1", WinRound(battle));
             Assert.Equal(gold, Resource(ResourceType.Gold));
             Castle first = battle.Castles[1];
-            Assert.True(Engine.RunUntil(() => battle.Castles[1] != first && battle.BattleState == BattleState.OnBattle && !((GameObject)GameHost.Get(battle, "_roundWonCanvas")).activeSelf, 300), "the second castle");
+            Assert.True(NextCastleFights(battle, first), "the second castle");
             HoldFire();
 
             Castle player = battle.Castles[0], second = battle.Castles[1];
@@ -212,7 +216,7 @@ namespace SiegeCastles.Tests
 
             // The feature's one continue is used: the third castle's lost round ends the run, whatever the ad.
             Castle replayed = battle.Castles[1];
-            Assert.True(Engine.RunUntil(() => battle.Castles[1] != replayed && battle.BattleState == BattleState.OnBattle && !((GameObject)GameHost.Get(battle, "_roundWonCanvas")).activeSelf, 300), "the third castle");
+            Assert.True(NextCastleFights(battle, replayed), "the third castle");
             HoldFire();
             player = battle.Castles[0];
             DestroyThrone(player);
