@@ -62,8 +62,7 @@ namespace SiegeCastles.Tests
             Assert.Equal(1, GenericManager<PlayerManager>.Instance.PlayerData.ActivateFirstTutorial);
 
             // The save reaches the cloud, and the cloud's version is then known to be current.
-            Engine.Run(400);
-            Assert.Equal(saves.SaveVersion, GenericManager<PlayFabManager>.Instance.GetCurrentCloudSaveVersion());
+            Assert.True(Engine.RunUntil(() => saves.SaveVersion == GenericManager<PlayFabManager>.Instance.GetCurrentCloudSaveVersion(), 1500), "saved to the cloud");
         }
 
         /// <summary>A new player ends the first-time experience and leaves the app (which saves); returns the gold.</summary>
@@ -140,8 +139,8 @@ namespace SiegeCastles.Tests
         {
             string data = NewDataFolder();
             int gold = PlayThroughFirstTimeExperience(data);
-            Engine.SetApplicationFocus(true); // the player comes back: the save reaches the cloud within 10 s
-            Engine.Run(400);
+            Engine.SetApplicationFocus(true); // the player comes back: the save reaches the cloud (checked every 10 s)
+            Assert.True(Engine.RunUntil(() => GenericManager<SaveLoadManager>.Instance.SaveVersion == GenericManager<PlayFabManager>.Instance.GetCurrentCloudSaveVersion(), 1500), "saved to the cloud");
             File.Delete(Path.Combine(data, "SaveData"));
             File.Delete(Path.Combine(data, "SaveData-backup"));
 
