@@ -62,8 +62,12 @@ namespace SiegeCastles.Tests
             Assert.Equal(1, GenericManager<PlayerManager>.Instance.PlayerData.ActivateFirstTutorial);
 
             // The save reaches the cloud, and the cloud's version is then known to be current.
-            Assert.True(Engine.RunUntil(() => saves.SaveVersion == GenericManager<PlayFabManager>.Instance.GetCurrentCloudSaveVersion(), 1500), "saved to the cloud");
+            WaitForCloudSave();
         }
+
+        /// <summary>Runs until the local save has reached the cloud (the game checks every 10 s on its own clock).</summary>
+        internal static void WaitForCloudSave() =>
+            Assert.True(Engine.RunUntil(() => GenericManager<SaveLoadManager>.Instance.SaveVersion == GenericManager<PlayFabManager>.Instance.GetCurrentCloudSaveVersion(), 1500), "saved to the cloud");
 
         /// <summary>A new player ends the first-time experience and leaves the app (which saves); returns the gold.</summary>
         internal static int PlayThroughFirstTimeExperience(string data, Action beforeLeaving = null)
@@ -140,7 +144,7 @@ namespace SiegeCastles.Tests
             string data = NewDataFolder();
             int gold = PlayThroughFirstTimeExperience(data);
             Engine.SetApplicationFocus(true); // the player comes back: the save reaches the cloud (checked every 10 s)
-            Assert.True(Engine.RunUntil(() => GenericManager<SaveLoadManager>.Instance.SaveVersion == GenericManager<PlayFabManager>.Instance.GetCurrentCloudSaveVersion(), 1500), "saved to the cloud");
+            WaitForCloudSave();
             File.Delete(Path.Combine(data, "SaveData"));
             File.Delete(Path.Combine(data, "SaveData-backup"));
 

@@ -197,7 +197,7 @@ namespace SiegeCastles.Tests
             Tap("Avatar.ChangeIndexArrowPressed(1)");
             Engine.SetApplicationFocus(false);
             Engine.SetApplicationFocus(true);
-            Assert.True(Engine.RunUntil(() => GenericManager<SaveLoadManager>.Instance.SaveVersion == GenericManager<PlayFabManager>.Instance.GetCurrentCloudSaveVersion(), 1500), "saved to the cloud");
+            WaitForCloudSave();
         }
 
         /// <summary>A second device logged in to the same account: the same PlayFab stand-in state and device id, no local save.</summary>
