@@ -77,6 +77,7 @@ namespace SiegeCastles.Tests
             Assert.Equal(1, GenericManager<SaveLoadManager>.Instance.CurrentPlayerData.MatchesPlayed);
             Assert.Equal(result.ToString(), GameObject.Find("BattleResultText").GetComponent<TextMeshProUGUI>().text);
             Assert.True(GameObject.Find("NextBattle").activeInHierarchy);
+            Assert.True(RewardsFly(), "the rewards fly to their counters");
             Engine.Run(60);
             Assert.Equal((int)result, (int)ReportedMatches().Single()["Result"]);
 

@@ -121,6 +121,14 @@ namespace SiegeCastles.Tests
             }
         }
 
+        /// <summary>Runs until the end screen's rewards fly to their counters (the pop-up canvas's ResourceAnimator shows its icons).</summary>
+        internal static bool RewardsFly()
+        {
+            ResourceAnimator animator = GenericManager<PopupManager>.Instance.ResourceAnimator;
+            object prefab = GameHost.Get(animator, "_iconPrefab");
+            return Engine.RunUntil(() => animator.GetComponentsInChildren<UnityEngine.UI.Image>().Any(icon => icon != prefab), 150);
+        }
+
         internal static void DestroyThrone(Castle castle) =>
             castle.Rooms.Single(room => room.RoomData.RoomInterior == RoomInterior.KingsRoom).RoomHP = 0f;
 

@@ -170,22 +170,22 @@ namespace SiegeCastles
                             _resourceAnimatorMaps[2].startPoint.anchoredPosition = pos;
                             break;
                     }
-
-                    if (_rewardChestPoints > 0)
-                    {
-                        GenericManager<PopupManager>.Instance.ResourceAnimator.Play(_rewardChestPoints, ResourceType.ChestPoints, GetAnimatorMap(ResourceType.ChestPoints));
-                    }
-
-                    if (_rewardExperience > 0)
-                    {
-                        GenericManager<PopupManager>.Instance.ResourceAnimator.Play(_rewardExperience, ResourceType.Experience, GetAnimatorMap(ResourceType.Experience));
-                    }
-
-                    if (_rewardGold > 0)
-                    {
-                        GenericManager<PopupManager>.Instance.ResourceAnimator.Play(_rewardGold, ResourceType.Gold, GetAnimatorMap(ResourceType.Gold));
-                    }
                 }
+            }
+
+            if (_rewardChestPoints > 0)
+            {
+                GenericManager<PopupManager>.Instance.ResourceAnimator.Play(_rewardChestPoints, ResourceType.ChestPoints, GetAnimatorMap(ResourceType.ChestPoints));
+            }
+
+            if (_rewardExperience > 0)
+            {
+                GenericManager<PopupManager>.Instance.ResourceAnimator.Play(_rewardExperience, ResourceType.Experience, GetAnimatorMap(ResourceType.Experience));
+            }
+
+            if (_rewardGold > 0)
+            {
+                GenericManager<PopupManager>.Instance.ResourceAnimator.Play(_rewardGold, ResourceType.Gold, GetAnimatorMap(ResourceType.Gold));
             }
         }
         
