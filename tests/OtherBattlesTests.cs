@@ -273,6 +273,7 @@ namespace SiegeCastles.Tests
             Assert.Equal(BattleResultState.Victory, battle.BattleResultState);
             Assert.True(Resource(ResourceType.ChestPoints) > chestPoints);
             Assert.Equal(1, Player.WinStreak);
+            Assert.True(RewardsFly(), "the rewards fly to their counters");
 
             tapped = false;
             Assert.True(Engine.RunUntil(() => tapped = tapped || GameHost.Tap("RestartBattle"), 30), "RestartBattle tapped");

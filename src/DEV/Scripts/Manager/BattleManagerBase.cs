@@ -761,21 +761,21 @@ namespace SiegeCastles
                             this._resourceAnimatorMaps[2].startPoint.anchoredPosition = centerPos;
                             break;
                     }
-
-                    // Resource animation launches.
-                    if (this._rewardChestPoints > 0)
-                    {
-                        GenericManager<PopupManager>.Instance.ResourceAnimator.Play(this._rewardChestPoints, ResourceType.ChestPoints, GetAnimatorMap(ResourceType.ChestPoints));
-                    }
-                    if (this._rewardExperience > 0)
-                    {
-                        GenericManager<PopupManager>.Instance.ResourceAnimator.Play(this._rewardExperience, ResourceType.Experience, GetAnimatorMap(ResourceType.Experience));
-                    }
-                    if (this._rewardGold > 0)
-                    {
-                        GenericManager<PopupManager>.Instance.ResourceAnimator.Play(this._rewardGold, ResourceType.Gold, GetAnimatorMap(ResourceType.Gold));
-                    }
                 }
+            }
+
+            // Resource animation launches.
+            if (this._rewardChestPoints > 0)
+            {
+                GenericManager<PopupManager>.Instance.ResourceAnimator.Play(this._rewardChestPoints, ResourceType.ChestPoints, GetAnimatorMap(ResourceType.ChestPoints));
+            }
+            if (this._rewardExperience > 0)
+            {
+                GenericManager<PopupManager>.Instance.ResourceAnimator.Play(this._rewardExperience, ResourceType.Experience, GetAnimatorMap(ResourceType.Experience));
+            }
+            if (this._rewardGold > 0)
+            {
+                GenericManager<PopupManager>.Instance.ResourceAnimator.Play(this._rewardGold, ResourceType.Gold, GetAnimatorMap(ResourceType.Gold));
             }
         }
 
