@@ -147,6 +147,19 @@ namespace SiegeCastles.Tests
         }
 
         [Fact]
+        public void TheEndOfTheFirstTimeExperienceIsSavedAtOnce()
+        {
+            string data = NewDataFolder();
+            BootNewPlayerToTutorial(data);
+            Engine.Run(60); // the new game's gems reach PlayFab (each answer saves)
+            GenericManager<TutorialManager>.Instance.EndFirstTimeExperience();
+            Engine.Run(30);
+
+            BootToKingdom(data); // the app stopped before any later save (no focus lost)
+            Assert.Equal(0, GenericManager<PlayerManager>.Instance.PlayerData.ActivateFirstTutorial);
+        }
+
+        [Fact]
         public void PlayerWhoseLocalSaveIsLostGetsItBackFromTheCloud()
         {
             string data = NewDataFolder();

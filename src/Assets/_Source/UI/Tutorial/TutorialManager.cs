@@ -20,9 +20,9 @@ namespace SiegeCastles
         public void EndFirstTimeExperience()
         {
             GenericManager<CastleSaveLoader>.Instance.Initialize();
-            GenericManager<SaveLoadManager>.Instance.Save();
             FirstTimeExperienceActive = false;
             GenericManager<PlayerManager>.Instance.PlayerData.ActivateFirstTutorial = 0;
+            GenericManager<SaveLoadManager>.Instance.Save();
 
             if (GenericManager<StateManager>.Instance.CurrentState != GameState.Kingdom)
             {
