@@ -304,7 +304,7 @@ namespace SiegeCastles
 
         public TimeSpan GetRemainingTime(DateTime now)
         {
-            DateTime endTime = GetEndTime();
+            DateTime endTime = GenericManager<SaveLoadManager>.Instance.CurrentStoreData.GetActiveTimedBundle(GetId())?.EndTime ?? GetEndTime();
 
             return endTime.Subtract(now);
         }
