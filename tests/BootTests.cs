@@ -151,7 +151,8 @@ namespace SiegeCastles.Tests
         {
             string data = NewDataFolder();
             BootNewPlayerToTutorial(data);
-            Engine.Run(60); // the new game's gems reach PlayFab (each answer saves)
+            // The new game's gems reach PlayFab first (each answer saves).
+            Assert.True(Engine.RunUntil(() => GenericManager<PlayerManager>.Instance.PlayerResourceData.NotResolvedHardCurrencyChanges.Count == 0, 300), "gems resolved");
             GenericManager<TutorialManager>.Instance.EndFirstTimeExperience();
             Engine.Run(30);
 
